@@ -1,0 +1,23 @@
+namespace LedConnections
+{
+	/// <summary>
+	/// Resume the event information received for a LedConnection object
+	/// </summary>
+	public class LedConnEventArgs
+	{
+		/// <summary>
+		/// This class does not derive from EventArgs, so it cannot be passed where an EventArgs is
+		/// expected.
+		/// </summary>
+		private string _eventType;
+
+		public LedConnEventArgs( string eventType )
+		{
+		}
+
+		public string EventType
+		{
+			get { return ""; }
+		}
+	}
+}

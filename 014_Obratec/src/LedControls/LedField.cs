@@ -1,0 +1,60 @@
+using Obratec.DataBinding;
+
+using LedConnections;
+using Obratec.Logging;
+
+namespace LedControls
+{
+	/// <summary>
+	/// Extra util information for the LEDS
+	/// </summary>
+	public abstract class LedField : BindingSource
+	{
+		/// <summary>
+		/// LedField is abstract with a protected constructor, so only subclasses such as LedString,
+		/// LedTime and LedSpeakerTone can create one.
+		/// </summary>
+		protected LedField()
+		{
+		}
+
+		#region FIELDS
+
+		/// <summary>
+		/// These fields are protected, so subclasses can read and write them directly and bypass
+		/// the virtual properties.
+		/// </summary>
+		protected LedColor myColor;
+		protected int mySize;
+		protected bool myVisible;
+
+		#endregion
+
+		#region PROPERTIES
+		/// <summary>
+		/// Size of the text
+		/// </summary>
+		public virtual int Size
+		{
+			get{ return 0; }
+			set{ }
+		}
+		/// <summary>
+		/// Color for the LEDS
+		/// </summary>
+		public virtual LedColor Color
+		{
+			get{ return 0; }
+			set{ }
+		}
+		/// <summary>
+		/// allows to hide / Show the Line information
+		/// </summary>
+		public virtual bool Visible
+		{
+			get{ return true; }
+			set{ }
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,53 @@
+using System.Drawing;
+using System.Threading;
+
+using Obratec.Xml;
+
+
+using LedConnections;
+
+namespace LedControls
+{
+	/// <summary>
+	/// LED text (Header to write  as the LED Display buffer)
+	/// </summary>
+	public class LedString : LedField 
+	{
+		#region FIELDS
+
+		private string myText;
+        /// <summary>
+        /// The mutex is protected, so subclasses must use this same instance to stay serialized
+        /// with this class.
+        /// </summary>
+        protected Mutex _syncMutex; // void reading/writing the same memory from different threads
+
+		#endregion
+
+		#region PROPERTIES
+
+		public LedString( string text )
+		{
+		}
+
+		/// <summary>
+		/// Text
+		/// </summary>
+		public string Text
+		{
+			get { return ""; }
+			set { }
+		}
+		/// <summary>
+		/// Size
+		/// </summary>
+		public override int Size
+		{
+			// Size overrides LedField.Size, so callers holding a LedField reference get this
+			// version.
+			get { return 0; }
+			set { }
+		}
+		#endregion
+	}
+}

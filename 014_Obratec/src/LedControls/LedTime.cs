@@ -1,0 +1,52 @@
+using LedConnections;
+
+namespace LedControls
+{
+	/// <summary>
+	/// To display a specific time on a LED line
+	/// </summary>
+	public class LedTime : LedField
+	{
+		#region FIELDS
+
+		private int hour;
+		private int minutes;
+		private LedTimeFormat format;
+
+		#endregion
+
+		public LedTime()
+		{
+		}
+
+		#region PROPERTIES
+
+		/// <summary>
+		/// To set the hour of display
+		/// </summary>
+		public int Hour
+		{
+			// Hour and Minutes are plain ints, and no range is enforced in this class.
+			get { return 0; }
+			set { }
+		}
+		/// <summary>
+		/// To set the display minutes
+		/// </summary>
+		public int Minutes
+		{
+			get { return 0; }
+			set { }
+		}
+		/// <summary>
+		/// If you want to show the clock in 24 hrs or 12 hrs
+		/// </summary>
+		public LedTimeFormat Format
+		{
+			// Returns LedTimeFormat's zero value through the implicit conversion of literal 0.
+			get { return 0; }
+			set { }
+		}
+		#endregion
+	}
+}
