@@ -83,6 +83,26 @@ namespace Ralronix.Core.Configuration
         }
 
         /// <summary>
+        /// Copies the attribute values read from the file into the container's fields and
+        /// properties.
+        /// </summary>
+        protected override void PostDeserialize()
+        {
+            base.PostDeserialize();
+            m_container.ReadAttributes(true, name => ElementInformation.Properties[name].ValueOrigin == PropertyValueOrigin.SetHere ? (string)this[name] : null);
+        }
+
+        /// <summary>
+        /// Copies the container's fields and properties into the attributes before they are
+        /// written.
+        /// </summary>
+        protected override void PreSerialize(XmlWriter writer)
+        {
+            m_container.WriteAttributes(true, (name, text) => this[name] = text);
+            base.PreSerialize(writer);
+        }
+
+        /// <summary>
         /// Gets the collection of properties.
         /// </summary>
         protected override ConfigurationPropertyCollection Properties

@@ -73,6 +73,24 @@ namespace Ralronix.Core.Configuration
         {
             return true;
         }
+
+        /// <summary>
+        /// Copies the attribute values read from the file into the container's fields.
+        /// </summary>
+        protected override void PostDeserialize()
+        {
+            base.PostDeserialize();
+            m_container.ReadAttributes(false, name => ElementInformation.Properties[name].ValueOrigin == PropertyValueOrigin.SetHere ? (string)this[name] : null);
+        }
+
+        /// <summary>
+        /// Copies the container's fields into the attributes before they are written.
+        /// </summary>
+        protected override void PreSerialize(System.Xml.XmlWriter writer)
+        {
+            m_container.WriteAttributes(false, (name, text) => this[name] = text);
+            base.PreSerialize(writer);
+        }
     }
     
     /// <summary>
@@ -122,6 +140,24 @@ namespace Ralronix.Core.Configuration
         }
 
         /// <summary>
+        /// Copies the attribute values read from the file into the container's fields.
+        /// </summary>
+        protected override void PostDeserialize()
+        {
+            base.PostDeserialize();
+            m_container.ReadAttributes(false, name => ElementInformation.Properties[name].ValueOrigin == PropertyValueOrigin.SetHere ? (string)this[name] : null);
+        }
+
+        /// <summary>
+        /// Copies the container's fields into the attributes before they are written.
+        /// </summary>
+        protected override void PreSerialize(System.Xml.XmlWriter writer)
+        {
+            m_container.WriteAttributes(false, (name, text) => this[name] = text);
+            base.PreSerialize(writer);
+        }
+
+        /// <summary>
         /// The collection of properties associated with this container.
         /// </summary>
         protected override ConfigurationPropertyCollection Properties
@@ -147,6 +183,60 @@ namespace Ralronix.Core.Configuration
         protected const string KeyPairSeparator = "$$";
 
         public ConfigurationContainer() { }
+
+        /// <summary>
+        /// Sets each public field (and, with withProperties, each settable public property) from
+        /// the attribute text read gives for its name. A member whose text is null, or whose text
+        /// does not convert to its type, keeps its value.
+        /// </summary>
+        internal void ReadAttributes(bool withProperties, Func<string, string> read)
+        {
+            foreach (FieldInfo field in GetType().GetFields())
+            {
+                object value = ReadAttribute(field.Name, field.FieldType, read);
+                if (value != null)
+                    field.SetValue(this, value);
+            }
+            if (!withProperties)
+                return;
+            foreach (PropertyInfo prop in GetType().GetProperties())
+            {
+                if (!prop.CanWrite || prop.GetIndexParameters().Length > 0)
+                    continue;
+                object value = ReadAttribute(prop.Name, prop.PropertyType, read);
+                if (value != null)
+                    prop.SetValue(this, value, null);
+            }
+        }
+
+        private object ReadAttribute(string name, Type type, Func<string, string> read)
+        {
+            string text = read(name);
+            if (text == null)
+                return null;
+            object value = DeserializeAttribute(name, text, type);
+            return type.IsInstanceOfType(value) ? value : null;
+        }
+
+        /// <summary>
+        /// Hands the attribute text of each public field (and, with withProperties, each readable
+        /// public property) to write.
+        /// </summary>
+        internal void WriteAttributes(bool withProperties, Action<string, string> write)
+        {
+            foreach (FieldInfo field in GetType().GetFields())
+            {
+                write(field.Name, SerializeAttribute(field.Name, field.GetValue(this)));
+            }
+            if (!withProperties)
+                return;
+            foreach (PropertyInfo prop in GetType().GetProperties())
+            {
+                if (!prop.CanRead || prop.GetIndexParameters().Length > 0)
+                    continue;
+                write(prop.Name, SerializeAttribute(prop.Name, prop.GetValue(this, null)));
+            }
+        }
 
         /// <summary>
         /// Returns null when the text cannot be converted or the type has no rule here; callers

@@ -144,14 +144,14 @@ namespace Ralronix.Core.Util
                     if (_TargetUnitAng == UnitAng.degree)
                         UnitManager._CoffAng = 1.0;
                     else
-                        UnitManager._CoffAng = (Math.PI) / 180;
+                        UnitManager._CoffAng = (System.Math.PI) / 180;
                 }
                 else if (UnitManager._defaultUnitAng == UnitAng.radians)
                 {
                     if (_TargetUnitAng == UnitAng.radians)
                         _CoffAng = 1.0;
                     else
-                        _CoffAng = 180.0 / Math.PI;
+                        _CoffAng = 180.0 / System.Math.PI;
                 }
             }
 

@@ -1,0 +1,238 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using log4net.Appender;
+using Ralronix.Common.Mathematics;
+using Ralronix.Core.Communication;
+using Ralronix.Core.Configuration;
+using Ralronix.Core.Math;
+using Ralronix.Core.Util;
+using Xunit;
+
+namespace Ralronix.Tests.Base
+{
+    /// <summary>
+    /// A configuration section's content, as an application would declare it.
+    /// </summary>
+    public class StationSettings : ConfigurationContainer
+    {
+        public string Name = "default";
+        public double Gain = 1.5;
+        public int Retries = 3;
+        public Coordinate Origin = new Coordinate(0, 0, 0);
+    }
+
+    public class StationConfiguration : Ralronix.Core.Configuration.ConfigurationManager
+    {
+        public ConfigurationSection<StationSettings> Section;
+
+        protected override void OnOpenConfiguration()
+        {
+            Section = GetSection<ConfigurationSection<StationSettings>>("station");
+        }
+
+        protected override void OnSaveConfiguration()
+        {
+        }
+    }
+
+    /// <summary>
+    /// R2: the core library (010) as a caller uses it.
+    /// </summary>
+    public class CoreTests
+    {
+        [Fact]
+        public void TcpMessageRoundTrip()
+        {
+            using (TcpServer server = new TcpServer(IPAddress.Loopback, 0))
+            using (TcpConnection client = new TcpConnection())
+            {
+                // the server answers each message with type + 1 and the text upper-cased
+                server.MessageReceivedEvent += delegate(TcpServer s, uint id, StreamMessage msg)
+                {
+                    int idx = 0;
+                    string text = ObjectSerializer.DeserializeString(msg.DataAsArray(), ref idx);
+                    s.Send(id, new StreamMessage((ushort)(msg.Type + 1), ObjectSerializer.Serialize(text.ToUpperInvariant())));
+                };
+                server.Start();
+
+                StreamMessage reply = null;
+                ManualResetEvent received = new ManualResetEvent(false);
+                client.MessageReceivedEvent += delegate(TcpConnection c, StreamMessage m) { reply = m; received.Set(); };
+                client.Connect(server.LocalEndPoint);
+                client.Send(new StreamMessage(7, ObjectSerializer.Serialize("hello")));
+
+                Assert.True(received.WaitOne(5000));
+                Assert.Equal(8, reply.Type);
+                int index = 0;
+                Assert.Equal("HELLO", ObjectSerializer.DeserializeString(reply.DataAsArray(), ref index));
+                server.Stop();
+            }
+        }
+
+        private static int FreeUdpPort()
+        {
+            using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            }
+        }
+
+        [Fact]
+        public void DiscoveryFindsTheServerAndHonoursValidation()
+        {
+            // a unicast "group" on this machine: the discovery socket is plain UDP
+            IPEndPoint group = new IPEndPoint(IPAddress.Loopback, FreeUdpPort());
+            using (AutoDiscoverTcpServer server = new AutoDiscoverTcpServer(group, IPAddress.Loopback, 0))
+            {
+                server.RegisterClientValidationMethod(delegate(IPEndPoint client, byte[] request) { return request[0] == 42; });
+                server.Start();
+
+                List<IPEndPoint> found = new List<IPEndPoint>();
+                ManualResetEvent done = new ManualResetEvent(false);
+                ServerInformationDelegate report = delegate(string host, IPEndPoint ep) { lock (found) found.Add(ep); done.Set(); };
+
+                // the default key (1) is refused by the validation method
+                TcpConnection.FindServers(new IPEndPoint[] { group }, report, 300, 1);
+                Assert.False(done.WaitOne(800));
+
+                TcpConnection.FindServers(new IPEndPoint[] { group }, report, new byte[] { 42 }, 3000, 1);
+                Assert.True(done.WaitOne(5000));
+                Assert.Equal(server.LocalPort, found[0].Port);
+                Assert.Equal(IPAddress.Loopback, found[0].Address);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void MessageReassemblesFromPiecesAndRejectsShortSize()
+        {
+            byte[] whole = new StreamMessage(3, new byte[] { 1, 2, 3, 4, 5 }).BufferAsArray();
+            Assert.Equal(11u, BitConverter.ToUInt32(whole, 0));
+
+            StreamMessage msg = new StreamMessage();
+            int used = 0;
+            for (int i = 0; i < whole.Length; i += 2)
+            {
+                byte[] piece = new byte[Math.Min(2, whole.Length - i)];
+                Array.Copy(whole, i, piece, 0, piece.Length);
+                used += msg.Append(piece);
+            }
+            Assert.True(msg.Completed);
+            Assert.Equal(whole.Length, used);
+            Assert.Equal(3, msg.Type);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, msg.DataAsArray());
+
+            Assert.Throws<InvalidDataException>(() => new StreamMessage().Append(new byte[] { 5, 0, 0, 0, 1, 0 }));
+        }
+
+        [Fact]
+        public void ConfigurationLoadsFromFileAndSavesChanges()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "base-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "station.config");
+            string sectionType = typeof(ConfigurationSection<StationSettings>).AssemblyQualifiedName;
+            File.WriteAllText(file,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<configuration>\n  <configSections>\n" +
+                "    <section name=\"station\" type=\"" + sectionType + "\" />\n  </configSections>\n" +
+                "  <station Name=\"fromfile\" Gain=\"2.25\" Origin=\"1,2.5,-3\" />\n</configuration>\n");
+            try
+            {
+                using (StationConfiguration config = new StationConfiguration())
+                {
+                    config.Open(file);
+                    StationSettings s = config.Section.Value;
+                    Assert.Equal("fromfile", s.Name);
+                    Assert.Equal(2.25, s.Gain);
+                    Assert.Equal(3, s.Retries);         // not in the file: keeps its default
+                    Assert.Equal(2.5, s.Origin.Y);
+
+                    s.Gain = 0.125;
+                    s.Retries = 9;
+                    config.Save();
+                }
+                string text = File.ReadAllText(file);
+                Assert.Contains("Gain=\"0.125\"", text);
+                Assert.Contains("Origin=\"1,2.5,-3\"", text);
+
+                // forget the values in memory, then load them back from the file
+                ConfigurationSection<StationSettings> cleared = new ConfigurationSection<StationSettings>();
+                cleared.Value.Gain = 0;
+                cleared.Value.Retries = 0;
+                using (StationConfiguration config = new StationConfiguration())
+                {
+                    config.Open(file);
+                    Assert.Equal(0.125, config.Section.Value.Gain);
+                    Assert.Equal(9, config.Section.Value.Retries);
+                    Assert.Equal("fromfile", config.Section.Value.Name);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void BestFitTransformFromMatchingPoints()
+        {
+            // the points to transform are the reference points rotated 30 degrees about z and moved
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            ArrayList refPts = new ArrayList();
+            ArrayList transPts = new ArrayList();
+            double[,] p = { { 0, 0, 0 }, { 100, 0, 0 }, { 0, 50, 0 }, { 0, 0, 80 }, { 30, 40, 50 } };
+            for (int i = 0; i < 5; i++)
+            {
+                refPts.Add(new Coordinate(p[i, 0], p[i, 1], p[i, 2]));
+                transPts.Add(new Coordinate(c * p[i, 0] - s * p[i, 1] + 5, s * p[i, 0] + c * p[i, 1] - 7, p[i, 2] + 2));
+            }
+            Transformation3D t = new Transformation3D();
+            Assert.Equal(Transformation3D.FitState.Success, t.BestFit(refPts, transPts));
+            for (int i = 0; i < 5; i++)
+            {
+                Coordinate back = t.Transform((Coordinate)transPts[i]);
+                Assert.True((back - (Coordinate)refPts[i]).Magnitude < 1e-9);
+            }
+
+            // the inverse maps them the other way; a singular matrix is refused
+            Transformation3D inv = new Transformation3D(t);
+            Assert.Equal(0, inv.Inverse());
+            Assert.True((inv.Transform((Coordinate)refPts[4]) - (Coordinate)transPts[4]).Magnitude < 1e-9);
+            Assert.Equal(-1, new Matrix(2, new double[,] { { 1, 2 }, { 2, 4 } }).Inverse());
+        }
+
+        [Fact]
+        public void UnitConversion()
+        {
+            UnitManager.DefaultUnit = UnitManager.Unit.milimeter;
+            UnitManager.TargetUnit = UnitManager.Unit.inch;
+            Assert.Equal(2.0, UnitManager.UnitConvert(50.8), 6);
+
+            UnitManager.DefaultUnitAng = UnitManager.UnitAng.radians;
+            UnitManager.TargetUnitAng = UnitManager.UnitAng.degree;
+            Assert.Equal(180.0, UnitManager.UnitConvertAng(Math.PI), 9);
+        }
+
+        [Fact]
+        public void LogLineWrittenUntilTurnedOff()
+        {
+            MemoryAppender memory = new MemoryAppender();
+            log4net.Config.BasicConfigurator.Configure(memory);
+            Log log = new Log("Ralronix.Tests.Base.CoreTests");
+            log.Info("station ready");
+            log.TurnOff();
+            log.Error("not written");
+            log.TurnOn();
+
+            log4net.Core.LoggingEvent[] events = memory.GetEvents();
+            Assert.Single(events);
+            Assert.Equal("station ready", events[0].RenderedMessage);
+            Assert.Equal("Ralronix.Tests.Base.CoreTests", events[0].LoggerName);
+        }
+    }
+}
