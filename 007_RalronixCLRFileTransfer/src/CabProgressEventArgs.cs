@@ -17,7 +17,9 @@ namespace Ralronix.CLR.FileTransfer
         /// Marker events built for this state report -1 for every count and size, so a handler can
         /// tell them apart from a real update.
         /// </summary>
-        EndOfTransfer = 2
+        EndOfTransfer = 2,
+        Starting = StartOfTransfer,
+        Done = EndOfTransfer
     }
 
     public class LRCabProgressEventArgs : LRFileTransferProgressEventArgs

@@ -73,6 +73,15 @@ namespace Ralronix.CLR.FileTransfer
             set { Worker.Password = value; }
         }
 
+        /// <summary>
+        /// The FTP server's port, 21 unless set.
+        /// </summary>
+        public int FtpPort
+        {
+            get { return Worker.Port; }
+            set { Worker.Port = value; }
+        }
+
         private FtpHelper Worker
         {
             get { return _worker; }
