@@ -35,6 +35,8 @@ namespace LedControls
 		private int myIndex;
 		private bool myAvailable;
 		private int myLineNumber;
+		private int myPosition;
+		private LedColor myColor;
 		/// <summary>
 		/// To avoids mismatch while working with memories of same objects
 		/// </summary>
@@ -84,6 +86,30 @@ namespace LedControls
 		{
 			get{ return 0; }
 			set{ }
+		}
+		/// <summary>
+		/// Character place on the sign where the line starts
+		/// </summary>
+		public int Position 
+		{
+			get{ return myPosition; }
+			set
+			{
+				myPosition = value;
+				NotifyPropertyChanged("Position");
+			}
+		}
+		/// <summary>
+		/// Colour of the line
+		/// </summary>
+		public LedColor Color 
+		{
+			get{ return myColor; }
+			set
+			{
+				myColor = value;
+				NotifyPropertyChanged("Color");
+			}
 		}
 		#endregion
 		#region METHODS

@@ -14,6 +14,10 @@ namespace LedInternal
 	public class AlphaLineFrame : LineFrame
 	{
 		#region Construction.
+		public AlphaLineFrame(LedDisplay sign) : base(sign)
+		{
+		}
+
 		public override void ConnectLine(ref LedLine linecontrol)
 		{
 		}

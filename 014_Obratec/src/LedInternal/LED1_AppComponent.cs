@@ -239,7 +239,7 @@ namespace LedInternal
 			myConnection = connection;
 			// 0xFF marks "no label assigned".
 			myFileLabel = 0xFF;
-			stringcontrol.PropertyChanged+= new Obratec.DataBinding.BindingSourcePropertyChangedEventHandler(stringcontrol_PropertyChanged);
+			stringcontrol.PropertyChanged+= new Obratec.DataBinding.ChangedEventHandler(stringcontrol_PropertyChanged);
 		}
 
 		/// <summary>
@@ -341,7 +341,7 @@ namespace LedInternal
 			try
 			{	
 				myAddress = sign.LedAddress;
-				myDisplayMode = sign.DisplayMode;
+				myDisplayMode = (byte)sign.DisplayMode;
 				myDisplayTime = sign.DisplayTime;
 				myTextFrames = new System.Collections.ArrayList();
 				// Starting size and position are both 10. Set() later enlarges the size to fit the
@@ -351,7 +351,7 @@ namespace LedInternal
 				myConnection = sign.LedConnection;
 				connected = false;
 				myError = "";
-				sign.PropertyChanged+=new Obratec.DataBinding.BindingSourcePropertyChangedEventHandler(Led_PropertyChanged);
+				sign.PropertyChanged+=new Obratec.DataBinding.ChangedEventHandler(Led_PropertyChanged);
 				sign.ConnectionChange+=new LedDisplayConnectionChangeHandler(Led_ConnectionChange);
 				myCommanList = new MessageQueue(new ExecutionMethod(ExecuteCommand));
 				vtkLog = new Log("LineFrame"+this.myAddress.ToString());
@@ -424,7 +424,7 @@ namespace LedInternal
 		public abstract int FirmWare{get;}
 		public virtual void Led_PropertyChanged(Obratec.DataBinding.IBindingSource sender,string path, System.EventArgs args)
 		{
-			connected = ((LedControls.LedDisplay)sender).Connected;
+			connected = ((LedControls.LedDisplay)sender).ConnectedToHardware;
 		}
 		/// <summary>
 		/// _Connected == 0 is read as connected for this frame, while the control's Connected flag
@@ -433,7 +433,7 @@ namespace LedInternal
 		public virtual void Led_ConnectionChange(LedControls.LedDisplay sender, IntEventArgs args)
 		{
 			connected = 0==( (LedControls.LedDisplay)sender)._Connected ;
-			((LedControls.LedDisplay)sender).Connected =!(0==( (LedControls.LedDisplay)sender)._Connected); 
+			((LedControls.LedDisplay)sender).ConnectedToHardware =!(0==( (LedControls.LedDisplay)sender)._Connected); 
 		}
  		public abstract bool Speaker {get; set;}
  		public abstract System.DateTime ReleaseDate {get;}
@@ -453,7 +453,7 @@ namespace LedInternal
 			myError = "";
 			// The line's own commands are queued before any frame commands, so the sign gets the
 			// line setup first.
-			foreach(IintField intelem in this.SetCode)myCommanList.Add((LedCommand)intelem);
+			foreach(LedCommand intelem in this.SetCode)myCommanList.Add(intelem);
 			myError = "";
 			foreach(IintField intelem in this.myTextFrames)
 			{
@@ -463,7 +463,7 @@ namespace LedInternal
 				{
 					foreach(LedCommand ledcom in code)myCommanList.Add(ledcom);
 				}
-				LedManager.vtkLog.Write("Led "+this.myAddress.ToString()+": EXIT FROM CommandList STACK : Code{"+this.DecodeAnswer(this.ReadCode)+"}  " + myError + " "+ DateTime.Now.ToString(),this.vtkLog.LogFileName,1);
+				this.vtkLog.Write("Led "+this.myAddress.ToString()+": EXIT FROM CommandList STACK : Code{"+this.DecodeAnswer(this.ReadCode)+"}  " + myError + " "+ DateTime.Now.ToString(),this.vtkLog.LogFileName,1);
 			}
 		}
         public abstract System.Collections.ArrayList SetCode { get; }
@@ -584,8 +584,8 @@ namespace LedInternal
 			myVisible = linecontrol.Visible;
 			this.mySize = linecontrol.Size;
 			myConnection = connection;
-			linecontrol.ListChanged+=new Obratec.DataBinding.BindingSourceListChangedEventHandler(LineControl_ListChanged);
-			linecontrol.PropertyChanged+=new Obratec.DataBinding.BindingSourcePropertyChangedEventHandler(LineControl_PropertyChanged);
+			linecontrol.ListChanged+=new Obratec.DataBinding.ChangedEventHandler(LineControl_ListChanged);
+			linecontrol.PropertyChanged+=new Obratec.DataBinding.ChangedEventHandler(LineControl_PropertyChanged);
 		}
 		public abstract IntString CreateStringField(LedControls.LedString stringcontrol, ref LedConnections.ILedConnection connection);
 		public abstract IntBlank CreateBlankField(int size, ref LedConnections.ILedConnection connection);

@@ -64,7 +64,10 @@ namespace Obratec.Common
 
 			object stackBuilderSink = _stackBuilderSinkField.GetValue( startSink );
 
-			return RemotingServices.GetServerContext( (IMessageSink) stackBuilderSink ).ServerObject;
+			// The stack builder sink holds the server object in its _server field.
+			if( _serverField == null )
+				_serverField = stackBuilderSink.GetType().GetField( "_server", BINDING_FLAGS );
+			return _serverField.GetValue( stackBuilderSink );
 
 		}
 	}

@@ -22,42 +22,53 @@ namespace Obratec.License
 		}
 
 		/// <summary>
-		/// Adds no context properties, so the new context gets nothing from this attribute.
+		/// Gives the new context the licence property, whose sink checks the licence on each call.
+		/// A refused call sets the object's LicenseLost property, where it has one.
 		/// </summary>
 		public override void GetPropertiesForNewContext(System.Runtime.Remoting.Activation.IConstructionCallMessage msg)
 		{
+			msg.ContextProperties.Add(new LicenseProperty("LicenseLost"));
 		}
 
     /// <summary>
-    /// Always accepts the current context, so no new context is ever created for a licensed object.
+    /// Only a context that has the licence property will do, so a licensed object gets a new one.
     /// </summary>
     public override bool IsContextOK(System.Runtime.Remoting.Contexts.Context ctx, System.Runtime.Remoting.Activation.IConstructionCallMessage msg )
     {
-      return true;
+      return ctx.GetProperty(Name) != null;
     }
 	}
 	#endregion
 
 	#region LicenseHaspKey
+	/// <summary>
+	/// A dongle key holding licences: its memory lists one licence name per line.
+	/// </summary>
 	public class LicenseHaspKey : HaspKey
 	{
+		private ArrayList licenses = new ArrayList();
+
+		public LicenseHaspKey(int keyId, string password) : base(keyId, password)
+		{
+		}
+
 		/// <summary>
-		/// Every key compares equal to any object, and GetHashCode is constant; together they keep
-		/// the Equals and hash contract.
+		/// Keys are equal when they are the same dongle.
 		/// </summary>
 		public override bool Equals(object k)
 		{
-			return (true);
+			LicenseHaspKey key = k as LicenseHaspKey;
+			return key != null && key.KeyId == KeyId;
 		}
 
 		public static bool Equals(LicenseHaspKey l, LicenseHaspKey r)
 		{
-			return (true);
+			return (object)l == null ? (object)r == null : l.Equals(r);
 		}
 
 		public override int GetHashCode()
 		{
-			return (int)0;
+			return KeyId;
 		}
 
 		/// <summary>
@@ -65,20 +76,28 @@ namespace Obratec.License
 		/// </summary>
 		public void StoreLicenses()
 		{
+			Write(System.Text.Encoding.UTF8.GetBytes(String.Join("\n", (string[])licenses.ToArray(typeof(string)))));
 		}
 
 		public void LoadLicenses()
 		{
+			licenses = new ArrayList();
+			foreach (string line in System.Text.Encoding.UTF8.GetString(Read()).Split('\n'))
+			{
+				if (line.Trim().Length > 0)
+					licenses.Add(line.Trim());
+			}
 		}
 
 		public ArrayList Licenses
 		{
 			get
 			{
-				return (ArrayList)null;
+				return licenses;
 			}
 			set
 			{
+				licenses = value;
 			}
 		}
 	}

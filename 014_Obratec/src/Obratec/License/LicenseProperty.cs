@@ -15,6 +15,8 @@ namespace Obratec.License
 
 		public LicenseProperty(string lostLicenseNotificationPropertyName)
 		{
+			this.name = "License";
+			this.lostLicenseNotificationPropertyName = lostLicenseNotificationPropertyName;
 		}
 
 		#region IContributeServerSink

@@ -36,19 +36,36 @@ namespace Obratec.License
 	/// </summary>
 	public class LicenseResource : Resource
 	{
+		private int userCount = 1;
+		private bool expired;
+
+		public LicenseResource(string name) : base(name)
+		{
+		}
+
 		public override bool AllowSharing
 		{
 			get
 			{
-				return (true);
+				return (!expired);
 			}
+		}
+
+		/// <summary>
+		/// Each user that shares the licence adds one.
+		/// </summary>
+		public override IResource ShareResource()
+		{
+			IResource resource = base.ShareResource();
+			userCount++;
+			return resource;
 		}
 
 		public int UserCount
 		{
 			get
 			{
-				return (int)0;
+				return userCount;
 			}
 		}
 
@@ -56,26 +73,33 @@ namespace Obratec.License
 		{
 			get
 			{
-				return (int)0;
+				return int.MaxValue;
 			}
 		}
 
 		/// <summary>
-		/// The setter ignores its value and the getter always reports expired.
+		/// True once the licence is gone from its source.
 		/// </summary>
 		public bool Expired
 		{
 			get
 			{
-				return (bool)true;
+				return expired;
 			}
 			set
 			{
+				expired = value;
+				NotifyPropertyChanged("Expired");
 			}
 		}
 
-		public void Dispose()
+		/// <summary>
+		/// One user gives the licence back; the last one returns it to the manager.
+		/// </summary>
+		public override void Dispose()
 		{
+			if (--userCount <= 0)
+				base.Dispose();
 		}
 	}
 	#endregion Class License

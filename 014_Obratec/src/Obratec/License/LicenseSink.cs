@@ -19,6 +19,8 @@ namespace Obratec.License
 
 		public LicenseSink(IMessageSink nextMessageSink, string lostLicenseNotificationPropertyName)
 		{
+			this.nextMessageSink = nextMessageSink;
+			this.lostLicenseNotificationPropertyName = lostLicenseNotificationPropertyName;
 		}
 
 		#endregion
@@ -28,16 +30,39 @@ namespace Obratec.License
         {
             get
             {
-                return null;
+                return nextMessageSink;
             }
         }
 			
 		#endregion
 		#region Methods
+		/// <summary>
+		/// A call on the licensed object goes on only while the licence named after its type can
+		/// be leased from the licence manager; otherwise it returns a LicenseException. Creating
+		/// the object is not checked.
+		/// </summary>
 		public IMessage SyncProcessMessage( IMessage msg )
 		{
-			return null;
+			IMethodCallMessage call = msg as IMethodCallMessage;
+			if (call != null && !(msg is System.Runtime.Remoting.Activation.IConstructionCallMessage))
+			{
+				string typeName = GetTypeName(call);
+				LicenseManager manager = LicenseManager.Current;
+				Obratec.Resources.Resource license = manager == null ? null : manager.Lease(typeName);
+				if (license == null)
+				{
+					HandleObjectAction(msg, GetAssemblyName(call), typeName, GetMethodName(call));
+					return new ReturnMessage(new System.ComponentModel.LicenseException(Type.GetType(call.TypeName), ownerObject,
+						"No licence for " + typeName), call);
+				}
+				license.Dispose();
+			}
 
+			IMessage reply = nextMessageSink.SyncProcessMessage(msg);
+			IMethodReturnMessage returned = reply as IMethodReturnMessage;
+			if (returned != null && returned.Exception != null)
+				vtkLog.Debug(GetExceptionName(returned) + ": " + GetExceptionMessage(returned));
+			return reply;
 		}
 
 		public IMessageCtrl AsyncProcessMessage( IMessage msg, IMessageSink replySink )
@@ -46,39 +71,61 @@ namespace Obratec.License
 		}
 
 
+		/// <summary>
+		/// Logs a refused call and tells the object that its licence is lost, through its property
+		/// of the notification name where it has one.
+		/// </summary>
 		private void HandleObjectAction( IMessage msg, string assemblyName, string typeName, string methodName )
 		{
+			vtkLog.Info("No licence: " + assemblyName + " " + typeName + "." + methodName + " refused");
+			try
+			{
+				if (ownerObject == null)
+					ownerObject = Obratec.Common.ServerSinkHelper.GetTargetObject(nextMessageSink, msg);
+				PropertyInfo property = ownerObject == null || lostLicenseNotificationPropertyName == null ? null :
+					ownerObject.GetType().GetProperty(lostLicenseNotificationPropertyName, typeof(bool));
+				if (property != null && property.CanWrite)
+					property.SetValue(ownerObject, true, null);
+			}
+			catch (Exception e)
+			{
+				vtkLog.Error("Licence loss not notified", e);
+			}
 		}
 
 
 		private string GetMethodName( IMethodMessage methodMessage )
 		{
-			return "";
+			return methodMessage.MethodName;
 
 		}
 
+		/// <summary>
+		/// The full type name, without the assembly part of TypeName.
+		/// </summary>
 		private string GetTypeName( IMethodMessage methodMessage )
 		{
-			return "";
+			return methodMessage.TypeName.Split(',')[0].Trim();
 
 		}
 
 		private string GetAssemblyName( IMethodMessage methodMessage )
 		{
-			return "";
+			string[] parts = methodMessage.TypeName.Split(',');
+			return parts.Length > 1 ? parts[1].Trim() : "";
 
 		}
 
 
 		private static string GetExceptionName( IMethodReturnMessage returnedMessage )
 		{
-			return "";
+			return returnedMessage.Exception.GetType().Name;
 
 		}
 
 		private static string GetExceptionMessage( IMethodReturnMessage returnedMessage )
 		{
-			return "";
+			return returnedMessage.Exception.Message;
 
 		}
 		#endregion

@@ -18,6 +18,7 @@ namespace Obratec.SimpleGraphics3D
 	/// </summary>
 	public enum MeshType
 	{
+		NotSet,
 		Box,
 		Sphere,
 		Cylinder,
@@ -32,6 +33,7 @@ namespace Obratec.SimpleGraphics3D
 		Front,
 		Back,
 		Left,
-		Right
+		Right,
+		Isometric
 	}
 }

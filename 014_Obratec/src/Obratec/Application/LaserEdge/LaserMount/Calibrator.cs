@@ -58,6 +58,22 @@ public Calibrator()
 	}
 	//---------------------------------------------------------------------
 	/// <summary>
+	/// The number of targets to use when aligning (the same as MinimumTargetCount).
+	/// </summary>
+	//---------------------------------------------------------------------
+	public int MinimumTargetsForAlignment
+	{
+		get
+		{
+			return MinimumTargetCount;
+		}
+		set
+		{
+			MinimumTargetCount = value;
+		}
+	}
+	//---------------------------------------------------------------------
+	/// <summary>
 	/// Gets/sets whether or not to force the calibration settings.
 	/// </summary>
 	//---------------------------------------------------------------------

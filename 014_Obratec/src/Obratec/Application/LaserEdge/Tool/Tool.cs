@@ -23,6 +23,8 @@ namespace Obratec.Application.LaserEdge.Tool
 		protected double _tolerance;		
 		private int _driftCheckInterval;
 		private double _allowedTargetDrift;
+		private ToolPerspective.ToolPerspective _measure;
+		private ToolPerspective.ToolPerspective _actual;
 
 		//---------------------------------------------------------------------
 		/// <summary>
@@ -130,6 +132,40 @@ namespace Obratec.Application.LaserEdge.Tool
 			set
 			{
 				this._allowedTargetDrift = value;
+			}
+		}
+		//---------------------------------------------------------------------
+		/// <summary>
+		/// Gets/sets the perspective the tool is measured in.
+		/// </summary>
+		//---------------------------------------------------------------------
+		public virtual ToolPerspective.ToolPerspective Measure
+		{
+			get
+			{
+				return this._measure;
+			}
+			set
+			{
+				this._measure = value;
+				NotifyPropertyChanged("Measure");
+			}
+		}
+		//---------------------------------------------------------------------
+		/// <summary>
+		/// Gets/sets the perspective of the tool's actual position.
+		/// </summary>
+		//---------------------------------------------------------------------
+		public virtual ToolPerspective.ToolPerspective Actual
+		{
+			get
+			{
+				return this._actual;
+			}
+			set
+			{
+				this._actual = value;
+				NotifyPropertyChanged("Actual");
 			}
 		}
 		//---------------------------------------------------------------------

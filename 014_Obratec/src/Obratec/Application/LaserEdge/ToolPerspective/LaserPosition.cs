@@ -13,7 +13,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public LaserPosition()
         {
-            
+            _position = new Coord3D();
+            _orientation = new Coord3D();
         }
 
         #endregion
@@ -35,33 +36,36 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _position;
             }
             set
             {
-                
+                _position = new Coord3D(value);
+                NotifyPropertyChanged("Origin");
             }
         }
         public virtual ICoord3D Orientation
         {
             get
             {
-                return null;
+                return _orientation;
             }
             set
             {
-                
+                _orientation = new Coord3D(value);
+                NotifyPropertyChanged("Orientation");
             }}
 
         public virtual bool Valid
         {
             get
             {
-                return true;
+                return _modelValid;
             }
             set
             {
-                
+                _modelValid = value;
+                NotifyPropertyChanged("Valid");
             }
         }
         #endregion

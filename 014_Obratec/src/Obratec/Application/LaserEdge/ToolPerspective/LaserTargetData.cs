@@ -20,6 +20,16 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
 
         }
+
+        /// <summary>
+        /// Data for a target of the given tool target, named and placed as it is.
+        /// </summary>
+        public LaserTargetData(IToolTarget toolTarget)
+        {
+            _toolTarget = toolTarget;
+            _name = toolTarget.Name;
+            ToolLocation = toolTarget.Location;
+        }
         #endregion
 
         #region ITarget Members
@@ -28,10 +38,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return "";
+                return _name;
             }
             set
             {
+                _name = value;
             }
         }
 
@@ -39,10 +50,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _targetError;
             }
             set
             {
+                _targetError = value;
             }
         }
 
@@ -54,10 +66,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _toolLocation;
             }
             set
             {
+                _toolLocation = value == null ? null : new Coord3D(value);
             }
         }
 
@@ -69,6 +82,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
             }
             set
             {
+                _units = value;
             }
         }
 
@@ -80,6 +94,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
             }
             set
             {
+                _types = value;
             }
         }
 
@@ -87,10 +102,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _imageData;
             }
             set
             {
+                _imageData = value;
             }
         }
         /// <summary>
@@ -100,7 +116,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _toolTarget;
             }
         }
         [ReadOnly(true)]
@@ -108,10 +124,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _galvoLocation;
             }
             set
             {
+                _galvoLocation = value == null ? null : new Coord2D(value);
             }
         }
         public TargetState State
@@ -122,6 +139,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
             }
             set
             {
+                _state = value;
             }
         }
 
@@ -140,6 +158,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         private TargetTypes _types;
         private Units _units;
         private TargetPositionError _targetError;
+        private IToolTarget _toolTarget;
         #endregion
 
         #region ICloneable Members
@@ -149,7 +168,10 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         public object Clone()
         {
-            return null;
+            LaserTargetData copy = (LaserTargetData)MemberwiseClone();
+            copy.ToolLocation = _toolLocation;
+            copy.GalvoLocation = _galvoLocation;
+            return copy;
         }
 
         #endregion

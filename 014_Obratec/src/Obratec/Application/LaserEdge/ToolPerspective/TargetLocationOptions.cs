@@ -26,10 +26,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 		{
 			get
 			{
-				return 0;
+				return _timeout;
 			}
 			set
 			{
+				_timeout = value;
+				NotifyPropertyChanged("Timeout");
 			}
 		}
 
@@ -40,10 +42,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return _inverseRetro;
             }
             set
             {
+                _inverseRetro = value;
+                NotifyPropertyChanged("InverseRetro");
             }
         }
 
@@ -58,6 +62,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 			}
 			set
 			{
+				_laserMode = value;
+				NotifyPropertyChanged("LaserMode");
 			}
 		}
 
@@ -68,10 +74,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 		{
 			get
 			{
-				return 0;
+				return _sensorThreshold;
 			}
 			set
 			{
+				_sensorThreshold = value;
+				NotifyPropertyChanged("SensorThreshold");
 			}
 		}
 
@@ -86,6 +94,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
             }
             set
             {
+                _distance = value;
+                NotifyPropertyChanged("Distance");
             }
         }
 
@@ -100,6 +110,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
             }
             set
             {
+                _searchSize = value;
+                NotifyPropertyChanged("SearchSize");
             }
         }
 
@@ -110,10 +122,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return _searchStep;
             }
             set
             {
+                _searchStep = value;
+                NotifyPropertyChanged("SearchStepSize");
             }
         }
 
@@ -124,10 +138,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return _slowSearch;
             }
             set
             {
+                _slowSearch = value;
+                NotifyPropertyChanged("FineSearch");
             }
         }
 
@@ -138,10 +154,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return _bracketMinBoxSize;
             }
             set
             {
+                _bracketMinBoxSize = value;
+                NotifyPropertyChanged("BracketMinBoxSize");
             }
         }
 
@@ -152,10 +170,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return _bracketRepeat;
             }
             set
             {
+                _bracketRepeat = value;
+                NotifyPropertyChanged("BracketRepeat");
             }
         }
 
@@ -166,10 +186,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return _bracketStep;
             }
             set
             {
+                _bracketStep = value;
+                NotifyPropertyChanged("BracketStepSize");
             }
         }
 
@@ -180,10 +202,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return _scanGridSize;
             }
             set
             {
+                _scanGridSize = value;
+                NotifyPropertyChanged("ScanGridSize");
             }
         }
 
@@ -194,10 +218,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return _fineScanBracketSize;
             }
             set
             {
+                _fineScanBracketSize = value;
+                NotifyPropertyChanged("FineScanBracketSize");
             }
         }
 
@@ -208,19 +234,39 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return _scanMargin;
             }
             set
             {
+                _scanMargin = value;
+                NotifyPropertyChanged("ScanMargin");
             }
         }
         #endregion
 
         #region ICloneable Members
 
+        /// <summary>
+        /// A copy of the options, without this object's listeners.
+        /// </summary>
         public object Clone()
         {
-            return null;
+            TargetLocationOptions copy = new TargetLocationOptions();
+            copy._inverseRetro = _inverseRetro;
+            copy._searchSize = _searchSize;
+            copy._distance = _distance;
+            copy._slowSearch = _slowSearch;
+            copy._searchStep = _searchStep;
+            copy._bracketStep = _bracketStep;
+            copy._bracketRepeat = _bracketRepeat;
+            copy._bracketMinBoxSize = _bracketMinBoxSize;
+            copy._scanGridSize = _scanGridSize;
+            copy._fineScanBracketSize = _fineScanBracketSize;
+            copy._scanMargin = _scanMargin;
+            copy._laserMode = _laserMode;
+            copy._sensorThreshold = _sensorThreshold;
+            copy._timeout = _timeout;
+            return copy;
         }
 
         #endregion

@@ -13,6 +13,11 @@ namespace Obratec.ApplicationComponent.ProjectionController.Synchronizers
 	/// </summary>
 	class SimpleTargetSynch : SynchronizerBase
 	{
+		public SimpleTargetSynch(IBindingSource modelTarget, IBindingSource viewTarget)
+			: base(modelTarget, viewTarget)
+		{
+		}
+
 		/// <summary>
 		/// Handles the Locating event of the model target.
 		/// </summary>

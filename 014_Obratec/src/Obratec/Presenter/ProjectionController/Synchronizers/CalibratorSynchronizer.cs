@@ -23,6 +23,13 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
     public class CalibratorSynchronizer : SynchronizerBase
 	{
+		#region Constructors
+		public CalibratorSynchronizer(Obratec.Application.LaserEdge.LaserMount.Calibrator modelCalibrator, NormalCalibrator controlCalibrator)
+			: base(modelCalibrator, controlCalibrator)
+		{
+		}
+		#endregion
+
 		private EventHandler _calibrateShim;
 		/// <summary>
 		/// Gets the model for this synchronizer

@@ -23,6 +23,13 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
 	public class CursorSynchronizer : SynchronizerBase
 	{
+		#region Constructors
+		public CursorSynchronizer(Obratec.Application.LaserEdge.LaserMount.ILaserCursor modelCursor, Obratec.CoreLaser.Projection.Projection2D.Controls.ICursor2D controlCursor)
+			: base(modelCursor, controlCursor)
+		{
+		}
+		#endregion
+
 		private EventHandler _droppedShim;
 		/// <summary>
 		/// Gets the model for this synchronizer

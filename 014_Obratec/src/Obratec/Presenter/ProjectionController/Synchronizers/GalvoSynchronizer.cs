@@ -24,6 +24,13 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
 	public class GalvoSynchronizer : SynchronizerBase
 	{
+		#region Constructors
+		public GalvoSynchronizer(Obratec.CoreLaser.Lasers.LaserGalvo modelGalvo, Obratec.CoreLaser.Lasers.LaserGalvo viewGalvo)
+			: base(modelGalvo, viewGalvo)
+		{
+		}
+		#endregion
+
 		/// <summary>
 		/// Gets the model for this synchronizer.
 		/// The model is the reflection target.

@@ -24,6 +24,14 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
 	public class LaserSynchronizer : SynchronizerBase
 	{        
+		#region Constructors
+		public LaserSynchronizer(Obratec.Application.LaserEdge.LaserMount.Laser modelLaser, Obratec.CoreLaser.Lasers.ILaser2D controlLaser)
+			: base(modelLaser, controlLaser)
+		{
+			_galvoSyncs = new ArrayList();
+		}
+		#endregion
+
 		[NonSerialized()]
 		private Log vtkLog;
 		private Obratec.Coordinates.IDisplayList2D _displayList;

@@ -26,6 +26,14 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
 	public class LaserTargetSynchronizer : SynchronizerBase
 	{
+		#region Constructors
+		public LaserTargetSynchronizer(Obratec.Application.LaserEdge.ToolPerspective.LaserTarget modelLaserTarget, Obratec.CoreLaser.Targets.ILaserTarget viewLaserTarget)
+			: base(modelLaserTarget, viewLaserTarget)
+		{
+			_locationOptionSyncs = new ArrayList();
+		}
+		#endregion
+
 		private ArrayList _locationOptionSyncs;
 		private EventHandler _locatingEventShim;
 		private Obratec.Coordinates.IDisplayList2D _displayList = null;

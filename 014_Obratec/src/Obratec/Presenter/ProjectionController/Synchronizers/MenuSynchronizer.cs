@@ -8,6 +8,13 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
 	public class MenuSynchronizer : SynchronizerBase
 	{
+		#region Constructors
+		public MenuSynchronizer(IMenu2D modelMenu, IMenu2D controlMenu)
+			: base(modelMenu, controlMenu)
+		{
+		}
+		#endregion
+
 		#region Public Properties
 
 		/// <summary>

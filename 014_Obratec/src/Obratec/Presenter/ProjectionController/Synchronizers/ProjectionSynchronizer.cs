@@ -12,6 +12,13 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
 	public class ProjectionSynchronizer : SynchronizerBase
 	{
+		#region Constructors
+		public ProjectionSynchronizer(IProjectedData modelList, IBindingList viewList)
+			: base(modelList, viewList)
+		{
+		}
+		#endregion
+
 		#region Public Methods
 
 		/// <summary>

@@ -43,11 +43,25 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#region Constructors
 
 		/// <summary>
-		/// Takes the model and view binding sources the synchronizer pairs, but this body stores
-		/// neither, so Model and View stay null.
+		/// Takes the model and view binding sources the synchronizer pairs and listens to their
+		/// property and list changes through the overridable handlers.
 		/// </summary>
 		protected SynchronizerBase(IBindingSource model, IBindingSource view)
 		{
+			_model = model;
+			_view = view;
+			_eventHandlerShims[0] = new ChangedEventHandler(Model_PropertyChanged);
+			_eventHandlerShims[1] = new ChangedEventHandler(View_PropertyChanged);
+			_eventHandlerShims[2] = new ChangedEventHandler(Model_ListChanged);
+			_eventHandlerShims[3] = new ChangedEventHandler(View_ListChanged);
+			if (_model != null)
+				_model.PropertyChanged += _eventHandlerShims[0];
+			if (_view != null)
+				_view.PropertyChanged += _eventHandlerShims[1];
+			if (_model is IBindingList)
+				((IBindingList) _model).ListChanged += _eventHandlerShims[2];
+			if (_view is IBindingList)
+				((IBindingList) _view).ListChanged += _eventHandlerShims[3];
 		}
 
 		#endregion
@@ -60,23 +74,36 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		/// </summary>
 		public void Dispose()
 		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
 		}
 
+		/// <summary>
+		/// Stops listening to model and view and disposes the property bindings.
+		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
+			if (_model != null)
+				_model.PropertyChanged -= _eventHandlerShims[0];
+			if (_view != null)
+				_view.PropertyChanged -= _eventHandlerShims[1];
+			if (_model is IBindingList)
+				((IBindingList) _model).ListChanged -= _eventHandlerShims[2];
+			if (_view is IBindingList)
+				((IBindingList) _view).ListChanged -= _eventHandlerShims[3];
+			foreach (BindingSync sync in _bindingSyncs)
+				sync.Dispose();
+			_bindingSyncs.Clear();
 		}
 		#endregion
 
 		#region Protected properties
 
-		/// <summary>
-		/// Returns null, so subclasses reading Model get no source back.
-		/// </summary>
 		protected IBindingSource Model
 		{
 			get
 			{
-				return null;
+				return _model;
 			}
 		}
 
@@ -84,18 +111,15 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		{
 			get
 			{
-				return null;
+				return _view;
 			}
 		}
 
-		/// <summary>
-		/// Returns null instead of the list in _bindingSyncs.
-		/// </summary>
 		protected IList BindingSyncs
 		{
 			get
 			{
-				return null;
+				return _bindingSyncs;
 			}
 		}
 
@@ -104,17 +128,24 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#region Protected methods
 
 		/// <summary>
-		/// Overload without a sync type; both overloads return null here, so callers must not
-		/// dereference the result.
+		/// Binds a model property to a view property, copying the value as it is.
 		/// </summary>
 		protected BindingSync BindProperties(string modelPropertyName, string viewPropertyName, SyncDirection direction)
 		{
-			return null;
+			return BindProperties(modelPropertyName, viewPropertyName, direction, typeof(ValueBindingSync));
 		}
 
+		/// <summary>
+		/// Binds a model property to a view property through a sync of the given type (a
+		/// BindingSync with a parameterless constructor); the view takes the model's value first.
+		/// </summary>
 		protected BindingSync BindProperties(string modelPropertyName, string viewPropertyName, SyncDirection direction, Type syncType)
 		{
-			return null;
+			BindingSync sync = (BindingSync) Activator.CreateInstance(syncType);
+			sync.Bind(_model, modelPropertyName, _view, viewPropertyName,
+				(direction & SyncDirection.ModelToView) != 0, (direction & SyncDirection.ViewToModel) != 0);
+			_bindingSyncs.Add(sync);
+			return sync;
 		}
 		#endregion
 

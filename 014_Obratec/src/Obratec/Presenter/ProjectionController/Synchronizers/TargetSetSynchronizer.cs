@@ -56,7 +56,13 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#endregion
 
 		#region Constructors
-
+		public TargetSetSynchronizer(Obratec.Application.LaserEdge.ToolPerspective.LaserTargetSet modelLaserTargetSet, Obratec.CoreLaser.Targets.LaserTargetSet viewLaserTargetSet, ILaser2D viewLaser)
+			: base(modelLaserTargetSet, viewLaserTargetSet)
+		{
+			_modelTargets = modelLaserTargetSet;
+			_viewLaser = viewLaser;
+			_targetSyncs = new ArrayList();
+		}
 		#endregion
 
 		#region Public Properties

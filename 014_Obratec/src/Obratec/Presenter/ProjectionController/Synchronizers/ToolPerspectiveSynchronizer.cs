@@ -48,7 +48,11 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#endregion
 
 		#region Constructors
-
+		public ToolPerspectiveSynchronizer(ToolPerspective toolPerspective, ILaser3D laser3D)
+			: base(toolPerspective, laser3D)
+		{
+			_targetSetSyncs = new ArrayList();
+		}
 		#endregion
 
 		#region Public Properties

@@ -52,7 +52,12 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#endregion
 
 		#region Constructors
-
+		public ToolStationSynchronizer(ToolStation toolStation, DisplayContext displayContext, ResourceManager laserManager)
+			: base(toolStation, displayContext)
+		{
+			_laserManager = laserManager;
+			_toolPerspectiveSyncs = new ArrayList();
+		}
 		#endregion
 
 		#region Public Properties

@@ -15,6 +15,13 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	/// </summary>
 	public class ToolSynchronizer : SynchronizerBase
 	{
+		#region Constructors
+		public ToolSynchronizer(IBindingSource tool, IBindingSource view)
+			: base(tool, view)
+		{
+		}
+		#endregion
+
 		#region Public Methods
 		/// <summary>
 		/// Overridable so subclasses can recompute the tool's coordinate system.
