@@ -521,17 +521,17 @@ namespace Ralronix.Surveyor
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public event EventHandler BundleReferenceRemovedEvent 
+		public event BundleReferenceRemovedEventHandler BundleReferenceRemovedEvent 
 		{
 			add
 			{
 				BundleReferenceRemovedClientAdded();
-				BundleReferenceRemovedEvent += value;
+				ComBundleReferenceRemovedEvent += value;
 			}
 			remove 
 			{
 				BundleReferenceRemovedClientRemoved();
-				BundleReferenceRemovedEvent -= value;
+				ComBundleReferenceRemovedEvent -= value;
 			}
 		}
 		 
@@ -680,17 +680,17 @@ namespace Ralronix.Surveyor
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public event EventHandler BundleIterationChangedEvent 
+		public event BundleIterationChangedEventHandler BundleIterationChangedEvent 
 		{
 			add
 			{
 				BundleIterationChangedClientAdded();
-				BundleIterationChangedEvent += value;
+				ComBundleIterationChangedEvent += value;
 			}
 			remove 
 			{
 				BundleIterationChangedClientRemoved();
-				BundleIterationChangedEvent -= value;
+				ComBundleIterationChangedEvent -= value;
 			}
 		}
 		 

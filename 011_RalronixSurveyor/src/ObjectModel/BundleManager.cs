@@ -163,3 +163,66 @@ namespace Ralronix.Surveyor.ObjectModel
         void BundleIterationChanged(BundleIterationResult result);
     }
 }
+
+namespace Ralronix.Surveyor.ObjectModel
+{
+    using System.Collections.ObjectModel;
+
+    /// <summary>
+    /// The bundle adjustment of the environment, as the server serves it and the client proxies it.
+    /// </summary>
+    public abstract class BundleManager : MarshalByRefObject
+    {
+        public abstract event EventHandler BundleCalibrated;
+        public abstract event EventHandler BundleCalibrating;
+        public abstract event EventHandler BundleReferenceCollecting;
+        public abstract event EventHandler BundleReferenceCollected;
+        public abstract event EventHandler BundleCleared;
+        public abstract event EventHandler BundleEnableChanged;
+        public abstract event EventHandler<BundleReferenceRemovedEventArgs> BundleReferenceRemoved;
+        public abstract event EventHandler<BundleIterationChangedEventArgs> BundleIterationChanged;
+
+        public abstract bool BundleEnabled { get; set; }
+
+        public abstract bool CollectingBundleReference { get; }
+
+        public abstract bool CalibratingBundle { get; }
+
+        public abstract double PinError { get; }
+
+        public abstract double PinScaleFactor { get; }
+
+        public abstract Collection<string> BundleExcludedTransmitters { get; set; }
+
+        public abstract void ClearBundleReferenceCollection();
+
+        public abstract void StartBundleReferenceCollection();
+
+        public abstract void StopBundleReferenceCollection();
+
+        public abstract void BeginBundleCalibration();
+
+        public abstract void RemoveBundleReference(string frameName, int index);
+
+        public abstract void Load(string profileName);
+
+        public abstract void Save(string profileName);
+
+        public abstract void ClearTransmitterPinning();
+
+        public abstract Collection<BundleReference> GetBundleReferences();
+
+        public abstract Collection<string> GetBundleProfiles();
+
+        /// <summary>
+        /// Returns a result naming the outliers, or null when there are none.
+        /// </summary>
+        public abstract BundlePinResult SetPinCoordinate(BundlePinCoordinate coordinate);
+
+        public abstract bool StartBundleRefineIterations();
+
+        public abstract void CancelBundleIterationMonitoring();
+
+        public abstract BundleGridSnapshot GetBundleGrid();
+    }
+}

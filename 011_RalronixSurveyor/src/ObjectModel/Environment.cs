@@ -58,3 +58,67 @@ namespace Ralronix.Surveyor.ObjectModel {
         void DigitalIoRaisedEvent(IDigitalIoEventArgs data);
     }
 }
+
+namespace Ralronix.Surveyor.ObjectModel {
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using Ralronix.Surveyor.Configuration;
+
+    /// <summary>
+    /// The surveying environment as the server serves it and the client proxies it.
+    /// </summary>
+    public abstract class Environment : MarshalByRefObject {
+        public abstract event EventHandler Started;
+        public abstract event EventHandler Stopped;
+        public abstract event EventHandler Stopping;
+        public abstract event EventHandler ConfigurationChanged;
+        public abstract event EventHandler Refreshed;
+        public abstract event EventHandler TransmittersLockChanged;
+        public abstract event EventHandler<DigitalIoEventArgs> DigitalIoRaised;
+
+        public abstract bool Running {
+            get;
+        }
+
+        public abstract bool TransmitterCalibrationLocked {
+            get;
+            set;
+        }
+
+        public abstract BundleManager BundleManager {
+            get;
+        }
+
+        public abstract ReadOnlyCollection<Frame> Frames {
+            get;
+        }
+
+        public abstract SurveyorConfiguration GetConfiguration();
+
+        public abstract void SetConfiguration(SurveyorConfiguration config);
+
+        /// <summary>
+        /// Returns null when no frame has this name.
+        /// </summary>
+        public abstract Frame GetFrame(String frameName);
+
+        public abstract EnvironmentSnapshot GetSnapshot();
+
+        public abstract void SetDetectorNoiseThreshold(int threshold);
+
+        public abstract void SetDetectorNoiseFloor(int noiseFloor);
+
+        public abstract void Start();
+
+        public abstract void Stop();
+
+        public abstract void AddFrame(FrameConfiguration frameConfig);
+
+        public abstract void EnableFrame(String frameName, bool enable);
+
+        public abstract void ClearMonuments();
+
+        public abstract void AddMonuments(IEnumerable<MonumentConfiguration> monuments);
+    }
+}

@@ -31,3 +31,57 @@ namespace Ralronix.Surveyor.ObjectModel {
         void DigitalIoFiredEvent(IDigitalIoEventArgs args);
     }
 }
+
+namespace Ralronix.Surveyor.ObjectModel {
+    using System;
+    using System.Collections.ObjectModel;
+    using Ralronix.Surveyor.Configuration;
+
+    /// <summary>
+    /// A tracked frame (probe or camera apparatus) of the environment.
+    /// </summary>
+    public abstract class Frame : MarshalByRefObject {
+        public abstract event EventHandler<FramePositionChangedEventArgs> PositionChanged;
+        public abstract event EventHandler<ProbeButtonEventArgs> ButtonPressed;
+        public abstract event EventHandler<DigitalIoEventArgs> DigitalIoFired;
+
+        public abstract ReadOnlyCollection<DatumPoint> DatumPoints {
+            get;
+        }
+
+        public abstract FrameCalibrator Calibrator {
+            get;
+        }
+
+        public abstract ProbeTip ProbeTip {
+            get;
+            set;
+        }
+
+        public abstract void AddProbeTip(ProbeTip probeTip);
+
+        public abstract void ResetFrameTipFilter();
+
+        public abstract void CalculatePosition();
+
+        public abstract FrameConfiguration GetConfiguration();
+
+        public abstract FrameData GetData();
+
+        [Obsolete]
+        public abstract string GetRawData();
+
+        public abstract DatumPoint GetDatumPoint(string datumName);
+
+        /// <summary>
+        /// The TCP port on the server that streams this frame's position events.
+        /// </summary>
+        public abstract int GetEventPort();
+
+        public abstract void ResetDetectorRays(string detectorName);
+
+        public abstract void SetDatumPoint(DatumPoint datum);
+
+        public abstract void SetProbeLed(bool on);
+    }
+}
