@@ -315,11 +315,11 @@ namespace Ralronix.CLR.Comm
 
         public string GenerateLogDirectory(bool bInDateDir, DateTime dt)
         {
-            string strDir = @"C:\CLR\Log\";
+            string strDir = Prefs.LogDirectory;
             string strDateOnly = String.Format(@"{0:D4}-{1:D2}-{2:D2}", dt.Year, dt.Month, dt.Day);
             if (bInDateDir)
             {
-                strDir += strDateOnly + @"\";
+                strDir += strDateOnly + Path.DirectorySeparatorChar;
             }
 
             if (!Directory.Exists(strDir))
@@ -642,6 +642,7 @@ namespace Ralronix.CLR.Comm
                     util.LRAddress = Host.IPAddr;
                     util.FtpUsername = Prefs.FTPDefaultUser;
                     util.FtpPassword = Prefs.FTPDefaultPwd;
+                    util.FtpPort = Prefs.FTPPort;
                     util.TransferProgress += OnAutoTransferProgress;
 
                     object[] arguments = new object[] 

@@ -59,6 +59,22 @@ namespace Ralronix.CLR.Core
 			set { _pt2 = value; }
 		}
 
+		/// <summary>
+		/// The first point in XYZ.
+		/// </summary>
+		public AsiPoint3D XYZ
+		{
+			get { return _pt.ToAsiPoint3D(); }
+		}
+
+		/// <summary>
+		/// The unit direction from Point to Point2.
+		/// </summary>
+		public AsiVector3D IJK
+		{
+			get { return new AsiVector3D(_pt.ToAsiPoint3D(), _pt2.ToAsiPoint3D()).Unitize(); }
+		}
+
 		private AzElRange _pt = new AzElRange();
 		private AzElRange _pt2 = new AzElRange();
 	}
