@@ -15,7 +15,9 @@ namespace Led
 		/// <param name="Id"></param>
 		public LedDisplayConfig(string LedName, int Id, string host)
 		{
-
+			_name = LedName;
+			_address = Id;
+			_host = host;
 		}
 
 
@@ -39,6 +41,7 @@ namespace Led
 		/// Hosting server
 		/// </summary>
 		private string _host;
+		private LedControls.LedDisplay.ConnectMode _connectionMode;
 
 		/// <summary>
 		/// Name, Address, CommSettings, NetSettings, ConnectionMode and Host make up the whole
@@ -46,42 +49,41 @@ namespace Led
 		/// </summary>
 		public string Name
 		{
-			get { return ""; }
-			set { }
+			get { return _name; }
+			set { _name = value; }
 		}
 
 		public int Address
 		{
-			get { return 0; }
-			set { }
+			get { return _address; }
+			set { _address = value; }
 		}
 		
 		public SerialSettings CommSettings
 		{
-			get { return null; }
-			set { }
+			get { return _commSettings; }
+			set { _commSettings = value; }
 		}
 
 		public NetworkSettings NetSettings
 		{
-			get { return null; }
-			set { }
+			get { return _networkSettings; }
+			set { _networkSettings = value; }
 		}
 
 		/// <summary>
-		/// A literal 0 converts implicitly to any enum type, so this yields the zero value of
-		/// ConnectMode whether or not a member is named for it.
+		/// How the display is linked: Serial through CommSettings, Network through NetSettings.
 		/// </summary>
 		public LedControls.LedDisplay.ConnectMode ConnectionMode
 		{
-			get { return 0; }
-			set {  }
+			get { return _connectionMode; }
+			set { _connectionMode = value; }
 		}
 
 		public string Host
 		{
-			get { return ""; }
-			set { }
+			get { return _host; }
+			set { _host = value; }
 		}
 	}
 }

@@ -16,6 +16,11 @@ namespace LedConnections
 			get { return _port == null ? "" : _port.PortName; }
 		}
 
+		public bool IsOpen
+		{
+			get { return _port != null && _port.IsOpen; }
+		}
+
 		/// <summary>
 		/// The settings the port is opened with.
 		/// </summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Collections;
@@ -53,6 +54,15 @@ namespace LedConnections
 		/// </summary>
 		public LedNetworkConnection() 
 		{
+			vtkLog = new Obratec.Logging.Log("LedNetworkConnection");
+			mySettings = new NetworkSettings();
+			BufferSize = 1024;
+			myError = "";
+			_syncMutex = new Mutex();
+			pingSender = new Ping();
+			options = new PingOptions();
+			options.DontFragment = true;
+			ConnectionChanged += new LedConnEventHandler(LedNetworkConnection_ConnectionChanged);
 		}
 
 		/// <summary>
@@ -60,8 +70,10 @@ namespace LedConnections
 		/// </summary>
 		/// <param name="address"></param>
 		/// <param name="port"></param>
-		public LedNetworkConnection( string address, int port ) 
+		public LedNetworkConnection( string address, int port ) : this()
 		{
+			mySettings.IPAddress = address;
+			mySettings.PortNumber = port;
 		}
 
 		/// <summary>
@@ -73,10 +85,10 @@ namespace LedConnections
 			// Synchronized on an instance accessor locks on this object, so add and remove never
 			// interleave and they contend with any lock(this) elsewhere.
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { }
+			add { _connectionChanged += value; }
 
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { }
+			remove { _connectionChanged -= value; }
 		}
 
 
@@ -85,18 +97,29 @@ namespace LedConnections
 		/// </summary>
 		protected void LedNetworkConnection_ConnectionChanged( ILedConnection sender, LedConnEventArgs arguments ) 
 		{
+			vtkLog.Write("Led connection " + mySettings.IPAddress + ":" + mySettings.PortNumber + ": " + arguments.EventType + " " + myError + " " + DateTime.Now.ToString(), vtkLog.LogFileName, 1);
 		}
 
 
+		/// <summary>
+		/// True while the recovery thread tries to reconnect a lost link.
+		/// </summary>
 		public bool Recovering
 		{
-			get { return true; }
+			get { return _recovering; }
 		}
 
+		/// <summary>
+		/// Size of the receive buffer, in bytes.
+		/// </summary>
 		public int BufferSize
 		{
-			get { return 0; }
-			set { }
+			get { return myBufferSize; }
+			set
+			{
+				myBufferSize = value;
+				myBuffer = new byte[value];
+			}
 		}
 	
 		/// <summary>
@@ -105,7 +128,22 @@ namespace LedConnections
 		/// </summary>
 		public bool Open()
 		{
-			return true;
+			try
+			{
+				myTcpClient = new TcpClient();
+				myTcpClient.Connect(mySettings.IPAddress, mySettings.PortNumber);
+				myTcpClient.ReceiveTimeout = mySettings.ReadingTimeOut;
+				myNetworkStream = myTcpClient.GetStream();
+				_online = true;
+				myError = "";
+				RaiseConnectionEvent(new LedConnEventArgs(_recovering ? "Recovered" : "Connected"));
+			}
+			catch (Exception e)
+			{
+				myError = e.Message;
+				_online = false;
+			}
+			return _online;
 		}
 
 		/// <summary>
@@ -113,33 +151,138 @@ namespace LedConnections
 		/// </summary>
 		protected void Recovery()
 		{
-		
+			while (_recovering)
+			{
+				Thread.Sleep(mySettings.ReadingTimeOut);
+				if (_recovering && PingConnection() && Open())
+					_recovering = false;
+			}
 		}
 
 		protected void RaiseConnectionEvent( LedConnEventArgs arguments )
 		{
+			LedConnEventHandler handler = _connectionChanged;
+			if (handler != null)
+				handler(this, arguments);
+		}
 
+		/// <summary>
+		/// The link broke: announces it once and starts the recovery thread.
+		/// </summary>
+		private void ConnectionLost(Exception e)
+		{
+			myError = e.Message;
+			if (_online)
+			{
+				_online = false;
+				RaiseConnectionEvent(new LedConnEventArgs("Lost"));
+			}
+			if (!_recovering)
+			{
+				_recovering = true;
+				myRecoverThread = new Thread(new ThreadStart(Recovery));
+				myRecoverThread.IsBackground = true;
+				myRecoverThread.Start();
+			}
 		}
 
 		public void Send( ArrayList message ) 
 		{
-	
+			_syncMutex.WaitOne();
+			try
+			{
+				Write(message);
+			}
+			catch (IOException e)
+			{
+				ConnectionLost(e);
+			}
+			finally
+			{
+				_syncMutex.ReleaseMutex();
+			}
+		}
+
+		/// <summary>
+		/// Writes the bytes of the message; false when the link is not open.
+		/// </summary>
+		private bool Write(ArrayList message)
+		{
+			if (!_online)
+			{
+				myError = "Not connected to " + mySettings.IPAddress + ":" + mySettings.PortNumber;
+				return false;
+			}
+			byte[] data = (byte[])message.ToArray(typeof(byte));
+			myNetworkStream.Write(data, 0, data.Length);
+			return true;
 		}
 
 		//adding new PingConnection method to ping address to see if connection is still making it
 		private bool PingConnection()
 		{
-			return (true);
+			try
+			{
+				PingReply reply = pingSender.Send(mySettings.IPAddress, mySettings.ReadingTimeOut, new byte[32], options);
+				return reply.Status == IPStatus.Success;
+			}
+			catch (PingException)
+			{
+				return false;
+			}
 		}
 
+		/// <summary>
+		/// Sends the command and returns the answer: the bytes received up to one equal to the
+		/// command's last byte (answers end as commands do). Empty, with Error set, when the display
+		/// does not answer within ReadingTimeOut.
+		/// </summary>
 		public ArrayList Read(ArrayList command) 
 		{
-			return null;
+			ArrayList answer = new ArrayList();
+			_syncMutex.WaitOne();
+			try
+			{
+				if (!Write(command))
+					return answer;
+				object end = command[command.Count - 1];
+				do
+				{
+					int count = myNetworkStream.Read(myBuffer, 0, myBuffer.Length);
+					if (count == 0)
+						throw new IOException("The display closed the connection");
+					for (int i = 0; i < count; i++)
+						answer.Add(myBuffer[i]);
+				}
+				while (!answer[answer.Count - 1].Equals(end));
+			}
+			catch (IOException e)
+			{
+				SocketException socketError = e.InnerException as SocketException;
+				if (socketError != null && (socketError.SocketErrorCode == SocketError.TimedOut || socketError.SocketErrorCode == SocketError.WouldBlock))
+					myError = "No answer within " + mySettings.ReadingTimeOut + " ms";
+				else
+					ConnectionLost(e);
+				answer.Clear();
+			}
+			finally
+			{
+				_syncMutex.ReleaseMutex();
+			}
+			return answer;
 		}
 
 		public void Close() 
 		{
-			
+			_recovering = false;
+			bool wasOnline = _online;
+			_online = false;
+			if (myNetworkStream != null)
+				myNetworkStream.Close();
+			if (myTcpClient != null)
+				myTcpClient.Close();
+			if (wasOnline)
+				RaiseConnectionEvent(new LedConnEventArgs("Disconnected"));
 		}
 
 		/// <summary>
@@ -147,21 +290,23 @@ namespace LedConnections
 		/// </summary>
 		public string Error
 		{
-			get{ return ""; }
+			get{ return myError; }
 		}
 
+		/// <summary>
+		/// A network link has no serial settings: null.
+		/// </summary>
 		public SerialSettings SerialPortSettings
 		{
 			get { return null; }
 		}
 
 		/// <summary>
-		/// Both settings properties are present on every ILedConnection, whichever kind of link is
-		/// in use.
+		/// Address, port and reading time-out of the display.
 		/// </summary>
 		public NetworkSettings NetworkConnectionSettings
 		{
-			get { return null; }
+			get { return mySettings; }
 		}
 	}
 }

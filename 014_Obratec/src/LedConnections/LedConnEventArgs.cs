@@ -13,11 +13,15 @@ namespace LedConnections
 
 		public LedConnEventArgs( string eventType )
 		{
+			_eventType = eventType;
 		}
 
+		/// <summary>
+		/// "Connected", "Disconnected", "Lost" or "Recovered".
+		/// </summary>
 		public string EventType
 		{
-			get { return ""; }
+			get { return _eventType; }
 		}
 	}
 }

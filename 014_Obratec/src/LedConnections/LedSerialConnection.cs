@@ -3,6 +3,7 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 using System.IO;
 using System.Threading;
+using System.Xml.Serialization;
 
 using Obratec.Xml;
 
@@ -66,6 +67,13 @@ namespace LedConnections
 
 		public LedSerialConnection()
 		{
+			vtkLog = new Obratec.Logging.Log("LedSerialConnection");
+			mysettings = new SerialLineSettings();
+			RxLine = new ArrayList();
+			TransFlag = new ManualResetEvent(false);
+			TransTimeout = 2000;
+			myError = "";
+			Setup();
 		}
 		#endregion
 		#region EVENT HANDLERS
@@ -83,18 +91,41 @@ namespace LedConnections
 			// Synchronized on an instance accessor locks on this object, so subscribing and
 			// unsubscribing from several threads cannot corrupt the delegate chain.
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { }
+			add { _connectionChanged += value; }
 
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { }
+			remove { _connectionChanged -= value; }
 		}
 
 		#endregion
 
 		#region PROPERTIES
+		/// <summary>
+		/// Opens the port named by LineSettings; false, with Error set, when it cannot be opened.
+		/// </summary>
 		public bool Open()
 		{
-			return true;
+			bool opened = false;
+			ScanFlag.WaitOne();
+			try
+			{
+				Setup();
+				opened = OpenPort();
+				myError = "";
+			}
+			catch (Exception e)
+			{
+				myError = e.Message;
+				vtkLog.Write("Led serial connection " + mysettings.port + ": " + e.Message + " " + DateTime.Now.ToString(), vtkLog.LogFileName, 1);
+			}
+			finally
+			{
+				ScanFlag.ReleaseMutex();
+			}
+			LedConnEventHandler handler = _connectionChanged;
+			if (handler != null)
+				handler(this, new LedConnEventArgs(opened ? "Connected" : "Disconnected"));
+			return opened;
 		}
 		/// <summary>
 		/// Properties to send a message without expecting an answer
@@ -102,7 +133,14 @@ namespace LedConnections
 		/// <param Name="message">ArrayList with the bytes to send</param>
 		public void Send( ArrayList message ) 
 		{
-		
+			if (!IsOpen)
+			{
+				myError = "Port " + mysettings.port + " is not open";
+				return;
+			}
+			ArrayList data = new ArrayList(message);
+			data.AddRange(TxTerm);
+			Transmit((byte[])data.ToArray(typeof(byte)));
 		}
 
 		/// <summary>
@@ -112,7 +150,19 @@ namespace LedConnections
 		/// <returns>ArrayList with the response</returns>
 		public ArrayList Read( ArrayList command )
 		{
-			return null;
+			lock (TransFlag)
+			{
+				TransFlag.Reset();
+				Send(command);
+				if (!IsOpen)
+					return new ArrayList();
+				if (!TransFlag.WaitOne((int)TransTimeout, false))
+				{
+					myError = "No answer within " + TransTimeout + " ms";
+					return new ArrayList();
+				}
+				return new ArrayList(RxLine);
+			}
 		}
 
 		/// <summary>
@@ -120,7 +170,7 @@ namespace LedConnections
 		/// </summary>
 		public string Error
 		{
-			get{ return ""; }
+			get{ return myError; }
 		}
 		/// <summary>
 		/// The Network connection is not in used; Null object
@@ -134,7 +184,7 @@ namespace LedConnections
 		/// </summary>
 		public SerialSettings SerialPortSettings
 		{
-			get { return null; }
+			get { return mysettings; }
 		}
 		/// <summary>
 		/// The name by which you know this connection is being set
@@ -143,14 +193,14 @@ namespace LedConnections
 		{
 			// Name overrides the CommConnection member, so code that holds a CommConnection
 			// reference gets this value.
-			get { return ""; }
+			get { return mysettings.port; }
 		}
 		/// <summary>
 		/// The LEd Display has some other settings...
 		/// </summary>
 		public LedConnections.LedSerialConnection.SerialLineSettings LineSettings
 		{
-			get { return null; }
+			get { return mysettings; }
 		}
 		#endregion
 
@@ -183,15 +233,20 @@ namespace LedConnections
 			/// <summary>
 			/// Constructor
 			/// </summary>
-			public SerialLineSettings() {}
+			public SerialLineSettings()
+			{
+				rxStringBufferSize = 1024;
+				rxTerminator = 0x04;
+				rxFilter = new byte[0];
+				txTerminator = new byte[0];
+			}
 		
 			/// <summary>
-			/// LoadFromXML is static, so settings can be built from a stream without an existing
-			/// instance.
+			/// Reads settings written by an XmlSerializer of this class.
 			/// </summary>
 			public static LedSerialConnection.SerialLineSettings LoadFromXML(Stream s)
 			{
-				return null;
+				return (SerialLineSettings)new XmlSerializer(typeof(SerialLineSettings)).Deserialize(s);
 			}
 		}
 
@@ -207,7 +262,10 @@ namespace LedConnections
 		/// </summary>
 		protected void Setup()
 		{
-				
+			RxBuffer = new byte[mysettings.rxStringBufferSize];
+			RxBufferP = 0;
+			RxTerm = mysettings.rxTerminator;
+			TxTerm = mysettings.txTerminator;
 		}
 		#endregion
 
@@ -218,15 +276,30 @@ namespace LedConnections
 		/// </summary>
 		public void SendNested( ArrayList message ) 
 		{
-			
+			ArrayList data = new ArrayList(message);
+			data.Add(RxTerm);
+			Transmit((byte[])data.ToArray(typeof(byte)));
 		}
 
 		/// <summary>
 		/// OnRxChar overrides the CommConnection hook and is handed one received byte per call.
+		/// Filtered bytes are dropped; the bytes up to RxTerm make one answer line (RxLine), which
+		/// ends the wait of Read. Bytes beyond the buffer size are lost.
 		/// </summary>
 		protected override void OnRxChar(Byte ch)
 		{
-			
+			if (Array.IndexOf(mysettings.rxFilter, ch) >= 0)
+				return;
+			if (RxBufferP < RxBuffer.Length)
+				RxBuffer[RxBufferP++] = ch;
+			if (ch == RxTerm)
+			{
+				RxLine = new ArrayList();
+				for (int i = 0; i < RxBufferP; i++)
+					RxLine.Add(RxBuffer[i]);
+				RxBufferP = 0;
+				TransFlag.Set();
+			}
 		}
 		#endregion
 
@@ -237,7 +310,7 @@ namespace LedConnections
 		{
 			// CommSettings is a method here, not a property, because it overrides the
 			// CommConnection member of that shape.
-			return null;
+			return mysettings;
 		}
 	}
 }

@@ -15,12 +15,17 @@ namespace  LedConnections
 
 		public NetworkSettings ()
 		{
+			myReadingTimeOut = 2000;
 		}
 
 		public string IPAddress
 		{
-			get { return ""; }
-			set { }
+			get { return myIPAddress; }
+			set
+			{
+				myIPAddress = value;
+				NotifyPropertyChanged("IPAddress");
+			}
 		}
 
 		/// <summary>
@@ -28,17 +33,25 @@ namespace  LedConnections
 		/// </summary>
 		public int PortNumber
 		{
-			get { return 0; }
-			set { }
+			get { return myPortNumber; }
+			set
+			{
+				myPortNumber = value;
+				NotifyPropertyChanged("PortNumber");
+			}
 		}
 
 		/// <summary>
-		/// No unit is stated for ReadingTimeOut, so check the caller before changing the value.
+		/// How long a read waits for the display's answer, in milliseconds.
 		/// </summary>
 		public int ReadingTimeOut
 		{
-			get { return 0; }
-			set { }
+			get { return myReadingTimeOut; }
+			set
+			{
+				myReadingTimeOut = value;
+				NotifyPropertyChanged("ReadingTimeOut");
+			}
 		}
 	}
 }

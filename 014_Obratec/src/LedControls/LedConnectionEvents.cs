@@ -16,12 +16,13 @@ namespace LedControls
 		private object _value;
 		public ConnectEventArgs( object value )
 		{
+			_value = value;
 		}
 
 		// accessor method
 		public object Value
 		{
-			get{ return null; }
+			get{ return _value; }
 		}
 	}
 

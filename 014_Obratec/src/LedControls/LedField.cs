@@ -16,6 +16,7 @@ namespace LedControls
 		/// </summary>
 		protected LedField()
 		{
+			myVisible = true;
 		}
 
 		#region FIELDS
@@ -36,24 +37,36 @@ namespace LedControls
 		/// </summary>
 		public virtual int Size
 		{
-			get{ return 0; }
-			set{ }
+			get{ return mySize; }
+			set
+			{
+				mySize = value;
+				NotifyPropertyChanged("Size");
+			}
 		}
 		/// <summary>
 		/// Color for the LEDS
 		/// </summary>
 		public virtual LedColor Color
 		{
-			get{ return 0; }
-			set{ }
+			get{ return myColor; }
+			set
+			{
+				myColor = value;
+				NotifyPropertyChanged("Color");
+			}
 		}
 		/// <summary>
 		/// allows to hide / Show the Line information
 		/// </summary>
 		public virtual bool Visible
 		{
-			get{ return true; }
-			set{ }
+			get{ return myVisible; }
+			set
+			{
+				myVisible = value;
+				NotifyPropertyChanged("Visible");
+			}
 		}
 		#endregion
 	}

@@ -14,9 +14,12 @@ namespace LedControls
 		private bool flash;
 		private bool truedescender;
 		private LedFontHeight height;
+		private int width;
 
 		public LedFont()
 		{
+			height = LedFontHeight.Seven;
+			Width = 5;
 		}
 
 
@@ -25,18 +28,16 @@ namespace LedControls
 		/// </summary>
 		public LedColor Colour
 		{
-			// A literal 0 converts implicitly to any enum type, so this yields LedColor's zero
-			// value.
-			get { return 0; }
-			set { }
+			get { return color; }
+			set { color = value; }
 		}
 		/// <summary>
 		/// Fonts for charactes
 		/// </summary>
 		public LedCharacterSet CharSet
 		{
-			get { return 0; }
-			set { }
+			get { return charset; }
+			set { charset = value; }
 		}
 		/// <summary>
 		/// Width information for LEDS
@@ -44,17 +45,16 @@ namespace LedControls
 		public int Width
 		{
 			// Width is a plain int, while Height is limited to the LedFontHeight enum.
-			get { return 0; }
-			set { }
+			get { return width; }
+			set { width = value; }
 		}
 		/// <summary>
 		/// Size information for the Leds
 		/// </summary>
 		public LedFontHeight Height 
 		{
-			// Returns LedFontHeight's zero value through the implicit conversion of literal 0.
-			get { return 0; }
-			set { }
+			get { return height; }
+			set { height = value; }
 		}
 		/// <summary>
 		/// To confirm special effects for fonts
@@ -62,24 +62,24 @@ namespace LedControls
 		public bool Fancy
 		{
 			// Fancy, Flash and TrueDescender are independent flags; any combination can be set.
-			get { return true; }
-			set { }
+			get { return fancy; }
+			set { fancy = value; }
 		}
 		/// <summary>
 		/// True for flashing fonts
 		/// </summary>
 		public bool Flash
 		{
-			get { return true; }
-			set { }
+			get { return flash; }
+			set { flash = value; }
 		}
 		/// <summary>
 		/// True for fonts with true descenders
 		/// </summary>
 		public bool TrueDescender
 		{
-			get { return true; }
-			set { }
+			get { return truedescender; }
+			set { truedescender = value; }
 		}
 	}
 }

@@ -26,12 +26,16 @@ namespace LedControls
 		#region PROPERTIES
 
 		/// <summary>
-		/// A literal 0 converts implicitly to any enum type, so this yields LedTones' zero value.
+		/// Kind of sound; Frecuency, Duration and Repetitions shape a Programmable one.
 		/// </summary>
 		public LedTones Tone
 		{
-			get { return 0; }
-			set { }
+			get { return tone; }
+			set
+			{
+				tone = value;
+				NotifyPropertyChanged("Tone");
+			}
 		}
 		
 		/// <summary>
@@ -39,24 +43,36 @@ namespace LedControls
 		/// </summary>
 		public int Frecuency
 		{
-			get { return 0; }
-			set { }
+			get { return frecuency; }
+			set
+			{
+				frecuency = value;
+				NotifyPropertyChanged("Frecuency");
+			}
 		}
 		/// <summary>
 		/// To set the duration of the sound
 		/// </summary>
 		public int Duration
 		{
-			get { return 0; }
-			set { }
+			get { return duration; }
+			set
+			{
+				duration = value;
+				NotifyPropertyChanged("Duration");
+			}
 		}
 		/// <summary>
 		/// To set the repetition that you want for the H.beep warning
 		/// </summary>
 		public int Repetitions
 		{
-			get { return 0; }
-			set { }
+			get { return repetitions; }
+			set
+			{
+				repetitions = value;
+				NotifyPropertyChanged("Repetitions");
+			}
 		}
 		#endregion
 	}

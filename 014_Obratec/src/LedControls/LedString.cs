@@ -28,6 +28,8 @@ namespace LedControls
 
 		public LedString( string text )
 		{
+			_syncMutex = new Mutex();
+			myText = text;
 		}
 
 		/// <summary>
@@ -35,18 +37,31 @@ namespace LedControls
 		/// </summary>
 		public string Text
 		{
-			get { return ""; }
-			set { }
+			get { return myText; }
+			set
+			{
+				_syncMutex.WaitOne();
+				try
+				{
+					myText = value;
+				}
+				finally
+				{
+					_syncMutex.ReleaseMutex();
+				}
+				NotifyPropertyChanged("Text");
+			}
 		}
 		/// <summary>
-		/// Size
+		/// Character places the text takes on the sign: the length of the text, or more when a
+		/// larger size is set to leave room for longer text.
 		/// </summary>
 		public override int Size
 		{
 			// Size overrides LedField.Size, so callers holding a LedField reference get this
 			// version.
-			get { return 0; }
-			set { }
+			get { return myText.Length > mySize ? myText.Length : mySize; }
+			set { base.Size = value; }
 		}
 		#endregion
 	}

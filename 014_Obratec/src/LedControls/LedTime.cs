@@ -27,25 +27,36 @@ namespace LedControls
 		public int Hour
 		{
 			// Hour and Minutes are plain ints, and no range is enforced in this class.
-			get { return 0; }
-			set { }
+			get { return hour; }
+			set
+			{
+				hour = value;
+				NotifyPropertyChanged("Hour");
+			}
 		}
 		/// <summary>
 		/// To set the display minutes
 		/// </summary>
 		public int Minutes
 		{
-			get { return 0; }
-			set { }
+			get { return minutes; }
+			set
+			{
+				minutes = value;
+				NotifyPropertyChanged("Minutes");
+			}
 		}
 		/// <summary>
 		/// If you want to show the clock in 24 hrs or 12 hrs
 		/// </summary>
 		public LedTimeFormat Format
 		{
-			// Returns LedTimeFormat's zero value through the implicit conversion of literal 0.
-			get { return 0; }
-			set { }
+			get { return format; }
+			set
+			{
+				format = value;
+				NotifyPropertyChanged("Format");
+			}
 		}
 		#endregion
 	}

@@ -15,12 +15,13 @@ namespace LedControls
 		private bool myScanningResult;
 		public ScanningEventArgs( bool result )
 		{
+			myScanningResult = result;
 		}
 
 		// accessor method
 		public bool Found
 		{
-			get{ return true; }
+			get{ return myScanningResult; }
 		}
 	}
 }

@@ -20,7 +20,9 @@ namespace LedInternal
 	#region ILedProtocol
 	/// <summary>
 	/// Contract for one element a sign can hold (line frame, text frame, string or blank field).
-	/// Each code property returns a list of LedCommand objects for the command queue.
+	/// SetCode, ReadCode and SetMemoryConfigCode return lists of LedCommand objects for the
+	/// command queue (a text frame's: one such list per field); CallCode returns the bytes that
+	/// place the element in the sign's text.
 	/// </summary>
 	public interface IintField
 	{
@@ -270,8 +272,12 @@ namespace LedInternal
 		}
 		public  byte FileLabel{get{return myFileLabel;}}
 
+		/// <summary>
+		/// Sends the field's set commands straight over its connection.
+		/// </summary>
 		public virtual void Set()
 		{
+			foreach(LedCommand command in SetCode)myConnection.Send((System.Collections.ArrayList)command.Argument);
 		}
 		public abstract System.Collections.ArrayList SetCode{get;}
 		public abstract System.Collections.ArrayList ReadCode{get;}
@@ -392,10 +398,20 @@ namespace LedInternal
 			myConnection = connection;
 		}
 		public abstract TextFrame CreateTextFrame(ref LedControls.LedLine linecontrol);
+		/// <summary>
+		/// A text frame's fields or settings changed: the sign memory is laid out anew and
+		/// everything is written again.
+		/// </summary>
 		public virtual void txtframes_ListChanged(Obratec.DataBinding.IBindingSource sender,string path, System.EventArgs args)
-		{}
+		{
+			ReconfigureMemory();
+			Set();
+		}
 		public virtual void txtframes_PropertyChanged(Obratec.DataBinding.IBindingSource sender,string path, System.EventArgs args)
-		{}
+		{
+			ReconfigureMemory();
+			Set();
+		}
 		public void OnScanned(IntScanEventArgs arg)
 		{
 			if(Scanned != null)Scanned(arg);
@@ -427,13 +443,12 @@ namespace LedInternal
 			connected = ((LedControls.LedDisplay)sender).ConnectedToHardware;
 		}
 		/// <summary>
-		/// _Connected == 0 is read as connected for this frame, while the control's Connected flag
-		/// is set to the opposite value. Changing either expression alters what both sides report.
+		/// _Connected == 0 is read as connected, for this frame and for the control.
 		/// </summary>
 		public virtual void Led_ConnectionChange(LedControls.LedDisplay sender, IntEventArgs args)
 		{
 			connected = 0==( (LedControls.LedDisplay)sender)._Connected ;
-			((LedControls.LedDisplay)sender).ConnectedToHardware =!(0==( (LedControls.LedDisplay)sender)._Connected); 
+			((LedControls.LedDisplay)sender).ConnectedToHardware =(0==( (LedControls.LedDisplay)sender)._Connected); 
 		}
  		public abstract bool Speaker {get; set;}
  		public abstract System.DateTime ReleaseDate {get;}
@@ -594,21 +609,21 @@ namespace LedInternal
 		public void SetConnection(ref LedConnections.ILedConnection connection){myConnection = connection;}
 
 		/// <summary>
-		/// The frame is rebuilt from scratch on every list change. Only the first element of each
-		/// entry is checked, and entries that are neither string nor blank are skipped.
+		/// The frame is rebuilt from scratch on every list change. Entries that are neither string
+		/// nor blank are skipped.
 		/// </summary>
 		public virtual void LineControl_ListChanged(Obratec.DataBinding.IBindingSource sender,string path, System.EventArgs args)
 		{
 			this.Clear();
-			foreach(System.Collections.ArrayList al in (System.Collections.ArrayList)sender)
+			foreach(object item in (System.Collections.IList)sender)
 			{
-				if(al[0] is LedControls.LedString)
+				if(item is LedControls.LedString)
 				{
-					this.Add(CreateStringField((LedControls.LedString)al[0],ref this.myConnection));
+					this.Add(CreateStringField((LedControls.LedString)item,ref this.myConnection));
 				}
-				else if(al[0] is LedControls.LedBlank)
+				else if(item is LedControls.LedBlank)
 				{
-					this.Add(CreateBlankField(((LedControls.LedBlank)al[0]).Size,ref this.myConnection));
+					this.Add(CreateBlankField(((LedControls.LedBlank)item).Size,ref this.myConnection));
 				}
 			}
 		}
@@ -649,44 +664,62 @@ namespace LedInternal
 		ILedProtocol myProtocol;
 		LedConnections.ILedConnection myConnection;
 		int myAddress;
+		/// <summary>
+		/// The sign's address field; it starts at the protocol's address. Setting Address and
+		/// sending SetCode gives the sign a new address.
+		/// </summary>
 		public AlphaAddress(ref AlphaProtocol protocol, ref LedConnections.ILedConnection connection)
 		{
-			// The address is fixed at 16384 whatever is passed in. The protocol and connection
-			// arguments are not stored.
-			myAddress=16384;
+			myProtocol = protocol;
+			myConnection = connection;
+			myAddress = protocol.Address;
 		}
 		public void SetConnection(ref LedConnections.ILedConnection connection){myConnection = connection;}
 		public int Address{get{return myAddress;}set{myAddress = value;}}
 		public byte FileLabel{get{return 0xF4;}}
-		public void Set(){}
+		public void Set()
+		{
+			foreach(LedCommand command in SetCode)myConnection.Send((System.Collections.ArrayList)command.Argument);
+		}
 		public void SetSize(int Size){}
 		public System.Collections.ArrayList SetCode
 		{
 			get
 			{
-				return null;
+				AlphaProtocol protocol = (AlphaProtocol)myProtocol;
+				return LedCommands("Set", protocol.Frame("WriteSpecial", protocol.Code("Address"), AlphaProtocol.Bytes(myAddress.ToString("X2"))));
 			}
 		}
 		public System.Collections.ArrayList ReadCode
 		{
 			get
 			{
-				return null;
+				AlphaProtocol protocol = (AlphaProtocol)myProtocol;
+				return LedCommands("Read", protocol.Frame("ReadSpecial", protocol.Code("Address"), new System.Collections.ArrayList()));
 			}
+		}
+		private System.Collections.ArrayList LedCommands(string command, System.Collections.ArrayList frame)
+		{
+			System.Collections.ArrayList commands = new System.Collections.ArrayList();
+			commands.Add(new LedCommand(command, this, frame));
+			return commands;
 		}
 		public string DecodeAnswer(System.Collections.ArrayList answer)
 		{
-			return "";
+			return ((AlphaProtocol)myProtocol).Decode(answer);
 		}
+		/// <summary>
+		/// The address takes no memory and is not shown: no commands.
+		/// </summary>
 		public System.Collections.ArrayList SetMemoryConfigCode
 		{
-			get{return null;}
+			get{return new System.Collections.ArrayList();}
 		}
 		public System.Collections.ArrayList CallCode
 		{
 			get
 			{
-				return null;
+				return new System.Collections.ArrayList();
 			}
 		}
 		public int Size
@@ -703,34 +736,40 @@ namespace LedInternal
 	public partial class AlphaBlank:IntBlank
 	{
 		AlphaProtocol myProtocol;
+		/// <summary>
+		/// A blank has no file on the sign: it has nothing to set, read or lay out in memory.
+		/// </summary>
 		public override System.Collections.ArrayList SetCode
 		{
 			get
 			{
-				return null;
+				return new System.Collections.ArrayList();
 			}
 		}
 		public override System.Collections.ArrayList ReadCode
 		{
 			get
 			{
-				return null;
+				return new System.Collections.ArrayList();
 			}
 		}
 		public override System.Collections.ArrayList SetMemoryConfigCode
 		{
-			get{return null;}
+			get{return new System.Collections.ArrayList();}
 		}
+		/// <summary>
+		/// Size spaces in the text.
+		/// </summary>
 		public override System.Collections.ArrayList CallCode
 		{
 			get
 			{
-				return null;
+				return AlphaProtocol.Bytes(new string(' ', mySize));
 			}
 		}
 		public override string DecodeAnswer(System.Collections.ArrayList answer)
 		{
-			return "";
+			return myProtocol.Decode(answer);
 		}
 
 	}
@@ -743,24 +782,84 @@ namespace LedInternal
 		System.Collections.ArrayList myHeader;
 		byte[] myFileLabels;
 		bool[] myFreeLabels;
+		/// <summary>
+		/// Every frame is Header (five NULs, SOH, type 'Z', the address in two hex digits, STX),
+		/// a command code, a file label, the data and End (EOT).
+		/// </summary>
 		public AlphaProtocol(int Ledaddress)
 		{
+			myName = "Alpha";
 			// Four file labels make up the whole pool; each flag says whether the matching label
 			// is free.
 			myFileLabels= new byte[4]{0xF6,0xF7,0xF8,0xF9};
 			myFreeLabels = new bool[4]{true,true,true,true};
+			myProtocolTable = new System.Collections.Hashtable();
+			// Commands
+			myProtocolTable["WriteText"] = (byte)'A';
+			myProtocolTable["ReadText"] = (byte)'B';
+			myProtocolTable["WriteSpecial"] = (byte)'E';
+			myProtocolTable["ReadSpecial"] = (byte)'F';
+			myProtocolTable["WriteString"] = (byte)'G';
+			myProtocolTable["ReadString"] = (byte)'H';
+			// Special functions (their label)
+			myProtocolTable["SetTime"] = (byte)0x20;
+			myProtocolTable["Speaker"] = (byte)0x21;
+			myProtocolTable["MemoryConfig"] = (byte)0x24;
+			myProtocolTable["TimeFormat"] = (byte)0x27;
+			myProtocolTable["Tone"] = (byte)0x28;
+			myProtocolTable["FirmWare"] = (byte)0x2A;
+			myProtocolTable["Address"] = (byte)0x2B;
+			myProtocolTable["ReleaseDate"] = (byte)0x2E;
+			// Codes inside a text
+			myProtocolTable["Mode"] = (byte)0x1B;
+			myProtocolTable["Colour"] = (byte)0x1C;
+			myProtocolTable["CallString"] = (byte)0x10;
+			myProtocolTable["NewLine"] = (byte)0x0D;
+			// Options
+			AddCodes(typeof(LedDisplayMode), 'a');
+			AddCodes(typeof(LedColor), '1');
+			myProtocolTable["LedTimeFormat.Hours12"] = (byte)'S';
+			myProtocolTable["LedTimeFormat.Hours24"] = (byte)'M';
+			myProtocolTable["LedTones.On"] = (byte)'A';
+			myProtocolTable["LedTones.Off"] = (byte)'B';
+			myProtocolTable["LedTones.Beep"] = (byte)'0';
+			myProtocolTable["LedTones.Programmable"] = (byte)'2';
+			myProtocolTable["LedFileType.Text"] = (byte)'A';
+			myProtocolTable["LedFileType.String"] = (byte)'B';
+			Address = Ledaddress;
 		}
 
-		public int Address{get{return mySignAddress;} set{mySignAddress = value;}}
+		/// <summary>
+		/// Codes the members of the enum in order, from the first code on.
+		/// </summary>
+		private void AddCodes(System.Type options, char first)
+		{
+			foreach(System.Enum option in System.Enum.GetValues(options))
+				myProtocolTable[options.Name+"."+option.ToString()] = (byte)(first + System.Convert.ToInt32(option));
+		}
+
+		public int Address
+		{
+			get{return mySignAddress;}
+			set
+			{
+				mySignAddress = value;
+				myHeader = new System.Collections.ArrayList(new byte[]{0x00,0x00,0x00,0x00,0x00,0x01,(byte)'Z'});
+				myHeader.AddRange(Bytes(value.ToString("X2")));
+				myHeader.Add((byte)0x02);
+			}
+		}
 		public string Name{get{return myName;}}
 
 		public byte Code(System.Enum enumoption)
 		{
-			return 0;
+			return Code(enumoption.GetType().Name+"."+enumoption.ToString());
 		}
 		public byte Code(string codename)
 		{
-			return 0;
+			if(!myProtocolTable.ContainsKey(codename))
+				throw new System.ArgumentException("No "+myName+" code for "+codename, "codename");
+			return (byte)myProtocolTable[codename];
 		}
 		public System.Collections.ArrayList Header
 		{
@@ -769,54 +868,141 @@ namespace LedInternal
 
 		public byte End()
 		{
-			return 0x00;
+			return 0x04;
 		}
+		/// <summary>
+		/// The first free label of the pool, now taken; 0xFF when all are taken.
+		/// </summary>
 		public byte GetFreeLabel()
 		{
-			return 0x00;
+			lock(myFreeLabels)
+			{
+				for(myFreePointer = 0; myFreePointer < myFileLabels.Length; myFreePointer++)
+				{
+					if(myFreeLabels[myFreePointer])
+					{
+						myFreeLabels[myFreePointer] = false;
+						return myFileLabels[myFreePointer];
+					}
+				}
+			}
+			return 0xFF;
 		}
 		public void FreeLabel(byte flabel)
 		{
+			int index = System.Array.IndexOf(myFileLabels, flabel);
+			if(index >= 0)
+				myFreeLabels[index] = true;
+		}
+
+		/// <summary>
+		/// One frame: header, command code, label, data, end.
+		/// </summary>
+		public System.Collections.ArrayList Frame(string command, byte label, System.Collections.ArrayList data)
+		{
+			System.Collections.ArrayList frame = new System.Collections.ArrayList(myHeader);
+			frame.Add(Code(command));
+			frame.Add(label);
+			frame.AddRange(data);
+			frame.Add(End());
+			return frame;
+		}
+
+		/// <summary>
+		/// The data of an answer frame (after STX, command and label, up to ETX or End); "" when
+		/// the answer holds no frame.
+		/// </summary>
+		public string Decode(System.Collections.ArrayList answer)
+		{
+			int start = answer == null ? -1 : answer.IndexOf((byte)0x02);
+			System.Text.StringBuilder data = new System.Text.StringBuilder();
+			if(start < 0)
+				return "";
+			for(int i = start + 3; i < answer.Count && (byte)answer[i] != End() && (byte)answer[i] != 0x03; i++)
+				data.Append((char)(byte)answer[i]);
+			return data.ToString();
+		}
+
+		public static System.Collections.ArrayList Bytes(string text)
+		{
+			return new System.Collections.ArrayList(System.Text.Encoding.ASCII.GetBytes(text));
 		}
 	}
 	public partial class AlphaString : IntString
 	{
 		AlphaProtocol myProtocol;
 
+		/// <summary>
+		/// Takes the control's text, colour, size and visibility and passes the change on to the
+		/// text frame that holds this field.
+		/// </summary>
 		public override void stringcontrol_PropertyChanged(Obratec.DataBinding.IBindingSource sender,string path, System.EventArgs args)
 		{
+			Take();
+			NotifySubscribers(path, args);
 		}
 		public override void SetSize(int size)
 		{
+			mySize = size;
+			NotifyPropertyChanged("Size");
 		}
+		/// <summary>
+		/// Writes the text to the field's string file; nothing without a file label.
+		/// </summary>
 		public override System.Collections.ArrayList SetCode
 		{
 			get
 			{
-				return null;
+				return Commands("Set", "WriteString", AlphaProtocol.Bytes(myText));
 			}
 		}
 		public override System.Collections.ArrayList ReadCode
 		{
 			get
 			{
-				return null;
+				return Commands("Read", "ReadString", new System.Collections.ArrayList());
 			}
 		}
+		/// <summary>
+		/// Lays out a string file of Size characters under the field's label.
+		/// </summary>
 		public override System.Collections.ArrayList SetMemoryConfigCode
 		{
-			get{return null;}
+			get
+			{
+				System.Collections.ArrayList data = new System.Collections.ArrayList();
+				data.Add(myFileLabel);
+				data.Add(myProtocol.Code(LedFileType.String));
+				data.AddRange(AlphaProtocol.Bytes(mySize.ToString("X4")));
+				System.Collections.ArrayList commands = new System.Collections.ArrayList();
+				if(myFileLabel != 0xFF)
+					commands.Add(new LedCommand("Set", this, myProtocol.Frame("WriteSpecial", myProtocol.Code("MemoryConfig"), data)));
+				return commands;
+			}
 		}
+		/// <summary>
+		/// Colour and call of the string file, for the text; nothing when hidden or without label.
+		/// </summary>
 		public override System.Collections.ArrayList CallCode
 		{
 			get
 			{
-				return null;
+				System.Collections.ArrayList code = new System.Collections.ArrayList();
+				if(myVisible && myFileLabel != 0xFF)
+					code.AddRange(new byte[]{myProtocol.Code("Colour"), myProtocol.Code((LedColor)myColor), myProtocol.Code("CallString"), myFileLabel});
+				return code;
 			}
 		}
 		public override string DecodeAnswer(System.Collections.ArrayList answer)
 		{
-			return "";
+			return myProtocol.Decode(answer);
+		}
+		private System.Collections.ArrayList Commands(string command, string code, System.Collections.ArrayList data)
+		{
+			System.Collections.ArrayList commands = new System.Collections.ArrayList();
+			if(myFileLabel != 0xFF)
+				commands.Add(new LedCommand(command, this, myProtocol.Frame(code, myFileLabel, data)));
+			return commands;
 		}
 	}
 
@@ -826,11 +1012,11 @@ namespace LedInternal
 		public AlphaProtocol Protocol{get{return (AlphaProtocol)myProtocol;}}
 		public override IntString CreateStringField(LedControls.LedString stringcontrol, ref LedConnections.ILedConnection connection)
 		{
-			return null;
+			return new AlphaString(ref connection, stringcontrol, myProtocol);
 		}
 		public override IntBlank CreateBlankField(int size, ref LedConnections.ILedConnection connection)
 		{
-			return null;
+			return new AlphaBlank(ref connection, size, myProtocol);
 		}
 	}
 	public abstract class IntBlank : IintField
@@ -852,6 +1038,7 @@ namespace LedInternal
 
 		public virtual void Set()
 		{
+			foreach(LedCommand command in SetCode)myConnection.Send((System.Collections.ArrayList)command.Argument);
 		}
 		public abstract System.Collections.ArrayList SetCode
 		{
