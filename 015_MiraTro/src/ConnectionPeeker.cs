@@ -37,10 +37,11 @@ namespace MiraTro
 		/// <returns>if the connection is up</returns>
 		public bool CheckConnection(Object target)
 		{
-			// Targets that are not transparent proxies are never pinged; the result is then the
-			// flag's current value, which is false on a new peeker.
+			// Targets that are not transparent proxies are local, so reachable, and are not pinged.
 			try
 			{
+				connectionOK = !RemotingServices.IsTransparentProxy(target);
+
 				// Is it a proxy at all
 				if(RemotingServices.IsTransparentProxy(target) == true)
 				{

@@ -50,9 +50,9 @@ namespace MiraTro
         public GPSInteractor()
         {
             // This is the fixed multicast group and port for the connection to the positioning
-            // system.
-            string multiCastAddress = "225.0.1.8";
-            int multiCastPort = 49493;
+            // system; the configuration file may name others.
+            string multiCastAddress = System.Configuration.ConfigurationManager.AppSettings["gpsMulticastIP"] ?? "225.0.1.8";
+            int multiCastPort = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["gpsMulticastPort"] ?? "49493");
 
 			// Add the connections for the FrameManager to talk to.
             try
@@ -220,6 +220,7 @@ namespace MiraTro
 
 				// And fire the event that tells everyone which frames are ready to go.
 				FireFrameStatusChangedEvent();
+				RaiseFrameChangedEvent();
             }
         }
 
@@ -601,14 +602,5 @@ namespace MiraTro
 			}
 		}
 	}
-
-	// The delegate for the GPSReadyEvent event.
-	// Description: GPSReady delegate.
-	public delegate void GPSReadyHandler(bool readyValue);
-	
-	// The delegate for the GCP Frame Status event.
-	// Description: GCPFrameStatusChanged delegate.
-	public delegate void GPSFrameStatusHandler(int availableFrames);
-
 
 }

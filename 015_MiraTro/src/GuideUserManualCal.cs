@@ -252,7 +252,7 @@ namespace MiraTro
 					//  will be adjusted below to be located at tip of tool
 					//  so that final target will be at tool target
 					mousePosition = this.PointToClient(Control.MousePosition);
-					testTarget = laser.Laser2D.CreateLaserTarget(new ToolTarget("test", default(Obratec.Coordinates.Coord3D)));
+					testTarget = laser.Laser2D.CreateLaserTarget(new ToolTarget("test", new Obratec.Coordinates.Coord3D()));
 
 					Obratec.CoreLaser.Targets.ILaserTarget target = laser.Targets[this.currentTargetIndex];
 

@@ -101,9 +101,10 @@ namespace MiraTro
 
 			try
 			{
-				// Multicast settings for distribution within a local LAN.
-				String multicastIP	= "225.0.1.2";
-				int multicastPort	= 49490;
+				// Multicast settings for distribution within a local LAN; the configuration file
+				// may name others.
+				String multicastIP	= System.Configuration.ConfigurationManager.AppSettings["multicastIP"] ?? "225.0.1.2";
+				int multicastPort	= Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["multicastPort"] ?? "49490");
 
 				// For the multicast method of distribution, the multicast connections must be properly initialized.
 				if (allowNetworkProjectors == true)
@@ -269,6 +270,13 @@ namespace MiraTro
 
 		public int GetProjectorIndexFromName(string name)
 		{
+			foreach (ProjectorSet ps in this.projSets)
+			{
+				string[] names = ps.GetProjectorNames();
+				int index = Array.IndexOf(names, name);
+				if (index >= 0)
+					return index;
+			}
 			return -1;
 		}
 
@@ -568,6 +576,11 @@ namespace MiraTro
 		
 		public void LoadLaserParameters(string serial, string paramFile)
 		{
+			foreach (ProjectorSet ps in this.projSets)
+			{
+				if (ps.VerifyProjector(serial))
+					ps.LoadLaserParameters(serial, paramFile);
+			}
 		}
 
 
@@ -2218,14 +2231,4 @@ namespace MiraTro
 
 		#endregion
 	}
-
-	#region Delegates
-
-	// Declare delegate types.
-	public delegate void ReadyHandler(bool ready);
-	public delegate void ProjectionStatusHandler(int connectedILSs);
-	public delegate void DisplayListChangeHandler(double contextName);
-	public delegate void CalPtsSentHandler(double contextName, double projectorID);
-
-	#endregion	// Delegates
 }

@@ -253,8 +253,9 @@ namespace MiraTro
 
                     // When the tool is still and its pose is unchanged, the update is skipped.
                     // That avoids resending the same transform and re-probing the connection on
-                    // every event. A moving report always passes, so a pause is never missed.
-                    if (location.Moving || (new Coord3D(toolTransform.FrameTranslation) != (ICoord3D)location_tmp) || ((new Coord3D(toolTransform.FrameRadianRotation) != (ICoord3D)location_tmp2))){
+                    // every event. A moving report always passes, so a pause is never missed, and
+                    // so does the first still one, so the resume is not missed either.
+                    if (location.Moving || toolMoving || (new Coord3D(toolTransform.FrameTranslation) != (ICoord3D)location_tmp) || ((new Coord3D(toolTransform.FrameRadianRotation) != (ICoord3D)location_tmp2))){
                         toolTransform.FrameTranslation = new Coord3D(location.Tx, location.Ty, location.Tz);
                         toolTransform.FrameRadianRotation = new Coord3D(location.Rx, location.Ry, location.Rz);
                     

@@ -716,7 +716,7 @@ namespace MiraTro
                 laser.Parameters = parameters;
 
                 // initially, get a default location for the linearity data
-                string xLinFile = System.IO.Path.GetDirectoryName(paramFile) + @"\";
+                string xLinFile = System.IO.Path.GetDirectoryName(paramFile) + System.IO.Path.DirectorySeparatorChar;
 
                 string[] results;
 

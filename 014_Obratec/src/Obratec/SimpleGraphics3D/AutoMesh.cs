@@ -6,6 +6,7 @@ using Microsoft.DirectX.Direct3D;
 
 using Obratec.Logging;
 using Obratec.DataBinding;
+using Obratec.Coordinates;
 
 namespace Obratec.SimpleGraphics3D
 {
@@ -37,11 +38,13 @@ namespace Obratec.SimpleGraphics3D
 
 		#region Public Methods
 		/// <summary>
-		/// Factory that returns null here; callers must check before rendering.
+		/// A view object showing the mesh described by meshObj.
 		/// </summary>
 		public static AutoMesh CreateObject(Device device, IMeshObject meshObj)
 		{
-			return null;
+			AutoMesh autoMesh = new AutoMesh();
+			autoMesh.Create(device, meshObj);
+			return autoMesh;
 		}
 		#endregion
 
@@ -53,10 +56,13 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(Color);
+                return _color;
 			}
 			set
 			{
+                _color = value;
+                if (_meshMaterials != null && _meshMaterials.Length > 0)
+                    _meshMaterials[0].Diffuse = _meshMaterials[0].Ambient = value;
             }
         }
 
@@ -64,7 +70,7 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return null;
+                return _originalObject;
             }
 		}
 		#endregion
@@ -75,6 +81,48 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		public void Create(Device device, IMeshObject meshObj)
 		{
+			_device = device;
+			_originalObject = meshObj;
+			_name = meshObj.Name;
+			device.DeviceLost -= new EventHandler(device_DeviceLost);
+			device.DeviceLost += new EventHandler(device_DeviceLost);
+			device.DeviceReset -= new EventHandler(device_DeviceReset);
+			device.DeviceReset += new EventHandler(device_DeviceReset);
+			IBindingSource source = meshObj as IBindingSource;
+			if (source != null)
+			{
+				source.PropertyChanged -= new ChangedEventHandler(_originalObject_PropertyChanged);
+				source.PropertyChanged += new ChangedEventHandler(_originalObject_PropertyChanged);
+			}
+
+			Vector3 d = new Vector3();
+			if (meshObj.Dimension != null)
+				d = new Vector3((float)meshObj.Dimension.X, (float)meshObj.Dimension.Y, (float)meshObj.Dimension.Z);
+			switch (meshObj.Type)
+			{
+				case MeshType.Box:
+					_mesh = CreateBoxMesh(device, d);
+					break;
+				case MeshType.Sphere:
+					_mesh = CreateSphereMesh(device, d);
+					break;
+				case MeshType.Cylinder:
+					_mesh = CreateCylinderMesh(device, d);
+					break;
+				case MeshType.Tool:
+					string fileName, path;
+					FileLocator.SeperatePath(meshObj.FileName, out fileName, out path);
+					string found = FileLocator.FindMediaFile(path, fileName);
+					_mesh = Mesh.FromFile(found.Length > 0 ? found : meshObj.FileName, MeshFlags.Managed, device);
+					break;
+			}
+
+			_meshMaterials = new Material[1];
+			_meshMaterials[0].Diffuse = _meshMaterials[0].Ambient = _color;
+			_meshTextures = new Texture[1];
+			_selMaterial.Diffuse = _selMaterial.Ambient = Color.Yellow;
+			CalculateObjectCenterAndRadius();
+			vtkLog.Debug("Created " + meshObj.Type + " mesh " + _name);
 		}
 
 		/// <summary>
@@ -82,7 +130,7 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		private Mesh CreateBoxMesh(Device device, Vector3 d)
 		{
-			return null;
+			return Mesh.Box(device, d.X, d.Y, d.Z);
 		}
 
 		/// <summary>
@@ -90,7 +138,7 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		private Mesh CreateSphereMesh(Device device, Vector3 d)
 		{
-			return null;
+			return Mesh.Sphere(device, d.X, 16, 16);
 		}
 
 		/// <summary>
@@ -98,14 +146,35 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		private Mesh CreateCylinderMesh(Device device, Vector3 d)
 		{
-			return null;
+			return Mesh.Cylinder(device, d.X / 2, d.X / 2, d.Z, 16, 1);
         }
 
 		#endregion
 
 		#region Object base implementation
+		/// <summary>
+		/// The primitives are centred on the origin; a tool model from a file has no size known
+		/// here.
+		/// </summary>
 		protected override void CalculateObjectCenterAndRadius()
 		{
+			_center = new Vector3();
+			ICoord3D d = _originalObject.Dimension;
+			switch (_originalObject.Type)
+			{
+				case MeshType.Box:
+					_radius = (float)Math.Sqrt(d.X * d.X + d.Y * d.Y + d.Z * d.Z) / 2;
+					break;
+				case MeshType.Sphere:
+					_radius = (float)d.X;
+					break;
+				case MeshType.Cylinder:
+					_radius = (float)Math.Sqrt(d.X * d.X + d.Z * d.Z) / 2;
+					break;
+				default:
+					_radius = 0;
+					break;
+			}
 		}
 
 		/// <summary>
@@ -114,6 +183,14 @@ namespace Obratec.SimpleGraphics3D
 		/// <param name="device"></param>
 		public override void Render(Device device)
 		{
+			if (!_visible || _mesh == null)
+				return;
+			device.World = WorldMatrix;
+			for (int i = 0; i < _meshMaterials.Length; i++)
+			{
+				device.Material = _selected ? _selMaterial : _meshMaterials[i];
+				_mesh.DrawSubset(i);
+			}
 		}
 
 		/// <summary>
@@ -124,10 +201,8 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns>the radius of the bounding sphere</returns>
 		public override float GetBoundingSphere(Device device, out Vector3 center, bool selectedOnly)
 		{
-            center = new Vector3();
-            // Radius 0 with the center at the origin, so this object adds nothing to the scene
-            // bounds.
-            return 0f;
+            center = _center + _position;
+            return (selectedOnly && !_selected) ? 0f : _radius * _scale;
 		}
 
 		/// <summary>
@@ -138,8 +213,7 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns></returns>
 		protected override int CheckIntersect(Vector3 rayPosition, Vector3 rayDirection)
 		{
-            // Returns 0 for every ray.
-            return 0;
+            return IntersectBoundingSphere(rayPosition, rayDirection);
 		}
 
 		#endregion
@@ -150,6 +224,14 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		public override void Dispose()
 		{
+			if (_mesh != null)
+				_mesh.Dispose();
+			_mesh = null;
+			_device.DeviceLost -= new EventHandler(device_DeviceLost);
+			_device.DeviceReset -= new EventHandler(device_DeviceReset);
+			IBindingSource source = _originalObject as IBindingSource;
+			if (source != null)
+				source.PropertyChanged -= new ChangedEventHandler(_originalObject_PropertyChanged);
 		}
 
 		/// <summary>
@@ -157,6 +239,9 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected override void ReCreate()
 		{
+			if (_mesh != null)
+				_mesh.Dispose();
+			Create(_device, _originalObject);
 		}
 
 		/// <summary>
@@ -164,6 +249,7 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected void _originalObject_PropertyChanged(IBindingSource source, string path, EventArgs args)
 		{
+			ReCreate();
 		}
 
 		#endregion

@@ -24,6 +24,11 @@ namespace Obratec.SimpleGraphics3D
 		protected float _farClipPlane;
 		protected float _projectionWidth;
 		protected float _projectionHeight;
+		protected Vector3 _eyePosition;
+		protected Vector3 _targetPoint;
+		protected Vector3 _upVector;
+		protected Matrix _viewMatrix = Matrix.Identity;
+		protected Matrix _projectionMatrix = Matrix.Identity;
 		#endregion
 
 		#region Constructors
@@ -37,6 +42,10 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		public Camera(Vector3 eyePosition, Vector3 targetPoint, Vector3 upVector)
 		{
+			_eyePosition = eyePosition;
+			_targetPoint = targetPoint;
+			_upVector = upVector;
+			BuildViewMatrix();
 		}
 		#endregion 
 
@@ -46,10 +55,12 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(Vector3);
+                return _eyePosition;
 			}
 			set
 			{
+                _eyePosition = value;
+                BuildViewMatrix();
             }
 		}
 
@@ -57,10 +68,12 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(Vector3);
+                return _targetPoint;
 			}
 			set
 			{
+                _targetPoint = value;
+                BuildViewMatrix();
             }
 		}
 
@@ -69,10 +82,12 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(Vector3);
+                return _upVector;
 			}
 			set
 			{
+                _upVector = value;
+                BuildViewMatrix();
             }
 		}
 
@@ -84,10 +99,12 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(Matrix);
+                return _viewMatrix;
 			}
 			set
 			{
+                _viewMatrix = value;
+                NotifyPropertyChanged("ViewMatrix");
             }
 		}
 		#endregion
@@ -99,7 +116,7 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return 0f;
+                return _fov;
 			}
 		}
 
@@ -110,8 +127,8 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                // Width over height; a zero height would divide by zero. Returns 0 here.
-                return 0f;
+                // Width over height.
+                return _projectionWidth / _projectionHeight;
 			}
 		}
 
@@ -123,10 +140,13 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(System.Drawing.Size);
+                return new System.Drawing.Size((int)_projectionWidth, (int)_projectionHeight);
 			}
 			set
 			{
+                _projectionWidth = value.Width;
+                _projectionHeight = value.Height;
+                BuildProjectionMatrix();
             }
 		}
 
@@ -140,10 +160,12 @@ namespace Obratec.SimpleGraphics3D
 			// The near plane must stay above 0 and below the far plane for a valid projection.
 			get
 			{
-                return 0f;
+                return _nearClipPlane;
 			}
 			set
 			{
+                _nearClipPlane = value;
+                BuildProjectionMatrix();
             }
 		}
 
@@ -151,10 +173,12 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return 0f;
+                return _farClipPlane;
 			}
 			set
 			{
+                _farClipPlane = value;
+                BuildProjectionMatrix();
             }
 		}
 
@@ -166,32 +190,56 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(Matrix);
+                return _projectionMatrix;
 			}
 			set
 			{
+                _projectionMatrix = value;
+                NotifyPropertyChanged("ProjectionMatrix");
             }
 		}
         #endregion
         #region Interface Implementations
+        /// <summary>
+        /// Moves the eye to position, the target with it.
+        /// </summary>
         public void MoveTo(Vector3 position)
         {
+            Move(position - _eyePosition);
         }
 
         public void Move(Vector3 deltaPosition)
         {
+            _eyePosition = _eyePosition + deltaPosition;
+            _targetPoint = _targetPoint + deltaPosition;
+            BuildViewMatrix();
         }
 
+        /// <summary>
+        /// Turns the eye and the up vector about the target point.
+        /// </summary>
         public void Rotate(Quaternion quaternion)
         {
+            Matrix rotation = Matrix.RotationQuaternion(quaternion);
+            _eyePosition = _targetPoint + Vector3.TransformCoordinate(_eyePosition - _targetPoint, rotation);
+            _upVector = Vector3.TransformCoordinate(_upVector, rotation);
+            BuildViewMatrix();
         }
 
+        /// <summary>
+        /// Turns by the angle W about the axis X, Y, Z.
+        /// </summary>
         public void Rotate(Vector4 vec4)
         {
+            Rotate(Quaternion.RotationAxis(new Vector3(vec4.X, vec4.Y, vec4.Z), vec4.W));
         }
 
+        /// <summary>
+        /// Turns by the yaw (Y), pitch (X) and roll (Z) angles.
+        /// </summary>
         public void Rotate(Vector3 deltaOrientation)
         {
+            Rotate(Quaternion.RotationYawPitchRoll(deltaOrientation.Y, deltaOrientation.X, deltaOrientation.Z));
         }
         #endregion
 
@@ -200,10 +248,12 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return 0f;
+                return _orthoZoom;
 			}
 			set
 			{
+                _orthoZoom = value;
+                BuildProjectionMatrix();
             }
 		}
 		#endregion
@@ -213,6 +263,7 @@ namespace Obratec.SimpleGraphics3D
 		#region matrix routine
 		protected virtual void BuildViewMatrix()
 		{
+			ViewMatrix = Matrix.LookAtLH(_eyePosition, _targetPoint, _upVector);
 		}
 
         /// <summary>
@@ -229,6 +280,18 @@ namespace Obratec.SimpleGraphics3D
         /// </summary>
         public virtual void CloneTo(object obj)
         {
+            Camera camera = (Camera)obj;
+            camera._orthoZoom = _orthoZoom;
+            camera._fov = _fov;
+            camera._nearClipPlane = _nearClipPlane;
+            camera._farClipPlane = _farClipPlane;
+            camera._projectionWidth = _projectionWidth;
+            camera._projectionHeight = _projectionHeight;
+            camera._eyePosition = _eyePosition;
+            camera._targetPoint = _targetPoint;
+            camera._upVector = _upVector;
+            camera.BuildViewMatrix();
+            camera.BuildProjectionMatrix();
         }
 
         public virtual void Dispose()

@@ -34,6 +34,10 @@ namespace Obratec.SimpleGraphics3D
 		VertexBuffer _vertexBuffer = null;
 		Material _material;
 		Material _selMaterial;
+		/// <summary>
+		/// The corner points, in scene coordinates.
+		/// </summary>
+		Vector3[] _points;
 		#endregion
 
 		/// <summary>
@@ -50,10 +54,12 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return default(Color);
+                return _color;
 			}
 			set
 			{
+                _color = value;
+                _material.Diffuse = _material.Ambient = value;
             }
 		}
 
@@ -61,7 +67,7 @@ namespace Obratec.SimpleGraphics3D
 		{
 			get
 			{
-                return null;
+                return _originalObject;
             }
 		}
 
@@ -70,13 +76,26 @@ namespace Obratec.SimpleGraphics3D
 		#region Public Creation Routines
 		public static ClipPlane CreateObject(Device device, IPlaneObject planeObj)
 		{
-			return null;
+			ClipPlane clipPlane = new ClipPlane();
+			clipPlane.Create(device, planeObj);
+			return clipPlane;
 		}
 		#endregion
 
 		#region Private Creation routines
 		protected void Create(Device device, IPlaneObject objectData)
 		{
+			_device = device;
+			_originalObject = objectData;
+			_name = objectData.Name;
+			ObjectColor = _color;
+			_selMaterial.Diffuse = _selMaterial.Ambient = Color.Yellow;
+			device.DeviceLost += new EventHandler(device_DeviceLost);
+			device.DeviceReset += new EventHandler(device_DeviceReset);
+			IBindingSource source = objectData as IBindingSource;
+			if (source != null)
+				source.PropertyChanged += new ChangedEventHandler(_originalObject_PropertyChanged);
+			ReCreate();
 		}
 		#endregion
 
@@ -89,6 +108,13 @@ namespace Obratec.SimpleGraphics3D
 		/// <param name="objectData">the object being filled in.</param>
 		private void CreateConorPoints(IPlaneObject objectData)
 		{
+			float half = objectData.SideSize / 2;
+			_points = new Vector3[_numPoints];
+			_points[0] = new Vector3(-half, -half, 0);
+			_points[1] = new Vector3(half, -half, 0);
+			_points[2] = new Vector3(half, half, 0);
+			_points[3] = new Vector3(-half, half, 0);
+			TransformPoints(objectData);
 		}
 
 		/// <summary>
@@ -98,6 +124,14 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns></returns>
 		protected void TransformPoints(IPlaneObject planeObj)
 		{
+			// local Z turns onto the normal; local X, Y span the plane
+			Vector3 normal = Vector3.Normalize(new Vector3((float)planeObj.Normal.X, (float)planeObj.Normal.Y, (float)planeObj.Normal.Z));
+			Vector3 other = Math.Abs(normal.Z) < 0.9f ? new Vector3(0, 0, 1) : new Vector3(1, 0, 0);
+			Vector3 xAxis = Vector3.Normalize(Vector3.Cross(other, normal));
+			Vector3 yAxis = Vector3.Cross(normal, xAxis);
+			Vector3 location = new Vector3((float)planeObj.Location.X, (float)planeObj.Location.Y, (float)planeObj.Location.Z);
+			for (int i = 0; i < _points.Length; i++)
+				_points[i] = location + xAxis * _points[i].X + yAxis * _points[i].Y;
 		}
 
 		#endregion
@@ -105,6 +139,7 @@ namespace Obratec.SimpleGraphics3D
 		#region Device Event Routines
 		private void RestoreDeviceObjects(object sender, EventArgs e)
 		{
+			CreateVertexBuffer((Device)sender);
 		}
 
 		/// <summary>
@@ -112,6 +147,10 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected void CreateVertexBuffer(Device device)
 		{
+			if (_vertexBuffer != null)
+				_vertexBuffer.Dispose();
+			_vertexBuffer = new VertexBuffer(device, _numPoints);
+			_vertexBuffer.SetData(_points, 0, LockFlags.None);
 		}
 		#endregion
 
@@ -122,6 +161,10 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected override void CalculateObjectCenterAndRadius()
 		{
+			_center = new Vector3();
+			foreach (Vector3 point in _points)
+				_center = _center + point * (1.0f / _points.Length);
+			_radius = (_points[0] - _center).Length();
 		}
 
 
@@ -131,7 +174,7 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns></returns>
 		public VertexBuffer GetVertexBuffer()
 		{
-			return null;
+			return _vertexBuffer;
 		}
 
 		/// <summary>
@@ -139,10 +182,13 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected override void device_DeviceLost(object sender, System.EventArgs e)
 		{
+			_vertexBuffer.Dispose();
+			_vertexBuffer = null;
 		}
 
 		protected override void device_DeviceReset(object sender, EventArgs e)
 		{
+			RestoreDeviceObjects(sender, e);
 		}
 
 		/// <summary>
@@ -151,6 +197,12 @@ namespace Obratec.SimpleGraphics3D
 		/// <param name="device">the display device</param>
 		public override void Render(Device device)
 		{
+			if (!_visible || _vertexBuffer == null)
+				return;
+			device.World = Matrix.Translation(_position);
+			device.Material = _selected ? _selMaterial : _material;
+			device.SetStreamSource(0, _vertexBuffer, 0);
+			device.DrawPrimitives(PrimitiveType.TriangleFan, 0, _numPoints - 2);
 		}
 
 		/// <summary>
@@ -161,9 +213,8 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns>the radius of the bounding sphere</returns>
 		public override float GetBoundingSphere(Device device, out Vector3 center, bool selectedOnly)
 		{
-            center = new Vector3();
-            // Radius 0 at the origin, so this object does not widen the scene bounds.
-            return 0f;
+            center = _center + _position;
+            return (selectedOnly && !_selected) ? 0f : _radius;
 		}
 
 		/// <summary>
@@ -174,8 +225,7 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns></returns>
 		protected override int CheckIntersect(Vector3 rayPosition, Vector3 rayDirection)
 		{
-            // Returns 0 for every ray.
-            return 0;
+            return IntersectBoundingSphere(rayPosition, rayDirection);
 		}
 		#endregion
 
@@ -185,15 +235,27 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected override void ReCreate()
 		{
+			CreateConorPoints(_originalObject);
+			CreateVertexBuffer(_device);
+			CalculateObjectCenterAndRadius();
 		}
 		#endregion
 
 		protected void _originalObject_PropertyChanged(IBindingSource source, string path, EventArgs args)
 		{
+			ReCreate();
 		}
 
 		public override void Dispose()
 		{
+			if (_vertexBuffer != null)
+				_vertexBuffer.Dispose();
+			_vertexBuffer = null;
+			_device.DeviceLost -= new EventHandler(device_DeviceLost);
+			_device.DeviceReset -= new EventHandler(device_DeviceReset);
+			IBindingSource source = _originalObject as IBindingSource;
+			if (source != null)
+				source.PropertyChanged -= new ChangedEventHandler(_originalObject_PropertyChanged);
 		}
 	}
 }

@@ -29,8 +29,20 @@ namespace Obratec.SimpleGraphics3D
 		private LabelObject _xLabel;
 		private LabelObject _yLabel;
 		private LabelObject _zLabel;
+		/// <summary>
+		/// Start and end point of each axis.
+		/// </summary>
+		private Vector3[] _points;
 
 		#endregion
+
+		/// <summary>
+		/// The X, Y and Z axes drawn on the device.
+		/// </summary>
+		public CoordObject(Device device)
+		{
+			Create(device);
+		}
 
 		#region Positioning Routines
 
@@ -39,26 +51,46 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		private void CreateCoordPoints()
 		{
+			_totalPoints = 6;
+			_points = new Vector3[_totalPoints];
+			_points[1] = new Vector3(axisLength, 0, 0);
+			_points[3] = new Vector3(0, axisLength, 0);
+			_points[5] = new Vector3(0, 0, axisLength);
 		}
 		#endregion
 
 		#region Creation Routines
 		protected void Create(Device device)
 		{
+			_device = device;
+			_name = "Axes";
+			_material.Diffuse = _material.Ambient = _color;
+			_selMaterial.Diffuse = _selMaterial.Ambient = System.Drawing.Color.Yellow;
+			device.DeviceLost += new EventHandler(device_DeviceLost);
+			device.DeviceReset += new EventHandler(device_DeviceReset);
+			ReCreate();
 		}
 
 		protected void CreateLabels(Device device)
 		{
+			_xLabel = new LabelObject("X", _points[1]);
+			_yLabel = new LabelObject("Y", _points[3]);
+			_zLabel = new LabelObject("Z", _points[5]);
 		}
 		#endregion
 
 		#region Device Event Routines
 		private void RestoreDeviceObjects(object sender, EventArgs e)
 		{
+			CreateVertexBuffer((Device)sender);
 		}
 
 		protected void CreateVertexBuffer(Device device)
 		{
+			if (_vertexBuffer != null)
+				_vertexBuffer.Dispose();
+			_vertexBuffer = new VertexBuffer(device, _totalPoints);
+			_vertexBuffer.SetData(_points, 0, LockFlags.None);
 		}
 		
 		#endregion
@@ -70,6 +102,8 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected override void CalculateObjectCenterAndRadius()
 		{
+			_center = new Vector3();
+			_radius = axisLength;
 		}
 
 		/// <summary>
@@ -77,10 +111,13 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		protected override void device_DeviceLost(object sender, System.EventArgs e)
 		{
+			_vertexBuffer.Dispose();
+			_vertexBuffer = null;
 		}
 
 		protected override void device_DeviceReset(object sender, System.EventArgs e)
 		{
+			RestoreDeviceObjects(sender, e);
 		}
 
 		/// <summary>
@@ -89,10 +126,20 @@ namespace Obratec.SimpleGraphics3D
 		/// <param name="device">the display device</param>
 		public override void Render(Device device)
 		{
+			if (!_visible || _vertexBuffer == null)
+				return;
+			device.World = WorldMatrix;
+			device.Material = _selected ? _selMaterial : _material;
+			device.SetStreamSource(0, _vertexBuffer, 0);
+			device.DrawPrimitives(PrimitiveType.LineList, 0, _totalPoints / 2);
 		}
 
 		protected override void ReCreate()
 		{
+			CreateCoordPoints();
+			CreateVertexBuffer(_device);
+			CreateLabels(_device);
+			CalculateObjectCenterAndRadius();
 		}
 
 		/// <summary>
@@ -103,7 +150,7 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns></returns>
 		protected override int CheckIntersect(Vector3 rayPosition, Vector3 rayDirection)
 		{
-            return 0;
+            return IntersectBoundingSphere(rayPosition, rayDirection);
 		}
 
         public override object OriginalObject
@@ -122,13 +169,17 @@ namespace Obratec.SimpleGraphics3D
 		/// <returns>the radius of the bounding sphere</returns>
 		public override float GetBoundingSphere(Device device, out Vector3 center, bool selectedOnly)
 		{
-            center = new Vector3();
-            // Radius 0, so the axes do not affect scene bounds.
-            return 0f;
+            center = _center + _position;
+            return (selectedOnly && !_selected) ? 0f : _radius * _scale;
         }
 
         public override void Dispose()
         {
+            if (_vertexBuffer != null)
+                _vertexBuffer.Dispose();
+            _vertexBuffer = null;
+            _device.DeviceLost -= new EventHandler(device_DeviceLost);
+            _device.DeviceReset -= new EventHandler(device_DeviceReset);
         }
         #endregion
     }

@@ -126,6 +126,26 @@ namespace Obratec.SimpleGraphics3D
 		protected abstract void CalculateObjectCenterAndRadius();
 
 		/// <summary>
+		/// 1 when the ray meets the object's bounding sphere, else 0.
+		/// </summary>
+		protected int IntersectBoundingSphere(Vector3 rayPosition, Vector3 rayDirection)
+		{
+			Vector3 toCenter = _center + _position - rayPosition;
+			Vector3 direction = Vector3.Normalize(rayDirection);
+			float along = Vector3.Dot(toCenter, direction);
+			float radius = _radius * _scale;
+			return (toCenter.Length() <= radius || (along >= 0 && (toCenter - direction * along).Length() <= radius)) ? 1 : 0;
+		}
+
+		/// <summary>
+		/// The object's placement: scale, rotation (yaw Y, pitch X, roll Z), then position.
+		/// </summary>
+		protected Matrix WorldMatrix
+		{
+			get { return Matrix.Scaling(_scale, _scale, _scale) * Matrix.RotationYawPitchRoll(_rotation.Y, _rotation.X, _rotation.Z) * Matrix.Translation(_position); }
+		}
+
+		/// <summary>
 		/// Builds the device objects again (after a reset or a change of the original object).
 		/// </summary>
 		protected abstract void ReCreate();

@@ -32,7 +32,7 @@ namespace Obratec.CoreLaser.Lasers
 		/// </summary>
 		double Temperature{get;}
 		/// <summary>
-		/// Hours the laser has been on.
+		/// Seconds the laser has been on.
 		/// </summary>
 		double LaserOnTime{get;}
 		DateTime ManufactureDate{get;}

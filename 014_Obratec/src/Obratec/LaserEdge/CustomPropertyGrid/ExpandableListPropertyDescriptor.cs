@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using Obratec.ComponentModel.TypeConverters;
 using Obratec.DataBinding.PropertyPath;
@@ -8,85 +9,93 @@ namespace Obratec.LaserEdge.CustomPropertyGrid
 	namespace ExpandableList
 	{
 		/// <summary>
-		/// Summary description for ExpandableListPropertyDescriptor.
+		/// One item of a list shown in the grid as a row of the list: "[index]", or the name
+		/// DispNameOverride gives.
 		/// </summary>
 		public class ExpandableListPropertyDescriptor : PropertyDescriptor
 		{
+			private IList _list;
+			private int _index;
+			private bool _readOnly;
+			private string _dispNameOverride = String.Empty;
+
 			public ExpandableListPropertyDescriptor(string name, Attribute[] attributes) : base(name, attributes)
 			{
+			}
+
+			/// <summary>
+			/// The row of the item at index of list.
+			/// </summary>
+			public ExpandableListPropertyDescriptor(IList list, int index) : base("[" + index + "]", null)
+			{
+				_list = list;
+				_index = index;
 			}
 
 			public bool Read_Only 
 			{
 				get
 				{
-					return (true);
+					return (_readOnly);
 				}
 				set
 				{
+					_readOnly = value;
 				}
 			}
 
 			/// <summary>
-			/// Returns null instead of an empty collection; code that reads Attributes must
-			/// tolerate null.
+			/// The attributes of the item's class (its converter, its grid attributes).
 			/// </summary>
 			public override AttributeCollection Attributes
 			{
 				get
 				{
-					return ((AttributeCollection)null);
+					return (TypeDescriptor.GetAttributes(PropertyType));
 				}
 			}
 			
 			public override bool CanResetValue(object component)
 			{
-				return (true);
+				return (false);
 			}
 
 			public override Type ComponentType
 			{
 				get
 				{
-					return ((Type)null);
+					return (_list.GetType());
 				}
 			}
 	
-			/// <summary>
-			/// Returns an empty string, so anything that displays the descriptor as text shows
-			/// nothing.
-			/// </summary>
 			public override string ToString()
 			{
-				return (String.Empty);
+				return (DisplayName);
 			}
 
 			public override string Description
 			{
 				get
 				{
-					return (String.Empty);
+					return (Convert.ToString(_list[_index]));
 				}
 			}
 
 			public override object GetValue(object component)
 			{
-				return ((object)null);
+				return (_list[_index]);
 			}
 
-			/// <summary>
-			/// Writes are ignored, which matches IsReadOnly returning true.
-			/// </summary>
 			public override void SetValue(object component, object value)
 			{
-				return;
+				_list[_index] = value;
 			}
 
 			public override bool IsReadOnly
 			{
 				get
 				{
-					return (true);
+					return (_readOnly);
 				}
 			}
 
@@ -94,22 +103,19 @@ namespace Obratec.LaserEdge.CustomPropertyGrid
 			{
 				get
 				{
-					return (String.Empty);
+					return (_dispNameOverride);
 				}
 				set
 				{
+					_dispNameOverride = (value == null ? String.Empty : value);
 				}
 			}
 
-			/// <summary>
-			/// Overrides the name passed to the constructor with an empty string, so lookups by
-			/// name will not match it.
-			/// </summary>
 			public override string Name
 			{
 				get
 				{
-					return (String.Empty);
+					return (base.Name);
 				}
 			}
 
@@ -117,7 +123,7 @@ namespace Obratec.LaserEdge.CustomPropertyGrid
 			{
 				get
 				{
-					return (String.Empty);
+					return (_dispNameOverride.Length > 0 ? _dispNameOverride : Name);
 				}
 			}
 
@@ -125,16 +131,14 @@ namespace Obratec.LaserEdge.CustomPropertyGrid
 			{
 				get
 				{
-					return ((Type)null);
+					object item = _list[_index];
+					return (item == null ? typeof(object) : item.GetType());
 				}
 			}
 
-			/// <summary>
-			/// Returns true, so the grid always treats the value as modified.
-			/// </summary>
 			public override bool ShouldSerializeValue(object component)
 			{
-				return (true);
+				return (false);
 			}
 
 			public override void ResetValue(object component)

@@ -1,42 +1,54 @@
 using System;
 using System.ComponentModel;
+using Obratec.LaserEdge.CustomPropertyGrid.DecimalFormatter;
 
 namespace Obratec.LaserEdge.CustomPropertyGrid
 {
 	namespace DynamicGridItem
 	{
 		/// <summary>
-		/// Summary description for ReadOnlyPropertyDescriptor.
+		/// Shows a property of an object in the grid, read-only when its ReadOnly flag is set and
+		/// labelled with DispNameOverride when one is given.
 		/// </summary>
 		public class ReadOnlyPropertyDescriptor : PropertyDescriptor
 		{
+			private PropertyDescriptor _descriptor;
+			private bool _readOnly;
+			private string _dispNameOverride = String.Empty;
+
 			public ReadOnlyPropertyDescriptor(string name, Attribute[] attributes) : base(name, attributes)
 			{
 			}
 
 			/// <summary>
-			/// The getter ignores any value that was set and always returns true.
+			/// Wraps the property descriptor the grid would show.
 			/// </summary>
+			public ReadOnlyPropertyDescriptor(PropertyDescriptor descriptor) : base(descriptor)
+			{
+				_descriptor = descriptor;
+			}
+
 			public bool ReadOnly
 			{
 				get
 				{
-					return (true);
+					return (_readOnly);
 				}
 				set
 				{
+					_readOnly = value;
 				}
 			}
 
 			/// <summary>
-			/// The grid decides editability from this override, so the property stays locked
-			/// regardless of the ReadOnly flag.
+			/// The grid decides editability from this override: the ReadOnly flag, or the property
+			/// itself having no setter.
 			/// </summary>
 			public override bool IsReadOnly
 			{
 				get
 				{
-					return (true);
+					return (_readOnly || _descriptor.IsReadOnly);
 				}
 			}
 
@@ -44,19 +56,18 @@ namespace Obratec.LaserEdge.CustomPropertyGrid
 			{
 				get
 				{
-					return (true);
+					return (_descriptor.IsBrowsable);
 				}
 			}
 
 			/// <summary>
-			/// Returns an empty string, so the grid shows a blank label unless DispNameOverride is
-			/// wired in.
+			/// DispNameOverride when one is set, otherwise the property's own display name.
 			/// </summary>
 			public override string DisplayName
 			{
 				get
 				{
-					return (String.Empty);
+					return (_dispNameOverride.Length > 0 ? _dispNameOverride : _descriptor.DisplayName);
 				}
 			}
 
@@ -64,36 +75,34 @@ namespace Obratec.LaserEdge.CustomPropertyGrid
 			{
 				get
 				{
-					return (String.Empty);
+					return (_dispNameOverride);
 				}
 				set
 				{
+					_dispNameOverride = (value == null ? String.Empty : value);
 				}
 			}
 
 			public override void ResetValue(object component)
 			{
+				_descriptor.ResetValue(component);
 			}
 
-			/// <summary>
-			/// Returns true even though ResetValue does nothing, so a reset in the grid has no
-			/// effect.
-			/// </summary>
 			public override bool CanResetValue(object component)
 			{
-				return (true);
+				return (!IsReadOnly && _descriptor.CanResetValue(component));
 			}
 
 			public override object GetValue(object component)
 			{
-				return ((object)null);
+				return (_descriptor.GetValue(component));
 			}
 
 			public override Type ComponentType
 			{
 				get
 				{
-					return ((Type)null);
+					return (_descriptor.ComponentType);
 				}
 			}
 
@@ -101,28 +110,36 @@ namespace Obratec.LaserEdge.CustomPropertyGrid
 			{
 				get
 				{
-					return ((Type)null);
+					return (_descriptor.PropertyType);
 				}
 			}
 
 			public override void SetValue(object component, object value)
 			{
+				_descriptor.SetValue(component, value);
 			}
 
-			/// <summary>
-			/// Returns true, so the value is always treated as changed and bold in the grid.
-			/// </summary>
 			public override bool ShouldSerializeValue(object component)
 			{
-				return (true);
+				return (_descriptor.ShouldSerializeValue(component));
 			}
 
 			/// <summary>
-			/// Returns null, which the grid treats as having no child properties.
+			/// A property with a DecimalFormatter attribute shows its number with that many
+			/// decimal places.
 			/// </summary>
+			public override TypeConverter Converter
+			{
+				get
+				{
+					DecimalFormatterAttribute places = (DecimalFormatterAttribute)Attributes[typeof(DecimalFormatterAttribute)];
+					return (places == null ? _descriptor.Converter : new DecimalFormatterConverter(places.DecimalPlaces));
+				}
+			}
+
 			public override PropertyDescriptorCollection GetChildProperties(object instance, Attribute[] filter)
 			{
-				return ((PropertyDescriptorCollection)null);
+				return (_descriptor.GetChildProperties(instance, filter));
 			}
 		}
 	}

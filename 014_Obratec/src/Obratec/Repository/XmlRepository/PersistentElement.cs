@@ -51,6 +51,8 @@ namespace Obratec.Repository.XmlRepository
 					int inRevision,
 					params object[] indexParameters)
 		{
+			CreateThis(parent, name, nameInXml, indexParameters);
+			revision = inRevision;
 		}
 
 		/// <summary>
@@ -61,6 +63,7 @@ namespace Obratec.Repository.XmlRepository
 			string nameInXml, 
 			params object[] indexParameters)
 		{
+			CreateThis(parent, name, nameInXml, indexParameters);
 		}
 		#endregion
 
@@ -69,7 +72,7 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                return null;
+				return _parent;
 			}
 		}
 
@@ -77,15 +80,15 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                return "";
-            }
+				return _propertyInfo != null ? _propertyInfo.Name : _fieldInfo.Name;
+			}
 		}
 
 		public string NameInXml
 		{
 			get
 			{
-                return "";
+				return _nameInXml;
 			}
 		}
 
@@ -93,15 +96,15 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                return null;
-            }
+				return _propertyInfo != null ? _propertyInfo.PropertyType : _fieldInfo.FieldType;
+			}
 		}
 
 		public object[] CustomAttributes
 		{
 			get
 			{
-                return null;
+				return _propertyInfo != null ? _propertyInfo.GetCustomAttributes(true) : _fieldInfo.GetCustomAttributes(true);
 			}
 		}
 
@@ -110,14 +113,14 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public bool Found
 		{
-			// Returns true whatever the field holds, and the setter discards its value.
 			get
 			{
-                return true;
+				return found;
 			}
 			set
 			{
-            }
+				found = value;
+			}
 		}
 
 		/// <summary>
@@ -128,8 +131,7 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                // Returns 0, so every member looks as if it existed from the first revision.
-                return 0;
+				return revision;
 			}
         }
 
@@ -137,10 +139,21 @@ namespace Obratec.Repository.XmlRepository
 
         #region Construction
         /// <summary>
-        /// Shared setup for both constructors; the body is empty.
+        /// Shared setup for both constructors: binds to the property (a dotted name reaches
+        /// into sub-objects) or else the field of that name.
         /// </summary>
         protected void CreateThis(object parent, string name, string nameInXml, params object[] indexParameters)
         {
+        	_parameters = indexParameters == null ? new object[0] : indexParameters;
+        	_propertyInfo = GetProperty(ref parent, name, ref _parameters);
+        	if (_propertyInfo == null)
+        	{
+        		_fieldInfo = parent.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        		if (_fieldInfo == null)
+        			throw new ArgumentException(parent.GetType().Name + " has no member " + name, "name");
+        	}
+        	_parent = parent;
+        	_nameInXml = nameInXml == null ? name : nameInXml;
         }
 
         #endregion
@@ -155,11 +168,17 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                return null;
+				if (_propertyInfo != null)
+					return _propertyInfo.GetValue(_parent, _parameters.Length == 0 ? null : _parameters);
+				return _fieldInfo.GetValue(_parent);
 			}
 			set
 			{
-            }
+				if (_propertyInfo != null)
+					_propertyInfo.SetValue(_parent, value, _parameters.Length == 0 ? null : _parameters);
+				else
+					_fieldInfo.SetValue(_parent, value);
+			}
 		}
 
 
@@ -174,8 +193,7 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                // Always true here, even for write-only members.
-                return true;
+				return _propertyInfo == null || _propertyInfo.CanRead;
 			}
 		}
 
@@ -189,8 +207,7 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                // Always true here, even for read-only members.
-                return true;
+				return _propertyInfo != null ? _propertyInfo.CanWrite : !_fieldInfo.IsInitOnly;
 			}
 		}
 
@@ -204,11 +221,12 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                return null;
+				return _parameters;
 			}
 			set
 			{
-            }
+				_parameters = value == null ? new object[0] : value;
+			}
 		}
 
 		/// <summary>
@@ -222,7 +240,7 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                return null;
+				return _propertyInfo != null ? _propertyInfo.GetIndexParameters() : new ParameterInfo[0];
 			}
 		}
 		#endregion
@@ -233,7 +251,7 @@ namespace Obratec.Repository.XmlRepository
 		/// <returns></returns>
 		public override string ToString()
 		{
-			return "";
+			return _nameInXml + "=" + Value;
 		}
 
 		#region Helper Methods
@@ -243,6 +261,22 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		internal static PropertyInfo GetProperty(ref object parent, string propertyName, ref object[] parameters)
 		{
+			int dot = propertyName.IndexOf('.');
+			while (dot >= 0)
+			{
+				object[] none = new object[0];
+				parent = GetProperty(ref parent, propertyName.Substring(0, dot), ref none).GetValue(parent, null);
+				propertyName = propertyName.Substring(dot + 1);
+				dot = propertyName.IndexOf('.');
+			}
+			for (Type type = parent.GetType(); type != null; type = type.BaseType)
+			{
+				foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (property.Name == propertyName && property.GetIndexParameters().Length == parameters.Length)
+						return property;
+				}
+			}
 			return null;
 		}
 
@@ -260,7 +294,9 @@ namespace Obratec.Repository.XmlRepository
         {
             get
             {
-                return null;
+            	if (_bindingEvents == null)
+            		_bindingEvents = new BindingEventSet();
+            	return _bindingEvents;
             }
         }
     }

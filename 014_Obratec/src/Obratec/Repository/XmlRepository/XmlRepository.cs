@@ -41,6 +41,11 @@ namespace Obratec.Repository.XmlRepository
 		public const string XmlVersionName = "XmlVersion";
 
 		/// <summary>
+		/// The XmlVersion this repository writes; files of a later one are refused.
+		/// </summary>
+		public const int CurrentXmlVersion = 1;
+
+		/// <summary>
 		/// Culture built from the empty name, the invariant culture, so numbers are written and
 		/// read with '.' whatever the machine locale; false ignores user overrides.
 		/// </summary>
@@ -58,8 +63,7 @@ namespace Obratec.Repository.XmlRepository
 		{
 			get
 			{
-                // Returns null rather than numberFormat, so callers must not pass it to Convert.
-                return null;
+				return numberFormat;
 			}
 		}
 		#endregion
@@ -67,14 +71,14 @@ namespace Obratec.Repository.XmlRepository
 		#region Helper Methods
 
 		/// <summary>
-		/// Helper method to determine if an element is a complex element
+		/// Helper method to determine if an element is a complex element: one that is written
+		/// as a node of its own rather than as a value.
 		/// </summary>
 		/// <param name="o"></param>
 		/// <returns></returns>
 		protected bool IsComplexNode(object o)
 		{
-			// Always true, so every node is treated as complex.
-			return true;
+			return o != null && !IsSimpleType(o.GetType());
 		}
 		/// <summary>
 		/// Helper method to determine if an element is a complex element
@@ -83,15 +87,24 @@ namespace Obratec.Repository.XmlRepository
 		/// <returns></returns>
 		protected bool IsNotEmptyComplexNode(object o)
 		{
-			return true;
+			if (!IsComplexNode(o))
+				return false;
+			if (o is IPersistentElements)
+				return ((IPersistentElements)o).PersistentElements.Count > 0;
+			return (o is IList && ((IList)o).Count > 0) || Members(o).Count > 0;
 		}
 
 		/// <summary>
-		/// Reads the start tag named inName and resolves its type attribute; returns null here.
+		/// Checks that the reader stands on a start tag named inName (any name when inName is
+		/// null) and resolves its type attribute; null when there is none.
 		/// </summary>
 		protected Type ReadStartElementAndType(XmlReader r, string inName)
 		{
-			return null;
+			r.MoveToContent();
+			if (r.NodeType != XmlNodeType.Element || (inName != null && r.LocalName != inName))
+				throw new XmlRepositoryException("Expected element " + inName + ", found " + r.Name);
+			string typeName = r.GetAttribute(TypeAttributeName);
+			return typeName == null ? null : ResolveType(typeName, null);
 		}
 		#endregion
 
@@ -116,9 +129,10 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public object CommonReadXml(string filename, string nameInXML, ref object objToFill, ArrayList elementObjectTypes)
 		{
-			// Returns null even when objToFill is given, so the filled object must be read back
-			// through the ref argument.
-			return null;
+			using (XmlTextReader r = new XmlTextReader(filename))
+			{
+				return CommonReadXml(r, nameInXML, ref objToFill, elementObjectTypes);
+			}
 		}
 
 		/// <summary>
@@ -126,7 +140,7 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public object CommonReadXml(Stream s, string nameInXML, ref object objToFill, ArrayList elementObjectTypes)
 		{
-			return null;
+			return CommonReadXml(new XmlTextReader(s), nameInXML, ref objToFill, elementObjectTypes);
 		}
 
 		/// <summary>
@@ -134,7 +148,15 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public object CommonReadXml(XmlReader r, string nameInXML, ref object objToFill, ArrayList elementObjectTypes)
 		{
-			return null;
+			Type type = ReadStartElementAndType(r, nameInXML);
+			if (objToFill == null)
+			{
+				if (type == null)
+					throw new XmlRepositoryException("No type given for " + r.Name);
+				objToFill = Activator.CreateInstance(type, true);
+			}
+			ReadElements(r, objToFill, elementObjectTypes);
+			return objToFill;
 		}
 
 		/// <summary>
@@ -145,8 +167,11 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public object CommonReadXml(XmlReader r, PersistentElement bindingElement, ArrayList elementObjectTypes)
 		{
-			// Reads one root element into the bound member.
-			return null;
+			object o = bindingElement.Value;
+			CommonReadXml(r, bindingElement.NameInXml, ref o, elementObjectTypes);
+			bindingElement.Value = o;
+			bindingElement.Found = true;
+			return o;
 		}
         #endregion
         #region Conversion Methods
@@ -156,9 +181,23 @@ namespace Obratec.Repository.XmlRepository
         /// </summary>
         public object StringToValue(string st, Type desiredType)
 		{
-			// Reverse of writing; returns null for every input.
-			return null;
-        }
+			if (st == null)
+				return null;
+			if (desiredType == typeof(string))
+				return st;
+			if (desiredType.IsEnum)
+				return Enum.Parse(desiredType, st);
+			if (typeof(ICoord3D).IsAssignableFrom(desiredType) || typeof(ICoord2D).IsAssignableFrom(desiredType))
+			{
+				string[] parts = st.Split(',');
+				if (parts.Length == 3)
+					return new Coord3D(Convert.ToDouble(parts[0], numberFormat), Convert.ToDouble(parts[1], numberFormat), Convert.ToDouble(parts[2], numberFormat));
+				return new Coord2D(Convert.ToDouble(parts[0], numberFormat), Convert.ToDouble(parts[1], numberFormat));
+			}
+			if (desiredType == typeof(Type))
+				return ResolveType(st, null);
+			return Convert.ChangeType(st, desiredType, numberFormat);
+		}
         #endregion
 		#region Database Write Routines
 
@@ -168,6 +207,12 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public void CommonWriteXml(Stream s, string inName, object o)
 		{
+			XmlTextWriter w = new XmlTextWriter(s, System.Text.Encoding.UTF8);
+			w.Formatting = Formatting.Indented;
+			w.WriteStartDocument();
+			CommonWriteXml(w, inName, o);
+			w.WriteEndDocument();
+			w.Flush();
 		}
 
 		/// <summary>
@@ -175,6 +220,10 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public void CommonWriteXml(string filename, string inName, object o)
 		{
+			using (FileStream s = new FileStream(filename, FileMode.Create, FileAccess.Write))
+			{
+				CommonWriteXml(s, inName, o);
+			}
 		}
 
         /// <summary>
@@ -185,18 +234,32 @@ namespace Obratec.Repository.XmlRepository
         /// <returns></returns>
         protected bool ContainsComplex(IPersistentElements o)
         {
-            // Always true, so every element is written as complex.
-            return true;
+        	foreach (object value in o.PersistentElements.Values)
+        	{
+        		if (IsComplexNode(value))
+        			return true;
+        	}
+        	return false;
         }
 
         /// <summary>
         /// Helper routine to determine if all mandatory fields in the fields/methods hashtable
-        /// were found.
+        /// were found: the PersistentElements introduced up to classRevision.
         /// </summary>
         public bool AllMandatoryFieldsFound(Hashtable ht, int classRevision, int foundCount)
         {
-            // Always true, so a file missing mandatory fields still passes this check.
-            return true;
+        	int mandatory = 0;
+        	int found = 0;
+        	foreach (PersistentElement pe in ht.Values)
+        	{
+        		if (pe.Revision <= classRevision)
+        		{
+        			mandatory++;
+        			if (pe.Found)
+        				found++;
+        		}
+        	}
+        	return found == mandatory && foundCount >= mandatory;
         }
 
         /// <summary>
@@ -204,6 +267,10 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		public void CommonWriteXml(XmlWriter w, string inName, object o)
 		{
+			w.WriteStartElement(inName);
+			w.WriteAttributeString(TypeAttributeName, TypeName(o.GetType()));
+			WriteElements(w, o);
+			w.WriteEndElement();
 		}
 
 		/// <summary>
@@ -211,6 +278,238 @@ namespace Obratec.Repository.XmlRepository
 		/// </summary>
 		private void WritePersistantElement(XmlWriter w, PersistentElement pe)
 		{
+			WriteValue(w, pe.NameInXml, pe.Value, pe.Type);
+		}
+		/// <summary>
+		/// Writes the Version and XmlVersion nodes, then the items of a list, then each member
+		/// (the IPersistentElements in ElementOrder first, or the public read/write properties).
+		/// </summary>
+		public void WriteElements(XmlWriter w, object o)
+		{
+			if (o is IPersistentVersion)
+				w.WriteElementString(VersionName, ((IPersistentVersion)o).Version.ToString(numberFormat));
+			w.WriteElementString(XmlVersionName, CurrentXmlVersion.ToString(numberFormat));
+			IPersistentElements persistent = o as IPersistentElements;
+			if (persistent != null)
+			{
+				Hashtable ht = persistent.PersistentElements;
+				ArrayList keys = new ArrayList();
+				if (persistent.ElementOrder != null)
+				{
+					foreach (string key in persistent.ElementOrder)
+					{
+						if (ht.ContainsKey(key))
+							keys.Add(key);
+					}
+				}
+				ArrayList rest = new ArrayList();
+				foreach (string key in ht.Keys)
+				{
+					if (!keys.Contains(key))
+						rest.Add(key);
+				}
+				rest.Sort();
+				keys.AddRange(rest);
+				foreach (string key in keys)
+					WriteValue(w, key, ht[key], typeof(object));
+				return;
+			}
+			if (o is IList)
+			{
+				foreach (object item in (IList)o)
+				{
+					if (IsComplexNode(item))
+						CommonWriteXml(w, item.GetType().Name, item);
+				}
+			}
+			foreach (PersistentElement pe in Members(o))
+				WritePersistantElement(w, pe);
+		}
+
+		private void WriteValue(XmlWriter w, string name, object value, Type declaredType)
+		{
+			if (IsComplexNode(value))
+			{
+				CommonWriteXml(w, name, value);
+				return;
+			}
+			w.WriteStartElement(ElementName);
+			w.WriteAttributeString("name", name);
+			if (value != null)
+				w.WriteAttributeString("value", ValueToString(value));
+			w.WriteAttributeString(TypeAttributeName, TypeName(value != null ? value.GetType() : declaredType));
+			w.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Reads the nodes below the start tag the reader stands on into o, and the end tag; the
+		/// items of a list are added as they are read, the members are set at the end. A Version
+		/// newer than o's own or an XmlVersion newer than this repository's is refused, and so is
+		/// a node that lacks one of o's members.
+		/// </summary>
+		public void ReadElements(XmlReader r, object o, ArrayList elementObjectTypes)
+		{
+			string nodeName = r.LocalName;
+			bool empty = r.IsEmptyElement;
+			Hashtable values = new Hashtable();
+			int fileVersion = -1;
+			r.ReadStartElement();
+			if (!empty)
+			{
+				r.MoveToContent();
+				while (r.NodeType != XmlNodeType.EndElement)
+				{
+					string name = r.LocalName;
+					if (name == VersionName)
+						fileVersion = Convert.ToInt32(r.ReadElementString(), numberFormat);
+					else if (name == XmlVersionName)
+					{
+						int xmlVersion = Convert.ToInt32(r.ReadElementString(), numberFormat);
+						if (xmlVersion > CurrentXmlVersion)
+							throw new XmlRepositoryException(nodeName + ": XmlVersion " + xmlVersion + " is unknown");
+					}
+					else if (name == ElementName)
+					{
+						values[r.GetAttribute("name")] = StringToValue(r.GetAttribute("value"), ResolveType(r.GetAttribute(TypeAttributeName), elementObjectTypes));
+						r.Skip();
+					}
+					else
+					{
+						object child = null;
+						CommonReadXml(r, name, ref child, elementObjectTypes);
+						if (IsMember(o, name))
+							values[name] = child;
+						else
+							((IList)o).Add(child);
+					}
+					r.MoveToContent();
+				}
+				r.ReadEndElement();
+			}
+
+			IPersistentVersion versioned = o as IPersistentVersion;
+			if (versioned != null && fileVersion > versioned.Version)
+				throw new XmlRepositoryException(nodeName + ": version " + fileVersion + " is unknown, the newest known is " + versioned.Version);
+
+			IPersistentElements persistent = o as IPersistentElements;
+			if (persistent != null)
+			{
+				Hashtable ht = persistent.PersistentElements;
+				foreach (DictionaryEntry entry in values)
+					ht[entry.Key] = entry.Value;
+				persistent.PersistentElements = ht;
+				return;
+			}
+			Hashtable members = new Hashtable();
+			int foundCount = 0;
+			foreach (PersistentElement pe in Members(o))
+			{
+				members[pe.NameInXml] = pe;
+				if (values.ContainsKey(pe.NameInXml))
+				{
+					// A member that stays null is left alone (some setters refuse null).
+					if (values[pe.NameInXml] != null || pe.Value != null)
+						pe.Value = values[pe.NameInXml];
+					pe.Found = true;
+					foundCount++;
+				}
+			}
+			if (!AllMandatoryFieldsFound(members, Math.Max(fileVersion, 0), foundCount))
+				throw new XmlRepositoryException(nodeName + ": mandatory fields are missing");
+		}
+
+		private bool IsMember(object o, string name)
+		{
+			if (o is IPersistentElements)
+				return ((IPersistentElements)o).PersistentElements.ContainsKey(name);
+			foreach (PersistentElement pe in Members(o))
+			{
+				if (pe.NameInXml == name)
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The public read/write properties of o without index, but for Version, those of the
+		/// binding base classes and those whose type cannot be read back (arrays, interfaces and
+		/// classes without a parameterless constructor).
+		/// </summary>
+		protected ArrayList Members(object o)
+		{
+			ArrayList members = new ArrayList();
+			foreach (System.Reflection.PropertyInfo property in o.GetType().GetProperties())
+			{
+				if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
+					&& property.Name != VersionName && property.DeclaringType.Namespace != typeof(Obratec.DataBinding.BindingSource).Namespace
+					&& IsReadable(property.PropertyType))
+					members.Add(new PersistentElement(o, property.Name, property.Name));
+			}
+			return members;
+		}
+
+		private static bool IsReadable(Type t)
+		{
+			if (IsSimpleType(t))
+				return true;
+			return !t.IsArray && !t.IsAbstract && !t.IsInterface
+				&& t.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+		}
+
+		private static bool IsSimpleType(Type t)
+		{
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime)
+				|| typeof(ICoord3D).IsAssignableFrom(t) || typeof(ICoord2D).IsAssignableFrom(t) || typeof(Type).IsAssignableFrom(t);
+		}
+
+		private static string TypeName(Type t)
+		{
+			return t.FullName + ", " + t.Assembly.GetName().Name;
+		}
+
+		private static Type ResolveType(string typeName, ArrayList elementObjectTypes)
+		{
+			Type type = Type.GetType(typeName);
+			if (type != null)
+				return type;
+			string fullName = typeName.Split(',')[0].Trim();
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				type = assembly.GetType(fullName);
+				if (type != null)
+					return type;
+			}
+			if (elementObjectTypes != null)
+			{
+				foreach (Type known in elementObjectTypes)
+				{
+					if (known.FullName == fullName)
+						return known;
+				}
+			}
+			throw new XmlRepositoryException("Unknown type " + typeName);
+		}
+
+		/// <summary>
+		/// Converts a value to its string.  This is the reciprocal of StringToValue.
+		/// </summary>
+		private static string ValueToString(object value)
+		{
+			ICoord3D coord3D = value as ICoord3D;
+			if (coord3D != null)
+				return coord3D.X.ToString("R", numberFormat) + "," + coord3D.Y.ToString("R", numberFormat) + "," + coord3D.Z.ToString("R", numberFormat);
+			ICoord2D coord2D = value as ICoord2D;
+			if (coord2D != null)
+				return coord2D.X.ToString("R", numberFormat) + "," + coord2D.Y.ToString("R", numberFormat);
+			if (value is double)
+				return ((double)value).ToString("R", numberFormat);
+			if (value is float)
+				return ((float)value).ToString("R", numberFormat);
+			if (value is Type)
+				return TypeName((Type)value);
+			if (value is IFormattable)
+				return ((IFormattable)value).ToString(null, numberFormat);
+			return value.ToString();
 		}
 		#endregion
 
@@ -222,6 +521,9 @@ namespace Obratec.Repository.XmlRepository
 	/// </summary>
 	public class XmlRepositoryException: Exception
 	{
+		public XmlRepositoryException(string message) : base(message)
+		{
+		}
 	}
 	#endregion
 }

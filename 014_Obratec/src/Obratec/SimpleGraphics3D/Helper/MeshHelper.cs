@@ -6,6 +6,7 @@ using Microsoft.DirectX.Direct3D;
 using Obratec.Logging;
 using Obratec.DataBinding;
 using Obratec.Coordinates;
+using MiraTro;
 
 namespace Obratec.SimpleGraphics3D.Helper
 {
@@ -29,12 +30,15 @@ namespace Obratec.SimpleGraphics3D.Helper
 		/// <summary>
 		/// Sets the default name for the type.
 		/// </summary>
-		public MeshHelper(MeshType type)
+		public MeshHelper(MeshType type) : this(type, new Coord3D())
 		{
 		}
 
 		public MeshHelper(MeshType type, ICoord3D dimension)
 		{
+			_type = type;
+			_dimension = new Coord3D(dimension);
+			SetDefaultName(type);
 		}
 
 		#endregion
@@ -42,6 +46,10 @@ namespace Obratec.SimpleGraphics3D.Helper
 		#region Private Methods
 		private void SetDefaultName(MeshType type)
 		{
+			if (type == MeshType.Tool)
+				SetDefaultToolName();
+			else
+				_name = type.ToString();
 		}
 
 		/// <summary>
@@ -49,6 +57,7 @@ namespace Obratec.SimpleGraphics3D.Helper
 		/// </summary>
 		private void SetDefaultToolName()
 		{
+			_name = _fileName == null ? MeshType.Tool.ToString() : System.IO.Path.GetFileNameWithoutExtension(_fileName);
 		}
 		#endregion
 
@@ -64,10 +73,12 @@ namespace Obratec.SimpleGraphics3D.Helper
 		{
 			get
 			{
-                return "";
+                return _name;
 			}
 			set
 			{
+                _name = value;
+                NotifyPropertyChanged("Name");
             }
 		}
 
@@ -79,10 +90,13 @@ namespace Obratec.SimpleGraphics3D.Helper
 		{
 			get
 			{
-                return default(MeshType);
+                return _type;
 			}
 			set
 			{
+                _type = value;
+                SetDefaultName(value);
+                NotifyPropertyChanged("Type");
             }
 		}
 
@@ -93,10 +107,14 @@ namespace Obratec.SimpleGraphics3D.Helper
 		{
 			get
 			{
-                return "";
+                return _fileName;
 			}
 			set
 			{
+                _fileName = value;
+                if (_type == MeshType.Tool)
+                    SetDefaultToolName();
+                NotifyPropertyChanged("FileName");
             }
 		}
 
@@ -111,11 +129,12 @@ namespace Obratec.SimpleGraphics3D.Helper
 		{
 			get
 			{
-                // Returns null, so the converter and the mesh builders receive no dimension.
-                return null;
+                return _dimension;
 			}
 			set
 			{
+                _dimension = new Coord3D(value);
+                NotifyPropertyChanged("Dimension");
             }
 		}
 		#endregion

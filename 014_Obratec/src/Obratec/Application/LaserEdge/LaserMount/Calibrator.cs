@@ -188,6 +188,8 @@ public Calibrator()
 	//---------------------------------------------------------------------
 	public void Calibrate()
 	{
+		if (Calibrating != null)
+			Calibrating(this, EventArgs.Empty);
 	}
 
 	public event EventHandler Calibrating;

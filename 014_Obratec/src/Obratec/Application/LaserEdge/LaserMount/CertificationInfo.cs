@@ -40,9 +40,28 @@ namespace Obratec.Application.LaserEdge.LaserMount
 			_certificationDate = System.DateTime.Now;
 			_toolName = toolName;
 			_userName = userName;
-			// Only the laser serial is filled in here, so the galvo serials read "NOT DEFINED"
-			// until more entries exist.
-			_serialNumbers = new string[1] {"UNNOWN"}; 
+			// The serials, parameters and temperature of the perspective's active laser, and the
+			// laser's position in the perspective.
+			Laser laser = toolPerspective.LaserMount == null ? null : toolPerspective.LaserMount.ActiveLaser;
+			if (laser == null)
+			{
+				_serialNumbers = new string[1] {"UNNOWN"};
+			}
+			else
+			{
+				_serialNumbers = new string[3] {laser.SerialNumber,
+					laser.GalvoX == null ? null : laser.GalvoX.SerialNumber,
+					laser.GalvoY == null ? null : laser.GalvoY.SerialNumber};
+				_laserTemperature = laser.Temperature;
+				_laserParameters = new HybridDictionary();
+				if (laser.Parameters != null)
+				{
+					foreach (Obratec.CoreLaser.Calibration.CalibrationParameter parameter in laser.Parameters)
+						_laserParameters[parameter.Name] = parameter.Value;
+				}
+			}
+			if (toolPerspective.LaserPosition != null)
+				_laserPosition = new Coord3D[2] {new Coord3D(toolPerspective.LaserPosition.Origin), new Coord3D(toolPerspective.LaserPosition.Orientation)};
 		}
 		//---------------------------------------------------------------------
 		/// <summary>

@@ -41,12 +41,23 @@ namespace Obratec.Application.LaserEdge.LaserMount
 		#endregion
 		//---------------------------------------------------------------------
 		/// <summary>
+		/// An unnamed laser, as the XML repository reads it back.
+		/// </summary>
+		//---------------------------------------------------------------------
+		private Laser() : this(null)
+		{
+		}
+		//---------------------------------------------------------------------
+		/// <summary>
 		/// Create an instance of this class with the specified data
 		/// </summary>
 		/// <param name="name">laser name</param>
 		//---------------------------------------------------------------------
 		public Laser(string name)
 		{
+			_name = name;
+			_certificationHistory = new CertificationHistory();
+			_projectedMenu = new LaserMenu(new Obratec.Coordinates.Coord2D(0, 0));
 		}
 		//---------------------------------------------------------------------
 		/// <summary>
@@ -285,8 +296,14 @@ namespace Obratec.Application.LaserEdge.LaserMount
 		//---------------------------------------------------------------------
 		public virtual System.Collections.ArrayList GetPersistantData(System.Collections.ArrayList dataList)
 		{
-			// Returns null, so callers that serialize through this get nothing back.
-			return null;
+			Laser laser = new Laser(_name);
+			laser.SerialNumber = _serialNumber;
+			laser.ManufactureDate = _manufactureDate;
+			laser.UseDynamicTiming = _useDynamicTiming;
+			laser.ShowCenter = _showCenter;
+			laser.ShowArea = _showArea;
+			dataList.Add(laser);
+			return dataList;
 		}
 		//---------------------------------------------------------------------
 		/// <summary>
@@ -296,6 +313,13 @@ namespace Obratec.Application.LaserEdge.LaserMount
 		//---------------------------------------------------------------------
 		public virtual void SetPersistantData(object data)
 		{
+			Laser laser = (Laser)data;
+			Name = laser.Name;
+			SerialNumber = laser.SerialNumber;
+			ManufactureDate = laser.ManufactureDate;
+			UseDynamicTiming = laser.UseDynamicTiming;
+			ShowCenter = laser.ShowCenter;
+			ShowArea = laser.ShowArea;
 		}
 	}
 }

@@ -110,9 +110,12 @@ namespace Obratec.Application.LaserEdge.LaserMount
 		//---------------------------------------------------------------------
 		public virtual System.Collections.ArrayList GetPersistantData(System.Collections.ArrayList dataList)
 		{
-			// Returns null, so nothing is persisted through this method.
-			return null;
-
+			LaserMount laserMount = new LaserMount();
+			laserMount.Name = _name;
+			laserMount.Type = _mountType;
+			laserMount.GPSEnabled = _gpsEnabled;
+			dataList.Add(laserMount);
+			return dataList;
 		}
 		//---------------------------------------------------------------------
 		/// <summary>
@@ -122,7 +125,11 @@ namespace Obratec.Application.LaserEdge.LaserMount
 		//---------------------------------------------------------------------
 		public virtual void SetPersistantData(object data)
 		{
-	   }
+			LaserMount laserMount = (LaserMount)data;
+			Name = laserMount.Name;
+			Type = laserMount.Type;
+			GPSEnabled = laserMount.GPSEnabled;
+		}
 		//---------------------------------------------------------------------
 		/// <summary>
 		/// Returns a string that represents this laser mount.

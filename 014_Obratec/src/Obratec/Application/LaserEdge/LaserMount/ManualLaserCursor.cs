@@ -143,11 +143,9 @@ namespace Obratec.Application.LaserEdge.LaserMount
 
 			return coord;
 		}
-		/// <summary>
-		/// Left empty, so child items get no change subscription, unlike Tool.
-		/// </summary>
 		protected override void AttachChildItem(object item)
 		{
+			((BindingSource) item).PropertyChanged += SubItem_Changed;
 		}
 		//---------------------------------------------------------------------
 		/// <summary>

@@ -148,6 +148,7 @@ namespace Obratec.Application.LaserEdge.Tool
 			set
 			{
 				this._measure = value;
+				LinkTargets(value);
 				NotifyPropertyChanged("Measure");
 			}
 		}
@@ -165,7 +166,29 @@ namespace Obratec.Application.LaserEdge.Tool
 			set
 			{
 				this._actual = value;
+				LinkTargets(value);
 				NotifyPropertyChanged("Actual");
+			}
+		}
+		//---------------------------------------------------------------------
+		/// <summary>
+		/// The laser targets of the perspective follow this tool's targets of the same name (a
+		/// perspective read back from XML brings copies of them).
+		/// </summary>
+		//---------------------------------------------------------------------
+		private void LinkTargets(ToolPerspective.ToolPerspective perspective)
+		{
+			if (perspective == null || perspective.Targets == null)
+				return;
+			foreach (ToolPerspective.LaserTarget laserTarget in perspective.Targets)
+			{
+				ToolTarget own = GetToolTargetByName(laserTarget.ToString());
+				if (own != null && own != laserTarget.ToolTarget)
+				{
+					System.Collections.Hashtable data = laserTarget.PersistentElements;
+					data["ToolTarget"] = own;
+					laserTarget.PersistentElements = data;
+				}
 			}
 		}
 		//---------------------------------------------------------------------
@@ -230,7 +253,15 @@ namespace Obratec.Application.LaserEdge.Tool
 		//---------------------------------------------------------------------
 		public virtual System.Collections.ArrayList GetPersistantData(System.Collections.ArrayList dataList)
 		{
-			return null;
+			Tool tool = new Tool();
+			tool.Name = this.Name;
+			tool.CoordinateSystem = this.CoordinateSystem;
+			tool.Units = this.Units;
+			tool.Tolerance = this.Tolerance;
+			tool.DriftCheckInterval = this.DriftCheckInterval;
+			tool.AllowedTargetDrift = this.AllowedTargetDrift;
+			dataList.Add(tool);
+			return dataList;
 		}
 		//---------------------------------------------------------------------
 		/// <summary>
@@ -240,6 +271,13 @@ namespace Obratec.Application.LaserEdge.Tool
 		//---------------------------------------------------------------------
 		public virtual void SetPersistantData(object data)
 		{
+			Tool tool = (Tool)data;
+			this.Name = tool.Name;
+			this.CoordinateSystem = tool.CoordinateSystem;
+			this.Units = tool.Units;
+			this.Tolerance = tool.Tolerance;
+			this.DriftCheckInterval = tool.DriftCheckInterval;
+			this.AllowedTargetDrift = tool.AllowedTargetDrift;
 		}
 
 		//---------------------------------------------------------------------
@@ -251,7 +289,14 @@ namespace Obratec.Application.LaserEdge.Tool
 		//---------------------------------------------------------------------
 		public bool IsValidTarget(string targName, object target)
     {
-      // Every target is accepted, whatever its name or object.
+      // A name must be given and no other target of the tool may have it.
+      if (targName == null || targName.Trim().Length == 0)
+        return false;
+      foreach(ToolTarget lTarget in this)
+      {
+        if (lTarget != target && targName == lTarget.Name)
+          return false;
+      }
       return true;
     }
 	}

@@ -62,11 +62,12 @@ namespace Obratec.Application.LaserEdge.Tool
         /// </summary>
         public void SetNameTestingDelegate(TestTargetNameValid testDelegate)
         {
+            nameTestFunction = testDelegate;
         }
 
         public override string ToString()
         {
-            return "";
+            return _name;
         }
         #endregion
     
@@ -81,17 +82,27 @@ namespace Obratec.Application.LaserEdge.Tool
             }
             set
             {
+                _units = value;
+                NotifyPropertyChanged("Units");
             }
         }
 
+        /// <summary>
+        /// A name the name testing delegate refuses (empty, or another target's) is refused with
+        /// an ArgumentException.
+        /// </summary>
         public virtual string Name
         {
             get
             {
-                return "";
+                return _name;
             }
             set
             {
+                if (nameTestFunction != null && !nameTestFunction(value, this))
+                    throw new ArgumentException("The target name '" + value + "' is not valid", "value");
+                _name = value;
+                NotifyPropertyChanged("Name");
             }
         }
 
@@ -100,10 +111,12 @@ namespace Obratec.Application.LaserEdge.Tool
         {
             get
             {
-                return "";
+                return _ID;
             }
             set
             {
+                _ID = value;
+                NotifyPropertyChanged("UniqueID");
             }
         }
 
@@ -116,10 +129,18 @@ namespace Obratec.Application.LaserEdge.Tool
         {
             get
             {
-                return null;
+                return _location;
             }
             set
             {
+                // The change is raised with the offset from the old location.
+                if (_location != value)
+                {
+                    Coord3D oldLocation = _location == null ? new Coord3D() : _location;
+                    _location = new Coord3D(value);
+                    LocationAsString = _location.X.ToString(XmlRepository.numberFormat) + "," + _location.Y.ToString(XmlRepository.numberFormat) + "," + _location.Z.ToString(XmlRepository.numberFormat);
+                    RaiseChangedEvent("Location", new Coord3DChangeEventArgs(_location - oldLocation));
+                }
             }
         }
 
@@ -141,12 +162,12 @@ namespace Obratec.Application.LaserEdge.Tool
         /// </summary>
         string IToolTarget.Name
         {
-            get { return ""; }
+            get { return _name; }
         }
 
         Coordinates.ICoord3D IToolTarget.Location
         {
-            get { return null; }
+            get { return _location; }
         }
 
         #endregion
@@ -157,7 +178,14 @@ namespace Obratec.Application.LaserEdge.Tool
         /// </summary>
         public System.Collections.ArrayList GetPersistantData(System.Collections.ArrayList dataList)
         {
-            return null;
+            ToolTarget toolTarget = new ToolTarget();
+            toolTarget._name = _name;
+            toolTarget._ID = _ID;
+            toolTarget._units = _units;
+            if (_location != null)
+                toolTarget.Location = _location;
+            dataList.Add(toolTarget);
+            return dataList;
         }
 
         /// <summary>
@@ -166,6 +194,12 @@ namespace Obratec.Application.LaserEdge.Tool
         /// <param name="data">data set which needs to be persisted.</param>
         public void SetPersistantData(object data)
         {
+            ToolTarget toolTarget = (ToolTarget)data;
+            Name = toolTarget.Name;
+            UniqueID = toolTarget.UniqueID;
+            Units = toolTarget.Units;
+            if (toolTarget.Location != null)
+                Location = toolTarget.Location;
         }
 
         #region IReadOnlyObject Members
@@ -178,10 +212,11 @@ namespace Obratec.Application.LaserEdge.Tool
         {
             get
             {
-                return true;
+                return readOnlyObject;
             }
             set
             {
+                readOnlyObject = value;
             }
         }
         #endregion
@@ -194,6 +229,8 @@ namespace Obratec.Application.LaserEdge.Tool
         /// <param name="writer">XmlWriter where to write the data to.</param>
         public void WriteXml(System.Xml.XmlWriter writer)
         {
+            Rep = new XmlRepository();
+            Rep.WriteElements(writer, this);
         }
 
         public XmlSchema GetSchema()
@@ -207,6 +244,9 @@ namespace Obratec.Application.LaserEdge.Tool
         /// <param name="reader">XmlReader containing the XML structure to read from.</param>
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            Rep = new XmlRepository();
+            object target = this;
+            Rep.CommonReadXml(reader, null, ref target, null);
         }
 
         #endregion
@@ -222,7 +262,7 @@ namespace Obratec.Application.LaserEdge.Tool
         {
             get
             {
-                return null;
+                return new string[] {"Name", "UniqueID", "Location", "Units"};
             }
         }
 
@@ -231,10 +271,21 @@ namespace Obratec.Application.LaserEdge.Tool
         {
             get
             {
-                return null;
+                t = new Hashtable();
+                t["Name"] = _name;
+                t["UniqueID"] = _ID;
+                t["Location"] = _location;
+                t["Units"] = _units;
+                return t;
             }
             set
             {
+                t = value;
+                _name = (string)t["Name"];
+                _ID = (string)t["UniqueID"];
+                if (t["Location"] != null)
+                	Location = (ICoord3D)t["Location"];
+                _units = (Units)t["Units"];
             }
         }
 
@@ -247,10 +298,11 @@ namespace Obratec.Application.LaserEdge.Tool
         {
             get
             {
-                return 0;
+                return _Version;
             }
             set
             {
+                _Version = value;
             }
         }
         #endregion

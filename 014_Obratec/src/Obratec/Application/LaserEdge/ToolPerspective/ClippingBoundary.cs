@@ -41,6 +41,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         public ClippingBoundary(CoreLaser.Projection.Clipping.ClippingBoundary cb)
         {
+            foreach (CoreLaser.Projection.Clipping.ClippingPlane plane in cb)
+                Add(plane);
         }
         /// <summary>
         /// This sets the XML format version for all boundaries. Raise it when the layout changes.
@@ -58,9 +60,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             add
             {
+                eventHandler += value;
             }
             remove
             {
+                eventHandler -= value;
             }
         }
 
@@ -70,13 +74,15 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         [RefreshProperties(RefreshProperties.All)]
         public ClippingPlane this[int index]
         {
-            get { return null; }
+            get {
+                return (ClippingPlane)List[index];
+            }
         }
 
 
         public override string ToString()
         {
-            return "";
+            return Count + " planes";
         }
         #endregion
 
@@ -90,8 +96,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         [Browsable(false)]
         public bool Refresh
         {
-            get { return true; }
-            set { }
+            get {
+                return refresh;
+            }
+            set {
+                refresh = value;
+            }
         }
         #endregion
 
@@ -103,28 +113,40 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// <returns>object clone</returns>
         public override object Clone()
         {
-            return null;
+            ClippingBoundary copy = new ClippingBoundary();
+            foreach (ClippingPlane plane in List)
+                copy.Add(new ClippingPlane(plane));
+            return copy;
         }
 
         #endregion
 
         /// <summary>
         /// Add and Remove are overridden so that changes made through the base type pass through
-        /// this class.
+        /// this class: a core plane is held as a plane of this class, and ListChanged is raised.
         /// </summary>
         public override int Add(CoreLaser.Projection.Clipping.ClippingPlane item)
         {
-            return 0;
+            ClippingPlane plane = item as ClippingPlane;
+            int index = base.Add(plane != null ? plane : new ClippingPlane(item));
+            if (eventHandler != null)
+                eventHandler(this, EventArgs.Empty);
+            return index;
         }
 
         public override void Remove(CoreLaser.Projection.Clipping.ClippingPlane item)
         {
+            base.Remove(item);
+            if (eventHandler != null)
+                eventHandler(this, EventArgs.Empty);
         }
 
         #region IXmlSerializable Members
 
         public void WriteXml(System.Xml.XmlWriter writer)
         {
+            Rep = new XmlRepository();
+            Rep.WriteElements(writer, this);
         }
 
         public XmlSchema GetSchema()
@@ -134,6 +156,9 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            Rep = new XmlRepository();
+            object o = this;
+            Rep.CommonReadXml(reader, null, ref o, null);
         }
 
         #endregion
@@ -153,10 +178,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return version;
             }
             set
             {
+                version = value;
             }
         }
 

@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using Obratec.Coordinates;
+using MiraTro;
 
 using Obratec.LaserEdge.CustomPropertyGrid;
 using Obratec.LaserEdge.CustomPropertyGrid.DynamicGridItem;
@@ -45,6 +46,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         public ClippingPlane(CoreLaser.Projection.Clipping.ClippingPlane cp)
         {
+            Origin = new Coord3D(cp.Origin);
+            Normal = new Coord3D(cp.Normal);
         }
         /// <summary>
         /// This sets the XML format version for all clipping planes.
@@ -66,10 +69,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 	    {
 		    get
 		    {
-				return null;
+		    	return base.Origin;
 		    }
 		    set
 		    {
+		    	base.Origin = value;
+		    	OriginAsString = value.ToString();
+		    	if (eventHandler != null)
+		    		eventHandler(this, EventArgs.Empty);
 		    }
 	    }
 
@@ -82,10 +89,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 	    {
 		    get
 		    {
-				return null;
+		    	return base.Normal;
 		    }
 		    set
 		    {
+		    	base.Normal = value;
+		    	NormalAsString = value.ToString();
+		    	if (eventHandler != null)
+		    		eventHandler(this, EventArgs.Empty);
 		    }
 	    }
         #endregion
@@ -101,10 +112,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return readOnlyObject;
             }
             set
             {
+                readOnlyObject = value;
             }
         }
 
@@ -114,6 +126,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public void WriteXml(System.Xml.XmlWriter writer)
         {
+            Rep = new XmlRepository();
+            Rep.WriteElements(writer, this);
         }
 
         public System.Xml.Schema.XmlSchema GetSchema()
@@ -123,6 +137,9 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            Rep = new XmlRepository();
+            object o = this;
+            Rep.CommonReadXml(reader, null, ref o, null);
         }
 
          #endregion
@@ -140,9 +157,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             add
             {
+                eventHandler += value;
             }
             remove
             {
+                eventHandler -= value;
             }
         }
 
@@ -158,7 +177,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return new string[] {"Origin", "Normal"};
             }
         }
 
@@ -167,10 +186,16 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                t = new Hashtable();
+                t["Origin"] = Origin;
+                t["Normal"] = Normal;
+                return t;
             }
             set
             {
+                t = value;
+                Origin = (Coord3D)t["Origin"];
+                Normal = (Coord3D)t["Normal"];
             }
         }
 		#endregion
@@ -181,10 +206,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return version;
             }
             set
             {
+                version = value;
             }
         }
         #endregion

@@ -45,6 +45,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// <param name="toolTarget">parent tool target</param>
         public LaserTarget(ToolTarget toolTarget)
         {
+            _toolTarget = toolTarget;
+            _targetData = new LaserTargetData(toolTarget);
+            _locationOptions = new TargetLocationOptions();
+            _displayLocation = true;
+            AttachChildProperty("ToolTarget");
+            AttachChildProperty("LocationOptions");
         }
 
         /// <summary>
@@ -73,27 +79,38 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         public void ClearSavedTargetState()
         {
+            _storedGalvoLocation = null;
+            _storedTargetState = TargetState.Unknown;
         }
 
         public void SaveTargetData()
         {
-
+            _storedGalvoLocation = GalvoLocation == null ? null : new Coord2D(GalvoLocation);
+            _storedTargetState = State;
         }
 
         public void RestoreTargetData()
         {
-
+            if (_storedGalvoLocation == null)
+                return;
+            GalvoLocation = _storedGalvoLocation;
+            State = _storedTargetState;
         }
 
         public void SetFixedIcon()
         {
+            // A cross of fixed size.
+            Icon = new TextIcon2D(ToString(), GetPolygon2D(new double[] {-1, 1, 0, 0, 0}, new double[] {0, 0, 0, 1, -1}, scale));
         }
 
         /// <summary>
-        /// The laser is passed in so the icon size can follow the search size for that laser.
+        /// The laser is passed in so the icon size can follow the search size for that laser: the
+        /// icon is a square of the search size (galvo units) around the target.
         /// </summary>
         public void SetSearchSizeIcon(ILaser2D laser)
         {
+            double half = _locationOptions.SearchSize / 2;
+            Icon = new TextIcon2D(ToString(), GetPolygon2D(new double[] {-half, half, half, -half, -half}, new double[] {-half, -half, half, half, -half}, 1.0));
         }
 
         /// <summary>
@@ -102,7 +119,10 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         Polygon2D[] GetPolygon2D(double[] xValues, double[] yValues, double scale)
         {
-            return null;
+            ICoord2D[] points = new ICoord2D[xValues.Length];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = new Coord2D(xValues[i] * scale, yValues[i] * scale);
+            return new Polygon2D[] {new Polygon2D(points)};
         }
         #endregion
 
@@ -113,7 +133,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _toolTarget;
             }
         }
         
@@ -122,10 +142,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return default(TargetState);
+                return _targetData.State;
             }
             set
             {
+                _targetData.State = value;
+                NotifyPropertyChanged("State");
             }
         }
         
@@ -134,10 +156,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _targetData.GalvoLocation;
             }
             set
             {
+                _targetData.GalvoLocation = value;
+                NotifyPropertyChanged("GalvoLocation");
             }
         }
         
@@ -150,7 +174,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return default(Coord2D);
+                return _targetData.GalvoLocation == null ? null : new Coord2D(_targetData.GalvoLocation);
             }
         }
         
@@ -159,7 +183,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _targetData.Image == null ? null : _targetData.Image.GetImage();
             }
         }
 
@@ -172,10 +196,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _targetData.Image;
             }
             set
             {
+                _targetData.Image = value;
+                NotifyPropertyChanged("ImageData");
             }
         }
 
@@ -187,11 +213,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return default(TargetTypes);
+                return _targetData.TargetType;
             }
             set
             {
-             
+                _targetData.TargetType = value;
+                NotifyPropertyChanged("TargetTypes");
             }
         }
 
@@ -202,10 +229,13 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return (TargetTypes & TargetTypes.Certification) != 0;
             }
             set
             {
+                if (certificationTestFunction != null && !certificationTestFunction(value, this))
+                    throw new ArgumentException("The target set needs this certification target", "value");
+                TargetTypes = value ? TargetTypes | TargetTypes.Certification : TargetTypes & ~TargetTypes.Certification;
             }
         }
         
@@ -216,10 +246,13 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return (TargetTypes & TargetTypes.Drift) != 0;
             }
             set
             {
+                if (driftTestFunction != null && !driftTestFunction(value, this))
+                    throw new ArgumentException("The target set needs this drift target", "value");
+                TargetTypes = value ? TargetTypes | TargetTypes.Drift : TargetTypes & ~TargetTypes.Drift;
             }
         }
         
@@ -231,10 +264,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _targetData.PositionError;
             }
             set
             {
+                _targetData.PositionError = value;
+                NotifyPropertyChanged("PositionError");
             }
         }
         
@@ -246,10 +281,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return _displayLocation;
             }
             set
             {
+                _displayLocation = value;
+                NotifyPropertyChanged("DisplayLocation");
             }
         }
 
@@ -261,10 +298,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _targetIcon;
             }
             set
             {
+                _targetIcon = value;
+                NotifyPropertyChanged("Icon");
             }
         }
 
@@ -276,10 +315,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _locationOptions;
             }
             set
             {
+                DetachChildProperty("LocationOptions");
+                _locationOptions = value;
+                AttachChildProperty("LocationOptions");
+                NotifyPropertyChanged("LocationOptions");
             }
         }
         #endregion
@@ -290,6 +333,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         public virtual void Locate()
         {
+            if (_locatingEvent != null)
+                _locatingEvent(this, EventArgs.Empty);
         }
 
         [NonSerialized]
@@ -301,9 +346,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             add
             {
+                _locatingEvent += value;
             }
             remove
             {
+                _locatingEvent -= value;
             }
         }
 
@@ -319,7 +366,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _targetData;
             }
         }
         #endregion
@@ -330,10 +377,22 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         protected override void Subproperty_PropertyChanged(IBindingSource sender, string propertyPath, EventArgs arguments)
         {
+            // A renamed or moved tool target renames or moves this target's data.
+            if (sender == _toolTarget)
+            {
+                _targetData.Name = _toolTarget.Name;
+                _targetData.ToolLocation = _toolTarget.Location;
+            }
+            base.Subproperty_PropertyChanged(sender, propertyPath, arguments);
         }
         public System.Collections.ArrayList GetPersistantData(System.Collections.ArrayList dataList)
         {
-            return null;
+            LaserTarget laserTarget = new LaserTarget(_toolTarget);
+            laserTarget._targetData = (LaserTargetData)_targetData.Clone();
+            laserTarget._locationOptions = (TargetLocationOptions)_locationOptions.Clone();
+            laserTarget._displayLocation = _displayLocation;
+            dataList.Add(laserTarget);
+            return dataList;
         }
 
         /// <summary>
@@ -342,11 +401,17 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// <param name="data">data set which needs to be persisted.</param>
         public void SetPersistantData(object data)
         {
+            LaserTarget laserTarget = (LaserTarget)data;
+            TargetTypes = laserTarget.TargetTypes;
+            GalvoLocation = laserTarget.GalvoLocation;
+            State = laserTarget.State;
+            DisplayLocation = laserTarget.DisplayLocation;
+            LocationOptions = (TargetLocationOptions)laserTarget.LocationOptions.Clone();
         }
 
         public override string ToString()
         {
-            return "";
+            return _toolTarget == null ? "" : _toolTarget.Name;
         }
 
         #region class data
@@ -369,6 +434,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         public void SetDriftTestingDelegate(
             TestDriftSettingValid testDelegate)
         {
+            driftTestFunction = testDelegate;
         }
 
         public TestCertificationSettingValid certificationTestFunction;
@@ -376,6 +442,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         public void SetCertificationTestingDelegate(
             TestCertificationSettingValid testDelegate)
         {
+            certificationTestFunction = testDelegate;
         }
         #endregion
 
@@ -411,10 +478,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return readOnlyObject;
             }
             set
             {
+                readOnlyObject = value;
             }
         }
 
@@ -428,6 +496,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// <param name="writer">XmlWriter where to write the data to.</param>
         public void WriteXml(System.Xml.XmlWriter writer)
         {
+            Rep = new XmlRepository();
+            Rep.WriteElements(writer, this);
         }
 
         public XmlSchema GetSchema()
@@ -441,6 +511,9 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// <param name="reader">XmlReader containing the XML structure to read from.</param>
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            Rep = new XmlRepository();
+            object target = this;
+            Rep.CommonReadXml(reader, null, ref target, null);
         }
 
         #endregion
@@ -452,7 +525,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return new string[] {"ToolTarget", "TargetTypes", "GalvoLocation", "State", "DisplayLocation", "LocationOptions"};
             }
         }
 
@@ -461,10 +534,27 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                t = new Hashtable();
+                t["ToolTarget"] = _toolTarget;
+                t["TargetTypes"] = TargetTypes;
+                t["GalvoLocation"] = GalvoLocation;
+                t["State"] = State;
+                t["DisplayLocation"] = _displayLocation;
+                t["LocationOptions"] = _locationOptions;
+                return t;
             }
             set
             {
+                t = value;
+                DetachChildProperty("ToolTarget");
+                _toolTarget = (ToolTarget)t["ToolTarget"];
+                _targetData = new LaserTargetData(_toolTarget);
+                AttachChildProperty("ToolTarget");
+                TargetTypes = (TargetTypes)t["TargetTypes"];
+                GalvoLocation = (ICoord2D)t["GalvoLocation"];
+                State = (TargetState)t["State"];
+                DisplayLocation = (bool)t["DisplayLocation"];
+                LocationOptions = (TargetLocationOptions)t["LocationOptions"];
             }
         }
 
@@ -477,10 +567,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return version;
             }
             set
             {
+                version = value;
             }
         }
 

@@ -53,9 +53,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             add
             {
+                _targetDrifted += value;
             }
             remove
             {
+                _targetDrifted -= value;
             }
         }
 
@@ -66,6 +68,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         [Obsolete("This property has been provided for data binding only.")]
         public void RaiseDriftedEvent(DriftedEventArgs arguments)
         {
+            if (_targetDrifted != null)
+                _targetDrifted(this, arguments);
         }
 
         #endregion
@@ -79,10 +83,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return (LaserTarget)base[index];
             }
             set
             {
+                base[index] = value;
             }
         }
 
@@ -95,6 +100,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
+                foreach (LaserTarget target in this)
+                {
+                    if (target.ToString() == targetName)
+                        return target;
+                }
                 return null;
             }
         }
@@ -108,6 +118,10 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         protected override void AttachChildItem(object item)
         {
+            LaserTarget target = (LaserTarget)item;
+            target.SetDriftTestingDelegate(new Methods.TestDriftSettingValid(IsValidDriftSetting));
+            target.SetCertificationTestingDelegate(new Methods.TestCertificationSettingValid(IsValidCertificationTargetSetting));
+            base.AttachChildItem(item);
         }
 
         /// <summary>
@@ -116,6 +130,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         protected override void SubItem_Changed(IBindingSource sender, string path, EventArgs arguments)
         {
+            base.SubItem_Changed(sender, path, arguments);
         }
 
         /// <summary>
@@ -123,29 +138,49 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         /// </summary>
         public override int Add(object item)
         {
-            return 0;
+            if (!(item is LaserTarget))
+                throw new ArgumentException("Only laser targets belong in a laser target set", "item");
+            return base.Add(item);
         }
 
         /// <summary>
-        /// Checks to validate drift setting for target
+        /// Checks to validate drift setting for target: a target may stop being a drift target
+        /// only while the others keep at least minimumDriftTargets.
         /// </summary>
         /// <param name="driftSetting">value to be set for target</param>
         /// <param name="target">target on which a change is to made</param>
         /// <returns></returns>
         public bool IsValidDriftSetting(bool driftSetting, object target)
         {
-            return true;
+            if (driftSetting)
+                return true;
+            int others = 0;
+            foreach (LaserTarget laserTarget in this)
+            {
+                if (laserTarget != target && laserTarget.DriftTarget)
+                    others++;
+            }
+            return others >= minimumDriftTargets;
         }
 
         /// <summary>
-        /// Checks to validate certification target setting for target
+        /// Checks to validate certification target setting for target: a target may stop being a
+        /// certification target only while the others keep at least minimumCalibrationTargets.
         /// </summary>
         /// <param name="certSetting">value to be set for target</param>
         /// <param name="target">target on which a change is to made</param>
         /// <returns></returns>
         public bool IsValidCertificationTargetSetting(bool certSetting, object target)
         {
-            return true;
+            if (certSetting)
+                return true;
+            int others = 0;
+            foreach (LaserTarget laserTarget in this)
+            {
+                if (laserTarget != target && laserTarget.CertificationTarget)
+                    others++;
+            }
+            return others >= minimumCalibrationTargets;
         }
 
         #endregion
@@ -168,10 +203,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return readOnlyObject;
             }
             set
             {
+                readOnlyObject = value;
             }
         }
 
@@ -181,6 +217,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public void WriteXml(System.Xml.XmlWriter writer)
         {
+            Rep = new XmlRepository();
+            Rep.WriteElements(writer, this);
         }
 
         public System.Xml.Schema.XmlSchema GetSchema()
@@ -190,6 +228,9 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            Rep = new XmlRepository();
+            object targets = this;
+            Rep.CommonReadXml(reader, null, ref targets, null);
         }
 
         #endregion
@@ -201,10 +242,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return version;
             }
             set
             {
+                version = value;
             }
         }
 

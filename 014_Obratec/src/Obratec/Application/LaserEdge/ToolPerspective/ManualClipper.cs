@@ -33,12 +33,18 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public ManualClipper() : base()
         {
+            _boundary = new ClippingBoundary();
+            _boundary.ListChanged += new EventHandler(Boundary_ListChanged);
         }
         /// <summary>
-        /// This builds a clipper around an existing boundary.
+        /// This builds a clipper around an existing boundary. The core boundary that clips
+        /// follows its planes.
         /// </summary>
         public ManualClipper(ClippingBoundary cb)
         {
+            _boundary = new ClippingBoundary();
+            _boundary.ListChanged += new EventHandler(Boundary_ListChanged);
+            Boundary = cb;
         }
         /// <summary>
         /// This sets the XML format version for all manual clippers.
@@ -59,9 +65,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             add
             {
+                eventHandler += value;
             }
             remove
             {
+                eventHandler -= value;
             }
         }
 
@@ -76,10 +84,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return _boundary;
             }
             set
             {
+                _boundary.ListChanged -= new EventHandler(Boundary_ListChanged);
+                _boundary = value;
+                _boundary.ListChanged += new EventHandler(Boundary_ListChanged);
+                Boundary_ListChanged(_boundary, EventArgs.Empty);
             }
         }
 
@@ -91,10 +103,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return "";
+                return base.ClipperID;
             }
             set
             {
+                base.ClipperID = value;
+                RaisePropertyChanged();
             }
         }
 
@@ -103,14 +117,33 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return "";
+                return _clipperName;
             }
             set
             {
+                _clipperName = value;
+                RaisePropertyChanged();
             }
         }
 
         #endregion
+
+        /// <summary>
+        /// The planes of the boundary go to the core boundary that clips.
+        /// </summary>
+        private void Boundary_ListChanged(object sender, EventArgs e)
+        {
+            base.Boundary.Clear();
+            foreach (CoreLaser.Projection.Clipping.ClippingPlane plane in _boundary)
+                base.Boundary.Add(plane);
+            RaisePropertyChanged();
+        }
+
+        private void RaisePropertyChanged()
+        {
+            if (eventHandler != null)
+                eventHandler(this, EventArgs.Empty);
+        }
 
         #region IReadOnlyObject Members
 
@@ -119,10 +152,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return true;
+                return readOnlyObject;
             }
             set
             {
+                readOnlyObject = value;
             }
         }
 
@@ -130,12 +164,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public override string ToString()
         {
-            return "";
+            return _clipperName == null ? "" : _clipperName;
         }
         #region IXmlSerializable Members
 
         public void WriteXml(System.Xml.XmlWriter writer)
         {
+            Rep = new XmlRepository();
+            Rep.WriteElements(writer, this);
         }
 
         public System.Xml.Schema.XmlSchema GetSchema()
@@ -145,6 +181,9 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            Rep = new XmlRepository();
+            object o = this;
+            Rep.CommonReadXml(reader, null, ref o, null);
         }
 
         #endregion
@@ -159,7 +198,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                return new string[] {"ClipperName", "ClipperID", "Boundary"};
             }
         }
 
@@ -168,10 +207,18 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return null;
+                t = new Hashtable();
+                t["ClipperName"] = ClipperName;
+                t["ClipperID"] = ClipperID;
+                t["Boundary"] = Boundary;
+                return t;
             }
             set
             {
+                t = value;
+                ClipperName = (string)t["ClipperName"];
+                ClipperID = (string)t["ClipperID"];
+                Boundary = (ClippingBoundary)t["Boundary"];
             }
         }
 
@@ -183,10 +230,11 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         {
             get
             {
-                return 0;
+                return version;
             }
             set
             {
+                version = value;
             }
         }
         #endregion
@@ -195,6 +243,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
         private XmlRepository Rep;
         private Hashtable t;
+        private ClippingBoundary _boundary;
+        private string _clipperName;
         private static int version;
         bool readOnlyObject;
 

@@ -61,11 +61,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 		#region Public Methods
 		public void SaveTargetGalvoLocationsAndState()
 		{
-			
+			foreach (LaserTarget target in _targets)
+				target.SaveTargetData();
 		}
 
 		public void RestoreTargetGalvoLocationsAndState()
 		{
+			foreach (LaserTarget target in _targets)
+				target.RestoreTargetData();
 		}
 		#endregion
 		#region Public Events
@@ -86,6 +89,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 		{
 			if (_evaluateCertTargets == null)
 				return;
+			_evaluateCertTargets(this, EventArgs.Empty);
 		}
 		#endregion
 		#endregion
@@ -99,7 +103,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 			get { return _focusMode; }
 			set 
 			{
-				
+				_focusMode = value;
+				NotifyPropertyChanged("FocusMode");
 			}
 		}
 
@@ -131,17 +136,19 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 			get { return _focusSize; }
 			set 
 			{
-				
+				_focusSize = value;
+				NotifyPropertyChanged("FocusSize");
 			}
 		}
 
 		[Browsable(false)]
 		public virtual bool IgnoreClipZones
 		{
-			get {return true;}
+			get {return _ignoreClipZones;}
 			set 
 			{
-				
+				_ignoreClipZones = value;
+				NotifyPropertyChanged("IgnoreClipZones");
 			}
 		}
 
@@ -152,6 +159,9 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 			get { return _clippers; }
 			set 
 			{
+				_clippers = value;
+				RecreateManualClipperList();
+				NotifyPropertyChanged("Clippers");
 			}
 		}
 		#endregion
@@ -288,8 +298,12 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 
 		#region Protected Methods
 
+		/// <summary>
+		/// A new mount or clipper set starts with no manual clippers of its own.
+		/// </summary>
 		protected void RecreateManualClipperList()
 		{
+			manualClipperList = new ManualClipperList();
 		}
 
 

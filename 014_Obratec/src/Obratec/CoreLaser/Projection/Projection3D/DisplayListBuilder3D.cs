@@ -133,10 +133,13 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 				polygons.Add(new Polygon2D(run.ToArray(typeof(ICoord2D)) as ICoord2D[]));
 		}
 
+		/// <summary>
+		/// Within the galvo travel, to half a count.
+		/// </summary>
 		bool Inside(ICoord2D galvo)
 		{
-			return galvo.X >= laser.Laser2D.GalvoX.MinimumPosition && galvo.X <= laser.Laser2D.GalvoX.MaximumPosition
-				&& galvo.Y >= laser.Laser2D.GalvoY.MinimumPosition && galvo.Y <= laser.Laser2D.GalvoY.MaximumPosition;
+			return galvo.X > laser.Laser2D.GalvoX.MinimumPosition - 0.5 && galvo.X < laser.Laser2D.GalvoX.MaximumPosition + 0.5
+				&& galvo.Y > laser.Laser2D.GalvoY.MinimumPosition - 0.5 && galvo.Y < laser.Laser2D.GalvoY.MaximumPosition + 0.5;
 		}
 
 		public void Dispose()

@@ -329,11 +329,16 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 				displayListBuilder.Build();
 		}
 
+		/// <summary>
+		/// Stops drawing and gives the leased laser back.
+		/// </summary>
 		public override void Dispose()
 		{
 			PropertyChanged -= new ChangedEventHandler(Laser3D_PropertyChanged);
 			displayListBuilder.Dispose();
 			base.Dispose();
+			if (laser2D is IDisposable)
+				((IDisposable) laser2D).Dispose();
 		}
 	}
 }

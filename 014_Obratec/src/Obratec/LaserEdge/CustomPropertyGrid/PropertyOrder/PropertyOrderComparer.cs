@@ -26,7 +26,7 @@ namespace Obratec.LaserEdge.CustomPropertyGrid.PropertyOrder
 			Int32 xa = ((Int32)lookup[a.Name]);
 			Int32 xb = ((Int32)lookup[b.Name]);
 
-			return xb-xa;
+			return xa-xb;
 		}
 
 		/// <summary>

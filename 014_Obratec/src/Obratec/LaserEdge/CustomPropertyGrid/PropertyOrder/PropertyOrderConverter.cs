@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Reflection;
@@ -24,16 +25,15 @@ namespace Obratec.LaserEdge.CustomPropertyGrid.PropertyOrder
 		{
 			if (comparer == null)
 				comparer = new PropertyOrderComparer();
+			PropertyDescriptorCollection col = TypeDescriptor.GetProperties(value, attributes);
 			// check for attribute
 			object[] tmp = value.GetType().GetCustomAttributes(typeof(PropertyHideAttribute), false);
 			if (tmp.Length > 0)
 			{
 				PropertyHideAttribute t = (PropertyHideAttribute)tmp[0];
 
-				PropertyDescriptorCollection col = TypeDescriptor.GetProperties(value);
-				PropertyDescriptor[] newCol = new PropertyDescriptor[col.Count - t.HiddenProperties.Length];
+				ArrayList newCol = new ArrayList();
 
-				int i = 0;
 				foreach (PropertyDescriptor pd in col)
 				{
 					string name = pd.Name;
@@ -49,10 +49,10 @@ namespace Obratec.LaserEdge.CustomPropertyGrid.PropertyOrder
 							}
 						}
 					}
-					if (!found && i < newCol.Length) newCol[i++] = pd;
+					if (!found) newCol.Add(pd);
 				}
 
-				return new PropertyDescriptorCollection(newCol);
+				col = new PropertyDescriptorCollection((PropertyDescriptor[])newCol.ToArray(typeof(PropertyDescriptor)));
 			}
 
 
@@ -61,10 +61,9 @@ namespace Obratec.LaserEdge.CustomPropertyGrid.PropertyOrder
 			{
 				PropertyOrderAttribute t = (PropertyOrderAttribute)tmp[0];
 				comparer.PropertyOrder = t.PropertyOrder;
-				PropertyDescriptorCollection col = TypeDescriptor.GetProperties(value);
-				PropertyDescriptor[] newArray = new PropertyDescriptor[col.Count];
-				comparer.PropertyOrder = t.PropertyOrder;
-				int i = 0;
+				// the named properties first, in their order, then the others
+				ArrayList newArray = new ArrayList();
+				ArrayList others = new ArrayList();
 				
 				foreach (PropertyDescriptor pd in col) 
 				{
@@ -82,14 +81,16 @@ namespace Obratec.LaserEdge.CustomPropertyGrid.PropertyOrder
 							}
 						}
 					}
-	  				if (!found && i < newArray.Length) newArray[i++] = pd;
+	  				if (found) newArray.Add(pd); else others.Add(pd);
 				}
+				newArray.Sort(comparer);
+				newArray.AddRange(others);
 
-				return new PropertyDescriptorCollection(newArray);
+				col = new PropertyDescriptorCollection((PropertyDescriptor[])newArray.ToArray(typeof(PropertyDescriptor)));
 
 			}
 
-			return TypeDescriptor.GetProperties(value, attributes);
+			return col;
 		}
 	}
 }

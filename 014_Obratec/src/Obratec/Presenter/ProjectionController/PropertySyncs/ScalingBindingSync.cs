@@ -8,30 +8,37 @@ namespace Obratec.Presenter.ProjectionController.PropertySyncs
 	/// </summary>
 	public class ScalingBindingSync : BindingSync
 	{
+		private Units _units = Units.Feet;
+
 		/// <summary>
-		/// Reports millimetres whatever value was set.
+		/// The units of the model's lengths; the view takes them in feet.
 		/// </summary>
 		public Units Units
 		{
 			get
 			{
-				return Units.Millimeters;
+				return _units;
 			}
 			set
 			{
+				_units = value;
 			}
 		}
 
 		/// <summary>
-		/// Returning true reports that the transfer succeeded.
+		/// Carries a length from model units to feet; null is carried as it is.
 		/// </summary>
 		protected override bool SourceToSink()
 		{
+			object value = SourceValue;
+			SinkValue = value == null ? null : (object)UnitConverter.ToFeet(System.Convert.ToDouble(value), _units);
 			return true;
 		}
 
 		protected override bool SinkToSource()
 		{
+			object value = SinkValue;
+			SourceValue = value == null ? null : (object)UnitConverter.FromFeet(System.Convert.ToDouble(value), _units);
 			return true;
 		}
 	}

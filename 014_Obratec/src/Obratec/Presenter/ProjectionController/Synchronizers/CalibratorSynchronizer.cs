@@ -27,6 +27,9 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		public CalibratorSynchronizer(Obratec.Application.LaserEdge.LaserMount.Calibrator modelCalibrator, NormalCalibrator controlCalibrator)
 			: base(modelCalibrator, controlCalibrator)
 		{
+			_calibrateShim = new EventHandler(ModelCalibrator_Calibrate);
+			modelCalibrator.Calibrating += _calibrateShim;
+			CopySettings();
 		}
 		#endregion
 
@@ -36,7 +39,9 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		/// </summary>
 		public Obratec.Application.LaserEdge.LaserMount.Calibrator ModelCalibrator
 		{
-			get { return null; }
+			get {
+				return (Obratec.Application.LaserEdge.LaserMount.Calibrator)Model;
+			}
 		}
 	
 		/// <summary>
@@ -44,12 +49,31 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		/// </summary>
 		public NormalCalibrator ControlCalibrator
 		{
-			get { return null; }
+			get {
+				return (NormalCalibrator)View;
+			}
 		}
 		#region Property/Event Handling
+		/// <summary>
+		/// The model asks for a calibration: the control takes the model's settings and
+		/// "Calibrate" is raised, for the perspective synchronizer to calibrate its laser.
+		/// </summary>
 		protected virtual void ModelCalibrator_Calibrate(object sender, System.EventArgs e)
 		{
-		
+			CopySettings();
+			NotifyPropertyChanged("Calibrate");
+		}
+
+		/// <summary>
+		/// The calibration settings of the model go to the control (the model's setters raise no
+		/// change events).
+		/// </summary>
+		private void CopySettings()
+		{
+			ControlCalibrator.MinimumTargetCount = ModelCalibrator.MinimumTargetCount;
+			ControlCalibrator.ForceCalibrate = ModelCalibrator.ForceCalibrate;
+			ControlCalibrator.ErrorTolerance = ModelCalibrator.ErrorTolerance;
+			ControlCalibrator.TimeOut = ModelCalibrator.Timeout;
 		}
 		/// <summary>
 		/// Do nothing but eat the call
@@ -67,7 +91,8 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#region Overridden Methods
 		protected override void Dispose(bool disposing)
 		{
-			
+			ModelCalibrator.Calibrating -= _calibrateShim;
+			base.Dispose(disposing);
 		}
 
 		#endregion

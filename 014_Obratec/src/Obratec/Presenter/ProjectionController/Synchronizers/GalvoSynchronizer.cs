@@ -37,7 +37,9 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		/// </summary>
 		public Obratec.CoreLaser.Lasers.LaserGalvo ModelGalvo
 		{
-			get { return null; }
+			get {
+				return (Obratec.CoreLaser.Lasers.LaserGalvo)Model;
+			}
 		}
 
 		/// <summary>
@@ -46,7 +48,9 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		/// </summary>
 		public Obratec.CoreLaser.Lasers.LaserGalvo ViewGalvo
 		{
-			get { return null; }
+			get {
+				return (Obratec.CoreLaser.Lasers.LaserGalvo)View;
+			}
 		}
 	}
 }

@@ -31,11 +31,17 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 			: base(modelLaserTarget, viewLaserTarget)
 		{
 			_locationOptionSyncs = new ArrayList();
+			_locatingEventShim = new EventHandler(ModelTarget_Locating);
+			modelLaserTarget.Locating += _locatingEventShim;
+			BindLocationOptions();
+			_displayList = viewLaserTarget.Laser.GetDisplayList();
+			DrawIcon();
 		}
 		#endregion
 
 		private ArrayList _locationOptionSyncs;
 		private EventHandler _locatingEventShim;
+		private bool _synchronizing;
 		private Obratec.Coordinates.IDisplayList2D _displayList = null;
 
 		/// <summary>
@@ -44,7 +50,9 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		/// </summary>
 		public Obratec.Application.LaserEdge.ToolPerspective.LaserTarget ModelLaserTarget
 		{
-			get { return null; }
+			get {
+				return (Obratec.Application.LaserEdge.ToolPerspective.LaserTarget)Model;
+			}
 		}
 
 		/// <summary>
@@ -53,40 +61,113 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		/// </summary>
 		public Obratec.CoreLaser.Targets.ILaserTarget ViewLaserTarget
 		{
-			get { return null; }
+			get {
+				return (Obratec.CoreLaser.Targets.ILaserTarget)View;
+			}
 		}
 
 		#region Methods
+		/// <summary>
+		/// The search the view target makes follows the model's location options.
+		/// </summary>
 		protected virtual void BindLocationOptions()
 		{
-			
+			ParallelProjectorTarget target = ViewLaserTarget as ParallelProjectorTarget;
+			TargetLocationOptions options = ModelLaserTarget.LocationOptions;
+			if (target == null || options == null)
+				return;
+			// An option left at 0 is not set, and the target's own search size stays.
+			if (options.SearchSize > 0)
+				target.Locator.Search.SearchSize = options.SearchSize;
+			target.Locator.Search.SlowScan = options.FineSearch;
 		}
 
+		/// <summary>
+		/// The model target takes the error the view target was found with.
+		/// </summary>
 		protected virtual void SyncPositionError()
 		{
-			
+			ModelLaserTarget.PositionError = ViewLaserTarget.Error;
+		}
+		/// <summary>
+		/// The laser draws the model target's icon at its galvo location while the target's
+		/// DisplayLocation is set (a cross when it has no icon).
+		/// </summary>
+		protected virtual void DrawIcon()
+		{
+			IList drawn = _displayList as IList;
+			if (drawn == null)
+				return;
+			drawn.Clear();
+			Obratec.Application.LaserEdge.ToolPerspective.LaserTarget target = ModelLaserTarget;
+			if (!target.DisplayLocation || target.GalvoLocation == null)
+				return;
+			if (target.Icon == null)
+			{
+				// Setting the icon raises "Icon", which draws it.
+				target.SetFixedIcon();
+				return;
+			}
+			target.Icon.Origin = new Coord2D(target.GalvoLocation);
+			_displayList.Add(target.Icon);
 		}
 		#endregion
 		#region Property/change handlers
 		private void ModelTarget_Locating(object sender, EventArgs e)
 		{
-
+			ViewLaserTarget.Locate();
+			SyncPositionError();
 		}
 
 		protected override void Model_PropertyChanged(IBindingSource sender, string propertyPath, EventArgs e)
 		{
+			if (_synchronizing)
+				return;
+			_synchronizing = true;
+			try
+			{
+				if (propertyPath.StartsWith("LocationOptions"))
+					BindLocationOptions();
+				else if (propertyPath == "GalvoLocation")
+					ViewLaserTarget.GalvoLocation = ModelLaserTarget.GalvoLocation;
+				else if (propertyPath == "State")
+					ViewLaserTarget.State = ModelLaserTarget.State;
+			}
+			finally
+			{
+				_synchronizing = false;
+			}
+			if (propertyPath == "GalvoLocation" || propertyPath == "DisplayLocation" || propertyPath == "Icon")
+				DrawIcon();
 		}
 
 		protected override void View_PropertyChanged(IBindingSource sender, string propertyPath, EventArgs e)
 		{
-
+			if (_synchronizing)
+				return;
+			_synchronizing = true;
+			try
+			{
+				if (propertyPath == "GalvoLocation")
+					ModelLaserTarget.GalvoLocation = ViewLaserTarget.GalvoLocation;
+				else if (propertyPath == "State")
+					ModelLaserTarget.State = ViewLaserTarget.State;
+			}
+			finally
+			{
+				_synchronizing = false;
+			}
+			if (propertyPath == "GalvoLocation")
+				DrawIcon();
 		}
 		#endregion
 
 		#region Overridden Methods
 		protected override void Dispose(bool disposing)
 		{
-	
+			ModelLaserTarget.Locating -= _locatingEventShim;
+			((IDisposable)_displayList).Dispose();
+			base.Dispose(disposing);
 		}
 		#endregion
 	}

@@ -16,21 +16,25 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		public ProjectionSynchronizer(IProjectedData modelList, IBindingList viewList)
 			: base(modelList, viewList)
 		{
+			ResetList();
 		}
 		#endregion
 
 		#region Public Methods
 
 		/// <summary>
-		/// Paired with EndDisplayUpdate; neither body does any work here, so the pairing has no
-		/// effect on the display.
+		/// Paired with EndDisplayUpdate: the view list redraws once, at the end.
 		/// </summary>
 		public void BeginDisplayUpdate()
 		{
+			if (ViewList is IDisplayList3D)
+				((IDisplayList3D)ViewList).BeginUpdate();
 		}
 
 		public void EndDisplayUpdate()
 		{
+			if (ViewList is IDisplayList3D)
+				((IDisplayList3D)ViewList).EndUpdate();
 		}
 
 		#endregion
@@ -38,24 +42,24 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#region Public Properties
 
 		/// <summary>
-		/// Returns null; callers must not assume a projected-data list is present.
+		/// The projected data of the model, in its units.
 		/// </summary>
 		public IProjectedData ModelList
 		{
 			get
 			{
-				return null;
+				return (IProjectedData)Model;
 			}
 		}
 
 		/// <summary>
-		/// Returns null, so any binding against this view list has to handle a null source.
+		/// The list the lasers project, in feet.
 		/// </summary>
 		public IBindingList ViewList
 		{
 			get
 			{
-				return null;
+				return (IBindingList)View;
 			}
 		}
 
@@ -64,34 +68,67 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#region Protected Methods
 
 		/// <summary>
-		/// Virtual so subclasses can supply scaling; this version returns null rather than the
-		/// source object.
+		/// Virtual so subclasses can supply scaling; this version gives the object in feet, the
+		/// view's unit, from the model's units.
 		/// </summary>
 		protected virtual IObject3D ScaleObject(IObject3D sourceObject)
 		{
-			return null;
+			double scale = Obratec.Application.LaserEdge.UnitConverter.ToFeet(1.0, ModelList.Units);
+			if (scale == 1.0)
+				return sourceObject;
+			IPolygon3D[] polygons = new IPolygon3D[sourceObject.Count];
+			for (int i = 0; i < polygons.Length; i++)
+			{
+				System.Collections.ArrayList points = new System.Collections.ArrayList();
+				foreach (ICoord3D point in (System.Collections.IEnumerable)sourceObject[i])
+					points.Add(new Obratec.CoreLaser.Projection.Projection3D.Point3D(new Coord3D(point) * scale));
+				polygons[i] = new Obratec.CoreLaser.Projection.Projection3D.Polygon3D((Obratec.CoreLaser.Projection.Projection3D.Point3D[])points.ToArray(typeof(Obratec.CoreLaser.Projection.Projection3D.Point3D)));
+			}
+			Obratec.CoreLaser.Projection.Projection3D.Object3D scaled = new Obratec.CoreLaser.Projection.Projection3D.Object3D(polygons);
+			if (sourceObject is Obratec.CoreLaser.Projection.Projection3D.Object3D)
+				scaled.ErrorTolerance = ((Obratec.CoreLaser.Projection.Projection3D.Object3D)sourceObject).ErrorTolerance * scale;
+			return scaled;
 		}
 
 		protected override void Model_PropertyChanged(Obratec.DataBinding.IBindingSource sender, string propertyPath, EventArgs e)
 		{
+			if (propertyPath == "Units")
+				ResetList();
 		}
 
 		protected override void Model_ListChanged(Obratec.DataBinding.IBindingSource sender, string propertyPath, EventArgs e)
 		{
+			if (propertyPath == "")
+				ResetList();
 		}
 
 		#endregion
 
 		#region Private Methods
 
+		/// <summary>
+		/// The view list takes every model object again, scaled.
+		/// </summary>
 		private void ResetList()
 		{
+			BeginDisplayUpdate();
+			try
+			{
+				ViewList.Clear();
+				foreach (IObject3D item in ModelList)
+					ViewList.Add(ScaleObject(item));
+			}
+			finally
+			{
+				EndDisplayUpdate();
+			}
 		}
 
 		#endregion
 
 		protected override void Dispose(bool disposing)
 		{
+			base.Dispose(disposing);
 		}
 	}
 }

@@ -57,6 +57,8 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		{
 			_laserManager = laserManager;
 			_toolPerspectiveSyncs = new ArrayList();
+			vtkLog = new Log(GetType().ToString());
+			BuildContext();
 		}
 		#endregion
 
@@ -66,7 +68,7 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		{
             get
             {
-                return null;
+                return (ToolStation)Model;
             }
 		}
 
@@ -74,8 +76,8 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		{
 			get
 			{
-                return null;
-            }
+				return (DisplayContext)View;
+			}
 		}
 			
 
@@ -89,28 +91,32 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 
 		public void BeginDisplayUpdate()
 		{
+			foreach (ToolPerspectiveSynchronizer sync in _toolPerspectiveSyncs)
+				sync.BeginDisplayUpdate();
 		}
 
 		public void EndDisplayUpdate()
 		{
-        }
+			foreach (ToolPerspectiveSynchronizer sync in _toolPerspectiveSyncs)
+				sync.EndDisplayUpdate();
+		}
 
 		/// <summary>
-		/// Returns null rather than an empty array; callers must check before iterating.
+		/// The synchronizers of the station's perspectives.
 		/// </summary>
 		public ToolPerspectiveSynchronizer[] ToolPerspectiveSynchronizers
 		{
 			get
 			{
-                return null;
-            }
+				return (ToolPerspectiveSynchronizer[])_toolPerspectiveSyncs.ToArray(typeof(ToolPerspectiveSynchronizer));
+			}
 		}
 
 		protected IList ToolPerspectiveSyncs
 		{
 			get
 			{
-                return null;
+				return _toolPerspectiveSyncs;
 			}
 		}
 
@@ -118,7 +124,7 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		{
 			get
 			{
-                return null;
+				return _toolSync;
 			}
 		}	
 
@@ -127,10 +133,21 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		#region Context Routines
 
 		/// <summary>
-		/// Builds the display context; overridable, paired with ClearContext.
+		/// Builds the display context; overridable, paired with ClearContext. Each perspective of
+		/// the station's tool gets its laser into the context and a synchronizer.
 		/// </summary>
 		protected virtual void BuildContext()
 		{
+			if (ToolStation.Tool == null)
+				return;
+			_toolSync = new ToolSynchronizer(ToolStation.Tool, DisplayContext);
+			for (int i = 0; i < ToolStation.Count; i++)
+			{
+				if (ToolStation[i] != null)
+					ConnectPerspective(ToolStation[i]);
+			}
+			if (EventLoaded != null)
+				EventLoaded();
 		}
 
         /// <summary>
@@ -138,67 +155,135 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
         /// </summary>
         public void DoConnectPerspective(Object o)
         {
+            ConnectPerspective((ToolPerspective)o);
         }
 
 		protected virtual void ClearContext()
 		{
+			foreach (ToolPerspectiveSynchronizer sync in _toolPerspectiveSyncs)
+				sync.Dispose();
+			_toolPerspectiveSyncs.Clear();
+			if (_toolSync != null)
+				_toolSync.Dispose();
+			_toolSync = null;
 		}
 
 		/// <summary>
 		/// Connect and Disconnect must be called in pairs for the same perspective so handlers are
-		/// not left attached.
+		/// not left attached. The perspective's active laser is taken from the context, or leased
+		/// by its serial number and added to it.
 		/// </summary>
 		protected virtual void ConnectPerspective(ToolPerspective toolPerspective)
 		{
+			Laser laser = toolPerspective.LaserMount == null ? null : toolPerspective.LaserMount.ActiveLaser;
+			if (laser == null || laser.SerialNumber == null)
+				return;
+			ILaser3D laser3D = null;
+			foreach (ILaser3D member in DisplayContext)
+			{
+				if (member.Laser2D.SerialNumber == laser.SerialNumber)
+					laser3D = member;
+			}
+			if (laser3D == null)
+			{
+				Obratec.CoreLaser.Lasers.ILaser2D laser2D = _laserManager == null ? null : _laserManager.Lease(laser.SerialNumber) as Obratec.CoreLaser.Lasers.ILaser2D;
+				if (laser2D == null)
+				{
+					DebugWriteLine("Laser {0} of {1} cannot be leased", laser.SerialNumber, toolPerspective);
+					return;
+				}
+				laser3D = (ILaser3D)laser2D.CreateLocalObject(typeof(Laser3D), laser2D);
+				DisplayContext.Add(laser3D);
+			}
+			_toolPerspectiveSyncs.Add(new ToolPerspectiveSynchronizer(toolPerspective, laser3D));
 		}
 
 		protected virtual void DisconnectPerspective(ToolPerspective toolPerspective)
 		{
-        }
+			for (int i = _toolPerspectiveSyncs.Count - 1; i >= 0; i--)
+			{
+				ToolPerspectiveSynchronizer sync = (ToolPerspectiveSynchronizer)_toolPerspectiveSyncs[i];
+				if (sync.ToolPerspective == toolPerspective)
+				{
+					sync.Dispose();
+					_toolPerspectiveSyncs.RemoveAt(i);
+				}
+			}
+		}
 		#endregion
 
 		#region Event handling
 		/// <summary>
-		/// Called by the Model when the synchronized data is changed.
+		/// Called by the Model when the synchronized data is changed: perspectives gone from the
+		/// station are disconnected and new ones connected.
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="propertyPath"></param>
 		/// <param name="e"></param>
 		protected override void Model_ListChanged(IBindingSource sender, string propertyPath, EventArgs e)
 		{
+			ToolPerspective deleted;
+			while ((deleted = GetDeletedPerspective()) != null)
+				DisconnectPerspective(deleted);
+			for (int i = 0; i < ToolStation.Count; i++)
+			{
+				ToolPerspective perspective = ToolStation[i];
+				bool connected = false;
+				foreach (ToolPerspectiveSynchronizer sync in _toolPerspectiveSyncs)
+					connected |= sync.ToolPerspective == perspective;
+				if (perspective != null && !connected)
+					ConnectPerspective(perspective);
+			}
 		}
 
 		/// <summary>
-		/// Reconnects an existing perspective after it has changed; the body is empty.
+		/// Reconnects an existing perspective after it has changed.
 		/// </summary>
 		public void ReconnectPerspective(ToolPerspective perspective)
 		{
+			DisconnectPerspective(perspective);
+			ConnectPerspective(perspective);
 		}
 
 		protected override void Model_PropertyChanged(IBindingSource sender, string propertyPath, EventArgs e)
 		{
+			if (propertyPath == "Tool" || propertyPath.StartsWith("Tool."))
+			{
+				ClearContext();
+				BuildContext();
+			}
 		}
 		#endregion
 		#region Logging
 		/// <summary>
-		/// Formats the message with args in the style of string.Format; the body is empty, so
-		/// nothing is logged.
+		/// Formats the message with args in the style of string.Format and logs it.
 		/// </summary>
 		protected virtual void DebugWriteLine(string message, params object[] args)
 		{
+			vtkLog.Debug(String.Format(message, args));
 		}
 		#endregion
 
 		/// <summary>
-		/// Returns null; callers must treat null as meaning no deleted perspective.
+		/// A connected perspective the station no longer has; null when there is none.
 		/// </summary>
 		protected ToolPerspective GetDeletedPerspective()
 		{
+			foreach (ToolPerspectiveSynchronizer sync in _toolPerspectiveSyncs)
+			{
+				bool present = false;
+				for (int i = 0; i < ToolStation.Count; i++)
+					present |= ToolStation[i] == sync.ToolPerspective;
+				if (!present)
+					return sync.ToolPerspective;
+			}
 			return null;
 		}
 
 		protected override void Dispose(bool disposing)
 		{
+			ClearContext();
+			base.Dispose(disposing);
 		}
 	}
 }

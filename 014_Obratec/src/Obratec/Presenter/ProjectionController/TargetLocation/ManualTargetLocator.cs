@@ -69,38 +69,42 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// <param name="target">a target</param>
 		public ManualTargetLocator(Laser laser, LaserTarget target)
 		{
+			_laser = laser;
+			_target = target;
+			_droppedEventShim = new EventHandler(Cursor_Dropped);
 		}
 		#endregion
 
 
 		#region Public Properties
 		/// <summary>
-		/// Timeout in milliseconds; zero skips waiting. The getter returns 0 and the setter
-		/// discards its value, so the stored default of 6000 is never read back.
+		/// Timeout in milliseconds; zero skips the prompt.
 		/// </summary>
 		public int PromptTimeout
 		{
             get
             {
-                return 0;
+                return _promptTimeout;
             }
 			set
 			{
-            }
+				_promptTimeout = value;
+			}
 		}
 
 		/// <summary>
-		/// The getter returns the default value and the setter discards its input.
+		/// What Start projects: the cursor at the target's known position, its name.
 		/// </summary>
 		public ProjectTargetOptions ProjectTargetOptions
 		{
 			get
 			{
-                return default(ProjectTargetOptions);
+				return _projectTargetOptions;
 			}
 			set
 			{
-            }
+				_projectTargetOptions = value;
+			}
 		}
 
 		#endregion
@@ -113,9 +117,7 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// <returns></returns>
         public bool WaitForComplete(int timeout)
         {
-            // Always returns true immediately, whatever the timeout, without waiting on
-            // _completeEvent.
-            return true;
+            return _completeEvent.WaitOne(timeout, false);
         }
         #endregion
 
@@ -142,6 +144,21 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// </summary>
 		public void Start()
 		{
+			_completeEvent.Reset();
+			ILaserCursor cursor = _laser.ProjectedCursor;
+			if ((_projectTargetOptions & ProjectTargetOptions.Position) != 0 && _target.GalvoLocation != null)
+				cursor.Location = new Coord2D(_target.GalvoLocation);
+			cursor.Dropped -= _droppedEventShim;
+			cursor.Dropped += _droppedEventShim;
+			_arguments = new TargetPromptEventArgs(_target.ToString(), _target.GalvoLocation, _target.State == Obratec.CoreLaser.Targets.TargetState.Located);
+			// The prompt runs on its own thread; Start waits for it up to PromptTimeout.
+			if (_promptTimeout != 0)
+			{
+				Thread prompt = new Thread(new ThreadStart(RunPrompt));
+				prompt.IsBackground = true;
+				prompt.Start();
+				prompt.Join(_promptTimeout);
+			}
 		}
 		#endregion
 		#region TargetPrompt code routines
@@ -150,6 +167,8 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// </summary>
 		protected void PromptForResponse(TargetPromptEventArgs arguments)
 		{
+			if (TargetPrompt != null)
+				TargetPrompt(this, arguments);
 		}
 		#endregion
 		#region Cursor Event Handler
@@ -163,6 +182,11 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// <param name="e">Unused</param>
 		private void Cursor_Dropped(object sender, EventArgs e)
 		{
+			ILaserCursor cursor = (ILaserCursor)sender;
+			cursor.Dropped -= _droppedEventShim;
+			_target.GalvoLocation = new Coord2D(cursor.Location);
+			_target.State = Obratec.CoreLaser.Targets.TargetState.Located;
+			RaiseCompleteEvent();
 		}
 		#endregion
 
@@ -172,16 +196,26 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// </summary>
 		protected void RaiseCompleteEvent()
 		{
+			if (Complete != null)
+				Complete(this, EventArgs.Empty);
+			_completeEvent.Set();
 		}
 		#endregion
 
 		#region Thread Routine
 
 		/// <summary>
-		/// Body for a worker thread that runs the prompt so the caller is not blocked.
+		/// Body for a worker thread that runs the prompt so the caller is not blocked. A prompt
+		/// answered with Cancel ends the location without a position.
 		/// </summary>
 		private void RunPrompt()
 		{
+			PromptForResponse(_arguments);
+			if (_arguments.Response == System.Windows.Forms.DialogResult.Cancel)
+			{
+				_laser.ProjectedCursor.Dropped -= _droppedEventShim;
+				RaiseCompleteEvent();
+			}
 		}
 		#endregion
 
@@ -193,6 +227,8 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// </summary>
 		public void Dispose()
 		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
 		}
 
 		#endregion
@@ -205,6 +241,12 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// <param name="disposing"></param>
 		protected virtual void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				if (_laser.ProjectedCursor != null)
+					_laser.ProjectedCursor.Dropped -= _droppedEventShim;
+				_completeEvent.Close();
+			}
 		}
 		#endregion
 
@@ -240,6 +282,7 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// <param name="targetName">name of the target, for user prompt</param>
 		public TargetPromptEventArgs(string targetName)
 		{
+			_targetName = targetName;
 		}
 
 		/// <summary>
@@ -249,6 +292,8 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// <param name="position">position to use during prompt</param>
 		public TargetPromptEventArgs(string targetName, ICoord2D position)
 		{
+			_targetName = targetName;
+			_position = position == null ? null : new Coord2D(position);
 		}
 
 		/// <summary>
@@ -259,6 +304,9 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// <param name="located">flag indicating if target was found</param>
 		public TargetPromptEventArgs(string targetName, ICoord2D position, bool located)
 		{
+			_targetName = targetName;
+			_position = position == null ? null : new Coord2D(position);
+			_located = located;
 		}
 		#region Public Properties
 
@@ -267,14 +315,14 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		/// </summary>
 		public System.Windows.Forms.DialogResult Response
 		{
-            // Returns the default DialogResult, which is None, whatever the handler set.
             get
             {
-                return default(System.Windows.Forms.DialogResult);
+                return _response;
             }
 			set
 			{
-            }
+				_response = value;
+			}
 		}
 
 		/// <summary>
@@ -284,7 +332,7 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		{
 			get
 			{
-                return "";
+				return _targetName;
 			}
 		}
 
@@ -295,9 +343,8 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		{
 			get
 			{
-                // Returns null, so consumers must handle a missing position.
-                return null;
-            }
+				return _position;
+			}
 		}
 
 		/// <summary>
@@ -307,9 +354,8 @@ namespace Obratec.Presenter.ProjectionController.TargetLocation
 		{
 			get
 			{
-                // Always reports true here, whatever was passed to the constructor.
-                return true;
-            }
+				return _located;
+			}
 		}
 		#endregion
 	}
