@@ -37,14 +37,14 @@ namespace Obratec.License
 		#endregion
 		#region Methods
 		/// <summary>
-		/// A call on the licensed object goes on only while the licence named after its type can
-		/// be leased from the licence manager; otherwise it returns a LicenseException. Creating
-		/// the object is not checked.
+		/// A call on the licensed object, and its creation, go on only while the licence named
+		/// after its type can be leased from the licence manager; otherwise they return a
+		/// LicenseException.
 		/// </summary>
 		public IMessage SyncProcessMessage( IMessage msg )
 		{
 			IMethodCallMessage call = msg as IMethodCallMessage;
-			if (call != null && !(msg is System.Runtime.Remoting.Activation.IConstructionCallMessage))
+			if (call != null)
 			{
 				string typeName = GetTypeName(call);
 				LicenseManager manager = LicenseManager.Current;
@@ -52,8 +52,11 @@ namespace Obratec.License
 				if (license == null)
 				{
 					HandleObjectAction(msg, GetAssemblyName(call), typeName, GetMethodName(call));
-					return new ReturnMessage(new System.ComponentModel.LicenseException(Type.GetType(call.TypeName), ownerObject,
-						"No licence for " + typeName), call);
+					System.ComponentModel.LicenseException refused = new System.ComponentModel.LicenseException(Type.GetType(call.TypeName), ownerObject, "No licence for " + typeName);
+					// A creation has no return message of its own to carry the exception.
+					if (msg is System.Runtime.Remoting.Activation.IConstructionCallMessage)
+						throw refused;
+					return new ReturnMessage(refused, call);
 				}
 				license.Dispose();
 			}
