@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 
 namespace Obratec.DataBinding
 {
@@ -29,6 +30,7 @@ namespace Obratec.DataBinding
 		/// <summary>
 		/// The object this list belongs to.
 		/// </summary>
+		[Browsable(false)]
 		public object Subject
 		{
 			get { return _subject; }
@@ -161,26 +163,31 @@ namespace Obratec.DataBinding
 			}
 		}
 
+		[Browsable(false)]
 		public virtual int Count
 		{
 			get { return _innerList.Count; }
 		}
 
+		[Browsable(false)]
 		public virtual bool IsFixedSize
 		{
 			get { return false; }
 		}
 
+		[Browsable(false)]
 		public virtual bool IsReadOnly
 		{
 			get { return false; }
 		}
 
+		[Browsable(false)]
 		public virtual bool IsSynchronized
 		{
 			get { return false; }
 		}
 
+		[Browsable(false)]
 		public virtual object SyncRoot
 		{
 			get { return _innerList.SyncRoot; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Reflection;
 using Obratec.Logging;
 
@@ -32,6 +33,7 @@ namespace Obratec.DataBinding
 		/// <summary>
 		/// While locked, setters that call AssertIsNotLocked refuse to change the object.
 		/// </summary>
+		[Browsable(false)]
 		public virtual bool Locked
 		{
 			get { return _locked; }

@@ -75,13 +75,6 @@ namespace Obratec.DataBinding
 	public class BindingEventSet
 	{
 		public event ChangedEventHandler PropertyChanged;
-
-		public void Raise(IBindingSource sender, string propertyPath, EventArgs arguments)
-		{
-			ChangedEventHandler handler = PropertyChanged;
-			if (handler != null)
-				handler(sender, propertyPath, arguments);
-		}
 	}
 
 	/// <summary>

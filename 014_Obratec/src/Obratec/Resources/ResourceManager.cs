@@ -106,17 +106,6 @@ namespace Obratec.Resources
 			}
 		}
 
-		/// <summary>
-		/// Whether the named resource is leased now.
-		/// </summary>
-		public bool IsLeased(string name)
-		{
-			lock (_leased)
-			{
-				return _leased.ContainsKey(name);
-			}
-		}
-
 		private void Resource_Disposed(object sender, EventArgs e)
 		{
 			Resource resource = (Resource) sender;

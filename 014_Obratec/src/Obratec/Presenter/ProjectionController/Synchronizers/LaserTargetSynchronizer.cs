@@ -28,14 +28,26 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 	{
 		#region Constructors
 		public LaserTargetSynchronizer(Obratec.Application.LaserEdge.ToolPerspective.LaserTarget modelLaserTarget, Obratec.CoreLaser.Targets.ILaserTarget viewLaserTarget)
+			: this(modelLaserTarget, viewLaserTarget, true)
+		{
+		}
+
+		/// <summary>
+		/// With primary false the view target is neither located when the model target is nor
+		/// drawn (another view of the same target does both).
+		/// </summary>
+		internal LaserTargetSynchronizer(Obratec.Application.LaserEdge.ToolPerspective.LaserTarget modelLaserTarget, Obratec.CoreLaser.Targets.ILaserTarget viewLaserTarget, bool primary)
 			: base(modelLaserTarget, viewLaserTarget)
 		{
 			_locationOptionSyncs = new ArrayList();
 			_locatingEventShim = new EventHandler(ModelTarget_Locating);
-			modelLaserTarget.Locating += _locatingEventShim;
 			BindLocationOptions();
-			_displayList = viewLaserTarget.Laser.GetDisplayList();
-			DrawIcon();
+			if (primary)
+			{
+				modelLaserTarget.Locating += _locatingEventShim;
+				_displayList = viewLaserTarget.Laser.GetDisplayList();
+				DrawIcon();
+			}
 		}
 		#endregion
 
@@ -166,7 +178,8 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		protected override void Dispose(bool disposing)
 		{
 			ModelLaserTarget.Locating -= _locatingEventShim;
-			((IDisposable)_displayList).Dispose();
+			if (_displayList != null)
+				((IDisposable)_displayList).Dispose();
 			base.Dispose(disposing);
 		}
 		#endregion

@@ -202,7 +202,8 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 			{
 				disableViewChange = false;
 			}
-			_targetSyncs.Add(new LaserTargetSynchronizer(target, viewTarget));
+			// Only the set of all targets locates and draws them; the drift and certification sets share them.
+			_targetSyncs.Add(new LaserTargetSynchronizer(target, viewTarget, _targetTypes == TargetTypes.NotSet));
 			target.Locating += _locatingEventShim;
 		}
 

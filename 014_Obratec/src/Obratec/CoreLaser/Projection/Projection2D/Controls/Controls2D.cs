@@ -111,15 +111,15 @@ namespace Obratec.CoreLaser.Projection.Projection2D.Controls
 	}
 
 	/// <summary>
-	/// A projected cursor: while Displaying, the laser draws its icons (a cross when it has none)
-	/// at Location. Drop, or the time out, raises Dropped.
+	/// A projected cursor: while Displaying (from creation on), the laser draws its icons (a cross
+	/// when it has none) at Location. Drop, or the time out, raises Dropped.
 	/// </summary>
 	public class Cursor2D : BindingSource, ICursor2D, IProjectedCursor, IDisposable
 	{
 		DisplayList2D	displayList;
 		ArrayList		icons		= new ArrayList();
 		Coord2D			location	= new Coord2D(16384, 16384);
-		bool			displaying;
+		bool			displaying	= true;
 		string			name		= "";
 		int				timeOut;
 		Timer			timer;
