@@ -11,8 +11,8 @@ namespace Obratec.Connections.Multicast
 	public delegate void MulticastReceivedHandler(MulticastConnection sender, byte[] data, IPEndPoint from);
 
 	/// <summary>
-	/// Receives the datagrams sent to a group address and port, and sends to them. A group that
-	/// is not a multicast address (such as 127.0.0.1) is used as a plain unicast address.
+	/// Receives the datagrams sent to a group address and port. A group that is not a multicast
+	/// address (such as 127.0.0.1) is used as a plain unicast address.
 	/// </summary>
 	public class MulticastConnection : IDisposable
 	{
@@ -51,31 +51,10 @@ namespace Obratec.Connections.Multicast
 			_receiver.Start();
 		}
 
-		public IPEndPoint Group
-		{
-			get { return _group; }
-		}
-
 		private static bool IsMulticast(IPAddress address)
 		{
 			byte first = address.GetAddressBytes()[0];
 			return first >= 224 && first <= 239;
-		}
-
-		/// <summary>
-		/// Sends the datagram to the group.
-		/// </summary>
-		public void Send(byte[] data)
-		{
-			_client.Send(data, data.Length, _group);
-		}
-
-		/// <summary>
-		/// Sends the datagram to one member (for a reply).
-		/// </summary>
-		public void Send(byte[] data, IPEndPoint to)
-		{
-			_client.Send(data, data.Length, to);
 		}
 
 		private void Receive()

@@ -14,7 +14,7 @@ namespace Obratec.Connections.Parallel
 
 	/// <summary>
 	/// A parallel port at a base I/O address. Port I/O is not open to a managed program here, so
-	/// the port reports that it is not present and no projector is found on it.
+	/// no projector is found on it.
 	/// </summary>
 	public class ParallelConnection
 	{
@@ -28,11 +28,6 @@ namespace Obratec.Connections.Parallel
 		public short Address
 		{
 			get { return _address; }
-		}
-
-		public bool Present
-		{
-			get { return false; }
 		}
 	}
 }

@@ -144,16 +144,16 @@ namespace Obratec.Repository.XmlRepository
         /// </summary>
         protected void CreateThis(object parent, string name, string nameInXml, params object[] indexParameters)
         {
-        	_parameters = indexParameters == null ? new object[0] : indexParameters;
-        	_propertyInfo = GetProperty(ref parent, name, ref _parameters);
-        	if (_propertyInfo == null)
-        	{
-        		_fieldInfo = parent.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        		if (_fieldInfo == null)
-        			throw new ArgumentException(parent.GetType().Name + " has no member " + name, "name");
-        	}
-        	_parent = parent;
-        	_nameInXml = nameInXml == null ? name : nameInXml;
+            _parameters = indexParameters == null ? new object[0] : indexParameters;
+            _propertyInfo = GetProperty(ref parent, name, ref _parameters);
+            if (_propertyInfo == null)
+            {
+                _fieldInfo = parent.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (_fieldInfo == null)
+                    throw new ArgumentException(parent.GetType().Name + " has no member " + name, "name");
+            }
+            _parent = parent;
+            _nameInXml = nameInXml == null ? name : nameInXml;
         }
 
         #endregion
@@ -294,9 +294,9 @@ namespace Obratec.Repository.XmlRepository
         {
             get
             {
-            	if (_bindingEvents == null)
-            		_bindingEvents = new BindingEventSet();
-            	return _bindingEvents;
+                if (_bindingEvents == null)
+                    _bindingEvents = new BindingEventSet();
+                return _bindingEvents;
             }
         }
     }

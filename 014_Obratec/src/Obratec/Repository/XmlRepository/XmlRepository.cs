@@ -234,12 +234,12 @@ namespace Obratec.Repository.XmlRepository
         /// <returns></returns>
         protected bool ContainsComplex(IPersistentElements o)
         {
-        	foreach (object value in o.PersistentElements.Values)
-        	{
-        		if (IsComplexNode(value))
-        			return true;
-        	}
-        	return false;
+            foreach (object value in o.PersistentElements.Values)
+            {
+                if (IsComplexNode(value))
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -248,18 +248,18 @@ namespace Obratec.Repository.XmlRepository
         /// </summary>
         public bool AllMandatoryFieldsFound(Hashtable ht, int classRevision, int foundCount)
         {
-        	int mandatory = 0;
-        	int found = 0;
-        	foreach (PersistentElement pe in ht.Values)
-        	{
-        		if (pe.Revision <= classRevision)
-        		{
-        			mandatory++;
-        			if (pe.Found)
-        				found++;
-        		}
-        	}
-        	return found == mandatory && foundCount >= mandatory;
+            int mandatory = 0;
+            int found = 0;
+            foreach (PersistentElement pe in ht.Values)
+            {
+                if (pe.Revision <= classRevision)
+                {
+                    mandatory++;
+                    if (pe.Found)
+                        found++;
+                }
+            }
+            return found == mandatory && foundCount >= mandatory;
         }
 
         /// <summary>

@@ -284,7 +284,7 @@ namespace Obratec.Application.LaserEdge.Tool
                 _name = (string)t["Name"];
                 _ID = (string)t["UniqueID"];
                 if (t["Location"] != null)
-                	Location = (ICoord3D)t["Location"];
+                    Location = (ICoord3D)t["Location"];
                 _units = (Units)t["Units"];
             }
         }

@@ -69,14 +69,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 	    {
 		    get
 		    {
-		    	return base.Origin;
+		        return base.Origin;
 		    }
 		    set
 		    {
-		    	base.Origin = value;
-		    	OriginAsString = value.ToString();
-		    	if (eventHandler != null)
-		    		eventHandler(this, EventArgs.Empty);
+		        base.Origin = value;
+		        OriginAsString = value.ToString();
+		        if (eventHandler != null)
+		            eventHandler(this, EventArgs.Empty);
 		    }
 	    }
 
@@ -89,14 +89,14 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 	    {
 		    get
 		    {
-		    	return base.Normal;
+		        return base.Normal;
 		    }
 		    set
 		    {
-		    	base.Normal = value;
-		    	NormalAsString = value.ToString();
-		    	if (eventHandler != null)
-		    		eventHandler(this, EventArgs.Empty);
+		        base.Normal = value;
+		        NormalAsString = value.ToString();
+		        if (eventHandler != null)
+		            eventHandler(this, EventArgs.Empty);
 		    }
 	    }
         #endregion
