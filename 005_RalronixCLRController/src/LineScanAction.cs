@@ -175,8 +175,8 @@ namespace Ralronix.CLR.Controller
 				// Now perform the scan
 				foreach(UserScanLine Scan in scanLines)
 				{
-					// _tid is overwritten by each scan id, so after the loop it holds the last
-					// scan's id or the failing code, not the group id.
+					// _tid is overwritten by each scan id; EndGroup's id replaces it after the
+					// loop.
 					_tid = _controller.ScanLine(Scan.ConvertTo(false));
 					// Zero or a negative value stops the loop, but EndGroup is still called so the
 					// group is closed.
@@ -185,7 +185,7 @@ namespace Ralronix.CLR.Controller
 						break;
 					}
 				}
-				_controller.EndGroup();
+				_tid = _controller.EndGroup();
 	        }
 			// Only a negative result sends the done event here; a zero keeps the subscriptions and
 			// no done event is sent.
@@ -227,8 +227,7 @@ namespace Ralronix.CLR.Controller
 
         void controller_OnGroupDone(object sender, ClrEventArgs e)
         {
-            // The group done is matched against _tid, which by now holds the last scan id, so this
-            // only fires if the controller reports that same id.
+            // The group done is matched against _tid, which by now holds the EndGroup id.
             if (_tid == e.TransID)
             {
 	            _tid = 0;

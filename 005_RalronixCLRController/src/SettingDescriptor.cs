@@ -36,6 +36,21 @@ namespace Ralronix.CLR.Controller
       /// It's a Pressure type unit of measure
       /// </summary>
       Pressure,
+
+      /// <summary>
+      /// Other names of Length used by the plug-ins
+      /// </summary>
+      Distance = Length,
+      LINEAR_UNIT = Length,
+
+      /// <summary>
+      /// Other names of None used by the plug-ins
+      /// </summary>
+      Unitless = None,
+      Other = None,
+      Double = None,
+      Value = None,
+      INT_UNIT = None,
     }
 
     /// <summary>
@@ -87,6 +102,14 @@ namespace Ralronix.CLR.Controller
       _objDefaultValue    = defaultVal;
       _strCategory        = strCategory;
       _bIsAdvancedSetting = bIsAdvancedSetting;
+    }
+
+    /// <summary>
+    /// Ctor of a setting in no category that is not advanced
+    /// </summary>
+    public SettingDescriptor( string strNm, string strLocalNm, string strDesc, Type typ, SettingUnitType unit, object defaultVal)
+      : this( strNm, strLocalNm, strDesc, "", false, typ, unit, defaultVal)
+    {
     }
 
     /// <summary>

@@ -1,0 +1,281 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Ralronix.CLR.Comm;
+using Ralronix.CLR.Controller;
+using Ralronix.CLR.Core;
+using Ralronix.CLR.MathLibCS;
+using Ralronix.Stubs.Instrument;
+using Xunit;
+using Action = Ralronix.CLR.Controller.Action;
+
+namespace Ralronix.Tests.Controller
+{
+	/// <summary>
+	/// A ClrController connected to its own instrument stand-in on 127.0.0.1.
+	/// </summary>
+	public sealed class Instrument : IDisposable
+	{
+		public readonly InstrumentServer Server = new InstrumentServer(0);
+		public readonly ClrController Controller = new ClrController();
+		public Instrument()
+		{
+			Server.EnvironmentPushInterval = 0;
+			Server.Start();
+			ManualResetEvent done = new ManualResetEvent(false);
+			Controller.Session.Connection.OnBeginConnectComplete += delegate { done.Set(); };
+			Controller.Session.Connection.BeginConnect(new IPEndPoint(IPAddress.Loopback, Server.Port), "stand-in", 5000);
+			Assert.True(done.WaitOne(10000), "connect");
+			Assert.True(Controller.Session.Connection.Connected, "connected");
+		}
+
+		/// <summary>
+		/// Sets the action up from its words, runs it and returns its result.
+		/// </summary>
+		public ActionData Run(Action action, params string[] words)
+		{
+			Assert.True(action.SetParameters(words), "SetParameters");
+			ActionData result = null;
+			ManualResetEvent done = new ManualResetEvent(false);
+			action.OnActionComplete += delegate(object s, ActionDataEventArgs e) { result = e.Data; done.Set(); };
+			action.Execute(Controller);
+			Assert.True(done.WaitOne(20000), action.GetType().Name + " did not complete, waiting for "
+				+ String.Join(",", Array.ConvertAll(Controller.Session.ActiveTransIDs, delegate(int i) { return i.ToString(); })));
+			return result;
+		}
+
+		public void Dispose()
+		{
+			Controller.Session.Connection.Disconnect();
+			Server.Stop();
+		}
+	}
+
+	[Collection("Controller")]
+	public class ControllerJobTests
+	{
+		private static string Deg(double rad) { return (rad * 180.0 / Math.PI).ToString("R"); }
+		private static string Mm(double m) { return (m * 1000.0).ToString("R"); }
+
+		/// <summary>Words az, el, range (degrees, mm) of a scene point given in metres.</summary>
+		private static string[] Aer(double x, double y, double z)
+		{
+			AzElRange aer = new AzElRange(new AsiPoint3D(x, y, z));
+			return new string[] { Deg(aer.Az), Deg(aer.El), Mm(aer.Range) };
+		}
+
+		[Fact]
+		public void R4_MovePosition_PointsTheBeam()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				MovePositionActionData d = (MovePositionActionData)ins.Run(new MovePositionAction(), "MovePosition", "10", "-5", "4000");
+				Assert.Equal(ClrError.NoError, d.ErrorCode);
+				Assert.Equal(10.0 * Math.PI / 180, d.Azimuth, 9);
+				Assert.Equal(-5.0 * Math.PI / 180, d.Elevation, 9);
+				Assert.Equal(4.0, d.Range, 9);
+				Assert.Equal(4.0, ins.Server.Instrument.Beam.Range, 9);
+			}
+		}
+
+		[Fact]
+		public void R5_ToolingBall_GivesTheBallCentreAndRadius()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				ins.Run(new MovePositionXYZAction(), "MovePositionXYZ", "-400", "100", "3990");
+				SphereActionData d = (SphereActionData)ins.Run(new ToolingBallAction(), "ToolingBall", "tb1", "12.7");
+				Assert.Equal(ClrError.NoError, d.ErrorCode);
+				Assert.Equal(-0.4, d.ActionData.ToAsiPoint3D().X, 4);
+				Assert.Equal(0.1, d.ActionData.ToAsiPoint3D().Y, 4);
+				Assert.Equal(4.0, d.ActionData.ToAsiPoint3D().Z, 4);
+				Assert.Equal(0.0127, d.Radius, 9);
+			}
+		}
+
+		[Fact]
+		public void R6_Hole_GivesTheHoleCentreAndAxis()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				string[] c = Aer(0.4, -0.1, 5.0), a = Aer(0.4, -0.1, 4.99);
+				LineActionData d = (LineActionData)ins.Run(new HoleAction(), "Hole", "h1",
+					c[0], c[1], c[2], a[0], a[1], a[2], c[0], c[1], c[2], "15", "false");
+				Assert.Equal(ClrError.NoError, d.ErrorCode);
+				AsiPoint3D centre = d.ActionData.ToAsiPoint3D();
+				Assert.Equal(0.4, centre.X, 4);
+				Assert.Equal(-0.1, centre.Y, 4);
+				Assert.Equal(5.0, centre.Z, 4);
+				Assert.True(d.Z2 < centre.Z, "axis points to the instrument");
+			}
+		}
+
+		[Fact]
+		public void R7_LineScan_CompletesWithThePointsOfTheWall()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				ScanActionData d = (ScanActionData)ins.Run(new LineScanAction(), "LineScan", "scan1",
+					"-200", "0", "5000", "200", "0", "5000", "0", "0", "-1", "2", "50", "0.05", "1", "1", "false", "30");
+				Assert.Equal(ClrError.NoError, d.ErrorCode);
+				Assert.True(d.ScanData.Count > 10, "points: " + d.ScanData.Count);
+				foreach (AzElRangeQuality p in d.ScanData)
+				{
+					Assert.Equal(5.0, p.ToAsiPoint3D().Z, 3);
+				}
+			}
+		}
+
+		[Fact]
+		public void R8_RelativeMCM_CalibratesFromFrontAndBackReadings()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				RelativeMCMCalibrationAction mcm = new RelativeMCMCalibrationAction();
+				MList<AzElRange> view = new MList<AzElRange>();
+				view.Add(new AzElRange(new AsiPoint3D(-0.4, 0.1, 4.0)));
+				view.Add(new AzElRange(new AsiPoint3D(0.3, 0.3, 4.2)));
+				view.Add(new AzElRange(new AsiPoint3D(-0.1, -0.4, 4.4)));
+				mcm.TruthPoints.Add(view);
+				RelativeMCMCalibrationActionData d = (RelativeMCMCalibrationActionData)ins.Run(mcm, "MCM", "rmcm", "12.7");
+				Assert.Equal(ClrError.NoError, d.ErrorCode);
+				Assert.True(d.Confidence > ins.Controller.Session.Prefs.RelativeMCMCalibrationQuality, "confidence " + d.Confidence);
+				Assert.Equal(3, d.FsPoints[0].Count);
+				Assert.Equal(-0.4, d.FsPoints[0][0].ToAsiPoint3D().X, 4);
+			}
+			// The action writes its parameter files under the relative name C:\CLR\log\RMCM...
+			foreach (string file in Directory.GetFiles(".", @"C:\CLR\log\RMCMC-*"))
+				File.Delete(file);
+			foreach (string dir in Directory.GetDirectories(".", @"C:\CLR\log\RMCMC-*"))
+				Directory.Delete(dir, true);
+		}
+
+		[Fact]
+		public void R9_SelfTest_RunsToItsEndAndCalibratesTheMirror()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				SelfTest test = new SelfTest(ins.Controller);
+				SelfTestStatusEventArgs last = null;
+				ManualResetEvent done = new ManualResetEvent(false);
+				test.OnStatus += delegate(object s, SelfTestStatusEventArgs e)
+				{
+					last = e;
+					if (e.State == SelfTest.State.Finished) done.Set();
+				};
+				Assert.True(test.Run());
+				Assert.True(done.WaitOne(20000), "self test finished");
+				Assert.True(last.PassedOverall == true, last.ToString());
+				Assert.Equal(SimulatedInstrument.TrueMirrorOffset, ins.Server.Instrument.MirrorOffset, 5);
+			}
+		}
+
+		[Fact]
+		public void R11_BlockingCalls_ReturnWhatTheInstrumentHolds()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				SynchronousCallWrapper sync = ins.Controller.SynchronousCallWrapper;
+				sync.SetPosition(new AzElRange(0.1, 0.05, 4.5));
+				AzElRange pos = sync.GetPosition();
+				Assert.Equal(0.1, pos.Az, 9);
+				Assert.Equal(0.05, pos.El, 9);
+				Assert.Equal(4.5, pos.Range, 9);
+				Assert.Equal(new double[] { 1.0, 60.0 }, sync.GetFocusLimits());
+			}
+		}
+	}
+
+	/// <summary>
+	/// Rules the jobs rest on.
+	/// </summary>
+	[Collection("Controller")]
+	public class ControllerRuleTests
+	{
+		[Fact]
+		public void BlockingCall_TimesOutWhenTheInstrumentStaysBusy_AndStopsIt()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				ClrController c = ins.Controller;
+				SynchronousCallWrapper sync = c.SynchronousCallWrapper;
+				sync.Timeout = 300;
+				bool stopped = false;
+				c.OnStop += delegate { stopped = true; };
+				// In a group the request goes out behind a slow move, which the stand-in works on
+				// first, so no reply comes within the timeout.
+				Assert.True(c.StartGroup() > 0);
+				Assert.True(c.MoveTo(1.0, 0.0, 1.0) > 0);
+				Exception busy = Assert.ThrowsAny<Exception>(delegate { sync.Timeout = 100; });
+				Assert.Contains("CannotChangeTimeoutWhileBusy", busy.Message);
+				DateTime start = DateTime.Now;
+				Exception ex = Assert.ThrowsAny<Exception>(delegate { sync.GetPosition(); });
+				Assert.Contains("Timeout", ex.Message);
+				Assert.InRange((DateTime.Now - start).TotalMilliseconds, 250, 5000);
+				Thread.Sleep(500);
+				Assert.True(stopped, "StopAll raised OnStop");
+				Assert.True(ins.Server.Instrument.Beam.Az < 0.5, "the move was stopped");
+			}
+		}
+
+		[Fact]
+		public void Request_WithoutConnection_ReturnsNotConnected()
+		{
+			ClrController c = new ClrController();
+			Assert.Equal((int)ClrError.NOT_CONNECTED, c.MeasureSurface());
+			Exception ex = Assert.ThrowsAny<Exception>(delegate { c.SynchronousCallWrapper.GetPosition(); });
+			Assert.Contains("GetPositionCallFailed", ex.Message);
+		}
+
+		[Theory]
+		[InlineData(typeof(SurfaceAction), 2)]
+		[InlineData(typeof(ToolingBallAction), 3)]
+		[InlineData(typeof(RelativeMCMCalibrationAction), 3)]
+		[InlineData(typeof(MovePositionAction), 4)]
+		[InlineData(typeof(SurfacePointEnhancedAction), 8)]
+		[InlineData(typeof(HoleAction), 13)]
+		[InlineData(typeof(LineScanAction), 18)]
+		[InlineData(typeof(SectionCutAction), 21)]
+		[InlineData(typeof(TrackTapeAction), 23)]
+		public void SetParameters_RefusesTooFewWords(Type type, int count)
+		{
+			string[] words = new string[count];
+			for (int i = 0; i < count; i++)
+				words[i] = "1";
+			words[0] = "KEY";
+			if (type == typeof(HoleAction)) words[12] = "false";
+			if (type == typeof(LineScanAction)) words[16] = "false";
+			if (type == typeof(SectionCutAction)) words[16] = "AllOn";
+			Action a = (Action)Activator.CreateInstance(type);
+			Assert.False(a.SetParameters(new string[count - 1]), "one word short");
+			Assert.True(((Action)Activator.CreateInstance(type)).SetParameters(words), "enough words");
+		}
+
+		[Fact]
+		public void UserUnits_ConvertToRadiansAndMetres()
+		{
+			MovePositionAction a = new MovePositionAction();
+			Assert.True(a.SetParameters(new string[] { "MovePosition", "90", "-45", "2500" }));
+			Assert.Equal(Math.PI / 2, a.Azimuth, 12);
+			Assert.Equal(-Math.PI / 4, a.Elevation, 12);
+			Assert.Equal(2.5, a.Range, 12);
+			Assert.False(new MovePositionAction().SetParameters(new string[] { "MovePosition", "x", "0", "0" }));
+
+			System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+			Assert.Equal(0.0254, (double)new LinearConverter().ConvertFrom(null, inv, "25.4"), 12);
+			Assert.Equal(Math.PI, (double)new AngleConverter().ConvertFrom(null, inv, "180"), 12);
+			Assert.Equal(DisplayFormat.TheInstance.FormatAngleToString(90.0),
+				new AngleConverter().ConvertTo(null, inv, Math.PI / 2, typeof(string)));
+		}
+
+		[Fact]
+		public void ErrorLookup_SuccessReadsNone_ForBothSuccessCodes()
+		{
+			Assert.Equal("None", ClrController.ErrorLookup((ClrError)0));
+			Assert.Equal("None", ClrController.ErrorLookup(ClrError.NoError));
+			Assert.Equal("Client is not connected to the server.", ClrController.ErrorLookup(ClrError.NOT_CONNECTED));
+			Assert.Contains("-10021", ClrController.ErrorLookup(ClrError.InvalidRequest));
+		}
+	}
+}
