@@ -1367,8 +1367,6 @@ namespace Ralronix.CLR.UI.ClrCtrls
             Mapper.XmlSerialize(xw);
             xw.WriteEndElement();
 
-            xw.WriteEndElement();
-
             xw.WriteStartElement("InputMapper");
             InputMapper.XmlSerialize(xw);
             xw.WriteEndElement();

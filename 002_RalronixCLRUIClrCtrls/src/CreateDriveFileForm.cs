@@ -95,7 +95,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
                         int err = this.Controller.MeasureTrihedral();
                         if (err < 0)
                         {
-                            string msg = string.Format(ClrUI.GetLocalStr("FailedToMeasureTbBecause"), ClrController.ErrorLookup((ClrError)err));
+                            string msg = string.Format(ClrUI.GetLocalStr("FailedToMeasureTriBecause"), ClrController.ErrorLookup((ClrError)err));
                             MessageBox.Show(msg, ClrUI.GetLocalStr("CLRError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }

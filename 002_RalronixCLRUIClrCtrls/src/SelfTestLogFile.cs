@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using Ralronix.Logging;
 using Ralronix.CLR.Controller;
 using Ralronix.CLR.Comm;
 
@@ -234,7 +233,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 {
                     s = "<td width=75 height=1 valign=middle><b><font color=#008000 face=Arial size=1>Cancelled</font></b></td>\n";
                 }
-                else if (m_results.ErrorCode != ctl_result_t.ctlResult_OK)
+                else if (m_results.ErrorCode != Ralronix.CLR.Core.ClrError.NoError)
                 {
                     s = "<td width=75 height=1 valign=middle><b><font color=#008000 face=Arial size=1>Error</font></b></td>\n";
                 }

@@ -30,7 +30,15 @@ namespace Ralronix.CLR.UI.ClrCtrls
 
                 // Load runs after the window handle exists, so the native video can draw into this
                 // form.
-                nStatus = StartVideo(this.Handle, flipHorizontal, invertedScanner);
+                try
+                {
+                    nStatus = StartVideo(this.Handle, flipHorizontal, invertedScanner);
+                }
+                catch (DllNotFoundException ex)
+                {
+                    // The native video library is not installed: the form says so in its title.
+                    Text = String.Format("{0} - {1}", Text, ex.Message);
+                }
         }
 
 
@@ -53,7 +61,13 @@ namespace Ralronix.CLR.UI.ClrCtrls
         {
             MessageBox.Show("Unloading form...");
             // Runs only after the message box above is dismissed.
-            CloseVideo();
+            try
+            {
+                CloseVideo();
+            }
+            catch (DllNotFoundException)
+            {
+            }
         }
 
 

@@ -3,7 +3,6 @@ using System.ComponentModel; // for Category
 using System.ComponentModel.Design;
 using System.Drawing;
 using System.Windows.Forms;
-using MathLibCS;
 
 // Only use _Enums_.cs to prevent confusion.
 

@@ -97,6 +97,11 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
             return new HolePlaneTarget();
         }
 
+        public System.Drawing.Icon TargetIcon
+        {
+            get { return null; }
+        }
+
         #endregion
     }
 }

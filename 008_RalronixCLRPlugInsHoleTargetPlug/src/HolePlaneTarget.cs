@@ -1,5 +1,5 @@
 using System;
-using ArcSecond.Gemini.MathLibCS;
+using Ralronix.CLR.MathLibCS;
 using Ralronix.CLR.Controller;
 using Ralronix.CLR.Core;
 using System.Threading;
@@ -16,7 +16,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
         /// Shared by every instance and built lazily without a lock; Reset reads its Settings for
         /// defaults.
         /// </summary>
-        static ThruHoleDescriptor s_desc = null;
+        static HolePlaneDescriptor s_desc = null;
 
         /// <summary>
         /// Field initial values mirror the descriptor defaults, so a new target matches a Reset
@@ -57,7 +57,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
             get
             {
                 if (s_desc == null)
-                    s_desc = new ThruHoleDescriptor();
+                    s_desc = new HolePlaneDescriptor();
                 return s_desc;
             }
         }

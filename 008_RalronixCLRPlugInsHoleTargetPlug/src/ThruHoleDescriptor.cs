@@ -116,6 +116,11 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
         {
             return new ThruHoleTarget();
         }
+
+        public System.Drawing.Icon TargetIcon
+        {
+            get { return null; }
+        }
         #endregion
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using Ralronix.CLR.Controller;
 using Ralronix.CLR.PlugIns.HoleTargetPlugIn.Properties;
-using PrideVel.Gemini.MathLibCS;
+using Ralronix.CLR.MathLibCS;
 using Ralronix.CLR.Core;
 
 namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
