@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using MiraTro;
 using Obratec.Coordinates;
 using Obratec.CoreLaser.Projection.Projection3D;
+using Obratec.Surveyor;
 
 namespace MiraTroHost
 {
@@ -15,11 +16,12 @@ namespace MiraTroHost
 	/// The projector program: does what the native host did through part 013. It creates the
 	/// ProjectionInteractor, connects and initializes, waits for the projectors, sets up a display
 	/// context and then runs the commands of its input file (or of its arguments, joined as one
-	/// line), then shuts down.
+	/// line), then shuts down. The positioning system's frames come through a GPSInteractor.
 	///
 	///   MiraTroHost.exe [--dialogs seconds] (script.txt | -c "command; command ...")
 	///
-	/// Commands: connect; wait-projectors n [seconds]; context id [overlapped] [serial ...];
+	/// Commands: connect; wait-projectors n [seconds]; context id [overlapped] [serial ...]
+	/// [framed serial ...];
 	/// available serial ...; setup; params serial file; getparams; setparams serial gainY ratio
 	/// midX thetaEY skew; calibrate serial calfile [serial calfile ...]; status serial; transforms;
 	/// settransform serial x y z rx ry rz; begin; end; polygon x y z x y z ...; text "words" x y
@@ -28,6 +30,14 @@ namespace MiraTroHost
 	/// x y z x y z x y z; focus serial distance tolerance; getfocus serial; lastfocus serial;
 	/// show-area serial [cross]; show-targets serial x y z ...; manual serial; menu serial file;
 	/// sleep ms.
+	/// Calibration: calibrate-pts serial points [serial points ...] (from the current transforms);
+	/// calibrate-ils serial points [...]; recalibrate points (one list for the whole context);
+	/// targets serial points [...] (calibration and drift targets); update-targets;
+	/// calpoints serial; report serial; target-check serial points iterations usl outfile;
+	/// tolerances drift cal; drift-intervals ms frameMs; search radius distance; fine-search
+	/// on|off; ignore-failed on|off; drift-pause on|off; remove-drift serial; poor-reference
+	/// serial on|off. A points file has lines "name x y z [drift]".
+	/// Positioning: gps [n]; frames; metrology name; gps-diagnostics; frame-setup serial ....
 	///
 	/// Lengths are inches, angles degrees. With --dialogs, each dialog or message box is closed
 	/// with OK (a Yes/No box: No) after that many seconds, and its text printed.
@@ -35,6 +45,7 @@ namespace MiraTroHost
 	class Program
 	{
 		ProjectionInteractor	interactor;
+		GPSInteractor			gps;
 		string					contextID		= "1";
 		string[]				projectors		= new string[0];
 		int						contextIndex	= -1;
@@ -73,6 +84,7 @@ namespace MiraTroHost
 			interactor.OnProjectionStatusChange	+= new ProjectionStatusHandler(OnProjectionStatusChange);
 			interactor.OnProjectionDone			+= new DisplayListChangeHandler(OnProjectionDone);
 			interactor.OnCalPtsSent				+= new CalPtsSentHandler(OnCalPtsSent);
+			interactor.OnProjectorDriftCalFailed	+= new ProjectorDriftCalFailedHandler(OnProjectorDriftCalFailed);
 
 			int failures = 0;
 			try
@@ -105,7 +117,10 @@ namespace MiraTroHost
 				interactor.OnProjectionStatusChange	-= new ProjectionStatusHandler(OnProjectionStatusChange);
 				interactor.OnProjectionDone			-= new DisplayListChangeHandler(OnProjectionDone);
 				interactor.OnCalPtsSent				-= new CalPtsSentHandler(OnCalPtsSent);
+				interactor.OnProjectorDriftCalFailed	-= new ProjectorDriftCalFailedHandler(OnProjectorDriftCalFailed);
 				interactor.ShutDown();
+				if (gps != null)
+					gps.Dispose();
 				Console.WriteLine("shut down");
 			}
 			return failures == 0 ? 0 : 1;
@@ -131,13 +146,16 @@ namespace MiraTroHost
 				}
 				case "context":
 				{
-					// context ID [overlapped] [serial ...]: all available projectors when none named.
+					// context ID [overlapped] [serial ...] [framed serial ...]: all available
+					// projectors when none named.
 					contextID = w[1];
 					int first = w.Length > 2 && w[2] == "overlapped" ? 3 : 2;
-					string[] serials = Rest(w, first);
+					int framedAt = Array.IndexOf(w, "framed");
+					string[] framed = framedAt < 0 ? new string[0] : Rest(w, framedAt + 1);
+					string[] serials = Rest(framedAt < 0 ? w : Rest(w, 0, framedAt), first);
 					if (serials.Length == 0)
 						serials = interactor.GetAvailableProjectors();
-					contextIndex = interactor.AddDisplayContext(serials, contextID, serials.Length, first == 3, new string[0], 0, new string[0], 0);
+					contextIndex = interactor.AddDisplayContext(serials, contextID, serials.Length, first == 3, framed, framed.Length, new string[framed.Length], framed.Length);
 					Console.WriteLine("  context index " + contextIndex);
 					if (contextIndex < 0)
 						return false;
@@ -326,6 +344,164 @@ namespace MiraTroHost
 					Console.WriteLine("  selected " + selection);
 					return ok;
 				}
+				case "calibrate-pts":
+				case "calibrate-ils":
+				{
+					// calibrate-pts serial points [serial points ...]: from the current transforms
+					string[] serials = new string[(w.Length - 1) / 2];
+					ArrayList sets = new ArrayList();
+					ArrayList sizes = new ArrayList();
+					vtTransform[] all = null;
+					interactor.GetTransforms(projectors, n, contextID, ref all, false);
+					vtTransform[] xforms = new vtTransform[serials.Length];
+					for (int i = 0; i < serials.Length; i++)
+					{
+						serials[i] = w[1 + 2 * i];
+						vtCalPt[] points = Points(w[2 + 2 * i]);
+						sets.Add(points);
+						sizes.Add(points.Length);
+						xforms[i] = all[Array.IndexOf(projectors, serials[i])];
+					}
+					ProjectorCal[] cals = new ProjectorCal[serials.Length];
+					bool ok = w[0] == "calibrate-pts"
+						? interactor.CalibrateProjectorsUsingPts(projectors, n, contextID, serials, serials.Length, xforms, sets, sizes, new string[serials.Length], ref cals)
+						: interactor.CalibrateProjectorsUsingILSPtSets(false, projectors, n, contextID, serials, serials.Length, sets, sizes, xforms, ref cals);
+					foreach (ProjectorCal cal in cals)
+						Console.WriteLine("  {0}: {1}", cal.serial, cal.calSucceeded ? "calibrated" : cal.calStatus);
+					return ok;
+				}
+				case "targets":
+				{
+					// targets serial points [serial points ...]: calibration and drift targets
+					string[] serials = new string[(w.Length - 1) / 2];
+					ArrayList sets = new ArrayList();
+					ArrayList sizes = new ArrayList();
+					for (int i = 0; i < serials.Length; i++)
+					{
+						serials[i] = w[1 + 2 * i];
+						sets.Add(Points(w[2 + 2 * i]));
+						sizes.Add(((vtCalPt[]) sets[i]).Length);
+					}
+					return interactor.SetCalAndDriftTargets(projectors, n, contextID, serials, serials.Length, sets, sizes);
+				}
+				case "update-targets":
+					interactor.UpdateCalAndDriftTargetsUsingModel(projectors, n, contextID);
+					return true;
+				case "recalibrate":
+				{
+					vtCalPt[] points = Points(w[1]);
+					return interactor.CalibrateProjectorsUsingPts(projectors, n, contextID, points, points.Length);
+				}
+				case "calpoints":
+				{
+					vtCalPt[] points = null;
+					vtTransform xform = null;
+					bool ok = interactor.GetProjectorCalPtsAndModel(projectors, n, contextID, w[1], ref points, ref xform);
+					foreach (vtCalPt p in points)
+						Console.WriteLine("  {0} ({1:F3}, {2:F3}, {3:F3}){4}{5}", p.name, p.location.X, p.location.Y, p.location.Z, p.driftPt ? " drift" : "", p.ignore ? " ignored" : "");
+					Console.WriteLine("  model: status {0} at {1} rotated {2}", xform.status, xform.translation, xform.rotation);
+					return ok;
+				}
+				case "report":
+				{
+					string status = "", made = "", galvoX = "", galvoY = "", tempC = "", tempF = "", hours = "";
+					if (!interactor.GetProjectorReportInfo(projectors, n, contextID, w[1], ref status, ref made, ref galvoX, ref galvoY, ref tempC, ref tempF, ref hours))
+						return false;
+					Console.WriteLine("  calibrated {0}, made {1}, galvos {2} {3}, {4} C, {5} F, {6} h", status, made, galvoX, galvoY, tempC, tempF, hours);
+					vtCalReportPt[] points = null;
+					vtTransform xform = null;
+					vtProjectorParams parameters = new vtProjectorParams();
+					if (!interactor.GetCalibrationReportInfo(projectors, n, contextID, w[1], ref points, ref xform, ref parameters))
+						return false;
+					foreach (vtCalReportPt p in points)
+						Console.WriteLine("  {0} {1} {2}: error {3:F4} in, galvo ({4:F0}, {5:F0}) off ({6:F1}, {7:F1})", p.name, p.type, p.state, p.locationError.Magnitude, p.galvoLocation.X, p.galvoLocation.Y, p.galvoLocError.X, p.galvoLocError.Y);
+					Console.WriteLine("  transform status {0} at {1} rotated {2}; gainY {3}", xform.status, xform.translation, xform.rotation, parameters.gainY);
+					return true;
+				}
+				case "target-check":
+				{
+					// target-check serial points iterations usl outfile
+					vtCalPt[] points = Points(w[2]);
+					ArrayList sets = new ArrayList();
+					sets.Add(points);
+					ArrayList sizes = new ArrayList();
+					sizes.Add(points.Length);
+					double sigma = 0, max = 0, cpk = 0;
+					string worst = "";
+					bool ok = interactor.TargetCheck(projectors, n, contextID, new string[] {w[1]}, 1, sets, sizes, Int32.Parse(w[3]), Number(w[4]), Path.GetFullPath(w[5]), ref sigma, ref max, ref cpk, ref worst);
+					Console.WriteLine("  worst {0}: sigma {1:F6} in, max {2:F6} in, Cpk {3:F2}; report in {4}", worst, sigma, max, cpk, w[5]);
+					return ok;
+				}
+				case "tolerances":
+					return interactor.SetContextDriftAndCalTolerances(projectors, n, contextID, Number(w[1]), Number(w[2]));
+				case "drift-intervals":
+					return interactor.SetContextDriftIntervals(projectors, n, contextID, Int32.Parse(w[1]), Int32.Parse(w[2]));
+				case "search":
+					return interactor.SetContextTargetSearchParameters(projectors, n, contextID, Number(w[1]), Number(w[2]));
+				case "fine-search":
+					return interactor.SetContextFineSearchOption(projectors, n, contextID, w[1] == "on");
+				case "ignore-failed":
+					return interactor.SetContextIgnoreFailedAutoCal(projectors, n, contextID, w[1] == "on");
+				case "drift-pause":
+					return interactor.SetDriftCheckerPaused(projectors, n, contextID, w[1] == "on");
+				case "remove-drift":
+					return interactor.RemoveProjectorsDriftTargets(projectors, n, contextID, w[1]);
+				case "poor-reference":
+					return interactor.SetProjectorIgnorePoorPositionReference(projectors, n, contextID, w[1], w[2] == "on");
+				case "gps":
+				{
+					// gps [n]: waits for n frames (default 1)
+					if (gps == null)
+					{
+						gps = new GPSInteractor();
+						gps.GPSReadyEvent		+= new GPSReadyHandler(OnGPSReady);
+						gps.OnFrameStatusChange	+= new GPSFrameStatusHandler(OnFrameStatusChange);
+					}
+					int wanted = w.Length > 1 ? Int32.Parse(w[1]) : 1;
+					DateTime end = DateTime.Now.AddSeconds(10);
+					while (gps.GetNumberofAvailableTransforms() < wanted && DateTime.Now < end)
+					{
+						Application.DoEvents();
+						Thread.Sleep(100);
+					}
+					return gps.GetNumberofAvailableTransforms() >= wanted;
+				}
+				case "frames":
+					foreach (vtTransform t in gps.GetAvailableTransforms())
+						Console.WriteLine("  {0}: status {1} at ({2:F3}, {3:F3}, {4:F3}) rotated ({5:F3}, {6:F3}, {7:F3})", t.name, t.status, t.translation.X, t.translation.Y, t.translation.Z, t.rotation.X, t.rotation.Y, t.rotation.Z);
+					return true;
+				case "metrology":
+				{
+					MetrologyStatusData status = null;
+					if (!gps.GetFrameMetrologyStatus(w[1], ref status))
+						return false;
+					foreach (GPSFrameStatus frame in status.Frames)
+					{
+						Console.WriteLine("  frame {0}: tracked {1}", frame.Name, frame.Tracked);
+						foreach (DetectorRayStatus ray in frame.DetectorRays)
+							Console.WriteLine("    {0} sees {1} at {2:F1}: {3}", ray.Detector, ray.Transmitter, ray.Distance, ray.Visible);
+					}
+					foreach (GPSDetectorStatus detector in status.Detectors)
+						Console.WriteLine("  detector {0}: {1} transmitter pairs", detector.Name, detector.TransmitterPairs.Count);
+					foreach (GPSTransmitterStatus transmitter in status.Transmitters)
+						Console.WriteLine("  transmitter {0}: {1} monuments", transmitter.Name, transmitter.Monuments.Count);
+					return true;
+				}
+				case "gps-diagnostics":
+					gps.ShowDiagnosticForm();
+					return true;
+				case "frame-setup":
+				{
+					// frame-setup serial ...: assign frames to these projectors
+					ArrayList lasers = new ArrayList();
+					if (!interactor.LeaseLasers(Rest(w, 1), ref lasers))
+						return false;
+					ProjectionSet[] sets = new ProjectionSet[lasers.Count];
+					for (int i = 0; i < sets.Length; i++)
+						sets[i] = new ProjectionSet((Laser3D) lasers[i]);
+					new GPSFrameForm(gps, ref sets).ShowDialog();
+					return true;
+				}
 				case "sleep":
 					DateTime until = DateTime.Now.AddMilliseconds(Number(w[1]));
 					while (DateTime.Now < until)
@@ -358,6 +534,25 @@ namespace MiraTroHost
 		void OnCalPtsSent(double context, double projector)
 		{
 			Console.WriteLine("  calibration points sent: context {0} projector {1}", context, projector);
+		}
+
+		void OnProjectorDriftCalFailed(string context, string projector)
+		{
+			Console.WriteLine("  drift calibration failed: context {0} projector {1}", context, projector);
+		}
+
+		void OnGPSReady(bool ready)
+		{
+			Console.WriteLine("  positioning ready " + ready);
+		}
+
+		int frameCount = -1;
+
+		void OnFrameStatusChange(int frames)
+		{
+			if (frames != frameCount)
+				Console.WriteLine("  frames available: " + frames);
+			frameCount = frames;
 		}
 		#endregion
 
@@ -444,9 +639,33 @@ namespace MiraTroHost
 
 		static string[] Rest(string[] words, int first)
 		{
-			string[] rest = new string[Math.Max(0, words.Length - first)];
+			return Rest(words, first, words.Length);
+		}
+
+		/// <summary>
+		/// The words from first up to (not including) end.
+		/// </summary>
+		static string[] Rest(string[] words, int first, int end)
+		{
+			string[] rest = new string[Math.Max(0, end - first)];
 			Array.Copy(words, first, rest, 0, rest.Length);
 			return rest;
+		}
+
+		/// <summary>
+		/// Calibration points from a file of lines "name x y z [drift]" (inches).
+		/// </summary>
+		static vtCalPt[] Points(string file)
+		{
+			ArrayList points = new ArrayList();
+			foreach (string line in File.ReadAllLines(file))
+			{
+				string[] w = Words(line.Trim());
+				if (w.Length < 4 || w[0].StartsWith("#"))
+					continue;
+				points.Add(new vtCalPt(w[0], new Coord3D(Number(w[1]), Number(w[2]), Number(w[3])), w.Length > 4 && w[4] == "drift", false, false, false));
+			}
+			return points.ToArray(typeof(vtCalPt)) as vtCalPt[];
 		}
 
 		static double Number(string word)

@@ -128,10 +128,12 @@ namespace MiraTro
                     if(checkedIt)
                     {
                         projectorList.SelectedItems[0].Checked = true;
-                        // The sound is only a cue, and a failure to play it is ignored.
+                        // The sound is only a cue, and a failure to play it is ignored. It is loaded
+                        // here, so a missing file throws inside the try and not on a pool thread.
                         try
                         {
                             System.Media.SoundPlayer player=new System.Media.SoundPlayer("c:\\Windows\\Media\\ding.wav");
+                            player.Load();
                             player.Play();
                         }
                         catch (System.Exception)

@@ -34,6 +34,7 @@ namespace MiraTro
 
     //-- Calibration Delegates
     public delegate void CalPtsSentHandler(double contextID, double projectorID);
+    public delegate void ProjectorDriftCalFailedHandler(string contextName, string projectorName);
 
     //-- Frame Manager Stuff
     public delegate void DisplayListChangeHandler(double displayContextName);
@@ -134,9 +135,13 @@ namespace MiraTro
         }
 
         /// <summary>
-        /// Does nothing. Calling it has no effect.
+        /// Writes the five values to the trace output.
         /// </summary>
-        public void Debug() { }
+        public void Debug()
+        {
+            System.Diagnostics.Trace.WriteLine(String.Format("{0}: gainY {1} gainRatio {2} midX {3} thetaEY {4} axisSkew {5}",
+                                                             name, gainY, gainRatio, midX, thetaEY, axisSkew));
+        }
     }
 
     //---------------------------------------------------------

@@ -38,6 +38,7 @@ namespace MiraTro
 		public event MiraTro.ProjectionStatusHandler OnProjectionStatusChange;
 		public event MiraTro.DisplayListChangeHandler OnProjectionDone;
 		public event MiraTro.CalPtsSentHandler OnCalPtsSent;
+		public event MiraTro.ProjectorDriftCalFailedHandler OnProjectorDriftCalFailed;
 
 		#endregion	// Events
 
@@ -538,7 +539,8 @@ namespace MiraTro
 		#region Fire event to user to request an update of cal and drift pts
 		public void FireProjectorDriftCalFailedEvent(string contextName, string projectorName)
 		{
-
+			if (this.OnProjectorDriftCalFailed != null)
+				this.OnProjectorDriftCalFailed(contextName, projectorName);
 		}
 		#endregion
 

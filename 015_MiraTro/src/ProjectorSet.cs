@@ -3661,7 +3661,12 @@ namespace MiraTro
             {
                 return false;
             }
-            return true;
+            ArrayList ptSets = new ArrayList();
+            ptSets.Add(calPts);
+            ArrayList ptSetSizes = new ArrayList();
+            ptSetSizes.Add(calPtSz);
+            string errString = "";
+            return ShowTargetLocations(new string[] {serial}, 1, ptSets, ptSetSizes, true, new vtTransform[] {useTransform ? xform : new vtTransform()}, ref errString);
         }
 
 

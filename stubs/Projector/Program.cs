@@ -13,7 +13,8 @@ namespace ProjectorStandIn
 		/// <summary>
 		/// ProjectorStandIn.exe --serial S [--announce 127.0.0.1:49490] [--pose x,y,z,rx,ry,rz]
 		/// [--params gainY,ratio,midX,thetaEY,skew] [--reflectors file] [--temperature C] [--nofocus]
-		/// Pose in inches and degrees. Prints the drawing each time it changes.
+		/// Pose in inches and degrees. Prints the drawing each time it changes. Reads commands:
+		/// "move x y z rx ry rz" (the projector is knocked to that pose), "quit".
 		/// </summary>
 		static int Main(string[] args)
 		{
@@ -67,6 +68,12 @@ namespace ProjectorStandIn
 			{
 				if (line == null)
 					Thread.Sleep(Timeout.Infinite);
+				if (line.StartsWith("move "))
+				{
+					double[] p = Numbers(line.Substring(5).Trim().Replace(' ', ','));
+					projector.Pose = new Transform(new Coord3D(p[0], p[1], p[2]) / 12, new Coord3D(p[3], p[4], p[5]) * Math.PI / 180);
+					Console.WriteLine("{0} moved", projector.SerialNumber);
+				}
 			}
 			projector.Stop();
 			return 0;

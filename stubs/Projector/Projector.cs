@@ -265,7 +265,7 @@ namespace ProjectorStandIn
 
 		/// <summary>
 		/// The reflector nearest the centre of the search box whose true galvo position lies in
-		/// the box, found to within half a count.
+		/// the box and within the galvos' reach, found to within half a count.
 		/// </summary>
 		string Locate(Coord2D centre, double halfBox)
 		{
@@ -277,6 +277,8 @@ namespace ProjectorStandIn
 				if (laser.Z <= 0)
 					continue;
 				Coord2D galvo = LaserModel.LaserToGalvo(laser, Parameters);
+				if (Math.Min(galvo.X, galvo.Y) < GalvoMinimum || Math.Max(galvo.X, galvo.Y) > GalvoMaximum)
+					continue;
 				Coord2D offset = galvo - centre;
 				if (Math.Abs(offset.X) <= halfBox && Math.Abs(offset.Y) <= halfBox && (best == null || offset.Magnitude < (best - centre).Magnitude))
 					best = galvo;

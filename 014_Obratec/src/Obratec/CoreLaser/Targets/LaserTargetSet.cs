@@ -79,8 +79,11 @@ namespace Obratec.CoreLaser.Targets
 				if (target.GalvoLocation == null)
 					continue;
 				Coord2D expected = new Coord2D(target.GalvoLocation);
-				target.Locate();
-				if (target.State != TargetState.Located)
+				try
+				{
+					target.Locate();
+				}
+				catch (Exception)
 				{
 					drifted.Add(target);
 					continue;

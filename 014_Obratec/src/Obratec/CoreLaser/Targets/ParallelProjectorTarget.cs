@@ -90,14 +90,15 @@ namespace Obratec.CoreLaser.Targets
 		}
 
 		/// <summary>
-		/// The search box is Search.SearchSize feet wide at Search.ProjectingDistance.
+		/// The search box is Search.SearchSize feet wide at Search.ProjectingDistance. A target
+		/// not found is Missing and the locate throws.
 		/// </summary>
 		public void Locate()
 		{
 			if (GalvoLocation == null)
 			{
 				State = TargetState.Missing;
-				return;
+				throw new InvalidOperationException("Target " + Name + " has no galvo position to search at");
 			}
 			double	countsPerRadian	= laser.Parameters["Galvo Gain Y"].Value * 1000.0;
 			double	halfBox			= locator.Search.SearchSize / locator.Search.ProjectingDistance * countsPerRadian / 2;
@@ -107,7 +108,7 @@ namespace Obratec.CoreLaser.Targets
 			if (found == null)
 			{
 				State = TargetState.Missing;
-				return;
+				throw new InvalidOperationException("Target " + Name + " not found");
 			}
 			GalvoLocation	= found;
 			State			= TargetState.Located;

@@ -52,7 +52,7 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 
 	/// <summary>
 	/// The frame a laser is mounted on, placed by its own targets. Model changes are raised as
-	/// "FrameModel".
+	/// "FrameModel" (its validity and each calibration).
 	/// </summary>
 	public interface ILaserFrame : ITargetsBasedSystem
 	{
@@ -105,11 +105,15 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 			get { return calibrator; }
 		}
 
+		/// <summary>
+		/// Placing the system by hand (a known transform) gives it a valid model.
+		/// </summary>
 		public ICoord3D Location
 		{
 			get { return model.Location; }
 			set
 			{
+				model.Valid = true;
 				model.SetPose(value, model.Orientation);
 				RaiseChangedEvent("Location", EventArgs.Empty);
 			}
@@ -120,6 +124,7 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 			get { return model.Orientation; }
 			set
 			{
+				model.Valid = true;
 				model.SetPose(model.Location, value);
 				RaiseChangedEvent("Orientation", EventArgs.Empty);
 			}
@@ -167,7 +172,14 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 					target.State = TargetState.Missing;
 					continue;
 				}
-				target.Locate();
+				try
+				{
+					target.Locate();
+				}
+				catch (Exception)
+				{
+					// Missing now; the calibrator counts the targets located.
+				}
 			}
 			calibrator.Calibrate(model, targets);
 			RaiseChangedEvent("Calibrator.Model", EventArgs.Empty);
@@ -219,7 +231,7 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 
 		protected override void RaiseChangedEvent(string propertyPath, EventArgs arguments)
 		{
-			base.RaiseChangedEvent(propertyPath.StartsWith("Model") || propertyPath == "Calibrator.Model" ? "FrameModel" : propertyPath, arguments);
+			base.RaiseChangedEvent(propertyPath == "Model.Valid" || propertyPath == "Calibrator.Model" ? "FrameModel" : propertyPath, arguments);
 		}
 
 		public override void Dispose()
@@ -296,7 +308,8 @@ namespace Obratec.CoreLaser.Projection.Projection3D
 
 		/// <summary>
 		/// Locates the target where the model puts it and sets its error; the target is Valid
-		/// when it lies within tolerance (feet) of the prediction, else Missing.
+		/// when it lies within tolerance (feet) of the prediction, else Missing. Throws when the
+		/// target is not found.
 		/// </summary>
 		public void ManualTargetCheck(ILaserTarget target, double tolerance)
 		{
