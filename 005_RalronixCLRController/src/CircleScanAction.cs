@@ -500,7 +500,7 @@ namespace Ralronix.CLR.Controller
 			AsiPlane plane = new AsiPlane(resultInit.Center, resultInit.Normal);
 			AsiCircle circle = new AsiCircle(resultInit.Center, resultInit.Normal, resultInit.Radius);
 			AsiLine axis = new AsiLine(resultInit.Center, resultInit.Normal);
-			temp.Clear();
+			temp = new AsiPoint3DCollection();
 			//Filter the points and save off the result into the file..
 			double tol = 0.75;
 			AsiVector3D holeCenterV = new AsiVector3D(new AsiPoint3D(), resultInit.Center);

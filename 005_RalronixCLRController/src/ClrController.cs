@@ -615,16 +615,13 @@ namespace Ralronix.CLR.Controller
 		#region Sending
 
 		/// <summary>
-		/// Takes the id before sending, so that a reply arriving at once finds its request; the
-		/// reply waits (_sending) until this call has returned the id to its caller, and at least
-		/// c_nReplySettleMS after the send, for the caller to store the id it compares replies
-		/// with.
+		/// Takes the id before sending, so that a reply arriving at once finds its request; one
+		/// send at a time, so that the ids go out in order.
 		/// </summary>
 		private int Send(ClrTransaction txn, Request kind)
 		{
 			lock (_sending)
 			{
-				_nLastSend = Environment.TickCount;
 				txn.TransID = _session.NextTxnId;
 				lock (_pending)
 				{
@@ -706,16 +703,6 @@ namespace Ralronix.CLR.Controller
 
 			Request kind;
 			bool known;
-			// Waits for a send in progress: this may be its reply.
-			int nWait;
-			lock (_sending)
-			{
-				nWait = c_nReplySettleMS - (Environment.TickCount - _nLastSend);
-			}
-			if (nWait > 0)
-			{
-				System.Threading.Thread.Sleep(nWait);
-			}
 			lock (_pending)
 			{
 				known = _pending.TryGetValue(txn.TransID, out kind);
@@ -838,8 +825,6 @@ namespace Ralronix.CLR.Controller
 		private TargetCatalog _targetCatalog;
 		private Dictionary<int, Request> _pending = new Dictionary<int, Request>();
 		private object _sending = new object();
-		private int _nLastSend;
-		private const int c_nReplySettleMS = 10;
 
 		/// <summary>
 		/// The range of the last position reported, kept by MoveTo.

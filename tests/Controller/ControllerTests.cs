@@ -99,16 +99,70 @@ namespace Ralronix.Tests.Controller
 		{
 			using (Instrument ins = new Instrument())
 			{
-				string[] c = Aer(0.4, -0.1, 5.0), a = Aer(0.4, -0.1, 4.99);
+				string[] c = Aer(1.5, -0.1, 5.0), a = Aer(1.5, -0.1, 4.99);
 				LineActionData d = (LineActionData)ins.Run(new HoleAction(), "Hole", "h1",
 					c[0], c[1], c[2], a[0], a[1], a[2], c[0], c[1], c[2], "15", "false");
 				Assert.Equal(ClrError.NoError, d.ErrorCode);
 				AsiPoint3D centre = d.ActionData.ToAsiPoint3D();
-				Assert.Equal(0.4, centre.X, 4);
+				Assert.Equal(1.5, centre.X, 4);
 				Assert.Equal(-0.1, centre.Y, 4);
 				Assert.Equal(5.0, centre.Z, 4);
 				Assert.True(d.Z2 < centre.Z, "axis points to the instrument");
 			}
+		}
+
+		[Fact]
+		public void R6_CircleScan_FitsTheEdgeOfTheBoredHole()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				// Centre and normal (mm), radius 15, 10 lines, cosine 0.5, 5 mm around, spacing 0.03
+				// degrees, stacking 1, decimation 96, doppler, quality 30, no hole search.
+				CircleScanActionData d = (CircleScanActionData)ins.Run(new CircleScanAction(), "CircleScan", "c1",
+					"1500", "-100", "5000", "0", "0", "-1", "15", "10", "0.5", "5", "0.03", "1", "96", "true", "30", "false");
+				Assert.Equal(ClrError.NoError, d.ErrorCode);
+				Assert.Equal(1.5, d.X, 4);
+				Assert.Equal(-0.1, d.Y, 4);
+				Assert.Equal(5.0, d.Z, 4);
+				Assert.Equal(0.015, d.Radius, 4);
+			}
+			// The action writes its points to Hole-<time>.txt and HoleFit-<time>.txt here.
+			foreach (string file in Directory.GetFiles(".", "Hole*-*.txt"))
+				File.Delete(file);
+		}
+
+		[Fact]
+		public void R6_HoleTarget_FindsTheHoleByRobustHole()
+		{
+			string log;
+			using (Instrument ins = new Instrument())
+			{
+				log = ins.Controller.Session.GenerateLogDirectory(true, DateTime.Now);
+				ITarget target = Array.Find(ins.Controller.TargetCatalog.LoadedTargets,
+					delegate(ITargetDescriptor t) { return t.Name == "Hole"; }).CreateNewTargetInstance();
+				target.SetSettingValue("Diameter", 0.03);
+				target.SetSettingValue("PointSpacing", 0.0002);
+				target.InputGeometry = new InputGeometryPoint(new AzElRange(new AsiPoint3D(1.5, -0.1, 5.0)));
+				CircleOutputGeometry circle = null;
+				TargetOutputGeometry end = null;
+				ManualResetEvent done = new ManualResetEvent(false);
+				target.OnTargetProgress += delegate(object s, TargetOutputGeometry e) { circle = e as CircleOutputGeometry; };
+				target.OnTargetFinished += delegate(object s, TargetOutputGeometry e) { end = e; done.Set(); };
+				target.BeginExecute(ins.Controller);
+				Assert.True(done.WaitOne(20000), "hole target finished");
+				Assert.True((int)end.Error == 0, end.ErrorString);
+				AsiPoint3D centre = circle.Vector.Point.ToAsiPoint3D();
+				Assert.Equal(1.5, centre.X, 3);
+				Assert.Equal(-0.1, centre.Y, 3);
+				Assert.Equal(5.0, centre.Z, 3);
+				// The fit steps back two points (2 x 0.2 mm) from each edge it finds.
+				Assert.InRange(circle.Radius, 0.015, 0.0156);
+			}
+			// RobustHole writes these to the day's log folder, here a relative folder C:\CLR\Log\<date>.
+			File.Delete(log + "RobustHole.txt");
+			File.Delete(log + "HolePlane2.txt");
+			if (Directory.GetFileSystemEntries(log).Length == 0)
+				Directory.Delete(log);
 		}
 
 		[Fact]
@@ -132,6 +186,8 @@ namespace Ralronix.Tests.Controller
 		{
 			using (Instrument ins = new Instrument())
 			{
+				// Each pass turns the head over and swings round between the balls in back sight.
+				ins.Server.Instrument.SlewRate = 3600.0;
 				RelativeMCMCalibrationAction mcm = new RelativeMCMCalibrationAction();
 				MList<AzElRange> view = new MList<AzElRange>();
 				view.Add(new AzElRange(new AsiPoint3D(-0.4, 0.1, 4.0)));
@@ -216,6 +272,19 @@ namespace Ralronix.Tests.Controller
 				Thread.Sleep(500);
 				Assert.True(stopped, "StopAll raised OnStop");
 				Assert.True(ins.Server.Instrument.Beam.Az < 0.5, "the move was stopped");
+			}
+		}
+
+		[Fact]
+		public void ErrorReply_EndsItsRequest_SoTheNextGoesOut()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				SynchronousCallWrapper sync = ins.Controller.SynchronousCallWrapper;
+				Exception ex = Assert.ThrowsAny<Exception>(delegate { sync.SetFocusLimits(2.0, 1.0); });
+				Assert.Contains("TxnError", ex.Message);
+				Assert.False(ins.Controller.Session.IsBusy, "busy after the error reply");
+				Assert.Equal(new double[] { 1.0, 60.0 }, sync.GetFocusLimits());
 			}
 		}
 

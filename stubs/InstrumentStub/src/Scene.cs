@@ -62,13 +62,16 @@ namespace Ralronix.Stubs.Instrument
 	}
 
 	/// <summary>
-	/// A bounded plane (a square of half size HalfSize around Point) with circular holes.
+	/// A plate: its front face is a square of half size HalfSize around Point, facing Normal,
+	/// and it is Thickness deep. Its holes (centre on the front face) are bored through it along
+	/// the normal.
 	/// </summary>
 	public class Wall
 	{
 		public V3 Point;
 		public V3 Normal;
 		public double HalfSize;
+		public double Thickness;
 		public List<Sphere> Holes = new List<Sphere>();
 	}
 
@@ -82,7 +85,9 @@ namespace Ralronix.Stubs.Instrument
 	}
 
 	/// <summary>
-	/// The scene: a wall with a hole and a second wall behind it, tooling balls and a trihedral.
+	/// The scene: a 10 mm plate 5 m ahead with a 30 mm hole bored through it, seen 17 degrees
+	/// off its normal so that the bore wall shows, and nothing behind it; tooling balls and a
+	/// trihedral in front of it.
 	/// </summary>
 	public class Scene
 	{
@@ -93,10 +98,9 @@ namespace Ralronix.Stubs.Instrument
 		public static Scene CreateDefault()
 		{
 			Scene s = new Scene();
-			Wall front = new Wall { Point = new V3(0, 0, 5.0), Normal = new V3(0, 0, -1), HalfSize = 3.0 };
-			front.Holes.Add(new Sphere { Center = new V3(0.4, -0.1, 5.0), Radius = 0.015 });
+			Wall front = new Wall { Point = new V3(0, 0, 5.0), Normal = new V3(0, 0, -1), HalfSize = 3.0, Thickness = 0.01 };
+			front.Holes.Add(new Sphere { Center = new V3(1.5, -0.1, 5.0), Radius = 0.015 });
 			s.Walls.Add(front);
-			s.Walls.Add(new Wall { Point = new V3(0, 0, 5.3), Normal = new V3(0, 0, -1), HalfSize = 3.0 });
 			s.Balls.Add(new Sphere { Center = new V3(-0.4, 0.1, 4.0), Radius = 0.0127 });
 			s.Balls.Add(new Sphere { Center = new V3(0.3, 0.3, 4.2), Radius = 0.0127 });
 			s.Balls.Add(new Sphere { Center = new V3(-0.1, -0.4, 4.4), Radius = 0.0127 });
@@ -132,15 +136,35 @@ namespace Ralronix.Stubs.Instrument
 				V3 pt = origin + dir * t;
 				V3 d = pt - w.Point;
 				if (Math.Abs(d.X) > w.HalfSize || Math.Abs(d.Y) > w.HalfSize) continue;
-				bool bInHole = false;
-				foreach (Sphere h in w.Holes)
+				Sphere hole = w.Holes.Find(h => (pt - h.Center).Length < h.Radius);
+				if (hole == null)
 				{
-					if ((pt - h.Center).Length < h.Radius) bInHole = true;
+					best = new Hit { Point = pt, Normal = w.Normal, Distance = t, Surface = w };
+					continue;
 				}
-				if (bInHole) continue;
-				best = new Hit { Point = pt, Normal = w.Normal, Distance = t, Surface = w };
+				Hit bore = CastBore(origin, dir, w, hole);
+				if (bore != null && (best == null || bore.Distance < best.Distance)) best = bore;
 			}
 			return best;
+		}
+
+		/// <summary>
+		/// A ray that entered a hole: where it meets the bore wall before the back face, or null
+		/// when it passes through.
+		/// </summary>
+		private static Hit CastBore(V3 origin, V3 dir, Wall w, Sphere hole)
+		{
+			V3 oc = origin - hole.Center;
+			V3 op = oc - w.Normal * oc.Dot(w.Normal);
+			V3 dp = dir - w.Normal * dir.Dot(w.Normal);
+			double a = dp.Dot(dp), b = op.Dot(dp), c = op.Dot(op) - hole.Radius * hole.Radius;
+			if (a < 1e-18 || b * b - a * c < 0) return null;
+			double t = (-b + Math.Sqrt(b * b - a * c)) / a;
+			V3 pt = origin + dir * t;
+			double depth = -(pt - hole.Center).Dot(w.Normal);
+			if (depth <= 0 || depth > w.Thickness) return null;
+			V3 axis = hole.Center - w.Normal * depth;
+			return new Hit { Point = pt, Normal = (axis - pt).Unit, Distance = t, Surface = hole };
 		}
 
 		/// <summary>

@@ -46,6 +46,15 @@ namespace Ralronix.Stubs.Instrument
 
 		public Scene Scene;
 
+		/// <summary>Time the instrument takes to turn any request round (ms).</summary>
+		public int TurnaroundTime = 3;
+
+		/// <summary>Time one single measurement takes (ms).</summary>
+		public int MeasureTime = 10;
+
+		/// <summary>Slew rate of a move that gives no speed (degrees per second).</summary>
+		public double SlewRate = 200.0;
+
 		#region State
 		private readonly object _lock = new object();
 		private double _az, _el, _range = 5.0;
@@ -91,7 +100,7 @@ namespace Ralronix.Stubs.Instrument
 
 		public static ClrTransaction Error(ClrTransaction req, ClrError err, string text)
 		{
-			ClrTransaction<TxnError> txn = new ClrTransaction<TxnError>(req.ClrCode, new TxnError(err, text));
+			ClrTransaction<TxnError> txn = new ClrTransaction<TxnError>((ClrCode)((int)req.ClrCode | (int)ClrCode.RESPONSE_FLAG), new TxnError(err, text));
 			txn.Success = false;
 			txn.TransID = req.TransID;
 			return txn;
@@ -114,10 +123,12 @@ namespace Ralronix.Stubs.Instrument
 		#endregion
 
 		/// <summary>
-		/// Answers one request: intermediate pushes and exactly one final reply.
+		/// Answers one request: intermediate pushes and exactly one final reply, no sooner than
+		/// the turnaround time.
 		/// </summary>
 		public void Handle(ClrTransaction req, IReplyChannel ch)
 		{
+			Thread.Sleep(TurnaroundTime);
 			switch (req.ClrCode)
 			{
 				case ClrCode.GROUP:
@@ -219,7 +230,7 @@ namespace Ralronix.Stubs.Instrument
 
 		/// <summary>
 		/// Slews to the requested angles (and range, when given) at Speed degrees per second
-		/// (0: at once); a STOP leaves the beam where it got to.
+		/// (0: at the slew rate); a STOP leaves the beam where it got to.
 		/// </summary>
 		private void MoveTo(ClrTransaction req, TxnClrPosition pos, IReplyChannel ch)
 		{
@@ -231,7 +242,7 @@ namespace Ralronix.Stubs.Instrument
 				if (pos.Range > 0) _range = Math.Max(_minFocus, Math.Min(_maxFocus, pos.Range));
 			}
 			double angle = Math.Max(Math.Abs(pos.Az - az0), Math.Abs(pos.El - el0)) * 180.0 / Math.PI;
-			double seconds = pos.Speed > 0 ? angle / pos.Speed : 0.0;
+			double seconds = angle / (pos.Speed > 0 ? pos.Speed : SlewRate);
 			DateTime start = DateTime.Now;
 			bool stopped = false;
 			while (true)
@@ -336,6 +347,7 @@ namespace Ralronix.Stubs.Instrument
 		private void Measure(ClrTransaction req, IReplyChannel ch)
 		{
 			TxnClrMeasure m = (TxnClrMeasure)req.Payload;
+			Thread.Sleep(MeasureTime);
 			AzElRange beam = Beam;
 			bool back = beam.El > Math.PI / 2;
 			string err = null;
@@ -567,15 +579,16 @@ namespace Ralronix.Stubs.Instrument
 		}
 
 		/// <summary>
-		/// A line scan: the number of points follows from the angle, the angular rate and the
-		/// data rate (50 without a rate), divided by the decimation.
+		/// A line scan: the beam sweeps at ScanRate while points are measured at DataRate, so
+		/// the number of points follows from the angle, the angular rate and the data rate (50
+		/// without a rate). Decimation is how the instrument filters the samples behind each
+		/// point; it does not change their number.
 		/// </summary>
 		private void Scan(ClrTransaction req, TxnClrScan scan, IReplyChannel ch)
 		{
 			V3 d1 = V3.Dir(scan.Az1, scan.El1), d2 = V3.Dir(scan.Az2, scan.El2);
 			double angle = Scene.AngleTo(d1, d2);
 			int n = scan.ScanRate > 0 && scan.DataRate > 0 ? (int)Math.Ceiling(angle / scan.ScanRate * scan.DataRate) : 50;
-			if (scan.Decimation > 1) n /= scan.Decimation;
 			bool done = ScanPath(req, Line(scan.Az1, scan.El1, scan.Az2, scan.El2, n), scan.DataRate, ch);
 			ch.Send(Reply(req, done ? ClrCode.MeasureScan_Completed : StopCompleted, scan));
 		}
