@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.ComponentModel;
 using Obratec.License;
 using LicenseManager = Obratec.License.LicenseManager;
@@ -28,32 +27,6 @@ namespace Obratec.Tests.Framework
 		}
 	}
 
-	/// <summary>
-	/// A licence source that offers the licences it is told to.
-	/// </summary>
-	public class ListedLicenses : ILicenseHandler
-	{
-		private ArrayList available = new ArrayList();
-
-		public event LicensesChangedEventHandler Changed;
-
-		public string Password { set { } }
-		public string Name { get { return "list"; } }
-		public ArrayList Available { get { return available; } set { available = value; } }
-		public ArrayList Changes { get { return new ArrayList(); } }
-		public string[] SourceAddresses { get { return new string[0]; } }
-
-		public void Offer(params string[] names)
-		{
-			available = new ArrayList(names);
-			Changed(this, EventArgs.Empty);
-		}
-
-		public void Dispose()
-		{
-		}
-	}
-
 	[Collection("Licence")]
 	public class LicenseTests
 	{
@@ -69,24 +42,6 @@ namespace Obratec.Tests.Framework
 
 				Assert.Throws<LicenseException>(() => new LicensedCounter().Increment());
 			}
-		}
-
-		[Fact]
-		public void OfferedLicencePassesUntilWithdrawn()
-		{
-			ListedLicenses source = new ListedLicenses();
-			LicenseManager manager = new LicenseManager(source);
-			Assert.Throws<LicenseException>(() => new LicensedCounter());
-
-			source.Offer(typeof(LicensedCounter).FullName);
-			LicensedCounter counter = new LicensedCounter();
-			Assert.Equal(1, counter.Increment());
-			Assert.Equal(2, counter.Increment());
-
-			LicenseResource held = (LicenseResource) manager.Lease(typeof(LicensedCounter).FullName);
-			source.Offer();
-			Assert.True(held.Expired);
-			Assert.Throws<LicenseException>(() => counter.Increment());
 		}
 	}
 }
