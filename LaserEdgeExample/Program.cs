@@ -4,6 +4,11 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
+using Led;
+using LedConnections;
+using LedControls;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 using Obratec.Application.LaserEdge.LaserMount;
 using Obratec.Application.LaserEdge.Tool;
 using Obratec.Application.LaserEdge.ToolPerspective;
@@ -16,6 +21,8 @@ using Obratec.PersistedProjectors;
 using Obratec.Presenter.ProjectionController.Synchronizers;
 using Obratec.Presenter.ProjectionController.TargetLocation;
 using Obratec.Repository.XmlRepository;
+using Obratec.SimpleGraphics3D;
+using Obratec.SimpleGraphics3D.Helper;
 
 namespace LaserEdgeExample
 {
@@ -39,15 +46,22 @@ namespace LaserEdgeExample
 	///
 	///   LaserEdgeExample.exe station.xml [--announce 127.0.0.1:49490] [--move T x y z]
 	///       [--manual T dx dy] [--save file.xml]
+	///   LaserEdgeExample.exe station.xml --grid N
+	///   LaserEdgeExample.exe --led host:port
 	///
 	/// Tool coordinates are feet. --manual prompts for target T and drops the cursor dx, dy counts
-	/// from its known galvo position, as an operator steering it would.
+	/// from its known galvo position, as an operator steering it would. --grid shows the tool in a
+	/// property grid for N seconds (0: until closed) with its viewer scene and cameras, and calls
+	/// the licensed component, without projectors. --led writes to the LED sign at address 1 there.
 	/// </summary>
 	class Program
 	{
 		static int Main(string[] args)
 		{
 			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+			if (args[0] == "--led")
+				return WriteLedSign(args[1]);
+			int grid = -1;
 			string announce = "127.0.0.1:49490", save = null, move = null, manual = null;
 			Coord3D moveTo = null;
 			Coord2D steer = null;
@@ -59,6 +73,7 @@ namespace LaserEdgeExample
 					case "--save":		save = args[++i]; break;
 					case "--move":		move = args[++i]; moveTo = new Coord3D(Number(args[++i]), Number(args[++i]), Number(args[++i])); break;
 					case "--manual":	manual = args[++i]; steer = new Coord2D(Number(args[++i]), Number(args[++i])); break;
+					case "--grid":		grid = Int32.Parse(args[++i]); break;
 				}
 			}
 
@@ -67,6 +82,8 @@ namespace LaserEdgeExample
 			repository.CommonReadXml(args[0], "ToolStation", ref read, null);
 			ToolStation station = (ToolStation) read;
 			Console.WriteLine("Station {0}: tool {1} with {2} targets", station.Name, station.Tool.Name, station.Tool.Count);
+			if (grid >= 0)
+				return ShowTool(station, grid);
 
 			// Each laser gets a cursor to locate targets by hand with.
 			ArrayList serials = new ArrayList();
@@ -137,18 +154,7 @@ namespace LaserEdgeExample
 					locator.Dispose();
 				}
 
-				using (HaspHandler dongle = new HaspHandler("LaserEdge"))
-				{
-					new Obratec.License.LicenseManager(dongle);
-					try
-					{
-						Console.WriteLine(new LicensedReport().Write(station));
-					}
-					catch (LicenseException e)
-					{
-						Console.WriteLine("Licensed call refused: " + e.Message);
-					}
-				}
+				CallLicensed(station);
 
 				if (save != null)
 				{
@@ -162,6 +168,108 @@ namespace LaserEdgeExample
 				context.Dispose();
 				manager.Dispose();
 			}
+			return 0;
+		}
+
+		static void CallLicensed(ToolStation station)
+		{
+			using (HaspHandler dongle = new HaspHandler("LaserEdge"))
+			{
+				new Obratec.License.LicenseManager(dongle);
+				try
+				{
+					Console.WriteLine(new LicensedReport().Write(station));
+				}
+				catch (LicenseException e)
+				{
+					Console.WriteLine("Licensed call refused: " + e.Message);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The tool in a property grid, and the viewer's scene of it: a sphere at each target, the
+		/// cameras turned to the top view, centred on the tool and zoomed in.
+		/// </summary>
+		static int ShowTool(ToolStation station, int seconds)
+		{
+			// The first target shows read-only, as a target the operator may not edit would.
+			station.Tool[0].ReadOnlyObject = true;
+			Device device = new Device();
+			Vector3 centre = new Vector3();
+			foreach (ToolTarget target in station.Tool)
+			{
+				AutoMesh mesh = AutoMesh.CreateObject(device, new MeshHelper(MeshType.Sphere, new Coord3D(0.1, 0, 0)));
+				Vector3 at = new Vector3((float) target.Location.X, (float) target.Location.Y, (float) target.Location.Z);
+				mesh.MoveTo(at);
+				mesh.Render(device);
+				centre = centre + at * (1f / station.Tool.Count);
+				Console.WriteLine("  {0}: {1} at {2}", target.Name, device.Drawn[device.Drawn.Count - 1], at);
+			}
+			Console.WriteLine("Scene: {0} meshes", device.Drawn.Count);
+			CameraSet cameras = new CameraSet();
+			Console.WriteLine("View {0}: eye {1}, looking at {2}", cameras.CurrentViewerType, cameras.CurrentViewer.EyePosition, cameras.CurrentViewer.TargetPoint);
+			cameras.SetCurrentView(ViewType.Top);
+			cameras.TargetPoint = centre;
+			cameras.Zoom(2);
+			Console.WriteLine("View {0}: eye {1}, looking at {2}, zoom {3}", cameras.CurrentViewerType, cameras.CurrentViewer.EyePosition, cameras.CurrentViewer.TargetPoint, cameras.CurrentViewer.OrthoZoom);
+			CallLicensed(station);
+
+			LaserTarget first = station[0].Targets[0];
+			foreach (object item in new object[] { first, first.ToolTarget })
+			{
+				Console.Write("Grid rows of {0} {1}:", item.GetType().Name, item);
+				foreach (PropertyDescriptor row in TypeDescriptor.GetConverter(item).GetProperties(item))
+					Console.Write(" " + row.Name + (row.IsReadOnly ? " (read-only)" : ""));
+				Console.WriteLine();
+			}
+
+			Form form = new Form();
+			form.Text = "Tool " + station.Tool.Name;
+			form.Size = new System.Drawing.Size(640, 900);
+			PropertyGrid propertyGrid = new PropertyGrid();
+			propertyGrid.Dock = DockStyle.Fill;
+			propertyGrid.SelectedObject = station.Tool;
+			form.Controls.Add(propertyGrid);
+			propertyGrid.ExpandAllGridItems();
+			if (seconds > 0)
+			{
+				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+				timer.Interval = seconds * 1000;
+				timer.Tick += delegate { form.Close(); };
+				timer.Start();
+			}
+			System.Windows.Forms.Application.Run(form);
+			return 0;
+		}
+
+		/// <summary>
+		/// Creates the sign on the network connection, writes two lines (a text; a blank, a text
+		/// and the time) and a tone, reads the sign's state and removes it.
+		/// </summary>
+		static int WriteLedSign(string hostPort)
+		{
+			string[] address = hostPort.Split(':');
+			LedManager leds = new LedManager();
+			leds.Create("Hall", 1, "localhost", new LedNetworkConnection(address[0], Int32.Parse(address[1])));
+			Console.WriteLine("Lease of Nowhere: {0}", leds.Lease("Nowhere") == null ? "refused" : "given");
+			LedDisplay sign = leds.Lease("Hall");
+			sign.GetLine(0).Add(new LedString("Station 4"));
+			sign.GetLine(1).Add(new LedBlank(2));
+			sign.GetLine(1).Add(new LedString("Drill 12 mm"));
+			LedTime time = new LedTime();
+			time.Hour = 14;
+			time.Minutes = 30;
+			time.Format = LedTimeFormat.Hours24;
+			sign.GetLine(1).Add(time);
+			LedSpeakerTone tone = new LedSpeakerTone();
+			tone.Tone = LedTones.Programmable;
+			tone.Frecuency = 0x40;
+			tone.Duration = 3;
+			tone.Repetitions = 2;
+			sign.GetLine(0).Add(tone);
+			Console.WriteLine("Sign Hall: connected {0}, firmware {1}, released {2:yyyy-MM-dd}, found {3}", sign.ConnectedToHardware, sign.FirmWare, sign.ReleaseDate, sign.Scan());
+			leds.Remove("Hall");
 			return 0;
 		}
 
