@@ -4,16 +4,21 @@ using System.Xml;
 namespace Ralronix.CLR.UI.ClrSoftware
 {
     /// <summary>
-    /// Output of the compensation calculation: the measurement pairs chosen for each step (two
-    /// indexes each, 0 and 0 while not chosen), the model deviation of the ax/ay pair and the
+    /// Output of the compensation calculation: the readings chosen for each step (two indexes
+    /// each, 0 and 0 while not chosen), the model deviation of the ax/ay pair and the
     /// confidence of the result.
     /// </summary>
     internal class CompOut
     {
+        /// <summary>Front readings of the pair that evaluates ax/ay (QuickCalEvaluateAxAy).</summary>
         public int m_n1_axay, m_n2_axay;
+        /// <summary>Near-view reading and inner-view reading of the collimation pair (SelectPair_d2cm).</summary>
         public int m_n1_cm, m_n2_cm;
+        /// <summary>Near-view reading and inner-view reading of the range pair (SelectPair_d2cm).</summary>
         public int m_n1_d2, m_n2_d2;
+        /// <summary>Front readings of the two targets read on both faces that evaluate x0/y0, nearer first (Evaluate_x0y0).</summary>
         public int m_n1_x0y0, m_n2_x0y0;
+        /// <summary>Confidence (0-100) of the result, from its residuals.</summary>
         public int m_nConf;
         public double m_dDaxay_model;
 
