@@ -177,10 +177,6 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 do
                 {
                     nID = _controller.GetPosition();
-                    // Stored at once: under Mono the reply can be handled on the reader thread
-                    // (InvokeRequired false) before this method returns the id.
-                    if (nID >= 0)
-                        _nIDWaiting = nID;
                     Thread.Sleep(10);
                     nPol++;
                 } while (nID < 0 && nPol < nLoopCount);
@@ -231,12 +227,10 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 {
                     double dRange = fmt.UserUnitsToLinearUnits(Double.Parse(txtRange.Text));
                     nID = _controller.SetPosition(dRange, dAz, dEl);
-                    _nIDWaiting = nID;
                 }
                 else
                 {
                     nID = _controller.MoveTo(dAz, dEl, 60.0);
-                    _nIDWaiting = nID;
                 }
             }
             catch (Exception ex)

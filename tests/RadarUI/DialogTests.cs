@@ -196,25 +196,24 @@ namespace Ralronix.Tests.RadarUI
         {
             BeamPositionForm form = new BeamPositionForm();
             form.Controller = controller;
+            // Mono's Show makes the handle and raises Load (which asks for the position) before the
+            // form knows its thread, so InvokeRequired would be false on the reader thread and the
+            // reply would race the form's bookkeeping. A handle made while hidden keeps .NET's order.
+            IntPtr hWnd = form.Handle;
             form.Show();
             try
             {
                 DisplayFormat fmt = controller.Session.Prefs.DisplayFormat;
                 TextBox txtAz = Ctrl<TextBox>(form, "txtAz"), txtEl = Ctrl<TextBox>(form, "txtEl");
-                // The form reads the position when it opens; Get Position reads it again. Under
-                // Mono a reply can overtake the form's bookkeeping (see BeamPositionForm.GetPosition)
-                // and end in the form's timeout question, which Cancel answers; one more Get
-                // Position then reads it.
+                // The form reads the position when it opens; Get Position reads it again. A timeout
+                // question is cancelled, so the test fails instead of waiting.
                 bool bRead = false;
                 CloseWhenShown(f => f.GetType().Name == "MessageBoxForm", delegate
                 {
-                    for (int nTry = 0; nTry < 2 && !bRead; nTry++)
-                    {
-                        InstrumentFixture.Pump(() => Ctrl<Button>(form, "btnGetPos").Enabled, 7000);
-                        txtAz.Text = "";
-                        Ctrl<Button>(form, "btnGetPos").PerformClick();
-                        bRead = InstrumentFixture.Pump(() => txtAz.Text.Length > 0 && Ctrl<Button>(form, "btnApply").Enabled, 7000);
-                    }
+                    Assert.True(InstrumentFixture.Pump(() => Ctrl<Button>(form, "btnGetPos").Enabled));
+                    txtAz.Text = "";
+                    Ctrl<Button>(form, "btnGetPos").PerformClick();
+                    bRead = InstrumentFixture.Pump(() => txtAz.Text.Length > 0 && Ctrl<Button>(form, "btnApply").Enabled);
                 });
                 Assert.True(bRead);
                 Assert.Equal(fmt.FormatAngleToString(fmt.AngularUnitsToUserUnits(instrument.Server.Instrument.Beam.Az)), txtAz.Text);
