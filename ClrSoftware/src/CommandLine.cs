@@ -14,7 +14,9 @@ namespace Ralronix.CLR.UI.ClrSoftware
     /// Non-interactive runs: connects to host:port, then either builds the Action named by the
     /// keyword (the class name without "Action", e.g. ToolingBall, or MCM for the relative MCM
     /// calibration), hands it all the words after host:port through SetParameters and prints the
-    /// LogFileString of its result; or runs the catalogue's target of that name on the input
+    /// LogFileString of its result (and its points where that holds only the label); an action
+    /// whose SetParameters takes no words (RobustHole) takes Name=value words for its properties
+    /// instead, and MCM takes the nominal ball points x,y,z after its label and radius; or runs the catalogue's target of that name on the input
     /// geometry x,y,z (points, user units and frame) or x,y,z,i,j,k (a point and a direction),
     /// with settings given as Name=value, and prints its output geometry (XYZ) and status. Exit code 0 on success, 1 on a failed run, 2 on bad arguments.
     /// </summary>
@@ -120,9 +122,11 @@ namespace Ralronix.CLR.UI.ClrSoftware
             foreach (Type t in typeof(ClrController).Assembly.GetTypes())
             {
                 if (t.IsSubclassOf(typeof(Ralronix.CLR.Controller.Action)) && !t.IsAbstract &&
-                    String.Compare(t.Name, strName, true, CultureInfo.InvariantCulture) == 0 &&
-                    t.GetConstructor(Type.EmptyTypes) != null)
+                    String.Compare(t.Name, strName, true, CultureInfo.InvariantCulture) == 0)
                 {
+                    // UserScanAction takes only its metrology flag, which its SetParameters sets again.
+                    if (t.GetConstructor(Type.EmptyTypes) == null)
+                        return (Ralronix.CLR.Controller.Action)Activator.CreateInstance(t, new object[] { false });
                     return (Ralronix.CLR.Controller.Action)Activator.CreateInstance(t);
                 }
             }
@@ -131,9 +135,28 @@ namespace Ralronix.CLR.UI.ClrSoftware
 
         private static int RunAction(ClrController controller, Ralronix.CLR.Controller.Action action, string[] substrs)
         {
-            if (!action.SetParameters(substrs))
+            try
             {
-                Console.Error.WriteLine("Wrong parameters for {0}.", substrs[0]);
+                // RobustHoleAction takes no words: its properties are set by name instead.
+                if (!action.SetParameters(substrs) && !SetProperties(action, substrs))
+                {
+                    Console.Error.WriteLine("Wrong parameters for {0}.", substrs[0]);
+                    return 2;
+                }
+                // The relative MCM calibration measures the balls at the nominal points x,y,z
+                // that follow its label and radius (one view).
+                RelativeMCMCalibrationAction mcm = action as RelativeMCMCalibrationAction;
+                if (mcm != null)
+                {
+                    MList<AzElRange> view = new MList<AzElRange>();
+                    for (int i = 3; i < substrs.Length; i++)
+                        view.Add(new AzElRange(ParsePoint(substrs[i])));
+                    mcm.TruthPoints.Add(view);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("{0}: {1}", substrs[0], ex.Message);
                 return 2;
             }
 
@@ -151,8 +174,55 @@ namespace Ralronix.CLR.UI.ClrSoftware
                 Console.Error.WriteLine("{0} timed out.", substrs[0]);
                 return 1;
             }
-            Console.WriteLine(result.LogFileString());
+            string strLog = result.LogFileString();
+            Console.WriteLine(strLog);
+            // The log lines of moves, scans and the MCM calibration hold only the label: their
+            // points follow.
+            if (strLog == result.Label)
+            {
+                AsiPoint3DCollection points = result.GetMeasurementPoints();
+                if (result is MovePositionActionData)
+                    points.Add(((MovePositionActionData)result).ConverterPoint);
+                foreach (AsiPoint3D pt in points)
+                    Console.WriteLine(Xyz(new AzElRange(pt)));
+                if (result is RelativeMCMCalibrationActionData)
+                    Console.WriteLine("Confidence {0}", ((RelativeMCMCalibrationActionData)result).Confidence);
+            }
+            if (!IsSuccess(result.ErrorCode))
+                Console.Error.WriteLine("Error {0} {1}", (int)result.ErrorCode, result.ErrorString);
             return IsSuccess(result.ErrorCode) ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Sets the action's properties from the words Name=value, each in the unit the
+        /// property holds (metres, radians); false if a word is not of that form.
+        /// </summary>
+        private static bool SetProperties(Ralronix.CLR.Controller.Action action, string[] substrs)
+        {
+            for (int i = 1; i < substrs.Length; i++)
+            {
+                int nEquals = substrs[i].IndexOf('=');
+                if (nEquals <= 0)
+                    return false;
+                System.Reflection.PropertyInfo pi = action.GetType().GetProperty(substrs[i].Substring(0, nEquals),
+                    System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+                if (pi == null || !pi.CanWrite)
+                    throw new ArgumentException(String.Format("{0} has no property {1}.", substrs[0], substrs[i].Substring(0, nEquals)));
+                pi.SetValue(action, Convert.ChangeType(substrs[i].Substring(nEquals + 1), pi.PropertyType, CultureInfo.InvariantCulture), null);
+            }
+            return substrs.Length > 1;
+        }
+
+        /// <summary>The point x,y,z given in user units, in internal units.</summary>
+        private static AsiPoint3D ParsePoint(string strWord)
+        {
+            string[] words = strWord.Split(',');
+            if (words.Length != 3)
+                throw new FormatException(String.Format("{0}: expected x,y,z", strWord));
+            return DisplayFormat.TheInstance.UserUnitsToPointUnits(new AsiPoint3D(
+                Double.Parse(words[0], CultureInfo.InvariantCulture),
+                Double.Parse(words[1], CultureInfo.InvariantCulture),
+                Double.Parse(words[2], CultureInfo.InvariantCulture)));
         }
 
         private static int RunTarget(ClrController controller, ITargetDescriptor desc, string[] substrs)

@@ -35,12 +35,17 @@ namespace Ralronix.Stubs.Instrument
 		}
 
 		/// <summary>
-		/// The point as az/el/range, seen in back sight (head flipped) if asked.
+		/// The point as az/el/range as the beam at elevation sightEl sees it: in back sight (head
+		/// flipped) beyond +-90 degrees, below -90 as the targets move there (el -pi - e), above
+		/// +90 as AzElRange.Flip gives it (pi - e).
 		/// </summary>
-		public AzElRange ToAer(bool backSight)
+		public AzElRange ToAer(double sightEl)
 		{
 			AzElRange aer = new AzElRange(new AsiPoint3D(X, Y, Z));
-			return backSight ? aer.Flip() : aer;
+			if (Math.Abs(sightEl) <= Math.PI / 2) return aer;
+			aer = aer.Flip();
+			if (sightEl < 0) aer.El -= 2 * Math.PI;
+			return aer;
 		}
 	}
 
@@ -86,7 +91,7 @@ namespace Ralronix.Stubs.Instrument
 
 	/// <summary>
 	/// The scene: a 10 mm plate 5 m ahead with a 30 mm hole bored through it, seen 17 degrees
-	/// off its normal so that the bore wall shows, and nothing behind it; tooling balls and a
+	/// off its normal so that the bore wall shows, and nothing behind it; five tooling balls and a
 	/// trihedral in front of it.
 	/// </summary>
 	public class Scene
@@ -104,6 +109,9 @@ namespace Ralronix.Stubs.Instrument
 			s.Balls.Add(new Sphere { Center = new V3(-0.4, 0.1, 4.0), Radius = 0.0127 });
 			s.Balls.Add(new Sphere { Center = new V3(0.3, 0.3, 4.2), Radius = 0.0127 });
 			s.Balls.Add(new Sphere { Center = new V3(-0.1, -0.4, 4.4), Radius = 0.0127 });
+			// The MCM target needs more than 8 front and back readings: five balls.
+			s.Balls.Add(new Sphere { Center = new V3(0.5, -0.3, 4.3), Radius = 0.0127 });
+			s.Balls.Add(new Sphere { Center = new V3(-0.6, -0.2, 4.5), Radius = 0.0127 });
 			s.Trihedrals.Add(new Trihedral { Corner = new V3(0.0, 0.5, 4.6), Alpha = 0.1, Beta = -0.05, Gamma = 0.2 });
 			return s;
 		}

@@ -349,7 +349,7 @@ namespace Ralronix.Stubs.Instrument
 			TxnClrMeasure m = (TxnClrMeasure)req.Payload;
 			Thread.Sleep(MeasureTime);
 			AzElRange beam = Beam;
-			bool back = beam.El > Math.PI / 2;
+			double sightEl = beam.El;
 			string err = null;
 			switch (m.TargetType)
 			{
@@ -376,52 +376,55 @@ namespace Ralronix.Stubs.Instrument
 				case TargetType.Tb:
 				case TargetType.TbFindFocus:
 				case TargetType.RetroReflStandard:
-					err = MeasureBall(m, beam, back);
+					err = MeasureBall(m, beam, sightEl);
 					break;
 				case TargetType.Edge:
 				case TargetType.EdgeSearch:
-					err = MeasureEdge(m, back);
+					err = MeasureEdge(m, sightEl);
 					break;
 				case TargetType.Hole:
-					err = MeasureHole(m, back);
+					err = MeasureHole(m, sightEl);
 					break;
 				case TargetType.SVIntersection:
-					err = MeasureIntersection(m, back);
+					err = MeasureIntersection(m, sightEl);
 					break;
 				case TargetType.SurfacePointEnhanced:
-					err = MeasureSurface(m, m.Az1, m.El1, back);
+					err = MeasureSurface(m, m.Az1, m.El1, sightEl);
 					break;
 				default:
-					err = MeasureSurface(m, beam.Az, beam.El, back);
+					err = MeasureSurface(m, beam.Az, beam.El, sightEl);
 					break;
 			}
-			ch.Send(err == null ? Reply(req, m) : Error(req, ClrError.NoTarget, err));
+			// A measurement that finds no target is answered with its data all the same; the
+			// quality carries the error code (below 50), which is how the actions read it.
+			if (err != null) m.Quality = (double)ClrError.NoTarget;
+			ch.Send(Reply(req, m));
 		}
 
-		private static void SetPoint1(TxnClrMeasure m, V3 pt, bool back)
+		private static void SetPoint1(TxnClrMeasure m, V3 pt, double sightEl)
 		{
-			AzElRange aer = pt.ToAer(back);
+			AzElRange aer = pt.ToAer(sightEl);
 			m.Az1 = aer.Az;
 			m.El1 = aer.El;
 			m.Range1 = aer.Range;
 		}
 
-		private static void SetPoint2(TxnClrMeasure m, V3 pt, bool back)
+		private static void SetPoint2(TxnClrMeasure m, V3 pt, double sightEl)
 		{
-			AzElRange aer = pt.ToAer(back);
+			AzElRange aer = pt.ToAer(sightEl);
 			m.Az2 = aer.Az;
 			m.El2 = aer.El;
 			m.Range2 = aer.Range;
 		}
 
-		private string MeasureSurface(TxnClrMeasure m, double az, double el, bool back)
+		private string MeasureSurface(TxnClrMeasure m, double az, double el, double sightEl)
 		{
 			V3 dir = V3.Dir(az, el);
 			Hit hit = Scene.Cast(new V3(), dir);
 			if (hit == null) return "No surface in the beam";
 			V3 pt = hit.Point + dir * Noise(0.000005);
-			SetPoint1(m, pt, back);
-			SetPoint2(m, pt + hit.Normal * 0.01, back);
+			SetPoint1(m, pt, sightEl);
+			SetPoint2(m, pt + hit.Normal * 0.01, sightEl);
 			m.Quality = Scene.Quality(hit, dir);
 			return null;
 		}
@@ -429,7 +432,7 @@ namespace Ralronix.Stubs.Instrument
 		/// <summary>
 		/// A tooling ball or retro-reflector within 2 degrees of the beam: its centre and radius.
 		/// </summary>
-		private string MeasureBall(TxnClrMeasure m, AzElRange beam, bool back)
+		private string MeasureBall(TxnClrMeasure m, AzElRange beam, double sightEl)
 		{
 			V3 dir = V3.Dir(beam.Az, beam.El);
 			Sphere best = null;
@@ -441,7 +444,7 @@ namespace Ralronix.Stubs.Instrument
 				}
 			}
 			if (best == null) return "No tooling ball near the beam";
-			SetPoint1(m, best.Center + new V3(Noise(0.000005), Noise(0.000005), Noise(0.000005)), back);
+			SetPoint1(m, best.Center + new V3(Noise(0.000005), Noise(0.000005), Noise(0.000005)), sightEl);
 			m.Radius = best.Radius;
 			m.Quality = 95.0;
 			return null;
@@ -451,13 +454,13 @@ namespace Ralronix.Stubs.Instrument
 		/// The edge between the surface at point 1 and point 2: bisection along the path for the
 		/// last point on the same surface.
 		/// </summary>
-		private string MeasureEdge(TxnClrMeasure m, bool back)
+		private string MeasureEdge(TxnClrMeasure m, double sightEl)
 		{
 			double az1 = m.Az1, el1 = m.El1, az2 = m.Az2, el2 = m.El2;
 			Hit h0 = Scene.Cast(new V3(), V3.Dir(az1, el1));
 			if (h0 == null) return "No surface at the first point";
 			Func<double, Hit> at = s => Scene.Cast(new V3(), V3.Dir(az1 + (az2 - az1) * s, el1 + (el2 - el1) * s));
-			Func<Hit, bool> same = h => h != null && h.Surface == h0.Surface && Math.Abs(h.Distance - h0.Distance) < 0.05;
+			Func<Hit, bool> same = h => h != null && h.Surface == h0.Surface;
 			if (same(at(1.0))) return "No edge between the points";
 			double lo = 0.0, hi = 1.0;
 			for (int i = 0; i < 40; i++)
@@ -466,8 +469,8 @@ namespace Ralronix.Stubs.Instrument
 				if (same(at(mid))) lo = mid; else hi = mid;
 			}
 			Hit edge = at(lo);
-			SetPoint1(m, edge.Point, back);
-			SetPoint2(m, edge.Point + edge.Normal * 0.01, back);
+			SetPoint1(m, edge.Point, sightEl);
+			SetPoint2(m, edge.Point + edge.Normal * 0.01, sightEl);
 			m.Quality = 90.0;
 			return null;
 		}
@@ -476,7 +479,7 @@ namespace Ralronix.Stubs.Instrument
 		/// The hole nearest the line of sight of point 1: its centre, a point on its axis
 		/// (towards the instrument) and its radius.
 		/// </summary>
-		private string MeasureHole(TxnClrMeasure m, bool back)
+		private string MeasureHole(TxnClrMeasure m, double sightEl)
 		{
 			V3 dir = V3.Dir(m.Az1, m.El1);
 			foreach (Wall w in Scene.Walls)
@@ -485,8 +488,8 @@ namespace Ralronix.Stubs.Instrument
 				{
 					if (Scene.AngleTo(dir, h.Center) * h.Center.Length < 0.05)
 					{
-						SetPoint1(m, h.Center, back);
-						SetPoint2(m, h.Center + w.Normal * 0.01, back);
+						SetPoint1(m, h.Center, sightEl);
+						SetPoint2(m, h.Center + w.Normal * 0.01, sightEl);
 						m.Radius = h.Radius;
 						m.Quality = 90.0;
 						return null;
@@ -499,14 +502,14 @@ namespace Ralronix.Stubs.Instrument
 		/// <summary>
 		/// Where the line through points 1 and 2 meets a surface.
 		/// </summary>
-		private string MeasureIntersection(TxnClrMeasure m, bool back)
+		private string MeasureIntersection(TxnClrMeasure m, double sightEl)
 		{
 			V3 p1 = V3.From(new AzElRange(m.Az1, m.El1, m.Range1));
 			V3 p2 = V3.From(new AzElRange(m.Az2, m.El2, m.Range2));
 			V3 dir = (p2 - p1).Unit;
 			Hit hit = Scene.Cast(p1, dir) ?? Scene.Cast(p1, dir * -1.0);
 			if (hit == null) return "The vector meets no surface";
-			SetPoint1(m, hit.Point, back);
+			SetPoint1(m, hit.Point, sightEl);
 			m.Quality = Scene.Quality(hit, V3.Dir(m.Az1, m.El1));
 			return null;
 		}
@@ -518,7 +521,7 @@ namespace Ralronix.Stubs.Instrument
 			{
 				if (Scene.AngleTo(dir, t.Corner) < 2.0 * Math.PI / 180)
 				{
-					AzElRange aer = t.Corner.ToAer(beam.El > Math.PI / 2);
+					AzElRange aer = t.Corner.ToAer(beam.El);
 					ch.Send(Reply(req, new TxnClrMeasureTrihedral
 					{
 						Az = aer.Az, El = aer.El, Range = aer.Range,
@@ -528,7 +531,7 @@ namespace Ralronix.Stubs.Instrument
 					return;
 				}
 			}
-			ch.Send(Error(req, ClrError.NoTarget, "No trihedral near the beam"));
+			ch.Send(Reply(req, new TxnClrMeasureTrihedral { Quality = (double)ClrError.NoTarget, Compensation = m.Compensation }));
 		}
 		#endregion
 
@@ -546,8 +549,8 @@ namespace Ralronix.Stubs.Instrument
 				if (ch.StopRequested) return false;
 				V3 dir = V3.Dir(path[i].Az, path[i].El);
 				Hit hit = Scene.Cast(new V3(), dir);
-				bool back = path[i].El > Math.PI / 2;
-				AzElRange pt = hit != null ? (hit.Point + dir * Noise(0.000005)).ToAer(back) : new AzElRange(path[i].Az, path[i].El, 0.0);
+				double sightEl = path[i].El;
+				AzElRange pt = hit != null ? (hit.Point + dir * Noise(0.000005)).ToAer(sightEl) : new AzElRange(path[i].Az, path[i].El, 0.0);
 				data.ScanData.Add(new AzElRangeVectorQuality(pt, pt, Scene.Quality(hit, dir)));
 				if (data.ScanData.Count == c_nBlock || i == path.Count - 1)
 				{
@@ -594,22 +597,20 @@ namespace Ralronix.Stubs.Instrument
 		}
 
 		/// <summary>
-		/// A spiral around the beam, from RadialOffset out to TerminationRadius (metres at the
-		/// surface), LineSpacing apart per turn, a point every PointSpacing.
+		/// A spiral around the beam, from RadialOffset out to TerminationRadius, LineSpacing apart
+		/// per turn, a point every PointSpacing (angles off the beam, radians, as the action sends).
 		/// </summary>
 		private void Spiral(ClrTransaction req, TxnClrMeasure<MeasureInputParmsScanlines, MeasureSpiralData> m, AzElRange beam, IReplyChannel ch)
 		{
 			MeasureInputParmsScanlines p = m.InputParms;
-			Hit hit = Scene.Cast(new V3(), V3.Dir(beam.Az, beam.El));
-			double range = hit != null ? hit.Distance : beam.Range;
 			List<AzElRange> path = new List<AzElRange>();
-			if (p.LineSpacing > 0 && p.PointSpacing > 0 && range > 0)
+			if (p.LineSpacing > 0 && p.PointSpacing > 0)
 			{
 				double theta = p.StartAngle;
 				double r = p.RadialOffset;
 				while (r <= p.TerminationRadius && path.Count < 5000)
 				{
-					path.Add(new AzElRange(beam.Az + r * Math.Cos(theta) / range, beam.El + r * Math.Sin(theta) / range, 0.0));
+					path.Add(new AzElRange(beam.Az + r * Math.Cos(theta), beam.El + r * Math.Sin(theta), 0.0));
 					double dTheta = p.PointSpacing / Math.Max(r, p.PointSpacing);
 					theta += dTheta;
 					r += p.LineSpacing * dTheta / (2 * Math.PI);
