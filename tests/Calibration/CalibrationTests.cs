@@ -2,114 +2,27 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using MiraTro;
 using Obratec.Coordinates;
 using Obratec.CoreLaser.Calibration;
-using ProjectorStandIn;
+using Obratec.Tests.Projectors;
 using Xunit;
 
 namespace MiraTro.Tests.Calibration
 {
 	/// <summary>
-	/// A domain whose configuration file points the projector announcements (multicastIP,
-	/// multicastPort) at 127.0.0.1 and a free port, as the host's configuration file does.
+	/// The jobs, run inside a JobDomain on the projector scene (the last two reflectors drift
+	/// targets), leased into context "1" with their parameter files loaded.
 	/// </summary>
-	public class CalibrationDomain : IDisposable
-	{
-		private readonly string _dir = Path.Combine(Path.GetTempPath(), "calibration-" + Guid.NewGuid().ToString("N"));
-		private readonly AppDomain _domain;
-		private readonly int _port;
-
-		public CalibrationDomain()
-		{
-			using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-				_port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-			Directory.CreateDirectory(_dir);
-			string config = Path.Combine(_dir, "calibration.config");
-			File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"multicastIP\" value=\"127.0.0.1\"/>"
-				+ "<add key=\"multicastPort\" value=\"" + _port + "\"/></appSettings></configuration>");
-			AppDomainSetup setup = new AppDomainSetup();
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-			setup.ConfigurationFile = config;
-			_domain = AppDomain.CreateDomain("Calibration", null, setup);
-		}
-
-		/// <summary>
-		/// Runs the named job of CalibrationJobs in the domain and fails with its failure.
-		/// </summary>
-		public static void Run(string job)
-		{
-			using (CalibrationDomain domain = new CalibrationDomain())
-			{
-				CalibrationJobs jobs = (CalibrationJobs)domain._domain.CreateInstanceAndUnwrap(typeof(CalibrationJobs).Assembly.FullName, typeof(CalibrationJobs).FullName);
-				string failure = jobs.Run(job, domain._port, domain._dir);
-				Assert.True(failure == null, failure);
-			}
-		}
-
-		public void Dispose()
-		{
-			AppDomain.Unload(_domain);
-			Directory.Delete(_dir, true);
-		}
-	}
-
-	/// <summary>
-	/// The jobs, run inside a CalibrationDomain: two projector stand-ins 200 inches apart, 100
-	/// inches above a table and looking down at it, each with six reflectors below it (the last
-	/// two drift targets), leased into context "1" with their parameter files loaded.
-	/// </summary>
-	public class CalibrationJobs : MarshalByRefObject
+	public class CalibrationJobs : ProjectorScene
 	{
 		const string A = "CLP1001";
 		const string B = "CLP1002";
-		static readonly string[] Both = {A, B};
 
-		static readonly double[][] parameters = {new double[] {25.1, 1.002, 16390, 0.5, 0.001}, new double[] {25.4, 0.998, 16378, -0.3, -0.002}};
-		static readonly string[] names = {"Galvo Gain Y", "Galvo Gain Ratio", "Galvo Mid X", "Galvo ThetaEY", "Galvo Axis Skew"};
-
-		Projector[]		standIns;
-		ProjectionInteractor	pi;
-		string			dir;
-		ArrayList		driftFailures	= ArrayList.Synchronized(new ArrayList());
-
-		public string Run(string job, int port, string dir)
+		public CalibrationJobs() : base(new string[] {A, B})
 		{
-			this.dir = dir;
-			try
-			{
-				standIns = new Projector[] {StandIn(A, 0, parameters[0]), StandIn(B, 200, parameters[1])};
-				foreach (Projector standIn in standIns)
-					standIn.Start(new IPEndPoint(IPAddress.Loopback, port));
-				pi = new ProjectionInteractor();
-				pi.OnProjectorDriftCalFailed += new ProjectorDriftCalFailedHandler(delegate(string context, string projector) { driftFailures.Add(context + " " + projector); });
-				Check(pi.ConnectAndInitialize(true), "connect");
-				DateTime end = DateTime.Now.AddSeconds(10);
-				while (pi.GetNumberofAvailableProjectors() < 2 && DateTime.Now < end)
-					Thread.Sleep(50);
-				typeof(CalibrationJobs).GetMethod(job).Invoke(this, null);
-				return null;
-			}
-			catch (Exception e)
-			{
-				return (e.InnerException ?? e).ToString();
-			}
-			finally
-			{
-				if (pi != null)
-					pi.ShutDown();
-				if (standIns != null)
-				{
-					foreach (Projector standIn in standIns)
-						standIn.Stop();
-				}
-				foreach (string serial in Both)
-					File.Delete(serial + ".prm");
-			}
 		}
 
 		/// <summary>
@@ -138,7 +51,7 @@ namespace MiraTro.Tests.Calibration
 		/// </summary>
 		public void CalibrateByCalFiles()
 		{
-			CalibratedFromFiles(new string[0]);
+			CalibratedFromFiles(new string[0], true);
 			CheckPoses();
 		}
 
@@ -153,7 +66,7 @@ namespace MiraTro.Tests.Calibration
 		{
 			Lease(new string[0]);
 			string file = Path.Combine(dir, A + ".cal");
-			File.WriteAllLines(file, CalLines(standIns[0], Reflectors(0), new string[] {"6"}));
+			File.WriteAllLines(file, CalLines(standIns[0], Reflectors(0), new string[] {"6"}, true));
 			bool calibrated = false;
 			ArrayList menus = new ArrayList();
 			Thread ui = new Thread(delegate()
@@ -231,7 +144,7 @@ namespace MiraTro.Tests.Calibration
 		{
 			Lease(new string[0]);
 			string file = Path.Combine(dir, A + ".cal");
-			File.WriteAllLines(file, CalLines(standIns[0], Reflectors(0), new string[] {"6"}));
+			File.WriteAllLines(file, CalLines(standIns[0], Reflectors(0), new string[] {"6"}, true));
 			bool ready = false;
 			Thread ui = new Thread(delegate()
 			{
@@ -291,6 +204,8 @@ namespace MiraTro.Tests.Calibration
 		/// </summary>
 		public void DriftCheckFlagsMovedProjector()
 		{
+			ArrayList driftFailures = ArrayList.Synchronized(new ArrayList());
+			pi.OnProjectorDriftCalFailed += new ProjectorDriftCalFailedHandler(delegate(string context, string projector) { driftFailures.Add(context + " " + projector); });
 			Lease(new string[] {A});
 			ProjectorCal[] cals = new ProjectorCal[1];
 			Check(pi.CalibrateProjectorsUsingPts(Both, 2, "1", new string[] {A}, 1, new vtTransform[] {Guess(0)}, Sets(Points(0)), Sizes(6), new string[] {""}, ref cals), "A by points: " + cals[0].calStatus);
@@ -326,7 +241,7 @@ namespace MiraTro.Tests.Calibration
 		/// </summary>
 		public void StatusAndReports()
 		{
-			CalibratedFromFiles(new string[0]);
+			CalibratedFromFiles(new string[0], true);
 			string status = "", made = "", galvoX = "", galvoY = "", tempC = "", tempF = "", hours = "";
 			Check(pi.GetProjectorReportInfo(Both, 2, "1", A, ref status, ref made, ref galvoX, ref galvoY, ref tempC, ref tempF, ref hours), "report info");
 			Check(status == "Yes" && galvoX == A + "-X" && galvoY == A + "-Y" && tempC == "24.5" && tempF == "76.1" && hours == "1234.5", "report info values");
@@ -418,7 +333,7 @@ namespace MiraTro.Tests.Calibration
 		{
 			Lease(new string[0]);
 			string file = Path.Combine(dir, "rules.cal");
-			File.WriteAllLines(file, CalLines(standIns[0], Reflectors(0), new string[] {"# targets", "", "6"}));
+			File.WriteAllLines(file, CalLines(standIns[0], Reflectors(0), new string[] {"# targets", "", "6"}, true));
 			string[] lines = File.ReadAllLines(file);
 			lines[8] = lines[8] + " 6";
 			File.WriteAllLines(file, lines);
@@ -454,23 +369,6 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		#region Scene
-		static Projector StandIn(string serial, double x, double[] values)
-		{
-			Projector projector = new Projector();
-			projector.SerialNumber	= serial;
-			projector.Pose			= new Transform(new Coord3D(x, 0, 100) / 12, new Coord3D(Math.PI, 0, 0));
-			for (int i = 0; i < names.Length; i++)
-				projector.Parameters[names[i]].Value = values[i];
-			foreach (Coord3D r in Reflectors(x))
-				projector.Reflectors.Add(r / 12);
-			return projector;
-		}
-
-		static Coord3D[] Reflectors(double x)
-		{
-			return new Coord3D[] {new Coord3D(x - 40, -40, 0), new Coord3D(x + 40, -40, 0), new Coord3D(x + 40, 40, 0), new Coord3D(x - 40, 40, 0), new Coord3D(x, 0, 6), new Coord3D(x - 20, 30, 3)};
-		}
-
 		/// <summary>
 		/// The reflectors as calibration points (inches), the last two drift points.
 		/// </summary>
@@ -486,7 +384,7 @@ namespace MiraTro.Tests.Calibration
 		/// <summary>
 		/// The stand-in's true pose an inch and half a degree off, as a persisted transform.
 		/// </summary>
-		static vtTransform Guess(int i)
+		vtTransform Guess(int i)
 		{
 			return new vtTransform(Both[i], 2, "WORLD", new Coord3D(i * 200 + 1, -1, 101), new Coord3D(180.5, 0.5, -0.5));
 		}
@@ -503,30 +401,6 @@ namespace MiraTro.Tests.Calibration
 			ArrayList sizes = new ArrayList();
 			sizes.Add(size);
 			return sizes;
-		}
-
-		/// <summary>
-		/// Both projectors leased into context "1" (framed: the serials given), their parameter
-		/// files loaded.
-		/// </summary>
-		void Lease(string[] framed)
-		{
-			Check(pi.GetNumberofAvailableProjectors() == 2, "two projectors announced");
-			Check(pi.AddDisplayContext(Both, "1", 2, false, framed, framed.Length, new string[framed.Length], framed.Length) == 0, "context");
-			for (int i = 0; i < 2; i++)
-				pi.LoadLaserParameters(Both[i], ParameterFile(Both[i], parameters[i]));
-		}
-
-		void CalibratedFromFiles(string[] framed)
-		{
-			Lease(framed);
-			string[] files = new string[2];
-			for (int i = 0; i < 2; i++)
-			{
-				files[i] = Path.Combine(dir, Both[i] + ".cal");
-				File.WriteAllLines(files[i], CalLines(standIns[i], Reflectors(i * 200), new string[] {"6"}));
-			}
-			Check(pi.CalibrateProjectorsUsingObratecCalFiles(Both, 2, "1", Both, 2, files, false), "calibration");
 		}
 
 		/// <summary>
@@ -552,35 +426,6 @@ namespace MiraTro.Tests.Calibration
 					String.Format("{0} at {1} turned {2}, stands at {3} turned {4}", Both[i], xforms[i].translation, xforms[i].rotation, at, turned));
 			}
 		}
-
-		string ParameterFile(string serial, double[] values)
-		{
-			string file = Path.Combine(dir, serial + ".par");
-			File.WriteAllText(file, String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4}\n{5}x.lin\n{5}y.lin\n", values[0], values[1], values[2], values[3], values[4], serial));
-			foreach (string axis in new string[] {"x", "y"})
-			{
-				File.WriteAllText(Path.Combine(dir, serial + axis + ".lin"), "2 0 1\n-10000 -10003\n10000 10004\n");
-				File.WriteAllText(Path.Combine(dir, serial + axis + ".tim"), "2 60\n0.5\n1.0\n");
-			}
-			string block = "1200 0.1 0.5 0.02\n0.98 40\n100 0.05 1\n1 100 0.1\n1 3 0.5 200 0.04 1\n1 200 0.3\n";
-			File.WriteAllText(Path.Combine(dir, serial + ".dyn"), "VTK_DYNAMICS 4\n7\n" + block + block);
-			return file;
-		}
-
-		/// <summary>
-		/// Target file lines after the given head: "T name [D] x y z galvoX galvoY" with galvo
-		/// positions about 100 counts off where the reflectors are; the last two are drift targets.
-		/// </summary>
-		static string[] CalLines(Projector projector, Coord3D[] reflectors, string[] head)
-		{
-			ArrayList lines = new ArrayList(head);
-			for (int i = 0; i < reflectors.Length; i++)
-			{
-				Coord2D galvo = LaserModel.LaserToGalvo((~projector.Pose).TransformPoint(reflectors[i] / 12), projector.Parameters);
-				lines.Add(String.Format(CultureInfo.InvariantCulture, "T R{0} {1}{2} {3} {4} {5:F0} {6:F0}", i + 1, i >= 4 ? "D " : "", reflectors[i].X, reflectors[i].Y, reflectors[i].Z, galvo.X + 80, galvo.Y - 60));
-			}
-			return lines.ToArray(typeof(string)) as string[];
-		}
 		#endregion
 
 		static double Number(string text)
@@ -592,12 +437,6 @@ namespace MiraTro.Tests.Calibration
 		{
 			return Math.Abs(a - b) < 2e-6;
 		}
-
-		static void Check(bool condition, string what)
-		{
-			if (!condition)
-				throw new Exception("failed: " + what);
-		}
 	}
 
 	public class CalibrationTests
@@ -605,55 +444,55 @@ namespace MiraTro.Tests.Calibration
 		[Fact]
 		public void PointSetsCalibrateProjectorsToThePosesTheyStandAt()
 		{
-			CalibrationDomain.Run("CalibrateByPointSets");
+			JobDomain<CalibrationJobs>.RunAlone("CalibrateByPointSets");
 		}
 
 		[Fact]
 		public void TargetFilesCalibrateProjectorsToThePosesTheyStandAt()
 		{
-			CalibrationDomain.Run("CalibrateByCalFiles");
+			JobDomain<CalibrationJobs>.RunAlone("CalibrateByCalFiles");
 		}
 
 		[Fact]
 		public void GuidedManualCalibrationRetriesAMissedTargetThenCalibratesFromFourTracked()
 		{
-			CalibrationDomain.Run("GuidedManualCalibration");
+			JobDomain<CalibrationJobs>.RunAlone("GuidedManualCalibration");
 		}
 
 		[Fact]
 		public void SetupDialogCalibratesTheSelectedProjectorFromItsTargetFile()
 		{
-			CalibrationDomain.Run("SetupDialogCalibrates");
+			JobDomain<CalibrationJobs>.RunAlone("SetupDialogCalibrates");
 		}
 
 		[Fact]
 		public void DriftCheckRecalibratesAKnockedProjectorAndReportsALostOne()
 		{
-			CalibrationDomain.Run("DriftCheckFlagsMovedProjector");
+			JobDomain<CalibrationJobs>.RunAlone("DriftCheckFlagsMovedProjector");
 		}
 
 		[Fact]
 		public void ReportsAndTargetCheckFileHoldTheValues()
 		{
-			CalibrationDomain.Run("StatusAndReports");
+			JobDomain<CalibrationJobs>.RunAlone("StatusAndReports");
 		}
 
 		[Fact]
 		public void TransformsComeBackAsSetAndAnUnsetOneResetsTheModel()
 		{
-			CalibrationDomain.Run("TransformsRoundTrip");
+			JobDomain<CalibrationJobs>.RunAlone("TransformsRoundTrip");
 		}
 
 		[Fact]
 		public void TargetFileNamesDriftMarkersUnitsAndStatesAreRead()
 		{
-			CalibrationDomain.Run("CalFileRules");
+			JobDomain<CalibrationJobs>.RunAlone("CalFileRules");
 		}
 
 		[Fact]
 		public void APoorFitFailsUnlessThePoorReferenceIsIgnored()
 		{
-			CalibrationDomain.Run("PoorFitFailsUnlessIgnored");
+			JobDomain<CalibrationJobs>.RunAlone("PoorFitFailsUnlessIgnored");
 		}
 	}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -10,6 +8,7 @@ using Obratec.Coordinates;
 using Obratec.CoreLaser.Lasers.ParallelProjectors;
 using Obratec.CoreLaser.Projection.Projection3D;
 using Obratec.Surveyor;
+using Obratec.Tests.Projectors;
 using PositioningStandIn;
 using ProjectorStandIn;
 using Xunit;
@@ -20,40 +19,10 @@ namespace MiraTro.Tests.Gps
 	/// A domain whose configuration file points the positioning connection (gpsMulticastIP,
 	/// gpsMulticastPort) at 127.0.0.1 and a free port, as a user's configuration file does.
 	/// </summary>
-	public class GpsDomain : IDisposable
+	public class GpsDomain : JobDomain<GpsJobs>
 	{
-		private readonly string _dir = Path.Combine(Path.GetTempPath(), "gps-" + Guid.NewGuid().ToString("N"));
-		private readonly AppDomain _domain;
-
-		public GpsDomain()
+		public GpsDomain() : base("gpsMulticast")
 		{
-			int port;
-			using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-				port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-			Directory.CreateDirectory(_dir);
-			string config = Path.Combine(_dir, "gps.config");
-			File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"gpsMulticastIP\" value=\"127.0.0.1\"/>"
-				+ "<add key=\"gpsMulticastPort\" value=\"" + port + "\"/></appSettings></configuration>");
-			AppDomainSetup setup = new AppDomainSetup();
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-			setup.ConfigurationFile = config;
-			_domain = AppDomain.CreateDomain("Gps", null, setup);
-		}
-
-		/// <summary>
-		/// Runs the named job of GpsJobs in the domain and fails with its failure.
-		/// </summary>
-		public void Run(string job)
-		{
-			GpsJobs jobs = (GpsJobs)_domain.CreateInstanceAndUnwrap(typeof(GpsJobs).Assembly.FullName, typeof(GpsJobs).FullName);
-			string failure = jobs.Run(job);
-			Assert.True(failure == null, failure);
-		}
-
-		public void Dispose()
-		{
-			AppDomain.Unload(_domain);
-			Directory.Delete(_dir, true);
 		}
 	}
 
@@ -108,14 +77,14 @@ namespace MiraTro.Tests.Gps
 		}
 	}
 
-	public class GpsJobs : MarshalByRefObject
+	public class GpsJobs : Jobs
 	{
 		private PositioningSystem _system;
 		private GPSInteractor _gps;
 		private int _ready;
 		private int _statusChanges;
 
-		public string Run(string job)
+		public override string Run(string job, int port, string dir)
 		{
 			try
 			{

@@ -14,37 +14,55 @@ using Xunit;
 namespace Obratec.Tests.Projectors
 {
 	/// <summary>
-	/// A domain whose configuration file points the projector announcements (multicastIP,
-	/// multicastPort) at 127.0.0.1 and a free port, as the host's configuration file does.
+	/// Jobs run inside a JobDomain: Run runs the named one and returns its failure, or null.
 	/// </summary>
-	public class ProjectorDomain : IDisposable
+	public abstract class Jobs : MarshalByRefObject
 	{
-		private readonly string _dir = Path.Combine(Path.GetTempPath(), "projectors-" + Guid.NewGuid().ToString("N"));
+		public abstract string Run(string job, int port, string dir);
+	}
+
+	/// <summary>
+	/// A domain whose configuration file points the announcements (prefix + "IP", prefix +
+	/// "Port", e.g. multicastIP, multicastPort) at 127.0.0.1 and a free port, as the host's
+	/// configuration file does.
+	/// </summary>
+	public class JobDomain<TJobs> : IDisposable where TJobs : Jobs
+	{
+		private readonly string _dir = Path.Combine(Path.GetTempPath(), typeof(TJobs).Name + "-" + Guid.NewGuid().ToString("N"));
 		private readonly AppDomain _domain;
 		private readonly int _port;
 
-		public ProjectorDomain()
+		public JobDomain(string prefix)
 		{
 			using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
 				_port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
 			Directory.CreateDirectory(_dir);
-			string config = Path.Combine(_dir, "projectors.config");
-			File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"multicastIP\" value=\"127.0.0.1\"/>"
-				+ "<add key=\"multicastPort\" value=\"" + _port + "\"/></appSettings></configuration>");
+			string config = Path.Combine(_dir, "jobs.config");
+			File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"" + prefix + "IP\" value=\"127.0.0.1\"/>"
+				+ "<add key=\"" + prefix + "Port\" value=\"" + _port + "\"/></appSettings></configuration>");
 			AppDomainSetup setup = new AppDomainSetup();
 			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
 			setup.ConfigurationFile = config;
-			_domain = AppDomain.CreateDomain("Projectors", null, setup);
+			_domain = AppDomain.CreateDomain(typeof(TJobs).Name, null, setup);
 		}
 
 		/// <summary>
-		/// Runs the named job of ProjectorJobs in the domain and fails with its failure.
+		/// Runs the named job of TJobs in the domain and fails with its failure.
 		/// </summary>
 		public void Run(string job)
 		{
-			ProjectorJobs jobs = (ProjectorJobs)_domain.CreateInstanceAndUnwrap(typeof(ProjectorJobs).Assembly.FullName, typeof(ProjectorJobs).FullName);
+			TJobs jobs = (TJobs)_domain.CreateInstanceAndUnwrap(typeof(TJobs).Assembly.FullName, typeof(TJobs).FullName);
 			string failure = jobs.Run(job, _port, _dir);
 			Assert.True(failure == null, failure);
+		}
+
+		/// <summary>
+		/// Runs the named job of TJobs in a domain of its own, the announcements at multicastIP and multicastPort.
+		/// </summary>
+		public static void RunAlone(string job)
+		{
+			using (JobDomain<TJobs> domain = new JobDomain<TJobs>("multicast"))
+				domain.Run(job);
 		}
 
 		public void Dispose()
@@ -55,37 +73,40 @@ namespace Obratec.Tests.Projectors
 	}
 
 	/// <summary>
-	/// The jobs, run inside a ProjectorDomain: two projector stand-ins 200 inches apart, 100 inches
+	/// The scene of the projector jobs: two projector stand-ins 200 inches apart, 100 inches
 	/// above a table and looking down at it, each with six reflectors below it, and the
-	/// ProjectionInteractor as the projector program drives it.
+	/// ProjectionInteractor as the projector program drives it, with both projectors announced.
 	/// </summary>
-	public class ProjectorJobs : MarshalByRefObject
+	public abstract class ProjectorScene : Jobs
 	{
-		const string A = "TLP1001";
-		const string B = "TLP1002";
-
-		static readonly double[][] parameters = {new double[] {25.1, 1.002, 16390, 0.5, 0.001}, new double[] {25.4, 0.998, 16378, -0.3, -0.002}};
+		protected static readonly double[][] parameters = {new double[] {25.1, 1.002, 16390, 0.5, 0.001}, new double[] {25.4, 0.998, 16378, -0.3, -0.002}};
 		static readonly string[] names = {"Galvo Gain Y", "Galvo Gain Ratio", "Galvo Mid X", "Galvo ThetaEY", "Galvo Axis Skew"};
 
-		Projector[]				standIns;
-		MiraTro.ProjectionInteractor	interactor;
-		string					dir;
+		protected readonly string[]		Both;
+		protected Projector[]			standIns;
+		protected MiraTro.ProjectionInteractor	pi;
+		protected string				dir;
 
-		public string Run(string job, int port, string dir)
+		protected ProjectorScene(string[] serials)
+		{
+			Both = serials;
+		}
+
+		public override string Run(string job, int port, string dir)
 		{
 			this.dir = dir;
 			try
 			{
-				standIns = new Projector[] {StandIn(A, 0, parameters[0]), StandIn(B, 200, parameters[1])};
+				standIns = new Projector[] {StandIn(Both[0], 0, parameters[0]), StandIn(Both[1], 200, parameters[1])};
 				foreach (Projector standIn in standIns)
 					standIn.Start(new IPEndPoint(IPAddress.Loopback, port));
-				interactor = new MiraTro.ProjectionInteractor();
-				Check(interactor.ConnectAndInitialize(true), "connect");
+				pi = new MiraTro.ProjectionInteractor();
+				Check(pi.ConnectAndInitialize(true), "connect");
 				DateTime end = DateTime.Now.AddSeconds(10);
-				while (interactor.GetNumberofAvailableProjectors() < 2 && DateTime.Now < end)
+				while (pi.GetNumberofAvailableProjectors() < 2 && DateTime.Now < end)
 					Thread.Sleep(50);
-				Check(interactor.GetNumberofAvailableProjectors() == 2, "two projectors announced");
-				typeof(ProjectorJobs).GetMethod(job).Invoke(this, null);
+				Check(pi.GetNumberofAvailableProjectors() == 2, "two projectors announced");
+				GetType().GetMethod(job).Invoke(this, null);
 				return null;
 			}
 			catch (Exception e)
@@ -94,16 +115,107 @@ namespace Obratec.Tests.Projectors
 			}
 			finally
 			{
-				if (interactor != null)
-					interactor.ShutDown();
+				if (pi != null)
+					pi.ShutDown();
 				if (standIns != null)
 				{
 					foreach (Projector standIn in standIns)
 						standIn.Stop();
 				}
-				foreach (string serial in new string[] {A, B})
+				foreach (string serial in Both)
 					File.Delete(serial + ".prm");
 			}
+		}
+
+		static Projector StandIn(string serial, double x, double[] values)
+		{
+			Projector projector = new Projector();
+			projector.SerialNumber	= serial;
+			projector.Pose			= new Transform(new Coord3D(x, 0, 100) / 12, new Coord3D(Math.PI, 0, 0));
+			for (int i = 0; i < names.Length; i++)
+				projector.Parameters[names[i]].Value = values[i];
+			foreach (Coord3D r in Reflectors(x))
+				projector.Reflectors.Add(r / 12);
+			return projector;
+		}
+
+		protected static Coord3D[] Reflectors(double x)
+		{
+			return new Coord3D[] {new Coord3D(x - 40, -40, 0), new Coord3D(x + 40, -40, 0), new Coord3D(x + 40, 40, 0), new Coord3D(x - 40, 40, 0), new Coord3D(x, 0, 6), new Coord3D(x - 20, 30, 3)};
+		}
+
+		protected string ParameterFile(string serial, double[] values)
+		{
+			string file = Path.Combine(dir, serial + ".par");
+			File.WriteAllText(file, String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4}\n{5}x.lin\n{5}y.lin\n", values[0], values[1], values[2], values[3], values[4], serial));
+			foreach (string axis in new string[] {"x", "y"})
+			{
+				File.WriteAllText(Path.Combine(dir, serial + axis + ".lin"), "2 0 1\n-10000 -10003\n10000 10004\n");
+				File.WriteAllText(Path.Combine(dir, serial + axis + ".tim"), "2 60\n0.5\n1.0\n");
+			}
+			string block = "1200 0.1 0.5 0.02\n0.98 40\n100 0.05 1\n1 100 0.1\n1 3 0.5 200 0.04 1\n1 200 0.3\n";
+			File.WriteAllText(Path.Combine(dir, serial + ".dyn"), "VTK_DYNAMICS 4\n7\n" + block + block);
+			return file;
+		}
+
+		/// <summary>
+		/// Both projectors leased into context "1" (framed: the serials given), their parameter
+		/// files loaded.
+		/// </summary>
+		protected void Lease(string[] framed)
+		{
+			Check(pi.AddDisplayContext(Both, "1", 2, false, framed, framed.Length, new string[framed.Length], framed.Length) == 0, "context");
+			for (int i = 0; i < 2; i++)
+				pi.LoadLaserParameters(Both[i], ParameterFile(Both[i], parameters[i]));
+		}
+
+		/// <summary>
+		/// Leased and calibrated from target files whose galvo positions are a rough guess.
+		/// </summary>
+		protected void CalibratedFromFiles(string[] framed, bool drift)
+		{
+			Lease(framed);
+			string[] files = new string[2];
+			for (int i = 0; i < 2; i++)
+			{
+				files[i] = Path.Combine(dir, Both[i] + ".cal");
+				File.WriteAllLines(files[i], CalLines(standIns[i], Reflectors(i * 200), new string[] {"6"}, drift));
+			}
+			Check(pi.CalibrateProjectorsUsingObratecCalFiles(Both, 2, "1", Both, 2, files, false), "calibration");
+		}
+
+		/// <summary>
+		/// Target file lines after the given head: "T name [D] x y z galvoX galvoY" with galvo
+		/// positions about 100 counts off where the reflectors are; with drift the last two are drift targets.
+		/// </summary>
+		protected static string[] CalLines(Projector projector, Coord3D[] reflectors, string[] head, bool drift)
+		{
+			ArrayList lines = new ArrayList(head);
+			for (int i = 0; i < reflectors.Length; i++)
+			{
+				Coord2D galvo = LaserModel.LaserToGalvo((~projector.Pose).TransformPoint(reflectors[i] / 12), projector.Parameters);
+				lines.Add(String.Format(CultureInfo.InvariantCulture, "T R{0} {1}{2} {3} {4} {5:F0} {6:F0}", i + 1, drift && i >= 4 ? "D " : "", reflectors[i].X, reflectors[i].Y, reflectors[i].Z, galvo.X + 80, galvo.Y - 60));
+			}
+			return lines.ToArray(typeof(string)) as string[];
+		}
+
+		protected static void Check(bool condition, string what)
+		{
+			if (!condition)
+				throw new Exception("failed: " + what);
+		}
+	}
+
+	/// <summary>
+	/// The jobs, run inside a JobDomain, on the projector scene.
+	/// </summary>
+	public class ProjectorJobs : ProjectorScene
+	{
+		const string A = "TLP1001";
+		const string B = "TLP1002";
+
+		public ProjectorJobs() : base(new string[] {A, B})
+		{
 		}
 
 		/// <summary>
@@ -112,7 +224,6 @@ namespace Obratec.Tests.Projectors
 		/// </summary>
 		public void LeaseAndLoadParameters()
 		{
-			MiraTro.ProjectionInteractor pi = interactor;
 			Check(pi.AreTheseProjectorsAvailable(new string[] {A, B}), "both available");
 			Check(!pi.AreTheseProjectorsAvailable(new string[] {A, "TLP9999"}), "absent serial refused");
 
@@ -140,7 +251,7 @@ namespace Obratec.Tests.Projectors
 		/// </summary>
 		public void ProjectRemovePauseClear()
 		{
-			MiraTro.ProjectionInteractor pi = Calibrated();
+			Calibrated();
 			string[] both = {A, B};
 
 			int id1 = 0, id2 = 0, id3 = 0;
@@ -177,7 +288,7 @@ namespace Obratec.Tests.Projectors
 		/// </summary>
 		public void SplitAcrossProjectors()
 		{
-			MiraTro.ProjectionInteractor pi = Calibrated();
+			Calibrated();
 			ArrayList line = new ArrayList();
 			line.Add(new Polygon3D(new Point3D[] {Point(-60, 0), Point(-20, 0), Point(20, 0), Point(100, 0), Point(180, 0), Point(220, 0), Point(260, 0)}));
 			int id = 0;
@@ -189,23 +300,6 @@ namespace Obratec.Tests.Projectors
 		}
 
 		#region Scene
-		static Projector StandIn(string serial, double x, double[] values)
-		{
-			Projector projector = new Projector();
-			projector.SerialNumber	= serial;
-			projector.Pose			= new Transform(new Coord3D(x, 0, 100) / 12, new Coord3D(Math.PI, 0, 0));
-			for (int i = 0; i < names.Length; i++)
-				projector.Parameters[names[i]].Value = values[i];
-			foreach (Coord3D r in Reflectors(x))
-				projector.Reflectors.Add(r / 12);
-			return projector;
-		}
-
-		static Coord3D[] Reflectors(double x)
-		{
-			return new Coord3D[] {new Coord3D(x - 40, -40, 0), new Coord3D(x + 40, -40, 0), new Coord3D(x + 40, 40, 0), new Coord3D(x - 40, 40, 0), new Coord3D(x, 0, 6), new Coord3D(x - 20, 30, 3)};
-		}
-
 		static Point3D Point(double x, double y)
 		{
 			return new Point3D(new Coord3D(x, y, 0) / 12);
@@ -222,66 +316,18 @@ namespace Obratec.Tests.Projectors
 		/// Both projectors leased into context "1", their parameters loaded and calibrated from
 		/// target files whose galvo positions are a rough guess.
 		/// </summary>
-		MiraTro.ProjectionInteractor Calibrated()
+		void Calibrated()
 		{
-			MiraTro.ProjectionInteractor pi = interactor;
-			string[] both = {A, B};
-			Check(pi.AddDisplayContext(both, "1", 2, false, new string[0], 0, new string[0], 0) == 0, "context");
-			string[] files = new string[2];
-			for (int i = 0; i < 2; i++)
-			{
-				pi.LoadLaserParameters(both[i], ParameterFile(both[i], parameters[i]));
-				files[i] = CalFile(standIns[i], Reflectors(i * 200));
-			}
-			Check(pi.CalibrateProjectorsUsingObratecCalFiles(both, 2, "1", both, 2, files, false), "calibration");
-			foreach (string serial in both)
+			CalibratedFromFiles(new string[0], false);
+			foreach (string serial in Both)
 			{
 				bool valid = false;
 				double temperature = 0, worst = 1, onTime = 0;
-				pi.GetProjectorStatus(both, 2, "1", serial, ref valid, ref temperature, ref worst, ref onTime);
+				pi.GetProjectorStatus(Both, 2, "1", serial, ref valid, ref temperature, ref worst, ref onTime);
 				Check(valid && worst < 0.01, serial + " calibrated, worst error " + worst);
 			}
-			return pi;
-		}
-
-		string ParameterFile(string serial, double[] values)
-		{
-			string file = Path.Combine(dir, serial + ".par");
-			File.WriteAllText(file, String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4}\n{5}x.lin\n{5}y.lin\n", values[0], values[1], values[2], values[3], values[4], serial));
-			foreach (string axis in new string[] {"x", "y"})
-			{
-				File.WriteAllText(Path.Combine(dir, serial + axis + ".lin"), "2 0 1\n-10000 -10003\n10000 10004\n");
-				File.WriteAllText(Path.Combine(dir, serial + axis + ".tim"), "2 60\n0.5\n1.0\n");
-			}
-			string block = "1200 0.1 0.5 0.02\n0.98 40\n100 0.05 1\n1 100 0.1\n1 3 0.5 200 0.04 1\n1 200 0.3\n";
-			File.WriteAllText(Path.Combine(dir, serial + ".dyn"), "VTK_DYNAMICS 4\n7\n" + block + block);
-			return file;
-		}
-
-		/// <summary>
-		/// The reflectors with galvo positions about 100 counts off where they are.
-		/// </summary>
-		string CalFile(Projector projector, Coord3D[] reflectors)
-		{
-			string file = Path.Combine(dir, projector.SerialNumber + ".cal");
-			using (StreamWriter writer = new StreamWriter(file))
-			{
-				writer.WriteLine(reflectors.Length);
-				for (int i = 0; i < reflectors.Length; i++)
-				{
-					Coord2D galvo = LaserModel.LaserToGalvo((~projector.Pose).TransformPoint(reflectors[i] / 12), projector.Parameters);
-					writer.WriteLine(String.Format(CultureInfo.InvariantCulture, "T R{0} {1} {2} {3} {4:F0} {5:F0}", i + 1, reflectors[i].X, reflectors[i].Y, reflectors[i].Z, galvo.X + 80, galvo.Y - 60));
-				}
-			}
-			return file;
 		}
 		#endregion
-
-		static void Check(bool condition, string what)
-		{
-			if (!condition)
-				throw new Exception("failed: " + what);
-		}
 	}
 
 	public class ProjectorTests
@@ -289,22 +335,19 @@ namespace Obratec.Tests.Projectors
 		[Fact]
 		public void ProjectorsAreLeasedIntoAContextAndTakeTheirParameterFile()
 		{
-			using (ProjectorDomain domain = new ProjectorDomain())
-				domain.Run("LeaseAndLoadParameters");
+			JobDomain<ProjectorJobs>.RunAlone("LeaseAndLoadParameters");
 		}
 
 		[Fact]
 		public void CalibratedProjectorsDrawTheirPartAndRemovePauseAndClearActOnIt()
 		{
-			using (ProjectorDomain domain = new ProjectorDomain())
-				domain.Run("ProjectRemovePauseClear");
+			JobDomain<ProjectorJobs>.RunAlone("ProjectRemovePauseClear");
 		}
 
 		[Fact]
 		public void ALineUnderBothProjectorsIsCutAtTheEdgeOfEachReach()
 		{
-			using (ProjectorDomain domain = new ProjectorDomain())
-				domain.Run("SplitAcrossProjectors");
+			JobDomain<ProjectorJobs>.RunAlone("SplitAcrossProjectors");
 		}
 
 		[Fact]
