@@ -32,6 +32,16 @@ namespace Ralronix.CLR.UI.ClrCtrls
             InitializeComponent();
         }
 
+        protected override void SetVisibleCore(bool value)
+        {
+            // Mono raises Load while making a shown form's handle, before the form knows its
+            // thread, so session replies to Load's requests would skip BeginInvoke. As on .NET,
+            // the handle is made first.
+            if (value && !IsHandleCreated)
+                CreateHandle();
+            base.SetVisibleCore(value);
+        }
+
         public virtual ResourceManager GetResources()
         {
             return new ResourceManager("Ralronix.CLR.UI.ClrCtrls.Properties.Resources", typeof(BeamPositionForm).Assembly);

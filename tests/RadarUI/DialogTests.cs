@@ -196,10 +196,6 @@ namespace Ralronix.Tests.RadarUI
         {
             BeamPositionForm form = new BeamPositionForm();
             form.Controller = controller;
-            // Mono's Show makes the handle and raises Load (which asks for the position) before the
-            // form knows its thread, so InvokeRequired would be false on the reader thread and the
-            // reply would race the form's bookkeeping. A handle made while hidden keeps .NET's order.
-            IntPtr hWnd = form.Handle;
             form.Show();
             try
             {
@@ -234,8 +230,7 @@ namespace Ralronix.Tests.RadarUI
         }
 
         /// <summary>
-        /// Runs last (DialogTests run by name): under Mono, windows made after the main window
-        /// was shown may be told InvokeRequired = false on other threads.
+        /// Runs last (DialogTests run by name), after the dialogs opened on their own.
         /// </summary>
         [Fact]
         public void ZMainWindowConnectsAndOpensEachDialogFromItsMenu()
