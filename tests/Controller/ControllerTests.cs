@@ -339,6 +339,52 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
+		public void EvaluateMCM_ReadingsWithOnlyNoise_MoveNoBall()
+		{
+			// Five balls read from both sides with 5 µm noise: the front and back readings cannot
+			// tell where the head points, so the compensation written must not turn it.
+			double[][] balls = { new[] { -0.4, 0.1, 4.0 }, new[] { 0.3, 0.3, 4.2 }, new[] { -0.1, -0.4, 4.4 }, new[] { 0.5, -0.3, 4.3 }, new[] { -0.6, -0.2, 4.5 } };
+			Random rand = new Random(7);
+			for (int trial = 0; trial < 8; trial++)
+			{
+				CalDriveFile df = new CalDriveFile();
+				foreach (double[] b in balls)
+				{
+					for (int side = 0; side < 2; side++)
+					{
+						AzElRange aer = new AzElRange(new AsiPoint3D(b[0] + (rand.NextDouble() - 0.5) * 1e-5,
+							b[1] + (rand.NextDouble() - 0.5) * 1e-5, b[2] + (rand.NextDouble() - 0.5) * 1e-5));
+						if (side == 1)
+						{
+							aer = aer.Flip();
+							aer.El -= 2 * Math.PI;
+						}
+						CalDriveFileMeasurement m = new CalDriveFileMeasurement();
+						m.AER = aer;
+						m.PointNom = new AsiPoint3D(b[0], b[1], b[2]);
+						m.FrontSite = side == 0;
+						m.Confidence = 95;
+						df.Measurements.Add(m);
+					}
+				}
+				CfgCompensation comp = new CfgCompensation();
+				System.Collections.Generic.List<CalibrationControlPt> pts;
+				CalibrationParameters proposed;
+				double confidence;
+				Assert.True(MCMCalibrationAction.EvaluateMCM(new ClrController().Session, new TMapper(),
+					new System.Collections.Generic.List<CalDriveFile> { df }, new System.Collections.Generic.List<AsiTransformationMatrix> { new AsiTransformationMatrix() },
+					comp, out pts, out proposed, out confidence), "confidence " + confidence);
+				TMapper written = new TMapper();
+				written.FromCfgCompensation(comp);
+				foreach (double[] b in balls)
+				{
+					AsiPoint3D p = new AsiPoint3D(b[0], b[1], b[2]);
+					Assert.True(written.Compensate(new AzElRange(p)).ToAsiPoint3D().Distance(p) < 0.00005, "trial " + trial);
+				}
+			}
+		}
+
+		[Fact]
 		public void ErrorLookup_SuccessReadsNone_ForBothSuccessCodes()
 		{
 			Assert.Equal("None", ClrController.ErrorLookup((ClrError)0));

@@ -303,21 +303,33 @@ namespace Ralronix.CLR.Core
 		/// <summary>
 		/// Front minus back centre of each pair through parameters x (3 values a pair), then the
 		/// distance of each pair's front centre to the next one's in the view minus that of their
-		/// nominal points, which keeps the scale.
+		/// nominal points, which keeps the scale, then how far the mid-point of each pair turns
+		/// from where the start parameters put it (3 values a pair): front and back readings
+		/// cannot tell where the instrument points, so the solution must not turn it.
 		/// </summary>
 		private double[] Residuals(double[] x)
 		{
 			TMapper tm = new TMapper();
 			tm.SetValues(x);
-			double[] res = new double[_pairs.Count * 4];
+			TMapper start = new TMapper();
+			start.SetValues(_start);
+			double[] res = new double[_pairs.Count * 7];
 			AsiPoint3D[] front = new AsiPoint3D[_pairs.Count];
 			for (int i = 0; i < _pairs.Count; i++)
 			{
 				front[i] = tm.Compensate(_pairs[i].UnComp.AER).ToAsiPoint3D();
 				AsiPoint3D b = tm.Compensate(_pairs[i].Partner.AER).ToAsiPoint3D();
+				AsiPoint3D f0 = start.Compensate(_pairs[i].UnComp.AER).ToAsiPoint3D();
+				AsiPoint3D b0 = start.Compensate(_pairs[i].Partner.AER).ToAsiPoint3D();
+				AsiPoint3D c = new AsiPoint3D((front[i].X + b.X) / 2, (front[i].Y + b.Y) / 2, (front[i].Z + b.Z) / 2);
+				AsiPoint3D c0 = new AsiPoint3D((f0.X + b0.X) / 2, (f0.Y + b0.Y) / 2, (f0.Z + b0.Z) / 2);
+				double s = c.Distance(new AsiPoint3D()) / c0.Distance(new AsiPoint3D());
 				res[3 * i] = front[i].X - b.X;
 				res[3 * i + 1] = front[i].Y - b.Y;
 				res[3 * i + 2] = front[i].Z - b.Z;
+				res[4 * _pairs.Count + 3 * i] = c.X - s * c0.X;
+				res[4 * _pairs.Count + 3 * i + 1] = c.Y - s * c0.Y;
+				res[4 * _pairs.Count + 3 * i + 2] = c.Z - s * c0.Z;
 			}
 			for (int i = 1; i < _pairs.Count; i++)
 			{
