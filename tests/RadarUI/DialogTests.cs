@@ -249,6 +249,11 @@ namespace Ralronix.Tests.RadarUI
                         main.Show();
                         Assert.True(InstrumentFixture.Pump(() => controller.Session.Connection.Connected));
 
+                        // The chart shows the stare the instrument sends.
+                        ChartCtrl chart = (ChartCtrl)main.Controls.Find("chartCtrl", true)[0];
+                        instrument.Server.PushStare();
+                        Assert.True(InstrumentFixture.Pump(() => chart.Title == "IR Power (P-U)" && chart.XAxisLabel.StartsWith("kHz (")));
+
                         MenuStrip menu = main.MainMenuStrip;
                         Dictionary<string, string> opens = new Dictionary<string, string>
                         {

@@ -74,6 +74,14 @@ namespace Ralronix.Stubs.Instrument
 		}
 
 		/// <summary>
+		/// Sends the chart of a stare along the beam.
+		/// </summary>
+		public void PushStare()
+		{
+			Push(new ClrTransaction<TxnClrChart>(ClrCode.Stare, Instrument.Stare()));
+		}
+
+		/// <summary>
 		/// Reports that the instrument's log disk is full.
 		/// </summary>
 		public void PushDiskFull()

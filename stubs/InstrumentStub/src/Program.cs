@@ -1,7 +1,7 @@
 // Stand-in for the laser radar instrument (see InstrumentServer.cs): the command line start.
 //   mono InstrumentStub.exe <port>
 // Commands on standard input: "text <file> <words...>" pushes a device text log line,
-// "diskfull" reports a full log disk, "quit" ends.
+// "diskfull" reports a full log disk, "stare" sends the chart of a stare along the beam, "quit" ends.
 using System;
 using System.Threading;
 
@@ -28,8 +28,9 @@ namespace Ralronix.Stubs.Instrument
 				if (words.Length == 0) continue;
 				if (words[0] == "quit") break;
 				if (words[0] == "diskfull") server.PushDiskFull();
+				else if (words[0] == "stare") server.PushStare();
 				else if (words[0] == "text" && words.Length == 3) server.PushText(words[1], words[2] + Environment.NewLine, true);
-				else Console.WriteLine("commands: text <file> <text> | diskfull | quit");
+				else Console.WriteLine("commands: text <file> <text> | diskfull | stare | quit");
 			}
 			if (line == null)
 			{

@@ -73,6 +73,36 @@ namespace Ralronix.Stubs.Instrument
 		}
 
 		/// <summary>
+		/// The IR power spectrum of a stare along the beam: the beat frequency grows 10 kHz a
+		/// metre of range, so the surface under the beam gives a peak there, over a noise floor;
+		/// nothing under the beam gives the floor alone.
+		/// </summary>
+		public TxnClrChart Stare()
+		{
+			AzElRange beam = Beam;
+			V3 dir = V3.Dir(beam.Az, beam.El);
+			Hit hit = Scene.Cast(new V3(), dir);
+			double range = hit != null ? hit.Distance : beam.Range;
+			double peak = hit != null ? Scene.Quality(hit, dir) : 0.0;
+			TxnClrChart chart = new TxnClrChart();
+			chart.Title = "IR Power (P-U)";
+			chart.XLabel = "kHz (" + range.ToString("0.000", System.Globalization.CultureInfo.CurrentCulture) + " m)";
+			chart.YLabel = "dB";
+			chart.AutoScale = true;
+			chart.ChartType = ChartType.Paired;
+			chart.X = new float[128];
+			chart.Y = new float[128];
+			for (int i = 0; i < chart.X.Length; i++)
+			{
+				double f = i * 1.0;
+				double d = (f - 10.0 * range) / 2.0;
+				chart.X[i] = (float)f;
+				chart.Y[i] = (float)(peak * Math.Exp(-d * d) + 5.0 + Noise(0.5));
+			}
+			return chart;
+		}
+
+		/// <summary>
 		/// Air temperature drifts slowly around 20 °C, the head runs 3.5 °C warmer.
 		/// </summary>
 		public TxnClrEnvironment Environment()
