@@ -5,10 +5,15 @@ using Ralronix.CLR.Core;
 namespace Ralronix.CLR.Controller
 {
 	/// <summary>
-	/// Shows an angle (radians inside) in the user's angular units and reads it back.
+	/// Shows a value kept in device units in the user's units and reads it back; the two
+	/// conversions come from the subclass.
 	/// </summary>
-	public class AngleConverter : TypeConverter
+	public abstract class UserUnitConverter : TypeConverter
 	{
+		protected abstract string ToUserString( DisplayFormat fmt, double value );
+
+		protected abstract double FromUserUnits( DisplayFormat fmt, double value );
+
 		public override bool CanConvertFrom( ITypeDescriptorContext context, Type sourceType )
 		{
 			if ( sourceType == typeof( string ) )
@@ -22,8 +27,7 @@ namespace Ralronix.CLR.Controller
 		{
 			if ( destinationType == typeof( string ) && value is double )
 			{
-				DisplayFormat inst = DisplayFormat.TheInstance;
-				return inst.FormatAngleToString( inst.AngularUnitsToUserUnits( (double) value ) );
+				return ToUserString( DisplayFormat.TheInstance, (double) value );
 			}
 			return base.ConvertTo( context, culture, value, destinationType );
 		}
@@ -35,7 +39,7 @@ namespace Ralronix.CLR.Controller
 				try
 				{
 					double val = double.Parse( (string) value, ( culture ?? System.Globalization.CultureInfo.CurrentCulture ).NumberFormat );
-					return DisplayFormat.TheInstance.UserUnitsToAngularUnits( val );
+					return FromUserUnits( DisplayFormat.TheInstance, val );
 				}
 				catch
 				{
@@ -47,44 +51,34 @@ namespace Ralronix.CLR.Controller
 	}
 
 	/// <summary>
+	/// Shows an angle (radians inside) in the user's angular units and reads it back.
+	/// </summary>
+	public class AngleConverter : UserUnitConverter
+	{
+		protected override string ToUserString( DisplayFormat fmt, double value )
+		{
+			return fmt.FormatAngleToString( fmt.AngularUnitsToUserUnits( value ) );
+		}
+
+		protected override double FromUserUnits( DisplayFormat fmt, double value )
+		{
+			return fmt.UserUnitsToAngularUnits( value );
+		}
+	}
+
+	/// <summary>
 	/// Shows a length (metres inside) in the user's linear units and reads it back.
 	/// </summary>
-	public class LinearConverter : TypeConverter
+	public class LinearConverter : UserUnitConverter
 	{
-		public override bool CanConvertFrom( ITypeDescriptorContext context, Type sourceType )
+		protected override string ToUserString( DisplayFormat fmt, double value )
 		{
-			if ( sourceType == typeof( string ) )
-			{
-				return true;
-			}
-			return base.CanConvertFrom( context, sourceType );
+			return fmt.FormatLinearToString( fmt.LinearUnitsToUserUnits( value ) );
 		}
 
-		public override object ConvertTo( ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType )
+		protected override double FromUserUnits( DisplayFormat fmt, double value )
 		{
-			if ( destinationType == typeof( string ) && value is double )
-			{
-				DisplayFormat inst = DisplayFormat.TheInstance;
-				return inst.FormatLinearToString( inst.LinearUnitsToUserUnits( (double) value ) );
-			}
-			return base.ConvertTo( context, culture, value, destinationType );
-		}
-
-		public override object ConvertFrom( ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value )
-		{
-			if ( value is string )
-			{
-				try
-				{
-					double val = double.Parse( (string) value, ( culture ?? System.Globalization.CultureInfo.CurrentCulture ).NumberFormat );
-					return DisplayFormat.TheInstance.UserUnitsToLinearUnits( val );
-				}
-				catch
-				{
-					throw new ArgumentException( "Can not convert '" + (string) value + "' to type double" );
-				}
-			}
-			return base.ConvertFrom( context, culture, value );
+			return fmt.UserUnitsToLinearUnits( value );
 		}
 	}
 
