@@ -207,6 +207,43 @@ namespace Ralronix.Tests.Base
         }
 
         [Fact]
+        public void RotationFromEulerAppliedToVector()
+        {
+            Transformation3D t = new Transformation3D();
+            t.RotationFromEuler(0, 0, 0);
+            Vector3D v = t.Transform(new Vector3D(0, 1, 0));
+            Assert.Equal(new[] { 0.0, 1.0, 0.0 }, new[] { v.I, v.J, v.K });
+
+            // 30 degrees about z turns the y axis toward -x
+            t.RotationFromEuler(0, 0, Math.PI / 6);
+            v = t.Transform(new Vector3D(0, 1, 0));
+            Assert.Equal(-0.5, v.I, 12);
+            Assert.Equal(Math.Cos(Math.PI / 6), v.J, 12);
+            Assert.Equal(0.0, v.K, 12);
+        }
+
+        [Fact]
+        public void SphereFitFindsTheCentreWithBothMethods()
+        {
+            // 40 points on a 12.7 mm ball at (-400, 100, 4000), on the half facing the instrument
+            ArrayList pts = new ArrayList();
+            for (int i = 0; i < 40; i++)
+            {
+                double polar = 0.2 + 1.2 * (i % 5) / 4, azimuth = i * 2.4;
+                pts.Add(new Coordinate(-400 + 12.7 * Math.Sin(polar) * Math.Cos(azimuth),
+                    100 + 12.7 * Math.Sin(polar) * Math.Sin(azimuth), 4000 - 12.7 * Math.Cos(polar)));
+            }
+            foreach (Sphere.SphereFitMethod method in new[] { Sphere.SphereFitMethod.SPHERE_MATINV_METHOD, Sphere.SphereFitMethod.SPHERE_MATINV_FIXED_METHOD })
+            {
+                Sphere sphere = new Sphere();
+                sphere.Radius = 12.7;
+                Assert.Equal(0, sphere.FitToPointsMethod(pts, method));
+                Assert.True((sphere.Centre - new Coordinate(-400, 100, 4000)).Magnitude < 1e-3);
+                Assert.Equal(12.7, sphere.Radius, 3);
+            }
+        }
+
+        [Fact]
         public void UnitConversion()
         {
             UnitManager.DefaultUnit = UnitManager.Unit.milimeter;

@@ -203,10 +203,9 @@ namespace Ralronix.Core.Math
 		        if(j>=MAX_FIT_ITERATIONS)
 			        return -3;  // convergence not achieved
 
-		        // The fixed branch stores the negated iterated centre at the end.
-		        x = -center[0];
-		        y = -center[1];
-		        z = -center[2];
+		        x = center[0];
+		        y = center[1];
+		        z = center[2];
                 dist = m_Radius;
 	        }
 	        else if (method == SphereFitMethod.SPHERE_MATINV_METHOD)
@@ -285,9 +284,9 @@ namespace Ralronix.Core.Math
 		        }
 
 		        // The solved a, b, c are the negated doubled centre, and r^2 = |centre|^2 - d.
-		        x = center[0]*0.5;
-		        y = center[1]*0.5;
-		        z = center[2]*0.5;
+		        x = -center[0]*0.5;
+		        y = -center[1]*0.5;
+		        z = -center[2]*0.5;
 
 		        dist = x*x+y*y+z*z - center[3];
 		        // A squared radius below 0.001 is rejected, which also covers a negative value

@@ -724,7 +724,7 @@ namespace Ralronix.Core.Math
 			m_Matrix[0,1] = -d * e;
 			m_Matrix[0,2] = -c;
 			m_Matrix[1,0] = -ac * f + b * e;
-			m_Matrix[1,1] = ac * e;
+			m_Matrix[1,1] = ac * e + b * f;
 			m_Matrix[1,2] = -a * d;
 			m_Matrix[2,0] = bc * f + a * e;
 			m_Matrix[2,1] = -bc * e + a * f;
