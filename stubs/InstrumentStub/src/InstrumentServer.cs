@@ -74,10 +74,14 @@ namespace Ralronix.Stubs.Instrument
 		}
 
 		/// <summary>
-		/// Sends the chart of a stare along the beam.
+		/// Sends the chart of a stare along the beam, after a reset of the chart to one series.
 		/// </summary>
 		public void PushStare()
 		{
+			TxnClrChart reset = new TxnClrChart();
+			reset.ChartType = ChartType.LineReset;
+			reset.YMax = 1;
+			Push(new ClrTransaction<TxnClrChart>(ClrCode.Stare, reset));
 			Push(new ClrTransaction<TxnClrChart>(ClrCode.Stare, Instrument.Stare()));
 		}
 

@@ -33,6 +33,7 @@ namespace Ralronix.Stubs.Instrument
 			comp.SelfTestConstants = new SelfTestConstants
 			{
 				MirrorOffset = 0.0,
+				RefArmNominal = 0.5,
 				RefArmQualityThreshold = 80.0,
 				OffsetDeltaThreshold = 0.0001,
 				OffsetStdDevThreshold = 0.00001,
