@@ -114,8 +114,15 @@ namespace LaserEdgeExample
 					Console.WriteLine("Perspective {0}", perspectiveSync);
 					foreach (LaserTarget target in perspective.Targets)
 					{
-						target.Locate();
-						Console.WriteLine("  {0} {1} at {2}", target, target.State, target.GalvoLocation);
+						try
+						{
+							target.Locate();
+							Console.WriteLine("  {0} {1} at {2}", target, target.State, target.GalvoLocation);
+						}
+						catch (InvalidOperationException e)
+						{
+							Console.WriteLine("  {0} {1}: {2}", target, target.State, e.Message);
+						}
 					}
 					try
 					{

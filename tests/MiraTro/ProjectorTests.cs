@@ -295,8 +295,32 @@ namespace Obratec.Tests.Projectors
 			Check(pi.AddPolygonsToDisplayList(new string[] {A, B}, 2, "1", line, false, ref id), "line");
 			double[][] a = standIns[0].Drawing;
 			double[][] b = standIns[1].Drawing;
-			Check(a.Length == 1 && a[0].Length == 6, "A draws the three points within its reach");
-			Check(b.Length == 1 && b[0].Length == 6, "B draws the three points within its reach");
+			Check(a.Length == 1 && a[0].Length == 8, "A draws the three points within its reach and the cut at its edge");
+			Check(b.Length == 1 && b[0].Length == 8, "B draws the three points within its reach and the cut at its edge");
+		}
+
+		/// <summary>
+		/// M3: a square clipped by a plane through its middle (x = 0, keeping x >= 0) is drawn as
+		/// its kept half, from the cut on one edge round to the cut on the other.
+		/// </summary>
+		public void ClipSquareThroughItsMiddle()
+		{
+			Calibrated();
+			ArrayList sets = new ArrayList();
+			sets.Add(new Coord3D[] {new Coord3D(0, 0, 0), new Coord3D(0, 10, 0) / 12, new Coord3D(0, 0, 10) / 12});
+			ArrayList sizes = new ArrayList();
+			sizes.Add(3);
+			Check(pi.SetProjectorClippingPlanesWithPtSets(Both, 2, "1", A, sets, sizes), "clipping plane");
+			int id = 0;
+			Check(pi.AddPolygonsToDisplayList(Both, 2, "1", Square(0), false, ref id), "square");
+			double[][] a = standIns[0].Drawing;
+			Check(a.Length == 1 && a[0].Length == 8, "A draws one polyline of four points");
+			double[,] half = {{0, -20}, {20, -20}, {20, 20}, {0, 20}};
+			for (int i = 0; i < 4; i++)
+			{
+				Coord2D galvo = LaserModel.LaserToGalvo((~standIns[0].Pose).TransformPoint(new Coord3D(half[i, 0], half[i, 1], 0) / 12), standIns[0].Parameters);
+				Check(Math.Abs(a[0][2 * i] - galvo.X) < 2 && Math.Abs(a[0][2 * i + 1] - galvo.Y) < 2, String.Format("point {0} at ({1}, {2}), drawn at ({3}, {4})", i, galvo.X, galvo.Y, a[0][2 * i], a[0][2 * i + 1]));
+			}
 		}
 
 		#region Scene
@@ -348,6 +372,12 @@ namespace Obratec.Tests.Projectors
 		public void ALineUnderBothProjectorsIsCutAtTheEdgeOfEachReach()
 		{
 			JobDomain<ProjectorJobs>.RunAlone("SplitAcrossProjectors");
+		}
+
+		[Fact]
+		public void ASquareClippedThroughItsMiddleKeepsTheHalfWithTheTwoCuts()
+		{
+			JobDomain<ProjectorJobs>.RunAlone("ClipSquareThroughItsMiddle");
 		}
 
 		[Fact]

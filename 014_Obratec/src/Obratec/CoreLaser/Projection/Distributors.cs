@@ -68,7 +68,24 @@ namespace Obratec.CoreLaser.Projection
 		}
 
 		/// <summary>
-		/// Adds the object, or the runs of its polygons the clipper keeps, to the clipper's laser.
+		/// Where the edge from a point the clipper keeps to one it drops crosses its boundary.
+		/// </summary>
+		static Coord3D Crossing(IClipper clipper, Coord3D inside, Coord3D outside)
+		{
+			for (int i = 0; i < 40; i++)
+			{
+				Coord3D middle = (inside + outside) / 2;
+				if (clipper.Contains(middle))
+					inside = middle;
+				else
+					outside = middle;
+			}
+			return inside;
+		}
+
+		/// <summary>
+		/// Adds the object, or the runs of its polygons the clipper keeps, cut where their edges
+		/// cross the clipper's boundary, to the clipper's laser.
 		/// </summary>
 		internal static bool AddClipped(Hashtable lists, IClipper clipper, IObject3D item)
 		{
@@ -81,11 +98,15 @@ namespace Obratec.CoreLaser.Projection
 			foreach (IPolygon3D polygon in item)
 			{
 				ArrayList run = new ArrayList();
-				foreach (Coord3D point in ((Polygon3D) polygon).Points)
+				Coord3D[] points = ((Polygon3D) polygon).Points;
+				for (int i = 0; i < points.Length; i++)
 				{
-					if (clipper.Contains(point))
+					bool inside = clipper.Contains(points[i]);
+					if (i > 0 && inside != clipper.Contains(points[i - 1]))
+						run.Add(new Point3D(inside ? Crossing(clipper, points[i], points[i - 1]) : Crossing(clipper, points[i - 1], points[i])));
+					if (inside)
 					{
-						run.Add(new Point3D(point));
+						run.Add(new Point3D(points[i]));
 						continue;
 					}
 					if (run.Count > 1)
