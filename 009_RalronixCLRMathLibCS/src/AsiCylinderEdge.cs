@@ -55,9 +55,12 @@ namespace Ralronix.CLR.MathLibCS
 		/// <summary>
 		/// Alternately fits the surface plane to the points nearer the plane and the bore circle
 		/// to the points nearer the wall, projected into the plane, until the edge stops moving.
+		/// Fails when fewer than three wall points lie farther off the plane than any surface
+		/// point does: the scan shows no bore wall.
 		/// </summary>
 		public override bool LeastSquares(AsiPoint3DCollection pts, AsiStat stats, AsiVectorN vecErrs)
 		{
+			int nWallPts = 0;
 			for (int nLoop = 0; nLoop < MAX_LOOPS; nLoop++)
 			{
 				AsiPoint3DCollection planePts = new AsiPoint3DCollection();
@@ -77,6 +80,10 @@ namespace Ralronix.CLR.MathLibCS
 				{
 					if (!pln.LeastSquares(planePts)) return false;
 				}
+				double noise = 0;
+				foreach (AsiPoint3D pt in planePts) noise = Math.Max(noise, pln.Distance(pt));
+				nWallPts = 0;
+				foreach (AsiPoint3D pt in wallPts) if (pln.Distance(pt) > noise) nWallPts++;
 
 				AsiPoint3DCollection ring = new AsiPoint3DCollection();
 				foreach (AsiPoint3D pt in (wallPts.Count >= 3) ? wallPts : planePts)
@@ -93,6 +100,7 @@ namespace Ralronix.CLR.MathLibCS
 				if (move < EDGE_FIT_EPSILON) break;
 			}
 
+			if (nWallPts < 3) return false;
 			FillLeastSquaresStats(pts, stats, vecErrs);
 			return IsValid();
 		}

@@ -208,6 +208,16 @@ namespace Ralronix.Tests.Base
             Near(3.0, edge.Radius, 1e-6);
             Near(1.0, Math.Abs(edge.Normal.K), 1e-9);
             Near(0, stats.Max, 1e-6);
+
+            // points of the surface alone, with noise, show no bore wall: refused
+            Random noise = new Random(1);
+            AsiPoint3DCollection flat = new AsiPoint3DCollection();
+            for (int i = 0; i < 96; i++)
+            {
+                double a = i * Math.PI / 48, r = 2 + (i % 7) * 0.5;
+                flat.Add(new AsiPoint3D(r * Math.Cos(a), r * Math.Sin(a), 1 + 1e-4 * (noise.NextDouble() - 0.5)));
+            }
+            Assert.False(new AsiCylinderEdge(guess, 2.0, 0).LeastSquares(flat, new AsiStat(), new AsiVectorN()));
         }
 
         [Fact]
