@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using Ralronix.CLR.Comm;
+using Ralronix.CLR.Controller;
 using Ralronix.CLR.Core;
 using Ralronix.CLR.UI.ClrSoftware;
 
@@ -221,6 +223,30 @@ namespace Ralronix.CLR.UI.ClrCtrls
         public override string Description
         {
             get { return "Compute the compensation from the measurements."; }
+        }
+
+        /// <summary>
+        /// Reads the instrument's compensation (OnConfiguration), which the calculation compares
+        /// with and Apply updates. Not connected, the measurements keep the one they have.
+        /// </summary>
+        public override void OnControllerConnect()
+        {
+            base.OnControllerConnect();
+            Controller.OnConfiguration += new EventHandler<ClrEventArgsTxn<TxnClrConfiguration>>(OnConfiguration);
+            if (Connected)
+                _nIDWaiting = Controller.GetConfig(ConfigType.Compensation, true);
+        }
+
+        public override void OnControllerDisconnect()
+        {
+            base.OnControllerDisconnect();
+            Controller.OnConfiguration -= new EventHandler<ClrEventArgsTxn<TxnClrConfiguration>>(OnConfiguration);
+        }
+
+        private void OnConfiguration(object sender, ClrEventArgsTxn<TxnClrConfiguration> e)
+        {
+            if (_nIDWaiting == e.TransID && e.Success)
+                Calculation.ParentData.Measurements.CompensationCfg = (CfgCompensation)e.Txn.ConfigData;
         }
 
         private void btnCalculate_Click(object sender, EventArgs e)
