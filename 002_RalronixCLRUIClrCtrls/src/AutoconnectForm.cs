@@ -166,6 +166,18 @@ namespace Ralronix.CLR.UI.ClrCtrls
 
             Close();
         }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            _session.Connection.OnBeginConnectComplete -= new EventHandler<ConnectionArgs>(Connection_OnBeginConnectComplete);
+            if (timerAutoconnect.Enabled)
+            {
+                timerAutoconnect.Enabled = false;
+                if (!_session.Connection.Connected)
+                    _session.Connection.CancelConnection();
+            }
+            base.OnFormClosed(e);
+        }
         private void timerAutoconnect_Tick(object sender, EventArgs e)
         {
             _nTimeElapsed += timerAutoconnect.Interval;
