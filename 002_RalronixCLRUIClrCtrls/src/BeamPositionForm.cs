@@ -123,7 +123,9 @@ namespace Ralronix.CLR.UI.ClrCtrls
                         Cursor = Cursors.AppStarting;
                         EnableAllControls(false);
                         lblStatus.Text = GetLocalStr("Initializing");
-                        _nIDWaiting = GetPosition();
+                        int nPosID = GetPosition();
+                        if (nPosID >= 0)
+                            _nIDWaiting = nPosID;
                         break;
                     case State.Idle:
                         EnableAllControls(true);
@@ -132,7 +134,9 @@ namespace Ralronix.CLR.UI.ClrCtrls
                     case State.Moving:
                         Cursor = Cursors.AppStarting;
                         lblStatus.Text = GetLocalStr("MovingPleaseWait");
-                        _nIDWaiting = DoMove();
+                        int nMoveID = DoMove();
+                        if (nMoveID >= 0)
+                            _nIDWaiting = nMoveID;
                         break;
                     // Stopping and Closing leave _nIDWaiting unchanged, and StopAll's ID is not
                     // stored. The reply that ends them must match the earlier move or position
@@ -211,8 +215,8 @@ namespace Ralronix.CLR.UI.ClrCtrls
         }
 
         /// <summary>
-        /// Double.Parse follows the current culture. A parse failure shows the message and returns
-        /// -1 without a further state change.
+        /// Double.Parse follows the current culture. A parse failure shows the message, returns to
+        /// Idle and returns -1.
         /// </summary>
         private int DoMove()
         {
@@ -236,6 +240,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
             catch (Exception ex)
             {
                 MessageBox.Show(this, ex.Message);
+                CurrentState = State.Idle;
                 return -1;
             }
 
