@@ -871,14 +871,14 @@ namespace Ralronix.CLR.UI.ClrCtrls
             // extra slot.
             nExtraPt = n - nCount;
 
-            // Slots up to and including the axis point are filled from the bounding-box
-            // measurement.
+            // Slots up to and including the axis point are filled from their own
+            // measurements.
             for (i = 0; i < nOriginPt; ++i)
             {
-                pNomBeforeTr[i] = new AsiPoint3D(df.Measurements[nAxisPoint].PointNom);
-                pHomBeforeTr[i] = new AsiPoint3D(df.Measurements[nAxisPoint].Point);
-                pHomBeforeTr[i] = CalibratePoint(pHomBeforeTr[nAxisPoint], true,
-                    Mapper, df.Measurements[nAxisPoint].Temperature);
+                pNomBeforeTr[i] = new AsiPoint3D(df.Measurements[i].PointNom);
+                pHomBeforeTr[i] = new AsiPoint3D(df.Measurements[i].Point);
+                pHomBeforeTr[i] = CalibratePoint(pHomBeforeTr[i], true,
+                    Mapper, df.Measurements[i].Temperature);
             }
 
             // Measured points go through CalibratePoint with the current Mapper, so the fit
@@ -1286,7 +1286,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
                         xb = arrMeas[i].Range * (sint * sinp * sinp - cosp * cosp);
                         xa = arrMeas[k].Range * (sint2 * sinp2 * sinp2 - cosp2 * cosp2);
                         za = arrMeas[i].Range * cost * sinp;
-                        zb = arrMeas[i].Range * cost2 * sinp2;
+                        zb = arrMeas[k].Range * cost2 * sinp2;
 
                         md = 2 * (arrMeas[i].X - arrMeas[k].X) * (dzb - dza) +
                             2 * (arrMeas[i].Y - arrMeas[k].Y) * (dyb - dya) +
