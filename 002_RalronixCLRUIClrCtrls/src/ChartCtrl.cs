@@ -84,7 +84,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
 		{
 			get {return _strTitle;}
 			// A null value is stored as an empty string.
-			set {if(_strTitle!=value) {_strTitle = value??""; Invalidate();}}
+			set {if(_strTitle!=value) {_strTitle = value??""; _bmpBackground = null; Invalidate();}}
 		}
 		/// <summary>
 		/// A flag which can be set to enable or disable marker points on the graph. Ex. 'X' or 'o'.
@@ -229,7 +229,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
 			// if primary series, reset title/axis labels
 			if(primary)
 			{
-				_strTitle = data.Title ?? _strTitle;
+				Title = data.Title ?? _strTitle;
 				_strXAxisLabel = data.XLabel ?? _strXAxisLabel;
 				_strYAxisLabel = data.YLabel ?? _strYAxisLabel;
 			}
@@ -308,8 +308,8 @@ namespace Ralronix.CLR.UI.ClrCtrls
 				// old scale.
 				if(_bmpBackground==null)
 				{
-					_bmpBackground = new Bitmap(Width,Height,g);
-					Graphics bg = Graphics.FromImage(_bmpBackground);
+					Bitmap bmpBackground = new Bitmap(Width,Height,g);
+					Graphics bg = Graphics.FromImage(bmpBackground);
 
 					bg.FillRectangle(_brControl,new Rectangle(0,0,Width,Height));
 					bg.FillRectangle(_brWindow,rectChart);
@@ -323,6 +323,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
 					DrawXTicks(bg,ftTicks,rectChart,out _rXMinAxis,out _rXMaxAxis);
 
 					bg.Dispose();
+					_bmpBackground = bmpBackground;
 				}
 				g.DrawImage(_bmpBackground,0,0);
 
@@ -472,22 +473,23 @@ namespace Ralronix.CLR.UI.ClrCtrls
 				// longest length.
 				xMin = 0;
 				for ( int i=0 ; i<_data.Length ; i++ )
-					xMax = Math.Max(xMax,_data[i].Y.Length);
+					if(_data[i]!=null) xMax = Math.Max(xMax,_data[i].Y.Length);
 			}
 			else if ( _data[0].X!=null && _data[0].Y==null)
 			{
 				xMin = 0;
 				for ( int i=0 ; i<_data.Length ; i++ )
-					xMax = Math.Max(xMax,_data[i].X.Length);
+					if(_data[i]!=null) xMax = Math.Max(xMax,_data[i].X.Length);
 			}
 			else if ( _data[0].X!=null && _data[0].Y!=null)
 			{
 				// Reads only the first and last X of each series, so X values must be ascending.
-				// Every slot of _data is read here.
+				// Empty slots are passed over.
 				xMin = _data[0].X[0];
 				xMax = _data[0].X[_data[0].X.Length-1];
 				for ( int i=1 ; i<_data.Length ; i++ )
 				{
+					if(_data[i]==null) continue;
 					xMin = Math.Min(xMin,_data[i].X[0]);
 					xMax = Math.Max(xMax,_data[i].X[_data[i].X.Length-1]);
 				}
