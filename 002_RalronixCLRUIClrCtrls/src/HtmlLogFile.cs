@@ -188,6 +188,12 @@ namespace Ralronix.CLR.UI.ClrCtrls
                         srIn.Close();
                     }
 
+                    // A failed rebuild puts the copied log back in place.
+                    if( bUpdate == false )
+                    {
+                        File.Copy( strSourceName, m_strLogfileName, true );
+                    }
+
                     File.Delete( strSourceName );
                 }
             }
