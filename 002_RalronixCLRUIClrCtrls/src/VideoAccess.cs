@@ -190,7 +190,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
             try
             {
                 // Only a positive StartVideo result marks the stream as started. Otherwise the
-                // flags stay false and the method still returns 0.
+                // flags stay false and the method returns -10002.
                 if (StartVideo(videoWindowHandle, flipHorizontal, invertedScanner) > 0)
                 {
                     // The 180° offset is set before the configuration is loaded. That way
@@ -210,6 +210,10 @@ namespace Ralronix.CLR.UI.ClrCtrls
                     SetCrosshairColor(color.R, color.G, color.B);
                     _videoON = true;
                     _isInverted = invertedScanner;
+                }
+                else
+                {
+                    result = -10002;
                 }
             }
             catch (Exception ex)
