@@ -100,6 +100,12 @@ namespace Ralronix.CLR.UI.ClrCtrls
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                KeyboardHookClr.Instance.OnKeyboardEvent -= new EventHandler<KeyboardClrEventArgs>(OnKeyboardEvent);
+                if (_controller != null)
+                    _controller.OnConfiguration -= new EventHandler<ClrEventArgsTxn<Ralronix.CLR.Comm.TxnClrConfiguration>>(OnConfiguration);
+            }
             if (disposing && components != null)
                 components.Dispose();
             base.Dispose(disposing);
