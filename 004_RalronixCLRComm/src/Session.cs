@@ -490,8 +490,8 @@ namespace Ralronix.CLR.Comm
         {
             TxnVersion txnCompatible = new TxnVersion(5, 1, 4, TxnVersion.VersionType.Beta);
 
-            // When the version is still unknown, the check falls through to the dialog. Formatting
-            // the message there calls ToString on a null version.
+            // When the version is still unknown, the check falls through to the dialog. The message
+            // there then shows an empty version.
             if (_txnVersion != null && _txnVersion.CompareTo(txnCompatible) >= 0)
             {
                 return true;
@@ -504,7 +504,7 @@ namespace Ralronix.CLR.Comm
                 switch (MessageBox.Show(
                             String.Format((string)Localizer.GetLocalStr("VersionCheckWarning"),
                                 txnCompatible.ToStringShort(), 
-                                _txnVersion.ToString()), 
+                                (_txnVersion != null ? _txnVersion.ToString() : String.Empty)), 
                             (string)Localizer.GetLocalStr("VersionIncompatibility"), 
                             MessageBoxButtons.AbortRetryIgnore, 
                             MessageBoxIcon.Error, 
@@ -1059,11 +1059,10 @@ namespace Ralronix.CLR.Comm
             // The id is assigned here and not inside SendTxn, so the handler knows which TransID
             // to match before any reply can arrive.
             _nTxnIdWaiting = txn.TransID = NextTxnId;
-            // The result of SendTxn is not checked, so a refused or failed send still spins until
-            // the timeout, and with -1 it spins forever.
-            SendTxn(txn);
+            // A refused or failed send skips the wait, so the call returns null at once.
+            bool bSent = (SendTxn(txn) == txn.TransID);
 
-            while (_txnBlockedReply == null)
+            while (bSent && _txnBlockedReply == null)
             {
                 TimeSpan timeSpan = DateTime.Now - timeStart;
                 // A negative timeout disables this check. For example, a timeout of 2000 gives up
