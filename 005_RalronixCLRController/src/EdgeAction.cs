@@ -171,10 +171,13 @@ namespace Ralronix.CLR.Controller
 				}
 				AzElRangeQuality apq = new AzElRangeQuality();
 			
-				apq.Az = e.Txn.Az1;
-				apq.El = e.Txn.El1;
-				apq.Range = e.Txn.Range1;
-				apq.Quality = e.Txn.Quality;
+				if (e.Txn != null)
+				{
+					apq.Az = e.Txn.Az1;
+					apq.El = e.Txn.El1;
+					apq.Range = e.Txn.Range1;
+					apq.Quality = e.Txn.Quality;
+				}
 
 				PointActionData pap = new PointActionData(Label, apq, e.Error.ErrorCode, e.Error.ErrorString);
 
