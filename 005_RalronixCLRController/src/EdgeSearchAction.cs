@@ -160,6 +160,25 @@ namespace Ralronix.CLR.Controller
 			// In rod mode the iteration count sent is 0 and MaxIter is ignored; otherwise MaxIter
 			// is passed as set.
 			_tid = controller.MeasureEdgeSearch(_rRange1, _rAzimuth1, _rElevation1, _rRange2, _rAzimuth2, _rElevation2, _rTolerance, _rClearanceZone, _nStacking, _bRodMeasurement ? 0 : _nMaxIter);
+			if (_tid < 0)
+			{
+				ClrError nError = (ClrError)_tid;
+				_tid = 0;
+				controller.OnMeasuredEdgeSearch -= new EventHandler<ClrEventArgsTxn<TxnClrMeasure>>(controller_OnMeasuredEdgeSearch);
+				controller.OnStop -= new EventHandler<ClrEventArgs>(controller_OnStop);
+
+				AzElRangeQuality apq = new AzElRangeQuality();
+				ActionData la = null;
+				if (_bRodMeasurement)
+				{
+					la = new LineActionData(Label, apq, new AzElRange(), nError, ClrController.ErrorLookup(nError));
+				}
+				else
+				{
+					la = new PointActionData(Label, apq, nError, ClrController.ErrorLookup(nError));
+				}
+				FireEventDone(la);
+			}
 		}
 
 		/// <summary>
@@ -210,17 +229,20 @@ namespace Ralronix.CLR.Controller
 				}
 				AzElRangeQuality apq = new AzElRangeQuality();
 			
-				apq.Az = e.Txn.Az1;
-				apq.El = e.Txn.El1;
-				apq.Range = e.Txn.Range1;
-				apq.Quality = e.Txn.Quality;
+				if (e.Txn != null)
+				{
+					apq.Az = e.Txn.Az1;
+					apq.El = e.Txn.El1;
+					apq.Range = e.Txn.Range1;
+					apq.Quality = e.Txn.Quality;
+				}
 
 				ActionData la = null;
 				// The rod flag is read now, not at start, so changing RodMeasurement while a
 				// search runs changes the result type.
 				if (_bRodMeasurement)
 				{
-					AzElRange ap2 = new AzElRange(e.Txn.Az2, e.Txn.El2, e.Txn.Range2);
+					AzElRange ap2 = e.Txn != null ? new AzElRange(e.Txn.Az2, e.Txn.El2, e.Txn.Range2) : new AzElRange();
 					la = new LineActionData(Label, apq, ap2, e.Error.ErrorCode, e.Error.ErrorString);
 				}
 				else
