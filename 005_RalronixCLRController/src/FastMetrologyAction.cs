@@ -181,7 +181,7 @@ namespace Ralronix.CLR.Controller
                     _scanPoints.Clear();
                     // Fields are read from the last one backward, so points end up in reverse
                     // field order. An empty field stops the scan and keeps what was read so far.
-                    for (int i = substrs.Length - 1; i > 2; i--)
+                    for (int i = substrs.Length - 1; i > 4; i--)
                     {
                         if (substrs[i] == "") break;
                         string s = substrs[i];
