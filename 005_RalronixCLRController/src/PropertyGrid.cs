@@ -348,25 +348,29 @@ namespace Ralronix.CLR.Controller
 
 					if ( context.PropertyDescriptor.Name == "Rx" )
 					{
-						// The entered value goes through AngularUnitsToUserUnits before it is
-						// stored, the same call ConvertTo uses for display.
-						val = inst.AngularUnitsToUserUnits( val );
+						// The entered value goes through UserUnitsToAngularUnits before it is
+						// stored, reversing the call ConvertTo uses for display.
+						val = inst.UserUnitsToAngularUnits( val );
 						rm.Rx = val;
-						// Writing the matrix back stores it in display-frame terms.
+						// Multiplying by the display frame's matrix takes the rotation out of
+						// display-frame terms before the matrix is written back.
+						rm = inst.CoordinateSystem.Matrix.Multiply( rm );
 						iRotation.ConverterMatrix = rm;
 						return rm.Rx;
 					}
 					else if ( context.PropertyDescriptor.Name == "Ry" )
 					{
-						val = inst.AngularUnitsToUserUnits( val );
+						val = inst.UserUnitsToAngularUnits( val );
 						rm.Ry = val;
+						rm = inst.CoordinateSystem.Matrix.Multiply( rm );
 						iRotation.ConverterMatrix = rm;
 						return rm.Ry;
 					}
                     else if (context.PropertyDescriptor.Name == "Rz")
 					{
-						val = inst.AngularUnitsToUserUnits( val );
+						val = inst.UserUnitsToAngularUnits( val );
 						rm.Rz = val;
+						rm = inst.CoordinateSystem.Matrix.Multiply( rm );
 						iRotation.ConverterMatrix = rm;
 						return rm.Rz;
 					}
