@@ -45,6 +45,7 @@ namespace Ralronix.CLR.Controller
         private MList<MList<CalDriveFile>> _toolingBallData = new MList<MList<CalDriveFile>>();
         private AsiPoint3D _nomPoint;
         private bool _settingConfig;
+        private bool _configOk;
 
         private ResourceManager _resources;
         private MList<MList<AzElRange>> _truthPoints = new MList<MList<AzElRange>>();
@@ -200,6 +201,7 @@ namespace Ralronix.CLR.Controller
                 // compensation that was just computed and sent.
                 if ( e.Success && !_settingConfig)
                     _cfgCompensationParms = e.Txn.ConfigData as CfgCompensation;
+                _configOk = e.Success;
                 _eventContinue.Set();
             }
         }
@@ -301,7 +303,8 @@ namespace Ralronix.CLR.Controller
                                 break;
 
                             //wait to position robot
-                            _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                            if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                                EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
 
                             if (_nCurCmd < 0)   //the responce is done to the _nCurCmd id
                                 EndMCMError(_nCurCmd, null);
@@ -321,7 +324,8 @@ namespace Ralronix.CLR.Controller
                             if (!_bKeepExecuting)
                                 break;
 
-                            _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                            if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                                EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
                             if (!_bKeepExecuting)
                                 break;
                         }
@@ -385,7 +389,8 @@ namespace Ralronix.CLR.Controller
                                 if (!_bKeepExecuting)
                                     break;
 
-                                _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                                if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                                    EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
 
                                 if (_nCurCmd < 0)   //the responce is done to the _nCurCmd id
                                     EndMCMError(_nCurCmd, null);
@@ -403,7 +408,8 @@ namespace Ralronix.CLR.Controller
                                 if (!_bKeepExecuting)
                                     break;
 
-                                _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                                if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                                    EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
                                 if (!_bKeepExecuting)
                                     break;
                             }
@@ -423,8 +429,14 @@ namespace Ralronix.CLR.Controller
                     // with the compensation now on the head. The solve then starts from that
                     // compensation.
                     _settingConfig = false;
+                    _cfgCompensationParms = null;
                     _nCurCmd = _controller.GetConfig(ConfigType.Compensation, true);
                     _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    if (_cfgCompensationParms == null)
+                    {
+                        EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                        return;
+                    }
                     //Since data was already stored uncompensated, I must recompute using uncompensated data
                     TMapper tm = new TMapper();
                     tm.FromCfgCompensation(_cfgCompensationParms);
@@ -531,7 +543,7 @@ namespace Ralronix.CLR.Controller
                     }
                     //Do the calibration relativeMCM change 2.2.101.1
                     bool success = EvaluateRelativeMCM(
-                        _controller.Session, tm, driveFiles, _cfgCompensationParms, _validateConfidence, _controller.Session.Prefs.RelativeMCMCalibrationQuality,
+                        _controller.Session, tm, driveFiles, _cfgCompensationParms, _validateConfidence, _validateConfidence ? double.MinValue : _controller.Session.Prefs.RelativeMCMCalibrationQuality,
                         out List<CalibrationRelativeMCMControlPt> controlPts,
                         out double confidence
                         );
@@ -598,11 +610,16 @@ namespace Ralronix.CLR.Controller
                         {
                             //tell the robot the compensation is set and that we are complete
                             _settingConfig = true;//we will send a CLR_CMD_SET_CONFIG command and don't want to accidentally abort
+                            _configOk = false;
                             _nCurCmd = _controller.SetConfig( _cfgCompensationParms, false);
-                            // The calibration time is recorded when the command is sent, before
-                            // its response arrives.
+                            if (_nCurCmd < 0 || !_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true) || !_configOk)
+                            {
+                                EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                                return;
+                            }
+                            // The calibration time is recorded once the head has accepted the
+                            // command.
                             _controller.Session.LastCalibrationTime = DateTime.Now;
-                            _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
                             SendStatus(string.Format(GetLocalStr("CompletedMeasurementMCM"), confidence));
                             CompleteMCM(frontside, backside, confidence);
                         }
