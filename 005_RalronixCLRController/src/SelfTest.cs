@@ -81,7 +81,7 @@ namespace Ralronix.CLR.Controller
                 // the quality limits allow equality (>=).
                 return
                     _rRefArmQuality >= _constants.RefArmQualityThreshold &&
-                    _statMirrorRange.Mean < _constants.OffsetDeltaThreshold &&
+                    Math.Abs(_statMirrorRange.Mean) < _constants.OffsetDeltaThreshold &&
                     _statMirrorRange.StandardDeviation < _constants.OffsetStdDevThreshold &&
                     _statMirrorQuality.Mean >= _constants.MeanQualityThreshold;
             }
@@ -190,6 +190,7 @@ namespace Ralronix.CLR.Controller
             _bContinue = true;
             _bTimedOut = false;
             _bUserCancel = false;
+            _err = (ClrError)(-10000);
             _aer = null;
             _rRefArmLength = Double.NaN;
             _rRefArmQuality = Double.NaN;
@@ -519,7 +520,7 @@ namespace Ralronix.CLR.Controller
                     e.PassedRefArmQuality = _rRefArmQuality >= _constants.RefArmQualityThreshold;
                 if (_statMirrorRange.Count >= NUM_MIRROR_MEASUREMENTS)
                 {
-                    e.PassedMirrorOffsetDelta = _statMirrorRange.Mean < _constants.OffsetDeltaThreshold;
+                    e.PassedMirrorOffsetDelta = Math.Abs(_statMirrorRange.Mean) < _constants.OffsetDeltaThreshold;
                     e.PassedMirrorOffsetStdDev = _statMirrorRange.StandardDeviation < _constants.OffsetStdDevThreshold;
                     e.PassedMirrorMeanQuality = _statMirrorQuality.Mean >= _constants.MeanQualityThreshold;
                 }
