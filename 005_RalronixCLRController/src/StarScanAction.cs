@@ -158,20 +158,21 @@ namespace Ralronix.CLR.Controller
                 _progressPoints = new MList<AzElRangeQuality>();
                 _scanLine = 0;
                 MList<UserScanLine> list = CalcScanLines();
+                int lineTid = 1;
                 foreach (UserScanLine usl in list)
                 {
-                    // A result of zero or less stops queueing lines, but EndGroup still runs and
-                    // its return value replaces _tid. A line error is therefore reported only if
-                    // EndGroup also fails.
-                    _tid = _controller.ScanLine( usl.ConvertTo(false));
-                    if (_tid <= 0)
+                    // A result of zero or less stops queueing lines. EndGroup still runs, but a
+                    // line error takes the place of its return value.
+                    lineTid = _controller.ScanLine( usl.ConvertTo(false));
+                    if (lineTid <= 0)
                         break;
                 }
                 _tid = _controller.EndGroup();
+                if (lineTid <= 0)
+                    _tid = lineTid;
             }
-            // If StartGroup returns zero, nothing is sent, and the handlers stay attached because
-            // this branch only handles negative ids.
-            if (_tid < 0)
+            // If StartGroup returns zero or less, nothing is sent, and the handlers are removed.
+            if (_tid <= 0)
             {
                 controller.OnScanDone -= new EventHandler<ClrEventArgs>(controller_OnScanDone);
                 controller.OnScanData -= new EventHandler<ClrEventArgsTxn<TxnClrScanData>>(controller_OnMeasuredUserScan);
