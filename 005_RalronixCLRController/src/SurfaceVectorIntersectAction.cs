@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using Ralronix.CLR.MathLibCS;
 using Ralronix.CLR.Comm;
@@ -25,6 +26,9 @@ namespace Ralronix.CLR.Controller
         private int _nStacking = 0;
         private int _nNumPoints = 0;
         private ClrController _controller = null;
+        private readonly object _replyLock = new object();
+        private bool _bStarting = false;
+        private List<ClrEventArgsTxn<TxnClrMeasure>> _earlyReplies = new List<ClrEventArgsTxn<TxnClrMeasure>>();
 
         public SurfaceVectorIntersectAction()
         {
@@ -107,8 +111,28 @@ namespace Ralronix.CLR.Controller
             // call is not lost.
             controller.OnMeasuredSVIntersection += new EventHandler<ClrEventArgsTxn<TxnClrMeasure>>(controller_OnMeasuredSVIntersect);
             controller.OnStop += new EventHandler<ClrEventArgs>(controller_OnStop);
-            _tid = controller.MeasureSVIntersection(_rRange1, _rAzimuth1, _rElevation1, _rRange2, _rAzimuth2, _rElevation2,
+            lock (_replyLock)
+            {
+                _bStarting = true;
+                _earlyReplies.Clear();
+            }
+            int tid = controller.MeasureSVIntersection(_rRange1, _rAzimuth1, _rElevation1, _rRange2, _rAzimuth2, _rElevation2,
                 _rBoxDimension, _nStacking, _nNumPoints);
+            List<ClrEventArgsTxn<TxnClrMeasure>> early;
+            lock (_replyLock)
+            {
+                _tid = tid;
+                _bStarting = false;
+                early = new List<ClrEventArgsTxn<TxnClrMeasure>>(_earlyReplies);
+                _earlyReplies.Clear();
+            }
+            if (_tid >= 0)
+            {
+                foreach (ClrEventArgsTxn<TxnClrMeasure> reply in early)
+                {
+                    controller_OnMeasuredSVIntersect(controller, reply);
+                }
+            }
             // A negative transaction id is an error code. No reply will come, so the handlers are
             // detached and the failure is reported at once as a done event with empty points.
             if (_tid < 0)
@@ -137,6 +161,10 @@ namespace Ralronix.CLR.Controller
                 _controller.OnStop -= new EventHandler<ClrEventArgs>(controller_OnStop);
             }
             _tid = 0;
+            lock (_replyLock)
+            {
+                _earlyReplies.Clear();
+            }
             LineActionData ad = new LineActionData(Label, new AzElRangeQuality(), new AzElRange(),
                 ClrError.CLR_E_USER_STOP, ClrController.ErrorLookup(ClrError.CLR_E_USER_STOP));
             FireEventDone(ad);
@@ -146,6 +174,14 @@ namespace Ralronix.CLR.Controller
         {
             // The controller event is shared, so replies for other transactions are skipped. _tid
             // is cleared first so a repeated reply cannot fire a second done event.
+            lock (_replyLock)
+            {
+                if (_bStarting)
+                {
+                    _earlyReplies.Add(e);
+                    return;
+                }
+            }
             if (_tid == e.TransID)
             {
                 _tid = 0;
@@ -155,11 +191,15 @@ namespace Ralronix.CLR.Controller
                     _controller.OnStop -= new EventHandler<ClrEventArgs>(controller_OnStop);
                 }
                 AzElRangeQuality ap = new AzElRangeQuality();
-                ap.Az = e.Txn.Az1;
-                ap.El = e.Txn.El1;
-                ap.Range = e.Txn.Range1;
-                ap.Quality = e.Txn.Quality;
-                AzElRange ap2 = new AzElRange(e.Txn.Az2, e.Txn.El2, e.Txn.Range2);
+                AzElRange ap2 = new AzElRange();
+                if (e.Txn != null)
+                {
+                    ap.Az = e.Txn.Az1;
+                    ap.El = e.Txn.El1;
+                    ap.Range = e.Txn.Range1;
+                    ap.Quality = e.Txn.Quality;
+                    ap2 = new AzElRange(e.Txn.Az2, e.Txn.El2, e.Txn.Range2);
+                }
                 LineActionData ad = new LineActionData(Label, ap, ap2,
                     e.Error.ErrorCode, e.Error.ErrorString);
                 FireEventDone(ad);
