@@ -65,6 +65,7 @@ namespace Ralronix.CLR.Controller
 			try
 			{
 				// activate the call
+				_done.Reset();
 				_idActive = _controller.GetConfig(type, false);
 				// A negative return means the controller rejected the call and no transaction was
 				// started. The value itself is the error code, so it is cast to ClrError for the
@@ -114,6 +115,7 @@ namespace Ralronix.CLR.Controller
 			try
 			{
 				// activate the call
+				_done.Reset();
 				_idActive = _controller.SetConfig(cfg, false);
 				if(_idActive < 0)
 					MError.Throw("SetConfigCallFailed", "ret", (ClrError)_idActive);
@@ -145,7 +147,8 @@ namespace Ralronix.CLR.Controller
 			// awaited fills the result fields and releases the wait.
 			if(e.TransID == _idActive)
 			{
-				_cfg = e.Txn.ConfigData;
+				if(e.Txn != null)
+					_cfg = e.Txn.ConfigData;
 				_success = e.Success;
 				// A missing Error object is read as NoError, so _error is never null-dependent
 				// when a failure is reported.
@@ -171,6 +174,7 @@ namespace Ralronix.CLR.Controller
 
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.GetPosition();
 				if(_idActive < 0)
 					MError.Throw("GetPositionCallFailed", "ret", (ClrError)_idActive);
@@ -212,6 +216,7 @@ namespace Ralronix.CLR.Controller
 			{
 				// The controller takes range first, while AzElRange is built from azimuth,
 				// elevation, range in the handler. The argument order differs between the two.
+				_done.Reset();
 				_idActive = _controller.SetPosition(aer.Range, aer.Az, aer.El);
 				if(_idActive < 0)
 					MError.Throw("SetPositionCallFailed", "ret", (ClrError)_idActive);
@@ -243,7 +248,8 @@ namespace Ralronix.CLR.Controller
 			{
 				// A new AzElRange is made for each reply, so a position returned earlier is not
 				// changed by later replies.
-				_position = new AzElRange(e.Txn.Az, e.Txn.El, e.Txn.Range);
+				if(e.Txn != null)
+					_position = new AzElRange(e.Txn.Az, e.Txn.El, e.Txn.Range);
 				_success = e.Success;
 				_error = e.Error==null? ClrError.NoError : e.Error.ErrorCode;
 				_done.Set();
@@ -274,6 +280,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.GetFocusStage();
 				if(_idActive < 0)
 					MError.Throw("GetFocusStageCallFailed", "ret", (ClrError)_idActive);
@@ -318,6 +325,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.SetFocusStage(focusValue);
 				if(_idActive < 0)
 					MError.Throw("SetFocusStageCallFailed", "ret", (ClrError)_idActive);
@@ -347,9 +355,12 @@ namespace Ralronix.CLR.Controller
 		{
 			if(e.TransID == _idActive)
 			{
-				_focusStageCurrent = e.Txn.CurrentFocus;
-				_focusStageMin = e.Txn.MinFocus;
-				_focusStageMax = e.Txn.MaxFocus;
+				if(e.Txn != null)
+				{
+					_focusStageCurrent = e.Txn.CurrentFocus;
+					_focusStageMin = e.Txn.MinFocus;
+					_focusStageMax = e.Txn.MaxFocus;
+				}
 				_success = e.Success;
 				_error = e.Error==null? ClrError.NoError : e.Error.ErrorCode;
 				_done.Set();
@@ -388,6 +399,7 @@ namespace Ralronix.CLR.Controller
 			{
 				// Both variants report through OnMeasuredToolingBall, so the same handler and
 				// result field serve them.
+				_done.Reset();
 				_idActive = findFocus? _controller.MeasureToolingBallFindFocus(radius) :
 										_controller.MeasureToolingBall(radius);
 
@@ -419,7 +431,8 @@ namespace Ralronix.CLR.Controller
 		{
 			if(e.TransID == _idActive)
 			{
- 				_measurementPosition = new AzElRangeQuality(e.Txn.Range1, e.Txn.Az1, e.Txn.El1, e.Txn.Quality);
+ 				if(e.Txn != null)
+ 					_measurementPosition = new AzElRangeQuality(e.Txn.Range1, e.Txn.Az1, e.Txn.El1, e.Txn.Quality);
  				// A tooling ball counts as successful only when the transaction succeeded and its
  				// quality is above 50. A quality of exactly 50 fails with the error from the
  				// reply.
@@ -477,6 +490,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.MeasureSurfaceEx(targType);
 
 				if(_idActive < 0)
@@ -527,6 +541,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.MeasureMirror();
 				if(_idActive < 0)
 					MError.Throw("MeasureMirrorCallFailed", "ret", (ClrError)_idActive);
@@ -574,6 +589,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.GetScannerInfo();
 				if(_idActive < 0)
 					MError.Throw("GetScannerInfoCallFailed", "ret", (ClrError)_idActive);
@@ -624,6 +640,7 @@ namespace Ralronix.CLR.Controller
 			try
 			{
 				// activate the call
+				_done.Reset();
 				_idActive = _controller.SetAmplifier(axis, on);
 				if(_idActive < 0)
 					MError.Throw("SetAmplifierCallFailed", "ret", (ClrError)_idActive);
@@ -670,6 +687,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.GetEnvironment();
 				if(_idActive < 0)
 					MError.Throw("GetEnvironmentCallFailed", "ret", (ClrError)_idActive);
@@ -717,6 +735,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.GetSigProc();
 				if(_idActive < 0)
 					MError.Throw("GetSigProcCallFailed", "ret", (ClrError)_idActive);
@@ -756,6 +775,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.SetSigProc(sigProc);
 				if(_idActive < 0)
 					MError.Throw("SetSigProcCallFailed", "ret", (ClrError)_idActive);
@@ -804,6 +824,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.GetFocusLimits();
 				if(_idActive < 0)
 					MError.Throw("GetFocusLimitsCallFailed", "ret", (ClrError)_idActive);
@@ -841,6 +862,7 @@ namespace Ralronix.CLR.Controller
 			
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.SetFocusLimits(min, max);
 				if(_idActive < 0)
 					MError.Throw("SetFocusLimitsCallFailed", "ret", (ClrError)_idActive);
@@ -891,6 +913,7 @@ namespace Ralronix.CLR.Controller
 
 			try
 			{
+				_done.Reset();
 				_idActive = _controller.AutoFocus();
 
 				if(_idActive < 0)
