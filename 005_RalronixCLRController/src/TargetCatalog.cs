@@ -69,13 +69,21 @@ namespace Ralronix.CLR.Controller
 				{
 					// Reads four version elements, so ver and d.Version must each hold at least
 					// four or an IndexOutOfRangeException is thrown.
+					bool bVersionMatch = true;
 					for (int i = 0; i < 4; i++)
 					{
 						int a = ver[i];
 						int b = d.Version[i];
+						if (a != b)
+						{
+							bVersionMatch = false;
+						}
 					}
-					// The first match by name and file is returned.
-					return d;
+					// The first match by name, file and version is returned.
+					if (bVersionMatch)
+					{
+						return d;
+					}
 				}
 			}
 			return null;
@@ -168,9 +176,17 @@ namespace Ralronix.CLR.Controller
                     if (n != null && n.Length > 0) 
 					{
 						// Needs a public parameterless constructor; abstract types or ones without
-						// it throw, and the catch then ends the scan of the rest of this assembly.
-						ITargetDescriptor desc = Activator.CreateInstance(
-							type) as ITargetDescriptor;
+						// it throw, and are skipped so the rest of this assembly is still scanned.
+						ITargetDescriptor desc;
+						try
+						{
+							desc = Activator.CreateInstance(
+								type) as ITargetDescriptor;
+						}
+						catch (Exception)
+						{
+							continue;
+						}
 
 						// check for duplicate target
 						bool	bAlreadyExists = false;
