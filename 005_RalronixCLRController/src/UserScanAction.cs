@@ -133,9 +133,16 @@ namespace Ralronix.CLR.Controller
             if (_tid > 0)
             {
                 foreach (UserScanLine sl in _scanLines)
+                {
                     _tid = _controller.ScanLine(sl.ConvertTo(_metrology));
+                    if (_tid < 0)
+                        break;
+                }
 
-                _tid = _controller.EndGroup();
+                // EndGroup still runs so the group is closed, but a line error keeps its place.
+                int endTid = _controller.EndGroup();
+                if (_tid >= 0)
+                    _tid = endTid;
             }
             if (_tid < 0)
             {
@@ -287,7 +294,7 @@ namespace Ralronix.CLR.Controller
 
                     // Walks from the last field backward, so lines are added in the reverse of
                     // their order in substrs. An empty field ends the walk.
-                    for (int i = substrs.Length - 1; i > 2; i--)
+                    for (int i = substrs.Length - 1; i > 3; i--)
                     {
                         if (substrs[i] == "")
                             break;
