@@ -59,6 +59,10 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
             if ( _inputPoints == null ) 
                 throw new Exception(Localizer.GetLocalStr("InvalidInput"));
 
+            if ( _threadWorker != null && _threadWorker != Thread.CurrentThread )
+                _threadWorker.Join();
+            _eventContinue.Reset();
+
             _controller = controller;
             _bExecuting = true;
             _bKeepExecuting = true;
@@ -79,6 +83,7 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
             try
             {
                 _bKeepExecuting = false;
+                _eventContinue.Set();
                 _controller.OnStop += new EventHandler<ClrEventArgs>(OnClrStop);
                 _controller.Stop(_nCurCmd);
                 _eventStopped.WaitOne(TimeSpan.FromSeconds(120.0),true);
@@ -184,7 +189,7 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
 
         private bool _bExecuting;
 
-        private bool _bKeepExecuting = true;
+        private volatile bool _bKeepExecuting = true;
        
         private Thread _threadWorker;
 
@@ -223,7 +228,8 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                     if (!_bKeepExecuting)
                         return;
 
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -245,7 +251,8 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                     if (!_bKeepExecuting)
                         return;
 
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -269,7 +276,8 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                     if (!_bKeepExecuting)
                         return;
 
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -287,7 +295,8 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                     if (!_bKeepExecuting)
                         return;
 
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -305,6 +314,11 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                 _settingConfig = false;
                 _nCurCmd = _controller.GetConfig(ConfigType.CtScanParms, true);
                 _eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true);
+                if (_nCurCmd < 0)
+                    EndMeasTbs(_nCurCmd, null);
+
+                if (!_bKeepExecuting)
+                    return;
 
                 // Parsed with the invariant culture and written back with "R", so the value
                 // round-trips whatever the machine locale is.
@@ -318,6 +332,11 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                 _settingConfig = true;
                 _nCurCmd = _controller.SetConfig(_cfgScanParms, false);
                 _eventContinue.WaitOne(TimeSpan.FromSeconds(120.0), true);
+                if (_nCurCmd < 0)
+                    EndMeasTbs(_nCurCmd, null);
+
+                if (!_bKeepExecuting)
+                    return;
 
                 SendStatus(string.Format(Localizer.GetLocalStr("CompletedMeasurement"), _inputPoints.Points.Count));
 
@@ -325,7 +344,8 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
             }
             catch (Exception ex1)
             {
-                EndMeasTbs((int)ClrError.TargetCancelled,ex1.Message);
+                if (_bKeepExecuting)
+                    EndMeasTbs((int)ClrError.TargetCancelled,ex1.Message);
             }
             finally
             {
@@ -382,12 +402,12 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
         {
             if (_nCurCmd == e.TransID)
             {
-                // A reading with quality under 50 is not used, and its quality value replaces the
-                // transaction id.
+                // A reading with quality under 50 is not used, and its quality, made a negative
+                // code, replaces the transaction id.
                 if (!e.Success)
                     _nCurCmd = (int)e.Error.ErrorCode;
                 else if (e.Txn.Quality < 50)
-                    _nCurCmd = (int)e.Txn.Quality;
+                    _nCurCmd = -Math.Max(Math.Abs((int)e.Txn.Quality), 1);
                 else
                 {
                     // The first accepted reply of a pair is the front shot. The second is combined
@@ -422,7 +442,7 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                         offset.AddValue(dElDevN);
 
                         double rAvgRange = (_fronttbs.Range + rangBack.Range)/2;
-                        double rAvgAz = (dAzFront + dAzBack)/2;
+                        double rAvgAz = CorrectAngle(dAzBack + dAzDif/2);
                         double rAvgEl = ( dElFront + dElBack)/2;
 
                         SendMeasurement(new AzElRangeQuality(rAvgRange,rAvgAz,rAvgEl,e.Txn.Quality));
@@ -458,6 +478,8 @@ namespace Ralronix.CLR.PlugIns.FlipTestTargetPlugIn
                 // Only a successful read is stored. Replies to SetConfig still wake the worker.
                 if ((e.Success) && (!_settingConfig) )
                     _cfgScanParms = e.Txn.ConfigData;
+                else if (!e.Success)
+                    _nCurCmd = (int)e.Error.ErrorCode;
 
                 _eventContinue.Set();
             }
