@@ -53,8 +53,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
         bool _bExecuting;
         /// <summary>
         /// Rejects a null or empty vector group before touching the controller. An exception in
-        /// this method is swallowed by the catch, so the caller gets neither an exception nor a
-        /// finished event for bad input.
+        /// this method clears the executing flag and is passed on to the caller.
         /// </summary>
         public void BeginExecute(Controller.ClrController controller)
         {
@@ -105,6 +104,8 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
                 // The handler is detached on failure so a later completion from this action cannot
                 // raise events for a run that never started.
                 esa.OnActionComplete -= new EventHandler<Controller.ActionDataEventArgs>(esa_OnActionComplete);
+                _bExecuting = false;
+                throw;
             }
         }
 
