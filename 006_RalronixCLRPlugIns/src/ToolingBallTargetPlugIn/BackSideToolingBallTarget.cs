@@ -124,6 +124,8 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
             }
 
             _controller = controller;
+            _nFinished = 0;
+            _eventContinue.Reset();
             _bExecuting = true;
             // This flag is reset here because a cancelled or finished run leaves it cleared.
             _bKeepExecuting = true;
@@ -158,8 +160,15 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                 // not the stop was confirmed.
                 _eventStopped.WaitOne(TimeSpan.FromSeconds(120), true);
 
-                // The worker usually exits without its own finish event, so this call sends the
-                // single user-abort result.
+                // Wake the worker from any wait and let it exit before another run can start.
+                _eventContinue.Set();
+                if (_threadWorker != Thread.CurrentThread)
+                {
+                    _threadWorker.Join();
+                }
+
+                // If the worker has not sent its own finish event, this call sends the single
+                // user-abort result.
                 EndMeasTbs(unchecked((int)ClrError.E_USERABORT), Localizer.GetLocalStr("UserCancelled"));
             }
             finally
@@ -367,9 +376,11 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                         return;
                     }
                     // OnPosition sets this event only when the reply's TransID matches _nCurCmd.
-                    // If the wait times out after 120 seconds, the loop carries on with _nCurCmd
-                    // unchanged.
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    // If the wait times out after 120 seconds, the run ends with an exception.
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                    {
+                        throw new TimeoutException();
+                    }
                     // The handler may have replaced the transaction id with a negative error code
                     // while this thread was waiting.
                     if (_nCurCmd < 0)
@@ -400,7 +411,10 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                     }
 
                     // Wait for "Measured TB" event
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                    {
+                        throw new TimeoutException();
+                    }
                     if (_nCurCmd < 0)
                     {
                         EndMeasTbs(_nCurCmd, null);
@@ -443,6 +457,10 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
         {
             // The result object is built only when someone is subscribed. The executing flags are
             // cleared either way.
+            if (Interlocked.Exchange(ref _nFinished, 1) != 0)
+            {
+                return;
+            }
             if (OnTargetFinished != null)
             {
                 TargetOutputGeometry geom = new TargetOutputGeometry();
@@ -499,8 +517,8 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                     // Send back error double values as point quality - check CLR documentation for full list.
                     if (e.Txn.Quality < 50)
                     {
-                        // Convert double into integer for setting return value
-                        _nCurCmd = (int)e.Txn.Quality;
+                        // Convert double into a negative integer code for setting return value
+                        _nCurCmd = -Math.Max(Math.Abs((int)e.Txn.Quality), 1);
                     }
                     else
                     {
@@ -527,6 +545,9 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
 
         // set when the event from CLR comes in
         private AutoResetEvent _eventContinue = new AutoResetEvent(false);
+
+        // set to 1 once the finished event of the current run has been sent.
+        private int _nFinished;
         #endregion
 
     }
