@@ -36,7 +36,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
 
         /// <summary>
         /// _nCurCmd holds the transaction ID of the command in flight. The event handlers overwrite
-        /// it with a negative error code or a low quality to signal a failure to the worker.
+        /// it with a negative error code or a low quality made negative to signal a failure to the worker.
         /// </summary>
         bool _bExecuting;
         Controller.ClrController _controller;
@@ -72,6 +72,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
             _bExecuting = true;
             //start the worker thread and trust the worker will SendTriggerFinishedNotice
             _bKeepExecuting = true;
+            _eventContinue.Reset();
             _threadWorker = new System.Threading.Thread(new System.Threading.ThreadStart(MeasureTbs));
             _threadWorker.Start();
             #endregion
@@ -94,6 +95,10 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                 // If the timeout expires, the method continues anyway and still reports the
                 // cancel.
                 _eventStopped.WaitOne(TimeSpan.FromSeconds(120), true);
+                // Wakes the worker if it is still waiting and lets it return first.
+                _eventContinue.Set();
+                if (_threadWorker != System.Threading.Thread.CurrentThread)
+                    _threadWorker.Join();
                 EndMeasTbs((int)Core.ClrError.TargetCancelled, Localizer.GetLocalStr("UserCancelled"));
             }
             finally
@@ -207,12 +212,12 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
 
                     // wait for success
                     if (!_bKeepExecuting) return;
-                    // The wait returns after 120 s even if no callback arrives, and the loop then
-                    // carries on.
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    // If no callback arrives within 120 s, the run ends through the catch below.
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
 
                     // check for error
-                    if (_nCurCmd < 0)
+                    if (_nCurCmd < 0 && _bKeepExecuting)
                         EndMeasTbs(_nCurCmd, null);
 
                     // Success!
@@ -225,8 +230,9 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
                     if (!_bKeepExecuting) return;
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
-                    if (_nCurCmd < 0)
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
+                    if (_nCurCmd < 0 && _bKeepExecuting)
                         EndMeasTbs(_nCurCmd, null);
                     if (!_bKeepExecuting) return;
                     SendStatus(string.Format(Localizer.GetLocalStr("MeasuredTb"), n, _inputPoints.Points.Count));
@@ -252,7 +258,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
             }
         }
         /// <summary>
-        /// n is 0 on success, otherwise an error code or a raw quality value cast to ClrError. It
+        /// n is 0 on success, otherwise an error code or a low quality made negative, cast to ClrError. It
         /// also stops the worker loop by clearing _bKeepExecuting.
         /// </summary>
         private void EndMeasTbs(int n, string str)
@@ -286,8 +292,8 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
             }
         }
         /// <summary>
-        /// A measurement with quality below 50 is not reported. The quality number itself replaces
-        /// _nCurCmd, so the worker sees a non-negative value and does not treat it as an error.
+        /// A measurement with quality below 50 is not reported. The quality, made a negative
+        /// code, replaces _nCurCmd, so the worker treats it as an error.
         /// </summary>
         private void OnMeasuredToolingBall(object sender, Controller.ClrEventArgsTxn<Comm.TxnClrMeasure> e)
         {
@@ -296,7 +302,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                 if (!e.Success)
                     _nCurCmd = (int)e.Error.ErrorCode;
                 else if (e.Txn.Quality < 50)
-                    _nCurCmd = (int)e.Txn.Quality;
+                    _nCurCmd = -Math.Max(Math.Abs((int)e.Txn.Quality), 1);
                 else SendMeasurement(new Ralronix.CLR.Core.AzElRangeQuality(
                     e.Txn.Range1,
                     e.Txn.Az1,
