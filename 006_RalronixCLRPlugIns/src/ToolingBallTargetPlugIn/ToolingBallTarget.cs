@@ -81,6 +81,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
             // refused right away.
             _bExecuting = true;
             _bKeepExecuting = true;
+            _eventContinue.Reset();
 
             _threadWorker = new Thread(MeasureTbs);
             _threadWorker.Start();
@@ -101,10 +102,16 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                 _controller.OnStop += new EventHandler<ClrEventArgs>(OnClrStop);
                 _controller.Stop(_nCurCmd);
                 // Waits at most 120 s for the controller to confirm the stop. The finish event is
-                // raised either way.
+                // raised once either way.
                 _eventStopped.WaitOne(TimeSpan.FromSeconds(120), true);
 
-                EndMeasTbs((int)ClrError.UserAbort, Localizer.GetLocalStr("UserCancelled"));
+                // Wakes the worker if it is still waiting and lets it return before finishing.
+                _eventContinue.Set();
+                if (Thread.CurrentThread != _threadWorker)
+                    _threadWorker.Join();
+
+                if (_bExecuting)
+                    EndMeasTbs((int)ClrError.UserAbort, Localizer.GetLocalStr("UserCancelled"));
             }
             finally
             {
@@ -235,9 +242,9 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                     if (!_bKeepExecuting)
                         return;
                     // Blocks until the matching OnPosition handler sets the event, or for at most
-                    // 120 s. A timeout is not told apart from completion, so the loop then carries
-                    // on as if the move had finished.
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    // 120 s. A timeout ends the job through the exception handler below.
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
                     if (!_bKeepExecuting)
@@ -255,7 +262,8 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                         return;
                     // Waits for OnMeasuredToolingBall, with the same 120 s limit and the same
                     // handling of a timeout as the move wait.
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
                     // The handler overwrites _nCurCmd with a negative error code or a low quality
                     // value when the transaction fails, so the sign here reports the result of the
                     // finished command.
@@ -325,7 +333,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                 if (!e.Success)
                     _nCurCmd = (int)e.Error.ErrorCode;
                 else if (e.Txn.Quality < 50)
-                    _nCurCmd = (int)e.Txn.Quality;
+                    _nCurCmd = -Math.Max(Math.Abs((int)e.Txn.Quality), 1);
                 else
                     SendMeasurement(new AzElRangeQuality(e.Txn.Range1, e.Txn.Az1, e.Txn.El1, e.Txn.Quality));
 
