@@ -655,10 +655,12 @@ namespace Ralronix.CLR.FileTransfer
                 string line = "";
                 while ((line = hfStreamReader.ReadLine()) != null)
                 {
-                    //Replace line contents if oldIpAddress is found
-                    if (line.Contains(oldIPAddress))
+                    //Replace line contents if oldIpAddress is the address field
+                    string trimmedLine = line.TrimStart();
+                    String[] fields = trimmedLine.Split(new Char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                    if ((fields.Length > 0) && (fields[0] == oldIPAddress))
                     {
-                        line = line.Replace(oldIPAddress, newIPAddress);
+                        line = line.Substring(0, line.Length - trimmedLine.Length) + newIPAddress + trimmedLine.Substring(oldIPAddress.Length);
                         ipAddressWasReplaced = true;
                     }
 
