@@ -68,6 +68,8 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
         /// </summary>
         public void BeginExecute(ClrController controller)
         {
+            if (_bExecuting)
+                throw new Exception(Localizer.GetLocalStr("CannotChangePropertiesWhileExecuting"));
             try
             {
                 _bExecuting = true;
@@ -78,10 +80,11 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
                 _threadWorker = new Thread(MeasureHoles);
                 _threadWorker.Start();
             }
-            finally
+            catch
             {
-                // Runs on every path, so IsExecuting is false again once this method returns.
+                // Runs only when starting fails, so IsExecuting is false again before the exception leaves.
                 _bExecuting = false;
+                throw;
             }
         }
 
