@@ -94,12 +94,14 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
         }
 
         /// <summary>
-        /// Starts the worker and returns at once. _bExecuting is cleared in the finally block even
-        /// on success, so IsExecuting and the "while executing" guards do not stay true while the
-        /// worker runs.
+        /// Starts the worker and returns at once. _bExecuting is cleared here only if starting
+        /// fails, so IsExecuting and the "while executing" guards stay true while the worker
+        /// runs.
         /// </summary>
         public void BeginExecute(ClrController controller)
         {
+                if (_bExecuting)
+                    throw new Exception(Localizer.GetLocalStr("CannotChangePropertiesWhileExecuting"));
                 try
                 {
                 _bExecuting = true;
@@ -117,9 +119,10 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
                 _threadWorker = new Thread(MeasureHoles);
                 _threadWorker.Start();
             }
-            finally
+            catch
             {
                 _bExecuting = false;
+                throw;
             }
         }
 
