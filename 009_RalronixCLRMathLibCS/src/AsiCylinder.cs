@@ -998,8 +998,8 @@ namespace Ralronix.CLR.MathLibCS
                     !(dBC2 < GUESS_PT_TOLERANCE))
                 {
                     // The angle at vertex A tests for a degenerate triangle in both point sets.
-                    double angle1 = System.Math.Acos(ab1.Dot(ac1) / (dAB1 * dAC1));
-                    double angle2 = System.Math.Acos(ab2.Dot(ac2) / (dAB2 * dAC2));
+                    double angle1 = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, ab1.Dot(ac1) / (dAB1 * dAC1))));
+                    double angle2 = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, ab2.Dot(ac2) / (dAB2 * dAC2))));
 
                     // For this guess to be used the triangle formed by the points cannot have an angle closer
                     // than the tolerance to 0 or Pi.
@@ -1062,6 +1062,7 @@ namespace Ralronix.CLR.MathLibCS
                 AsiTransformationMatrix tfm = t as AsiTransformationMatrix;
                 AsiVectorN vecMetricData = null;
                 bRet = GenerateTransformationFromMeasuredToControl(ref tfm, ref vecMetricData);
+                if (vecMetricData == null) return false;
                 // If t is not an AsiTransformationMatrix, this block is skipped and metricData is
                 // left untouched.
                 metricData.ReDimension(vecMetricData.Dimension);
@@ -1084,6 +1085,7 @@ namespace Ralronix.CLR.MathLibCS
                 AsiTransformationMatrix tfm = t as AsiTransformationMatrix;
                 AsiVectorN vecMetricData = null;
                 bRet = GenerateTransformationFromControlToMeasured(ref tfm, ref vecMetricData);
+                if (vecMetricData == null) return false;
                 metricData.ReDimension(vecMetricData.Dimension);
 
                 for (int i = 0; i < vecMetricData.Dimension; ++i)
