@@ -242,11 +242,11 @@ namespace Ralronix.CLR.MathLibCS
             int n = this._dubs.GetLength(1);
             AsiMatrix invMatrix;
 
-            // For a 1x1 matrix this returns a copy of the element, not its reciprocal.
+            // For a 1x1 matrix this returns the reciprocal of the element.
             if (m == 1 && n == 1)
             {
                 invMatrix = new AsiMatrix(1, 1);
-                invMatrix._dubs[0, 0] = this._dubs[0, 0];
+                invMatrix._dubs[0, 0] = 1.0 / this._dubs[0, 0];
                 return invMatrix;
             }
             invMatrix = new AsiMatrix(m, n);
