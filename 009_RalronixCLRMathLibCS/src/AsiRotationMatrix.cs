@@ -362,7 +362,7 @@ namespace Ralronix.CLR.MathLibCS
 
 				AsiRotationMatrix rotAInv = rotA.Transpose();
 
-				// Transpose(rotA) times rotB maps frame A's axes onto frame B's.
+				// Transpose(rotA) times rotB maps frame B's axes onto frame A's.
 				AsiRotationMatrix rotC = rotAInv.Multiply(rotB);
 
 				Set(rotC.Rx, rotC.Ry, rotC.Rz);
@@ -422,8 +422,11 @@ namespace Ralronix.CLR.MathLibCS
 		{
 			base.SetIdentity();
 			// Calling base.SetIdentity alone would leave the angles stale. It also writes 1s that
-			// ignore _scale, so the angles come out right only when the scale is 1.
-			ComputeAngles();
+			// ignore _scale, so the angles are reset and the matrix is rebuilt with the scale.
+			_rx = 0.0;
+			_ry = 0.0;
+			_rz = 0.0;
+			ComputeMatrix();
 		}
 
 		#region ICloneable Members
