@@ -443,7 +443,8 @@ namespace Ralronix.CLR.MathLibCS
 
 			// update
 			newStat.Set(ms1.Sum + ms2.Sum, ms1.SSQ + ms2.SSQ, ms1.Count + ms2.Count,
-				(ms1.Max > ms2.Max ? ms1.Max : ms2.Max), (ms1.Min < ms2.Min ? ms1.Min : ms2.Min));
+				(ms2.Count == 0 || (ms1.Count > 0 && ms1.Max > ms2.Max) ? ms1.Max : ms2.Max),
+				(ms2.Count == 0 || (ms1.Count > 0 && ms1.Min < ms2.Min) ? ms1.Min : ms2.Min));
 
 			return newStat;
 		}
