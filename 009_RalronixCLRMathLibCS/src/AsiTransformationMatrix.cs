@@ -143,9 +143,9 @@ namespace Ralronix.CLR.MathLibCS
 		{
 			AsiTransformationMatrix retVal = new AsiTransformationMatrix();
 			retVal.Matrix = Matrix.Multiply(m.Matrix);
-			// The origin is mapped by m's rotation, so the result applies this transform first and
-			// then m. The matrix product, however, puts this rotation on the left.
-			retVal.Origin = m.Matrix.Multiply(Origin) + m.Origin;
+			// The origin of m is mapped by this rotation, so the result applies m first and
+			// then this transform, matching the matrix product with this rotation on the left.
+			retVal.Origin = Matrix.Multiply(m.Origin) + Origin;
 			return retVal;
 		}
 
