@@ -213,7 +213,10 @@ namespace Ralronix.Core.Communication
 
         public override int GetHashCode()
         {
-            return (int) this.id;
+            unchecked
+            {
+                return (int) (Total ^ ((uint) Type << 16)) ^ (Completed ? 1 : 0);
+            }
         }
     }
 }
