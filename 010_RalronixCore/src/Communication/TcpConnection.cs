@@ -42,6 +42,11 @@ namespace Ralronix.Core.Communication
         /// queued, so several Sets before a wake lose no messages.
         /// </summary>
         private AutoResetEvent messageReceivedEvent;
+        /// <summary>
+        /// The dispatch thread of the current connection; a thread left over from an earlier
+        /// connection sees that it differs and ends.
+        /// </summary>
+        private volatile Thread dispatchThread;
         #endregion
 
         #region Events
@@ -67,6 +72,29 @@ namespace Ralronix.Core.Communication
         #endregion
 
         #region Private methods
+        /// <summary>
+        /// Wraps a callback so that it runs only while the given socket is still the current one.
+        /// </summary>
+        private AsyncCallback ForSocket(Socket owner, AsyncCallback callback)
+        {
+            return delegate(IAsyncResult ar)
+            {
+                if (owner == socket)
+                {
+                    callback(ar);
+                }
+            };
+        }
+
+        private void CloseLostConnection()
+        {
+            lock (socket)
+            {
+                connected = false;
+                socket.Close();
+            }
+        }
+
         private static void SetupSocket(Socket socket)
         {
             socket.NoDelay = true;
@@ -121,10 +149,11 @@ namespace Ralronix.Core.Communication
                 connected = true;
 
                 Thread processReceivedMessageThread = new Thread(new ThreadStart(ProcessReceivedMessageThread));
+                dispatchThread = processReceivedMessageThread;
                 processReceivedMessageThread.Start();
 
                 ReceiveDataState state = new ReceiveDataState();
-                socket.BeginReceive(state.Buffer, 0, ReceiveDataState.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+                socket.BeginReceive(state.Buffer, 0, ReceiveDataState.BufferSize, SocketFlags.None, ForSocket(socket, new AsyncCallback(ReceiveCallback)), state);
             }
         }
 
@@ -158,7 +187,7 @@ namespace Ralronix.Core.Communication
             {
                 lock (socket)
                 {
-                    socket.BeginSend(message.BufferAsArray(), 0, (int)message.Total, SocketFlags.None, new AsyncCallback(this.SendCallback), message);
+                    socket.BeginSend(message.BufferAsArray(), 0, (int)message.Total, SocketFlags.None, ForSocket(socket, new AsyncCallback(this.SendCallback)), message);
                 }
             }
             catch (Exception ex)
@@ -204,6 +233,8 @@ namespace Ralronix.Core.Communication
         {
             log.Error("Connection lost Exception: " + ex);
 
+            CloseLostConnection();
+
             if (ConnectionLostEvent != null)
             {
                 ConnectionLostEvent(this, ex);
@@ -236,7 +267,7 @@ namespace Ralronix.Core.Communication
                     {
                         // Append returns how many bytes it used, so one buffer can finish a
                         // message and begin the next.
-                        int bytesParsed = state.Message.Append(state.Buffer, totalBytesReceived);
+                        int bytesParsed = state.Message.Append(state.Buffer, totalBytesReceived - totalBytesParsed);
                         totalBytesParsed += bytesParsed;
 
                         if (state.Message.Completed)
@@ -267,8 +298,12 @@ namespace Ralronix.Core.Communication
 
                     lock (socket)
                     {
-                        socket.BeginReceive(state.Buffer, 0, ReceiveDataState.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), state);
+                        socket.BeginReceive(state.Buffer, 0, ReceiveDataState.BufferSize, SocketFlags.None, ForSocket(socket, new AsyncCallback(ReceiveCallback)), state);
                     }                    
+                }
+                else
+                {
+                    CloseLostConnection();
                 }
             }
             catch (Exception ex)
@@ -279,7 +314,7 @@ namespace Ralronix.Core.Communication
 
         private void ProcessReceivedMessageThread()
         {
-            while (this.Connected && !disposed)
+            while (this.Connected && !disposed && Thread.CurrentThread == dispatchThread)
             {
                 // The 250 ms timeout lets the loop check Connected and disposed again, so the
                 // thread ends within about that time after a disconnect.
@@ -289,7 +324,7 @@ namespace Ralronix.Core.Communication
                     // until someone subscribes.
                     if (MessageReceivedEvent != null)
                     {
-                        while (receivedMessages.Count > 0)
+                        while (receivedMessages.Count > 0 && Thread.CurrentThread == dispatchThread)
                         {
                             try
                             {
@@ -309,6 +344,12 @@ namespace Ralronix.Core.Communication
                         }
                     }
                 }
+            }
+
+            // A replaced thread hands any pending wake-up on to the thread that replaced it.
+            if (Thread.CurrentThread != dispatchThread)
+            {
+                messageReceivedEvent.Set();
             }
         }
         #endregion
