@@ -202,7 +202,10 @@ namespace Ralronix.Core.Communication
                 return;
             }
             
+            IPEndPoint localEndPoint = (IPEndPoint)listener.LocalEndPoint;
             listener.Close(); 
+            listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            listener.Bind(localEndPoint);
 
             listening = false;
 
@@ -246,12 +249,14 @@ namespace Ralronix.Core.Communication
 
             try
             {
-                if (!connectedClients.ContainsKey(clientId))
+                Socket socket;
+                lock (connectedClients)
                 {
-                    return;
+                    if (!connectedClients.TryGetValue(clientId, out socket))
+                    {
+                        return;
+                    }
                 }
-
-                Socket socket = connectedClients[clientId];
                 SendDataState state = new SendDataState(clientId, message);
 
                 lock (socket)
@@ -279,13 +284,17 @@ namespace Ralronix.Core.Communication
 
             try
             {
-                if (connectedClients.ContainsKey(clientId))
+                Socket socket;
+                lock (connectedClients)
                 {
-                    Socket socket = connectedClients[clientId];
-                    lock (socket)
+                    if (!connectedClients.TryGetValue(clientId, out socket))
                     {
-                        socket.Send(data);
+                        return;
                     }
+                }
+                lock (socket)
+                {
+                    socket.Send(data);
                 }
             }
             catch (Exception ex)
@@ -403,13 +412,15 @@ namespace Ralronix.Core.Communication
             {
                 SendDataState state = (SendDataState)ar.AsyncState;  
 
-                if (!connectedClients.ContainsKey(state.ClientId))
+                Socket client;
+                lock (connectedClients)
                 {
-                    tcpLog.Error(string.Format("Can not find client ID as {0}.", state.ClientId.ToString()));
-                    return;
+                    if (!connectedClients.TryGetValue(state.ClientId, out client))
+                    {
+                        tcpLog.Error(string.Format("Can not find client ID as {0}.", state.ClientId.ToString()));
+                        return;
+                    }
                 }
-
-                Socket client = connectedClients[state.ClientId];
                 int bytesSent = 0;
                 lock (client)
                 {
@@ -439,7 +450,14 @@ namespace Ralronix.Core.Communication
 
             ServerReceiveDataState state = (ServerReceiveDataState)ar.AsyncState;  
 
-            Socket client = connectedClients[state.ClientId];
+            Socket client;
+            lock (connectedClients)
+            {
+                if (!connectedClients.TryGetValue(state.ClientId, out client))
+                {
+                    return;
+                }
+            }
             try
             {
                 int totalBytesReceived = 0;
@@ -454,7 +472,7 @@ namespace Ralronix.Core.Communication
                     int totalBytesParsed = 0;
                     do
                     {
-                        int bytesParsed = state.Message.Append(state.Buffer, totalBytesReceived);
+                        int bytesParsed = state.Message.Append(state.Buffer, totalBytesReceived - totalBytesParsed);
 
                         totalBytesParsed += bytesParsed;
                         if (state.Message.Completed && this.MessageReceivedEvent != null)
@@ -518,6 +536,7 @@ namespace Ralronix.Core.Communication
         public void Dispose()
         {
             this.Stop();
+            listener.Close();
             disposed = true;
         }
 
