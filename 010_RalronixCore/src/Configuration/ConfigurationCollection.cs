@@ -153,6 +153,7 @@ namespace Ralronix.Core.Configuration
             element.Index = this.Count.ToString();
             element.Value = e;
             BaseAdd(element);
+            m_collection.Add(e);
         }
 
         /// <summary>
@@ -161,6 +162,7 @@ namespace Ralronix.Core.Configuration
         public new void Clear()
         {
             BaseClear();
+            m_collection.Clear();
         }
 
         /// <summary>
