@@ -259,9 +259,13 @@ namespace Ralronix.Core.Configuration
                     }
                     else if (type.IsArray)
                     {
-                        // Arrays are always read as string elements, whatever their declared
-                        // element type.
-                        deserializedObj = ParseArray<string>(attributeName, attribute);
+                        // Arrays are read item by item as their declared element type.
+                        Type elementType = type.GetElementType();
+                        var arrayMethod = GetType().GetMethod("ParseArray").MakeGenericMethod(elementType);
+                        var items = (System.Collections.ICollection)arrayMethod.Invoke(this, new object[] { attributeName, attribute });
+                        Array array = Array.CreateInstance(elementType, items.Count);
+                        items.CopyTo(array, 0);
+                        deserializedObj = array;
                     }
                     else if (type == typeof(string))
                     {
@@ -371,6 +375,10 @@ namespace Ralronix.Core.Configuration
             { }
             catch (ArgumentException)
             { }
+            catch (FormatException)
+            { }
+            catch (OverflowException)
+            { }
 
             return deserializedObj;
         }
@@ -428,10 +436,10 @@ namespace Ralronix.Core.Configuration
                 {
                     // Each item is read under the owning attribute's name, so items of
                     // CorrectionData or DataBytes are decoded as Base64 too.
-                    ElementType element = (ElementType)DeserializeAttribute(attributeName, entry, typeof(ElementType));
+                    object element = DeserializeAttribute(attributeName, entry, typeof(ElementType));
                     if (element != null)
                     {
-                        resultArray.Add(element);
+                        resultArray.Add((ElementType)element);
                     }
                 }
             }
@@ -455,13 +463,13 @@ namespace Ralronix.Core.Configuration
                 // Pairs with an empty key or value give one part and are skipped.
                 if (pair.Length == 2)
                 {
-                    TKey key = (TKey)DeserializeAttribute(attributeName, pair[0], typeof(TKey));
-                    TValue value = (TValue)DeserializeAttribute(attributeName, pair[1], typeof(TValue));
+                    object key = DeserializeAttribute(attributeName, pair[0], typeof(TKey));
+                    object value = DeserializeAttribute(attributeName, pair[1], typeof(TValue));
                     if (key != null && value != null)
                     {
                         // A repeated key makes Add throw ArgumentException, which the caller
                         // catches, so the whole dictionary comes out null.
-                        dictionary.Add(key, value);
+                        dictionary.Add((TKey)key, (TValue)value);
                     }
                 }
             }
