@@ -70,6 +70,8 @@ namespace Ralronix.Core.Math
             // rotation.
             GetRotationAngles(ref rx, ref ry, ref rz);
 
+            double origScale = scale;
+
             // A scale of zero is left at zero rather than inverted, so the inverse of a zero-scale
             // transform still collapses every point.
             if (scale != 1.0 && scale != 0.0)
@@ -79,9 +81,9 @@ namespace Ralronix.Core.Math
 
             /* invert the translation vector and rotate to account for new
                angles */
-            double ntx = -tx * scale;
-            double nty = -ty * scale;
-            double ntz = -tz * scale;
+            double ntx = -tx * origScale;
+            double nty = -ty * origScale;
+            double ntz = -tz * origScale;
             tx = px * ntx + py * nty + pz * ntz;
             ty = qx * ntx + qy * nty + qz * ntz;
             tz = nx * ntx + ny * nty + nz * ntz;
@@ -147,15 +149,18 @@ namespace Ralronix.Core.Math
             this.RotateCoord3D(_p, _p);
             this.RotateCoord3D(_q, _q);
             this.RotateCoord3D(_n, _n);
-            // The translation takes the full transform, including this scale, so it is composed
-            // into the new frame's offset.
-            this.TransformCoord3D(_d, _d);
+            // The translation is rotated and offset by this translation divided by trans's scale,
+            // because trans's scale is applied after it; the two scales multiply into the new
+            // frame's scale.
+            this.RotateCoord3D(_d, _d);
+            _d = new Coordinate(_d.X + tx / trans.scale, _d.Y + ty / trans.scale, _d.Z + tz / trans.scale);
 
             Coordinate p = new Coordinate(_p.X, _q.X, _n.X);
             Coordinate q = new Coordinate(_p.Y, _q.Y, _n.Y);
             Coordinate n = new Coordinate(_p.Z, _q.Z, _n.Z);
 
             FrameTransformation resultant = new FrameTransformation(p, q, n, _d);
+            resultant.scale = scale * trans.scale;
             return resultant;
         }
 
