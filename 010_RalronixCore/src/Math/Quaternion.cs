@@ -33,7 +33,7 @@ namespace Ralronix.Core.Math
         public Quaternion(double S, Vector3D V)
         {
             m_S = S;
-            m_V = V;
+            m_V = new Vector3D(V.I, V.J, V.K);
             // The stored value is rescaled to length 1. For example, (2, (0,0,0)) is stored as (1,
             // (0,0,0)).
             Normalize();
@@ -46,7 +46,7 @@ namespace Ralronix.Core.Math
         public Quaternion(Quaternion inQuat)
         {
             m_S = inQuat.m_S;
-            m_V = inQuat.m_V;
+            m_V = new Vector3D(inQuat.m_V.I, inQuat.m_V.J, inQuat.m_V.K);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Ralronix.Core.Math
         public void Copy(Quaternion inQuat)
         {
             m_S = inQuat.m_S;
-            m_V = inQuat.m_V;
+            m_V = new Vector3D(inQuat.m_V.I, inQuat.m_V.J, inQuat.m_V.K);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Ralronix.Core.Math
             get { return m_V; }
             // Setting V rescales S as well, so after the assignment S generally differs from the
             // value it had before.
-            set { m_V = value; Normalize(); }
+            set { m_V = new Vector3D(value.I, value.J, value.K); Normalize(); }
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace Ralronix.Core.Math
             trace = elements[0, 0] + elements[1, 1] + elements[2, 2] + elements[3, 3];
             // This branch is taken only when S is clearly non-zero, which keeps the division by
             // m_S finite. Otherwise the largest diagonal element selects the branch.
-            if (trace > 0.0)
+            if (trace > 0.00000001)
             {
                 m_S = System.Math.Sqrt(trace) * 0.5;
                 // The signs mirror GetMatrix. For a unit quaternion this gives I = (R[2,1] -
@@ -340,31 +340,31 @@ namespace Ralronix.Core.Math
                 m_V.J = -(elements[2, 0] - elements[0, 2]) * 0.25 / m_S;
                 m_V.K = -(elements[0, 1] - elements[1, 0]) * 0.25 / m_S;
             }
-            else if (System.Math.Abs(elements[0, 0]) > System.Math.Abs(elements[1, 1]) &&
-                 System.Math.Abs(elements[0, 0]) > System.Math.Abs(elements[2, 2]))
+            else if (elements[0, 0] > elements[1, 1] &&
+                 elements[0, 0] > elements[2, 2])
             {
                 trace = 0.5 / System.Math.Sqrt(1.0 + elements[0, 0] - elements[1, 1] - elements[2, 2]);
-                m_V.I = -0.5 * trace;
+                m_V.I = -0.25 / trace;
                 m_V.J = -(elements[0, 1] + elements[1, 0]) * trace;
                 m_V.K = -(elements[0, 2] + elements[2, 0]) * trace;
-                m_S = (elements[1, 2] + elements[2, 1]) * trace;
+                m_S = (elements[1, 2] - elements[2, 1]) * trace;
             }
-            else if (System.Math.Abs(elements[1, 1]) > System.Math.Abs(elements[0, 0]) &&
-                 System.Math.Abs(elements[1, 1]) > System.Math.Abs(elements[2, 2]))
+            else if (elements[1, 1] >= elements[0, 0] &&
+                 elements[1, 1] > elements[2, 2])
             {
                 trace = 0.5 / System.Math.Sqrt(1.0 + elements[1, 1] - elements[0, 0] - elements[2, 2]);
-                m_V.J = -0.5 * trace;
+                m_V.J = -0.25 / trace;
                 m_V.I = -(elements[0, 1] + elements[1, 0]) * trace;
                 m_V.K = -(elements[1, 2] + elements[2, 1]) * trace;
-                m_S = (elements[0, 2] + elements[2, 0]) * trace;
+                m_S = (elements[2, 0] - elements[0, 2]) * trace;
             }
             else
             {
                 trace = 0.5 / System.Math.Sqrt(1.0 + elements[2, 2] - elements[0, 0] - elements[1, 1]);
-                m_V.K = -0.5 * trace;
+                m_V.K = -0.25 / trace;
                 m_V.I = -(elements[0, 2] + elements[2, 0]) * trace;
                 m_V.J = -(elements[1, 2] + elements[2, 1]) * trace;
-                m_S = (elements[0, 1] + elements[1, 0]) * trace;
+                m_S = (elements[0, 1] - elements[1, 0]) * trace;
             }
 
             // Rescales the result to unit length.
@@ -511,8 +511,7 @@ namespace Ralronix.Core.Math
             Normalize();
 
             /* Concatenate the z axis rotation angle. */
-            quat2.S = System.Math.Cos(angZ * 0.5);
-            quat2.V = new Vector3D(0.0, 0.0, System.Math.Sin(angZ * 0.5));
+            quat2 = new Quaternion(System.Math.Cos(angZ * 0.5), new Vector3D(0.0, 0.0, System.Math.Sin(angZ * 0.5)));
             PostMultiply(quat2);
             Normalize();
         }
