@@ -120,9 +120,10 @@ namespace Ralronix.Core.Math
         public double GetAngleBetweenVectors(Vector3D vector)
         {
             double dotProduct = this * vector;
-            // A zero-length vector makes the divisor zero and the result NaN; rounding can push
-            // the cosine just past 1, which also gives NaN.
-            return (System.Math.Acos(dotProduct / (this.Magnitude * vector.Magnitude)));
+            // A zero-length vector makes the divisor zero and the result NaN; the cosine is
+            // held within [-1, 1] so rounding cannot push it out of range.
+            double cosine = dotProduct / (this.Magnitude * vector.Magnitude);
+            return (System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, cosine))));
         }
 
         public static Vector3D operator *(Vector3D l, double scale)
@@ -182,19 +183,18 @@ namespace Ralronix.Core.Math
             Vector3D guvh = new Vector3D(this);
             guvh.Normalize();
 
+            Vector3D original = new Vector3D(this);
             Scale(cosAngle);
 
             // cross product to find vector normal
             Vector3D normRotVector = new Vector3D(rotVector);
             normRotVector.Normalize();
-            // Uses this after it has been scaled by cos(angle), so the cross term carries cos
-            // times sin rather than sin alone.
-            Vector3D crossProd = normRotVector ^ this;
+            // Uses the vector as it was before scaling by cos(angle).
+            Vector3D crossProd = normRotVector ^ original;
             crossProd *= sinAngle;
 
-            // The axial term uses the unit direction of this, not this, so its length matches the
-            // original only when this has length 1.
-            normRotVector.Scale((1.0 - cosAngle) * (normRotVector * guvh));
+            // The axial term uses the vector as it was before scaling.
+            normRotVector.Scale((1.0 - cosAngle) * (normRotVector * original));
 
             Vector3D result = this + crossProd + normRotVector;
             Copy(result);
