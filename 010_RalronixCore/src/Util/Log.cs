@@ -54,6 +54,7 @@ namespace Ralronix.Core.Util
                 if (appender is RemotingAppender)
                 {
                     RemotingAppender remotingAppender = appender as RemotingAppender;
+                    remotingAppender.Flush();
                     remotingAppender.BufferSize = 1;
                     remotingAppender.ActivateOptions();
                 }
