@@ -178,6 +178,9 @@ namespace Ralronix.Surveyor
                 }
                 catch (Exception)
                 {
+                    if (_socket != null)
+                        _socket.Close();
+                    throw;
                 }
                 this.positionChangedClients = 1;
             }
