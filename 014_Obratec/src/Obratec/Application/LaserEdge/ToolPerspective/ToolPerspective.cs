@@ -257,8 +257,8 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         //toolperspective
         public virtual ArrayList GetPersistantData(ArrayList dataList)
         {
-            //to create an instance of Tool Perspective for serialization
-            ToolPerspective toolPerspective = new ToolPerspective();
+            //the instance of Tool Perspective for serialization
+            ToolPerspective toolPerspective = this;
 
             //No Transient Attributes are Defined for this object so Just add it as it is.
             dataList.Add(toolPerspective);
