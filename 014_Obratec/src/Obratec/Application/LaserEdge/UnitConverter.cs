@@ -141,20 +141,20 @@ namespace Obratec.Application.LaserEdge
 			//handles float/double equality for units scale or unknown?
 			double d = Obratec.LaserEdge.CustomPropertyGrid.GridItemAttributes.UnitsHelper.GetUnitsScale(units);
 			if (IsScale(d, 12.0))
-				return (double) Units.Inches;
+				return 12.0;
 			else if (IsScale(d, 1.0 /3.0))
-				return (double) Units.Yards;
+				return 1.0 / 3.0;
 
 			else if (IsScale(d, 1.0))
-				return (double) Units.Feet;
+				return 1.0;
 			else if (IsScale(d, 304.8))
-                return (double)Units.Millimeters;
+                return 304.8;
 
 			else if (IsScale(d, 30.48))
-				return (double) Units.Centimeters;
+				return 30.48;
 
 			else if (IsScale(d, 0.3048))
-				return (double) Units.Meters;
+				return 0.3048;
 
 			else
 				return -1;
