@@ -1,5 +1,6 @@
 using System;
 using Obratec.CoreLaser.Lasers.ParallelProjectors.GalvoTiming.DynamicTiming.Processing;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 
@@ -104,16 +105,15 @@ namespace MiraTro
 
         private static void SaveDynGalvoData(DynGalvoData galvoData, StreamWriter writer)
         {
-            // Default double formatting follows the current culture and may not round-trip every
-            // digit. On a culture with a comma decimal separator, Load splits each value at the
-            // comma and the count checks fail.
-            writer.WriteLine("{0} {1} {2} {3}", 
+            // Values are written with the invariant culture, so the decimal separator is always a
+            // dot. Default double formatting may not round-trip every digit.
+            writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", 
                 galvoData.Resonance.Frequency,
                 galvoData.Resonance.PeakOffset,
                 galvoData.Resonance.PeakEnergy,
-                galvoData.Resonance.Decay);
-            writer.WriteLine("{0} {1}", galvoData.LinearityLimit, galvoData.SlewRate);
-            writer.WriteLine("{0} {1} {2}", galvoData.StepSize, galvoData.StepOvershoot, galvoData.NumSteps);
+                galvoData.Resonance.Decay));
+            writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1}", galvoData.LinearityLimit, galvoData.SlewRate));
+            writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", galvoData.StepSize, galvoData.StepOvershoot, galvoData.NumSteps));
             // Writes NumSteps rows. Load takes the row count from this header field, not from the
             // array length, so the two must agree or the next line is read as the wrong record.
             for(int i=0; i<galvoData.NumSteps; i++)
@@ -121,20 +121,20 @@ namespace MiraTro
                 int active;
                 // Flags are written as 1 or 0. Load treats any nonzero integer as true.
                 active = (galvoData.StepResponses[i].On == true) ? 1 : 0;
-                writer.WriteLine("{0} {1} {2}", active, galvoData.StepResponses[i].Step, galvoData.StepResponses[i].Time);
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", active, galvoData.StepResponses[i].Step, galvoData.StepResponses[i].Time));
             }
             int val = (galvoData.ShapedRamp == true) ? 1 : 0;
             // NumRamps must be the last of the six fields, because Load reads the ramp row count
             // from index 5.
-            writer.WriteLine("{0} {1} {2} {3} {4} {5}", val, galvoData.RampNumber, 
+            writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", val, galvoData.RampNumber, 
                 galvoData.RampInterval, galvoData.RampSize,
-                galvoData.RampOvershoot, galvoData.NumRamps);
+                galvoData.RampOvershoot, galvoData.NumRamps));
             for (int i = 0; i < galvoData.NumRamps; i++)
             {
                 int activeRamp;
                 activeRamp = (galvoData.RampResponses[i].On == true) ? 1 : 0;
-                writer.WriteLine("{0} {1} {2}", activeRamp, 
-                    galvoData.RampResponses[i].Step, galvoData.RampResponses[i].Time);
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", activeRamp, 
+                    galvoData.RampResponses[i].Step, galvoData.RampResponses[i].Time));
             }
         }
 
@@ -161,16 +161,16 @@ namespace MiraTro
             line = reader.ReadLine();
             MatchCollection values = Regex.Matches(line, pattern);
             if (values.Count != 4) { throw new Exception("Error reading dynamic timing file"); }
-            galvoData.Resonance.Frequency = double.Parse(values[0].Value);
-            galvoData.Resonance.PeakOffset = double.Parse(values[1].Value);
-            galvoData.Resonance.PeakEnergy = double.Parse(values[2].Value);
-            galvoData.Resonance.Decay = double.Parse(values[3].Value);
+            galvoData.Resonance.Frequency = double.Parse(values[0].Value, CultureInfo.InvariantCulture);
+            galvoData.Resonance.PeakOffset = double.Parse(values[1].Value, CultureInfo.InvariantCulture);
+            galvoData.Resonance.PeakEnergy = double.Parse(values[2].Value, CultureInfo.InvariantCulture);
+            galvoData.Resonance.Decay = double.Parse(values[3].Value, CultureInfo.InvariantCulture);
 
             line = reader.ReadLine();
             values = Regex.Matches(line, pattern);
             if (values.Count != 2) { throw new Exception("Error reading dynamic timing file"); }
-            galvoData.LinearityLimit = double.Parse(values[0].Value);
-            galvoData.SlewRate = double.Parse(values[1].Value);
+            galvoData.LinearityLimit = double.Parse(values[0].Value, CultureInfo.InvariantCulture);
+            galvoData.SlewRate = double.Parse(values[1].Value, CultureInfo.InvariantCulture);
 
             line = reader.ReadLine();
             values = Regex.Matches(line, pattern);
@@ -178,7 +178,7 @@ namespace MiraTro
             // StepSize must be an integer in the file. A decimal value such as 2.5 makes int.Parse
             // throw.
             galvoData.StepSize = int.Parse(values[0].Value);
-            galvoData.StepOvershoot = double.Parse(values[1].Value);
+            galvoData.StepOvershoot = double.Parse(values[1].Value, CultureInfo.InvariantCulture);
             int numStepResponses = int.Parse(values[2].Value);
             // Reads numStepResponses rows straight after this line. A negative count throws when
             // the array is created, and zero reads no rows.
@@ -191,9 +191,9 @@ namespace MiraTro
             // count, in the same order Save writes them.
             galvoData.ShapedRamp = (int.Parse(values[0].Value) == 0) ? false : true;
             galvoData.RampNumber = int.Parse(values[1].Value);
-            galvoData.RampInterval = double.Parse(values[2].Value);
+            galvoData.RampInterval = double.Parse(values[2].Value, CultureInfo.InvariantCulture);
             galvoData.RampSize = int.Parse(values[3].Value);
-            galvoData.RampOvershoot = double.Parse(values[4].Value);
+            galvoData.RampOvershoot = double.Parse(values[4].Value, CultureInfo.InvariantCulture);
             int numRampResponses = int.Parse(values[5].Value);
             galvoData.RampResponses = LoadResponseData(reader, numRampResponses);
         }
@@ -211,8 +211,8 @@ namespace MiraTro
                 MatchCollection values = Regex.Matches(line, pattern);
                 if (values.Count != 3) { throw new Exception("Error reading dynamic timing file"); }
                 bool on = (int.Parse(values[0].Value) == 0) ? false : true;
-                double step = double.Parse(values[1].Value);
-                double time = double.Parse(values[2].Value);
+                double step = double.Parse(values[1].Value, CultureInfo.InvariantCulture);
+                double time = double.Parse(values[2].Value, CultureInfo.InvariantCulture);
                 ra[i] = new GalvoResponseEvent(on, step, time);
             }
             return ra;
