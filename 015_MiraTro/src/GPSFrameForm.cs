@@ -80,6 +80,7 @@ namespace MiraTro
 			buttonFrame.Hide();
 			buttonTool.Hide();
 			listBoxLaser.Hide();
+			frameManager.FrameChanged +=new System.EventHandler(frameManager_FrameChanged);
 			frameManager_FrameChanged(this,System.EventArgs.Empty);
 
 		}
