@@ -402,6 +402,9 @@ namespace MiraTro
         {
             // The array is sized for the valid transforms first and the pending invalid ones after
             // them. The index i carries on from the first loop into the second.
+            lock (this)
+            lock (transforms)
+            {
             vtTransform[] allTransforms = new vtTransform[transforms.Count + invalidTransforms.Count];
 
             int i = 0;
@@ -421,6 +424,7 @@ namespace MiraTro
             invalidTransforms.Clear();
 
             return allTransforms;
+            }
         }
 
         public bool GetFrameMetrologyStatus(string name, ref MetrologyStatusData status)
