@@ -92,6 +92,20 @@ namespace MiraTro
 			Close();
 		}
 
+		/// <summary>
+		/// Release the menu however the form was closed.
+		/// </summary>
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			if (activeMenu != null)
+			{
+				activeMenu.Selected -= EventHandlerShim.Create(new EventHandler(OnMenuSelected));
+				activeMenu.Dispose();
+				activeMenu = null;
+			}
+			base.OnFormClosed(e);
+		}
+
 		
 		/// <summary>
 		/// The menu was selected.  Note (if it has an I.D.)
