@@ -64,7 +64,7 @@ public class ProjectedMenuForm : System.Windows.Forms.Form
             MessageBox.Show(string.Format("Could not find file {0}", _path), "No Menu File", MessageBoxButtons.OK, MessageBoxIcon.Error);
             selection = "";
             DialogResult = DialogResult.Cancel;
-            Close();
+            Load += delegate { ClearAndClose(false); };
         }
 
         InitializeComponent();
@@ -135,6 +135,20 @@ public class ProjectedMenuForm : System.Windows.Forms.Form
             DialogResult = DialogResult.Cancel;
 
         Close();
+    }
+
+    /// <summary>
+    /// Release the menu however the form was closed.
+    /// </summary>
+    protected override void OnFormClosed(FormClosedEventArgs e)
+    {
+        if (activeMenu != null)
+        {
+            activeMenu.Selected -= EventHandlerShim.Create(new EventHandler(OnMenuSelected));
+            activeMenu.Dispose();
+            activeMenu = null;
+        }
+        base.OnFormClosed(e);
     }
 
 
@@ -260,12 +274,12 @@ public class ProjectedMenuForm : System.Windows.Forms.Form
                             if (m.Count == 3)
                             {
                                 Coord3D nVector    = new Coord3D(double.Parse(m[0].Value), double.Parse(m[1].Value), double.Parse(m[2].Value));
-                                //apply the transform incl translation and rotation (get requires 3D UV and normal vectors..)
-                                Coord3D newPosition = xform.RotatePoint(xform.Translation + position) / 12.0;
+                                //apply the transform rotation, translation comes from the menu origin (get requires 3D UV and normal vectors..)
+                                Coord3D newPosition = xform.RotatePoint(position / 12.0);
                                 // The U and normal vectors go through the same steps as the
-                                // position: add translation, rotate, divide by 12.0.
-                                Coord3D newUVector = xform.RotatePoint(xform.Translation + UVector) / 12.0;
-                                Coord3D newNVector = xform.RotatePoint(xform.Translation + nVector) / 12.0;
+                                // position: divide by 12.0, rotate.
+                                Coord3D newUVector = xform.RotatePoint(UVector / 12.0);
+                                Coord3D newNVector = xform.RotatePoint(nVector / 12.0);
 
                                 TextBase textBase = new TextBase(newPosition, newUVector, newNVector);
                                 TextConverter textConverter = new TextConverter(new ObratecFont(), textBase);
