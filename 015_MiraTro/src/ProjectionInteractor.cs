@@ -47,8 +47,7 @@ namespace MiraTro
 		
 		public bool ConnectAndInitialize(bool allowNetworkProjectors)
 		{
-			this.ConnectLaserManager(allowNetworkProjectors);
-			return true;
+			return this.ConnectLaserManager(allowNetworkProjectors);
 		}
 		
 		#endregion	// Connect and Initialize
@@ -487,7 +486,7 @@ namespace MiraTro
 				double name = 0.0;
 
 				if (ps.name.Length > 0)
-					name = Convert.ToDouble(ps.name);
+					Double.TryParse(ps.name.TrimStart('[').TrimEnd(']'), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.NumberFormatInfo.CurrentInfo, out name);
 
 				FireDisplayContextListChangedEvent(name);
 			}
