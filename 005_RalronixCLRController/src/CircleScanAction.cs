@@ -363,7 +363,9 @@ namespace Ralronix.CLR.Controller
 					// the group is closed.
 					if (_tid <= 0) { break; }
 				}
-				_tid = _controller.EndGroup();
+				int endTid = _controller.EndGroup();
+				if (_tid > 0)
+					_tid = endTid;
 			}
 			if (_tid < 0)
 			{

@@ -484,11 +484,13 @@ namespace Ralronix.CLR.Controller
         foreach (UserScanLine line in scanLines)
         {
           _tid = _controller.ScanLine(line.ConvertTo(false));
-          // Scanning stops at the first failed line. That failure id is then overwritten by
-          // EndGroup's result.
+          // Scanning stops at the first failed line. EndGroup still closes the group, but the
+          // failure id is kept.
           if (_tid <= 0) break;
         }
-        _tid = _controller.EndGroup();
+        int endTid = _controller.EndGroup();
+        if (_tid > 0)
+          _tid = endTid;
       }
 
       if (_tid < 0)
@@ -644,8 +646,8 @@ namespace Ralronix.CLR.Controller
 
     private void controller_OnMeasuredHole(object sender, ClrEventArgsTxn<TxnClrMeasure> e)
     {
-      // Results for other transactions are ignored. e.Txn is read without a null check, so the
-      // matching event is expected to carry a transaction.
+      // Results for other transactions are ignored. An error reply carries no transaction, and
+      // its result then holds only the error.
       if (_tid == e.TransID)
       {
         _tid = 0;
@@ -658,12 +660,15 @@ namespace Ralronix.CLR.Controller
         }
 
         AzElRangeQuality azEl1 = new AzElRangeQuality();
-        azEl1.Az				= e.Txn.Az1;
-        azEl1.El				= e.Txn.El1;
-        azEl1.Range				= e.Txn.Range1;
-        azEl1.Quality			= e.Txn.Quality;
+        if (e.Txn != null)
+        {
+          azEl1.Az				= e.Txn.Az1;
+          azEl1.El				= e.Txn.El1;
+          azEl1.Range				= e.Txn.Range1;
+          azEl1.Quality			= e.Txn.Quality;
+        }
 
-        AzElRange		azEl2 = new AzElRange(e.Txn.Az2,e.Txn.El2,e.Txn.Range2);
+        AzElRange		azEl2 = e.Txn != null ? new AzElRange(e.Txn.Az2,e.Txn.El2,e.Txn.Range2) : new AzElRange();
 
         ActionData actData = new LineActionData(Label,azEl1,azEl2,e.Error.ErrorCode,
           e.Error.ErrorString);

@@ -176,7 +176,7 @@ namespace Ralronix.CLR.Controller
 				foreach(UserScanLine Scan in scanLines)
 				{
 					// _tid is overwritten by each scan id; EndGroup's id replaces it after the
-					// loop.
+					// loop unless a scan was rejected.
 					_tid = _controller.ScanLine(Scan.ConvertTo(false));
 					// Zero or a negative value stops the loop, but EndGroup is still called so the
 					// group is closed.
@@ -185,7 +185,9 @@ namespace Ralronix.CLR.Controller
 						break;
 					}
 				}
-				_tid = _controller.EndGroup();
+				int endTid = _controller.EndGroup();
+				if (_tid > 0)
+					_tid = endTid;
 	        }
 			// Only a negative result sends the done event here; a zero keeps the subscriptions and
 			// no done event is sent.

@@ -84,9 +84,12 @@ namespace Ralronix.CLR.Controller
                 }
 
                 AzElRangeQuality rq = new AzElRangeQuality();
-                rq.Az = e.Txn.Az;
-                rq.El = e.Txn.El;
-                rq.Range = e.Txn.Range;
+                if (e.Txn != null)
+                {
+                    rq.Az = e.Txn.Az;
+                    rq.El = e.Txn.El;
+                    rq.Range = e.Txn.Range;
+                }
 
                 MovePositionActionData hpadata = new MovePositionActionData(_sLabel, rq, e.Error.ErrorCode, e.Error.ErrorString);
                 FireEventDone(hpadata);

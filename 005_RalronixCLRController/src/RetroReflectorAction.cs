@@ -123,11 +123,14 @@ namespace Ralronix.CLR.Controller
                     _controller.OnStop -= new EventHandler<ClrEventArgs>(controller_OnStop);
                 }
                 AzElRangeQuality ap = new AzElRangeQuality();
-                ap.Az = e.Txn.Az1;
-                ap.El = e.Txn.El1;
-                ap.Range = e.Txn.Range1;
-                ap.Quality = e.Txn.Quality;
-                RetroReflectorActionData rrd = new RetroReflectorActionData(Label, ap, e.Txn.Radius,
+                if (e.Txn != null)
+                {
+                    ap.Az = e.Txn.Az1;
+                    ap.El = e.Txn.El1;
+                    ap.Range = e.Txn.Range1;
+                    ap.Quality = e.Txn.Quality;
+                }
+                RetroReflectorActionData rrd = new RetroReflectorActionData(Label, ap, e.Txn != null ? e.Txn.Radius : 0.0,
                     e.Error.ErrorCode, e.Error.ErrorString);
                 FireEventDone(rrd);
             }

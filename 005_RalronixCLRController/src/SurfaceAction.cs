@@ -95,10 +95,13 @@ namespace Ralronix.CLR.Controller
                     _controller.OnStop -= controller_OnStop;
                 }
                 AzElRangeQuality point = new AzElRangeQuality();
-                point.Az = e.Txn.Az1;
-                point.El = e.Txn.El1;
-                point.Range = e.Txn.Range1;
-                point.Quality = e.Txn.Quality;
+                if (e.Txn != null)
+                {
+                    point.Az = e.Txn.Az1;
+                    point.El = e.Txn.El1;
+                    point.Range = e.Txn.Range1;
+                    point.Quality = e.Txn.Quality;
+                }
                 PointActionData pdata = new PointActionData(Label, point, e.Error.ErrorCode, e.Error.ErrorString);
                 FireEventDone(pdata);
             }

@@ -167,12 +167,15 @@ namespace Ralronix.CLR.Controller
 				}
 				AzElRangeQuality apq = new AzElRangeQuality();
 			
-				apq.Az = e.Txn.Az1;
-				apq.El = e.Txn.El1;
-				apq.Range = e.Txn.Range1;
-				apq.Quality = e.Txn.Quality;
+				if (e.Txn != null)
+				{
+					apq.Az = e.Txn.Az1;
+					apq.El = e.Txn.El1;
+					apq.Range = e.Txn.Range1;
+					apq.Quality = e.Txn.Quality;
+				}
 
-				AzElRange ap2 = new AzElRange(e.Txn.Az2, e.Txn.El2, e.Txn.Range2);
+				AzElRange ap2 = e.Txn != null ? new AzElRange(e.Txn.Az2, e.Txn.El2, e.Txn.Range2) : new AzElRange();
 			
 				LineActionData la = new LineActionData(Label, apq, ap2, e.Error.ErrorCode, e.Error.ErrorString);
 

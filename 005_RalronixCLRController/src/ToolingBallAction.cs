@@ -101,23 +101,26 @@ namespace Ralronix.CLR.Controller
 				}
 
 				AzElRangeQuality azer = new AzElRangeQuality();
-				azer.Az = e.Txn.Az1;
-				azer.El = e.Txn.El1;
-				azer.Range = e.Txn.Range1;
-				azer.Quality = e.Txn.Quality;
+				if (e.Txn != null)
+				{
+					azer.Az = e.Txn.Az1;
+					azer.El = e.Txn.El1;
+					azer.Range = e.Txn.Range1;
+					azer.Quality = e.Txn.Quality;
+				}
 
 				ClrError nError = e.Error.ErrorCode;
 				string strError = e.Error.ErrorString;
 
 				// A quality below 50 is reinterpreted as an error code and replaces the
 				// transaction's own error.
-				if( e.Txn.Quality < 50.0 )
+				if( e.Txn != null && e.Txn.Quality < 50.0 )
 				{
 					nError = (ClrError) ( (int) e.Txn.Quality );
 					strError = ClrController.ErrorLookup( nError );
 				}
 
-				SphereActionData data = new SphereActionData(Label, azer, e.Txn.Radius,
+				SphereActionData data = new SphereActionData(Label, azer, e.Txn != null ? e.Txn.Radius : 0.0,
 					 nError, strError);
 				FireEventDone(data); 
 			}

@@ -265,11 +265,12 @@ namespace Ralronix.CLR.Controller
 	                _controller.OnMeasuredTrihedral -= new EventHandler<ClrEventArgsTxn<TxnClrMeasureTrihedral>>(controller_OnMeasuredTrihedral);
 	                _controller.OnStop -= new EventHandler<ClrEventArgs>(controller_OnStop);
 	            }
-                // Compute transformation matrix
-                AzElRange aer = new AzElRange(e.Txn.Az, e.Txn.El, e.Txn.Range);
+                // Compute transformation matrix; an error reply carries no transaction
+                TxnClrMeasureTrihedral txn = e.Txn ?? new TxnClrMeasureTrihedral();
+                AzElRange aer = new AzElRange(txn.Az, txn.El, txn.Range);
                 AsiPoint3D point = aer.ToAsiPoint3D();
-                AsiABGTransformationMatrix transform = new AsiABGTransformationMatrix(point.X, point.Y, point.Z, e.Txn.Alpha, e.Txn.Beta, e.Txn.Gamma);
-	            TrihedralActionData data = new TrihedralActionData(this.Label, transform, e.Txn.Quality, e.Error.ErrorCode, e.Error.ErrorString);
+                AsiABGTransformationMatrix transform = new AsiABGTransformationMatrix(point.X, point.Y, point.Z, txn.Alpha, txn.Beta, txn.Gamma);
+	            TrihedralActionData data = new TrihedralActionData(this.Label, transform, txn.Quality, e.Error.ErrorCode, e.Error.ErrorString);
 	            FireEventDone(data);
             }
         }
