@@ -304,8 +304,9 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
 
                     // Released by the handler whose reply carries _nCurCmd as its transaction id.
                     // On failure, that handler replaces _nCurCmd with the error code for the check
-                    // below.
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    // below. A wait that times out ends the run through the catch below.
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -328,7 +329,8 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
                     if (!_bKeepExecuting)
                         break;
 
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -352,7 +354,8 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
                     if (!_bKeepExecuting)
                         break;
 
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -371,7 +374,8 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
                     if (!_bKeepExecuting)
                         break;
 
-                    _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
+                    if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
+                        throw new TimeoutException();
                     if (_nCurCmd < 0)
                         EndMeasTbs(_nCurCmd, null);
 
@@ -425,8 +429,10 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
                         // Writes _cfgCompensationParms, the object given to EvaluateMCM, back to
                         // the instrument.
                         _nCurCmd = _controller.SetConfig(_cfgCompensationParms, false);
-                        _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
-                        SendStatus(String.Format(Localizer.GetLocalStr("CompletedMeasurementMCM"), confidence));
+                        if (_nCurCmd < 0 || !_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true) || _nCurCmd < 0)
+                            err = _nCurCmd < 0 ? _nCurCmd : (int)ClrError.UserCancelled;
+                        else
+                            SendStatus(String.Format(Localizer.GetLocalStr("CompletedMeasurementMCM"), confidence));
                     }
                     else
                     {
@@ -554,9 +560,11 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
             //verify that the error coming back was not from a command that was canceled
             if (_nCurCmd == e.TransID)
             {
-                // Only read replies are stored; the reply to SetConfig just releases the wait.
+                // Only read replies are stored; a failed reply leaves its error code in _nCurCmd.
                 if (e.Success && !_settingConfig)
                     _cfgCompensationParms = e.Txn.ConfigData as CfgCompensation;
+                else if (!e.Success)
+                    _nCurCmd = (int)e.Error.ErrorCode;
                 _eventContinue.Set();
             }
         }
