@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Obratec.Resources;
 using Obratec.DataBinding;
@@ -701,11 +702,11 @@ namespace MiraTro
 
                 // once we have valid parameters
                 LaserParameterSet parameters = laser.Parameters;
-                parameters["Galvo Gain Y"].Value = Double.Parse(mc[0].Value);
-                parameters["Galvo Gain Ratio"].Value = Double.Parse(mc[1].Value);
-                parameters["Galvo Mid X"].Value = Double.Parse(mc[2].Value);
-                parameters["Galvo ThetaEY"].Value = Double.Parse(mc[3].Value);
-                parameters["Galvo Axis Skew"].Value = Double.Parse(mc[4].Value);
+                parameters["Galvo Gain Y"].Value = Double.Parse(mc[0].Value, CultureInfo.InvariantCulture);
+                parameters["Galvo Gain Ratio"].Value = Double.Parse(mc[1].Value, CultureInfo.InvariantCulture);
+                parameters["Galvo Mid X"].Value = Double.Parse(mc[2].Value, CultureInfo.InvariantCulture);
+                parameters["Galvo ThetaEY"].Value = Double.Parse(mc[3].Value, CultureInfo.InvariantCulture);
+                parameters["Galvo Axis Skew"].Value = Double.Parse(mc[4].Value, CultureInfo.InvariantCulture);
 
                 foreach (Obratec.CoreLaser.Calibration.CalibrationParameter p in parameters)
                 {
@@ -828,8 +829,8 @@ namespace MiraTro
                     // The header holds point count, centre and multiplier. The pattern matches no
                     // minus signs, so negative values are read as positive.
                     uint points = UInt32.Parse(mc[0].Value);
-                    double center = Double.Parse(mc[1].Value);
-                    double multiplier = Double.Parse(mc[2].Value);   // read from file
+                    double center = Double.Parse(mc[1].Value, CultureInfo.InvariantCulture);
+                    double multiplier = Double.Parse(mc[2].Value, CultureInfo.InvariantCulture);   // read from file
 
                     int[] idealCommandValues = new int[points];
                     int[] actualCommandValues = new int[points];
@@ -837,8 +838,8 @@ namespace MiraTro
                     for (uint i = 0; i < points; i++)
                     {
                         mc = Regex.Matches(tr.ReadLine(), pattern);
-                        double point1 = Double.Parse(mc[0].Value);
-                        double point2 = Double.Parse(mc[1].Value);
+                        double point1 = Double.Parse(mc[0].Value, CultureInfo.InvariantCulture);
+                        double point2 = Double.Parse(mc[1].Value, CultureInfo.InvariantCulture);
 
                         // Linearity rows are file units shifted by the file centre and scaled into
                         // galvo counts around the galvo's centre position. For example, center 0,
@@ -868,13 +869,13 @@ namespace MiraTro
 
                     mc = Regex.Matches(tr.ReadLine(), pattern);
                     uint points = UInt32.Parse(mc[0].Value);
-                    double mult = Double.Parse(mc[1].Value);
+                    double mult = Double.Parse(mc[1].Value, CultureInfo.InvariantCulture);
 
                     double[] data = new double[points];
 
                     for (uint i = 0; i < points; i++)
                     {
-                        data[i] = Double.Parse(tr.ReadLine());
+                        data[i] = Double.Parse(tr.ReadLine(), CultureInfo.InvariantCulture);
                     }
 
                     // The second argument is a fixed constant passed through as is. The file
