@@ -74,6 +74,44 @@ namespace Ralronix.Tests.Base
             }
         }
 
+        [Fact]
+        public void TcpFrameSplitAcrossReadsArrivesWhole()
+        {
+            // the first write ends part way into the second frame; the rest follows later
+            byte[] bytes = new byte[22], head = new byte[16], tail = new byte[6];
+            new StreamMessage(3, new byte[] { 1, 2, 3, 4, 5 }).BufferAsArray().CopyTo(bytes, 0);
+            new StreamMessage(4, new byte[] { 6, 7, 8, 9, 10 }).BufferAsArray().CopyTo(bytes, 11);
+            Array.Copy(bytes, head, 16);
+            Array.Copy(bytes, 16, tail, 0, 6);
+            using (TcpServer server = new TcpServer(IPAddress.Loopback, 0))
+            using (TcpConnection client = new TcpConnection())
+            using (Socket raw = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+            {
+                List<StreamMessage> atServer = new List<StreamMessage>(), atClient = new List<StreamMessage>();
+                server.MessageReceivedEvent += delegate(TcpServer s, uint id, StreamMessage m) { atServer.Add(m); };
+                client.MessageReceivedEvent += delegate(TcpConnection c, StreamMessage m) { atClient.Add(m); };
+                server.Start();
+                client.Connect(server.LocalEndPoint);
+                Thread.Sleep(300);
+                uint clientId = server.GetConnectedClientsIds()[0];
+                raw.Connect(server.LocalEndPoint);
+                Thread.Sleep(300);
+                raw.Send(head);
+                server.Send(clientId, head);
+                Thread.Sleep(300);
+                raw.Send(tail);
+                server.Send(clientId, tail);
+                Thread.Sleep(500);
+
+                foreach (List<StreamMessage> got in new[] { atServer, atClient })
+                {
+                    Assert.Equal(2, got.Count);
+                    Assert.Equal(new byte[] { 6, 7, 8, 9, 10 }, got[1].DataAsArray());
+                }
+                server.Stop();
+            }
+        }
+
         private static int FreeUdpPort()
         {
             using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
@@ -140,7 +178,7 @@ namespace Ralronix.Tests.Base
             File.WriteAllText(file,
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<configuration>\n  <configSections>\n" +
                 "    <section name=\"station\" type=\"" + sectionType + "\" />\n  </configSections>\n" +
-                "  <station Name=\"fromfile\" Gain=\"2.25\" Origin=\"1,2.5,-3\" />\n</configuration>\n");
+                "  <station Name=\"fromfile\" Gain=\"2.25\" Retries=\"three\" Origin=\"1,2.5,-3\" />\n</configuration>\n");
             try
             {
                 using (StationConfiguration config = new StationConfiguration())
@@ -149,7 +187,7 @@ namespace Ralronix.Tests.Base
                     StationSettings s = config.Section.Value;
                     Assert.Equal("fromfile", s.Name);
                     Assert.Equal(2.25, s.Gain);
-                    Assert.Equal(3, s.Retries);         // not in the file: keeps its default
+                    Assert.Equal(3, s.Retries);         // not a number in the file: keeps its default
                     Assert.Equal(2.5, s.Origin.Y);
 
                     s.Gain = 0.125;
@@ -220,6 +258,35 @@ namespace Ralronix.Tests.Base
             Assert.Equal(-0.5, v.I, 12);
             Assert.Equal(Math.Cos(Math.PI / 6), v.J, 12);
             Assert.Equal(0.0, v.K, 12);
+        }
+
+        [Fact]
+        public void RotationsAboutAnAxisAndScaledFrames()
+        {
+            // a quarter turn about z takes (2,0,1) to (0,2,1)
+            Vector3D v = new Vector3D(2, 0, 1);
+            v.RotateAboutVector(new Vector3D(0, 0, 3), Math.PI / 2);
+            Assert.Equal(new[] { 0.0, 2.0, 1.0 }, new[] { Math.Round(v.I, 12), Math.Round(v.J, 12), Math.Round(v.K, 12) });
+
+            // a half turn about (2,2,1) read back from its matrix takes x to (-1/9, 8/9, 4/9)
+            Quaternion q = new Quaternion();
+            q.FromAngleVector(Math.PI, new Vector3D(2, 2, 1));
+            Quaternion fromMatrix = new Quaternion();
+            fromMatrix.FromMatrix(q.GetMatrix());
+            Assert.True((fromMatrix.Transform(new Coordinate(1, 0, 0)) - new Coordinate(-1.0 / 9, 8.0 / 9, 4.0 / 9)).Magnitude < 1e-9);
+
+            // a scaled frame's inverse takes a point back, and a frame composed with itself
+            // moves it as applying the frame twice does
+            Coordinate x = new Coordinate(0.7, -1.3, 2.2), y = new Coordinate(0, 0, 0), z = new Coordinate(0, 0, 0);
+            FrameTransformation f = new FrameTransformation(1, 2, 3, 0.3, -0.2, 0.7, 2.0);
+            FrameTransformation inv = (FrameTransformation)f.Clone();
+            inv.InvertTransform();
+            f.TransformCoord3D(x, y);
+            inv.TransformCoord3D(y, z);
+            Assert.True((z - x).Magnitude < 1e-9);
+            f.TransformCoord3D(y, z);
+            f.TransformFrame(f).TransformCoord3D(x, y);
+            Assert.True((y - z).Magnitude < 1e-9);
         }
 
         [Fact]

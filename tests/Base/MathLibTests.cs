@@ -52,6 +52,13 @@ namespace Ralronix.Tests.Base
             AsiTransformationMatrix back = new AsiTransformationMatrix();
             Assert.True(lsq.GenerateTransformationFromMeasuredToControl(ref back, ref metric));
             Near(control[4], back.Multiply(truth.Multiply(control[4])), 1e-6);
+
+            // a product of transforms applies the right-hand one first
+            AsiTransformationMatrix shift = new AsiTransformationMatrix(1, 2, 3, 0.4, 0.5, -0.6);
+            Near(truth.Multiply(shift.Multiply(control[4])), truth.Multiply(shift).Multiply(control[4]), 1e-9);
+            // a fit without points fails through the interface as well, without throwing
+            IAsiLeastSquaresTransformation none = new AsiLeastSquaresTransformation();
+            Assert.False(none.GenerateTransformationFromControlToMeasured(new AsiTransformationMatrix(), new AsiVectorN()));
         }
 
         [Fact]

@@ -182,6 +182,18 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
+		public void R7_UserScan_TakesTheScanLinesAfterTheMetrologyFlag()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				ScanActionData d = (ScanActionData)ins.Run(new UserScanAction(false), "UserScan", "u1", "30", "false",
+					"SCAN LINE,-2,0,5000,2,0,5000,0.05,1,1,false");
+				Assert.Equal(ClrError.NoError, d.ErrorCode);
+				Assert.True(d.ScanData.Count > 10, "points: " + d.ScanData.Count);
+			}
+		}
+
+		[Fact]
 		public void R8_RelativeMCM_CalibratesFromFrontAndBackReadings()
 		{
 			using (Instrument ins = new Instrument())
@@ -224,6 +236,20 @@ namespace Ralronix.Tests.Controller
 				Assert.True(done.WaitOne(20000), "self test finished");
 				Assert.True(last.PassedOverall == true, last.ToString());
 				Assert.Equal(SimulatedInstrument.TrueMirrorOffset, ins.Server.Instrument.MirrorOffset, 5);
+
+				// A mirror reading far below the stored offset fails the test and leaves the offset.
+				CfgCompensation comp = (CfgCompensation)ins.Controller.SynchronousCallWrapper.GetConfig(ConfigType.Compensation);
+				SelfTestConstants k = comp.SelfTestConstants;
+				k.MirrorOffset = 0.001;
+				comp.SelfTestConstants = k;
+				ins.Controller.SynchronousCallWrapper.SetConfig(comp);
+				while (test.Running)
+					Thread.Sleep(10);
+				done.Reset();
+				Assert.True(test.Run());
+				Assert.True(done.WaitOne(20000), "second self test finished");
+				Assert.True(last.PassedOverall == false, last.ToString());
+				Assert.Equal(0.001, ins.Server.Instrument.MirrorOffset, 9);
 			}
 		}
 
@@ -289,10 +315,29 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
+		public void ErrorReply_EndsTheEdgeActionsWithItsError()
+		{
+			using (Instrument ins = new Instrument())
+			{
+				// Without a scene the stand-in answers a measurement with an error reply.
+				ins.Server.Instrument.Scene = null;
+				PointActionData d = (PointActionData)ins.Run(new EdgeAction(), "Edge", "e1", "0", "0", "0", "5000", "1", "0", "5000");
+				Assert.Equal(ClrError.GeneralSWErrorException, d.ErrorCode);
+				d = (PointActionData)ins.Run(new EdgeSearchAction(), "EdgeSearch", "e2", "0", "0", "5000", "1", "0", "5000", "1", "1", "1", "5", "false");
+				Assert.Equal(ClrError.GeneralSWErrorException, d.ErrorCode);
+			}
+		}
+
+		[Fact]
 		public void Request_WithoutConnection_ReturnsNotConnected()
 		{
 			ClrController c = new ClrController();
 			Assert.Equal((int)ClrError.NOT_CONNECTED, c.MeasureSurface());
+			ActionData edge = null;
+			EdgeSearchAction search = new EdgeSearchAction();
+			search.OnActionComplete += delegate(object s, ActionDataEventArgs e) { edge = e.Data; };
+			search.Execute(c);
+			Assert.Equal(ClrError.NOT_CONNECTED, edge.ErrorCode);
 			Exception ex = Assert.ThrowsAny<Exception>(delegate { c.SynchronousCallWrapper.GetPosition(); });
 			Assert.Contains("GetPositionCallFailed", ex.Message);
 		}

@@ -106,7 +106,7 @@ namespace Ralronix.Tests.FileTransfer
             string hosts = Path.Combine(_temp, "hosts");
             using (FtpServer server = new FtpServer())
             {
-                server.Put("/root/etc/hosts", Encoding.ASCII.GetBytes("# hosts\r\n127.0.0.1\tlocalhost\r\n10.0.0.5   lr-head lr\r\n"));
+                server.Put("/root/etc/hosts", Encoding.ASCII.GetBytes("# hosts\r\n127.0.0.1\tlocalhost\r\n10.0.0.5   lr-head lr\r\n10.0.0.55\tlr-spare\r\n"));
                 LRFileUtility util = Connect(server);
 
                 util.BackupHostsFile(hosts);
@@ -120,7 +120,7 @@ namespace Ralronix.Tests.FileTransfer
 
                 LRFileUtility.UpdateHostIPAddress(hosts, "10.0.0.5", "10.0.0.6");
                 util.RestoreHostsFile(hosts);
-                Assert.Equal("# hosts\n127.0.0.1\tlocalhost\n10.0.0.6   lr-head lr\n", File.ReadAllText(server.Local("/root/etc/hosts")));
+                Assert.Equal("# hosts\n127.0.0.1\tlocalhost\n10.0.0.6   lr-head lr\n10.0.0.55\tlr-spare\n", File.ReadAllText(server.Local("/root/etc/hosts")));
             }
         }
 

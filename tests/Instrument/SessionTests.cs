@@ -136,6 +136,9 @@ namespace Ralronix.Tests.Instrument
 			Assert.IsAssignableFrom<SocketException>(result.Error);
 			Assert.False(_session.Connection.Connected);
 			Assert.Equal((int)ClrError.NOT_CONNECTED, _session.SendTxn(new ClrTransaction<TxnClrPosition>(ClrCode.POSITION)));
+			DateTime start = DateTime.Now;
+			Assert.Null(_session.SendTxnBlock(new ClrTransaction<TxnClrPosition>(ClrCode.POSITION), 5000));
+			Assert.True((DateTime.Now - start).TotalMilliseconds < 1000, "a refused blocking send waited for its timeout");
 		}
 
 		[Fact]

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Obratec.Coordinates;
 using Obratec.CoreLaser.Calibration;
+using Obratec.CoreLaser.Lasers.ParallelProjectors.GalvoTiming.DynamicTiming.Processing;
 using Obratec.CoreLaser.Projection.Projection3D;
 using ProjectorStandIn;
 using Xunit;
@@ -393,6 +394,28 @@ namespace Obratec.Tests.Projectors
 			// The second Euler solution gives the same rotation.
 			Transform other = new Transform(new Coord3D(), t.GetRotation2()[1]);
 			Assert.True((other.RotatePoint(p) - t.RotatePoint(p)).Magnitude < 1e-9);
+		}
+
+		[Fact]
+		public void ADynamicTimingFileReadsAndWritesTheSameUnderACommaDecimalCulture()
+		{
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				string block = "1200 0.1 0.5 0.02\n0.98 40\n100 0.05 1\n1 100 0.1\n1 3 0.5 200 0.04 1\n1 200 0.3\n";
+				DynTimingData data = MiraTro.DynamicTimingTable.Load(new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("VTK_DYNAMICS 4\n7\n" + block + block))));
+				MemoryStream saved = new MemoryStream();
+				using (StreamWriter writer = new StreamWriter(saved))
+					MiraTro.DynamicTimingTable.Save(data, writer);
+				data = MiraTro.DynamicTimingTable.Load(new StreamReader(new MemoryStream(saved.ToArray())));
+				Assert.Equal(0.1, data.XGalvoData.Resonance.PeakOffset);
+				Assert.Equal(0.3, data.YGalvoData.RampResponses[0].Time);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 	}
 }

@@ -176,6 +176,26 @@ namespace Ralronix.Tests.RadarUI
             File.Delete(data.Settings.ParametersFile);
         }
 
+        [Fact]
+        public void TransformFitTakesABoundingBoxAfterTheFirstReading()
+        {
+            CalDriveFile df = View(new TMapper(), true, 6, 2.0, 9.0, 0, 0, 0);
+            df.Measurements[1].TargetType = TargetType.BoundingBox;
+            Assert.Equal(0, Calibration(CalType.Quick, df).Calculation.UpdateTransform(df, df.Measurements.Count - 1));
+        }
+
+        [Fact]
+        public void AxAyModelDoesNotDependOnTheReadingOrder()
+        {
+            CalDriveFile df = View(new TMapper(), true, 10, 2.0, 9.0, 0, 0, 0);
+            CalCalculationData calc = Calibration(CalType.Quick, df).Calculation;
+            calc.QuickCalEvaluateAxAy(df, false);
+            double dModel = calc.CompOut.m_dDaxay_model;
+            df.Measurements.Reverse();
+            calc.QuickCalEvaluateAxAy(df, false);
+            Assert.Equal(dModel, calc.CompOut.m_dDaxay_model, 12);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

@@ -76,9 +76,12 @@ namespace Ralronix.Tests.Surveyor
             surveyor.Connect("any key");
             Assert.True(surveyor.Connected);
             Assert.Equal(new[] { "Probe1" }, surveyor.Environment.Frames.Select(f => f.GetData().Name));
+            Frame frame = surveyor.Environment.GetFrame("Probe1");
 
             _server.Stop();
             Assert.False(surveyor.Connected);
+            // subscribing to positions of a server that is gone reports the failure
+            Assert.ThrowsAny<Exception>(() => frame.PositionChanged += (s, e) => { });
         }
 
         [Fact]
