@@ -41,7 +41,7 @@ namespace Ralronix.Tests.Base
     }
 
     /// <summary>
-    /// R2: the core library (010) as a caller uses it.
+    /// The core library (010) as a caller uses it.
     /// </summary>
     public class CoreTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Ralronix.Tests.Base
 {
     /// <summary>
-    /// R1: the math library (009) as a caller uses it: fits of generated points, best-fit
+    /// The math library (009) as a caller uses it: fits of generated points, best-fit
     /// transforms, matrices, statistics.
     /// </summary>
     public class MathLibTests

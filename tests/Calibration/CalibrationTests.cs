@@ -26,7 +26,7 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		/// <summary>
-		/// M2: A calibrates by point sets from a persisted transform an inch and a half degree off,
+		/// A calibrates by point sets from a persisted transform an inch and a half degree off,
 		/// B by the same point sets through the 4-point pass; both recover the poses their
 		/// stand-ins were started with. Then one point list for the whole context recalibrates both.
 		/// </summary>
@@ -47,7 +47,7 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		/// <summary>
-		/// M2: calibration from the target files (rough galvo positions) recovers both poses.
+		/// Calibration from the target files (rough galvo positions) recovers both poses.
 		/// </summary>
 		public void CalibrateByCalFiles()
 		{
@@ -56,7 +56,7 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		/// <summary>
-		/// M2: guided manual calibration from a target file. The user picks the tracking cursor
+		/// Guided manual calibration from a target file. The user picks the tracking cursor
 		/// and presses ">>" for each of the first four targets; the projector drops its cursor on
 		/// the reflector, and the user answers the projected Yes/No/Retry menu with Yes. The
 		/// calibration that follows recovers A's pose. The first drop misses the reflector: the
@@ -136,7 +136,7 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		/// <summary>
-		/// M2: in the context set-up dialog the user selects A, presses "Calibrate" and opens its
+		/// In the context set-up dialog the user selects A, presses "Calibrate" and opens its
 		/// target file; A is calibrated (4-point pass, then all targets), its row is checked, and
 		/// the user closes the dialog with OK.
 		/// </summary>
@@ -198,7 +198,7 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		/// <summary>
-		/// M2: drift checking of framed projector A. Knocked an inch aside, its drift targets
+		/// Drift checking of framed projector A. Knocked an inch aside, its drift targets
 		/// drift past the tolerance and it is calibrated where it now stands; knocked two feet
 		/// away, its targets are lost, its model goes invalid and the client is told.
 		/// </summary>
@@ -235,7 +235,7 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		/// <summary>
-		/// M2: after calibration the projector and calibration reports hold the projector's data
+		/// After calibration the projector and calibration reports hold the projector's data
 		/// and every target's error; the target check writes each check's deviation and, per
 		/// target, the mean, minimum, maximum, sigma and Cpk of those deviations.
 		/// </summary>
@@ -304,7 +304,7 @@ namespace MiraTro.Tests.Calibration
 		}
 
 		/// <summary>
-		/// M2: a transform set with status 2 (inches, degrees) comes back from GetTransforms as
+		/// A transform set with status 2 (inches, degrees) comes back from GetTransforms as
 		/// set, with its parent frame; one set without it resets the model.
 		/// </summary>
 		public void TransformsRoundTrip()

@@ -16,7 +16,7 @@ namespace Ralronix.Tests.Controller
 		/// the mean of the two, which is the ball centre when both readings agree.
 		/// </summary>
 		[Fact]
-		public void R10_FlipTest_AveragesFrontAndBackSightToTheBallCentre()
+		public void FlipTest_AveragesFrontAndBackSightToTheBallCentre()
 		{
 			using (Instrument ins = new Instrument())
 			{

@@ -66,7 +66,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R4_MovePosition_PointsTheBeam()
+		public void MovePosition_PointsTheBeam()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -80,7 +80,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R5_ToolingBall_GivesTheBallCentreAndRadius()
+		public void ToolingBall_GivesTheBallCentreAndRadius()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -95,7 +95,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R6_Hole_GivesTheHoleCentreAndAxis()
+		public void Hole_GivesTheHoleCentreAndAxis()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -112,7 +112,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R6_CircleScan_FitsTheEdgeOfTheBoredHole()
+		public void CircleScan_FitsTheEdgeOfTheBoredHole()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -132,7 +132,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R6_HoleTarget_FindsTheHoleByRobustHole()
+		public void HoleTarget_FindsTheHoleByRobustHole()
 		{
 			string log;
 			using (Instrument ins = new Instrument())
@@ -166,7 +166,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R7_LineScan_CompletesWithThePointsOfTheWall()
+		public void LineScan_CompletesWithThePointsOfTheWall()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -182,7 +182,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R7_UserScan_TakesTheScanLinesAfterTheMetrologyFlag()
+		public void UserScan_TakesTheScanLinesAfterTheMetrologyFlag()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -194,7 +194,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R8_RelativeMCM_CalibratesFromFrontAndBackReadings()
+		public void RelativeMCM_CalibratesFromFrontAndBackReadings()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -220,7 +220,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R9_SelfTest_RunsToItsEndAndCalibratesTheMirror()
+		public void SelfTest_RunsToItsEndAndCalibratesTheMirror()
 		{
 			using (Instrument ins = new Instrument())
 			{
@@ -254,7 +254,7 @@ namespace Ralronix.Tests.Controller
 		}
 
 		[Fact]
-		public void R11_BlockingCalls_ReturnWhatTheInstrumentHolds()
+		public void BlockingCalls_ReturnWhatTheInstrumentHolds()
 		{
 			using (Instrument ins = new Instrument())
 			{

@@ -10,7 +10,7 @@ using Xunit;
 namespace Ralronix.Tests.FileTransfer
 {
     /// <summary>
-    /// R12: LRFileUtility against the FTP stand-in (pyftpdlib), with cabinets written and read by
+    /// LRFileUtility against the FTP stand-in (pyftpdlib), with cabinets written and read by
     /// CabOut/CabIn.
     /// </summary>
     public class LRFileUtilityTests : IDisposable

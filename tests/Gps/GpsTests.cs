@@ -27,7 +27,7 @@ namespace MiraTro.Tests.Gps
 	}
 
 	/// <summary>
-	/// M4: GPSInteractor against the positioning stand-in (default scene: frames TOOL at
+	/// GPSInteractor against the positioning stand-in (default scene: frames TOOL at
 	/// 120,120,0 in turned 30 deg about Z and LASER at 60,180,48 in turned 90 deg, three
 	/// transmitters, three monuments).
 	/// </summary>

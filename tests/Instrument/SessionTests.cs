@@ -14,7 +14,7 @@ using Xunit;
 namespace Ralronix.Tests.Instrument
 {
 	/// <summary>
-	/// R13 changes the stored preferences for a moment (the environment log timer reads them
+	/// The log tests change the stored preferences for a moment (the environment log timer reads them
 	/// afresh), so these tests run apart from the others.
 	/// </summary>
 	[CollectionDefinition("Stored preferences", DisableParallelization = true)]
@@ -23,7 +23,7 @@ namespace Ralronix.Tests.Instrument
 	}
 
 	/// <summary>
-	/// R3 and R13: a Session against the instrument stand-in, each test with its own stand-in.
+	/// A Session against the instrument stand-in, each test with its own stand-in.
 	/// </summary>
 	[Collection("Stored preferences")]
 	public class SessionTests : IDisposable
@@ -77,7 +77,7 @@ namespace Ralronix.Tests.Instrument
 		}
 
 		[Fact]
-		public void R3_SessionConnectsMovesAndStops()
+		public void SessionConnectsMovesAndStops()
 		{
 			_server.EnvironmentPushInterval = 0;
 			_server.Start();
@@ -125,7 +125,7 @@ namespace Ralronix.Tests.Instrument
 		}
 
 		[Fact]
-		public void R3_NoInstrumentAtThePort()
+		public void NoInstrumentAtThePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
@@ -142,7 +142,7 @@ namespace Ralronix.Tests.Instrument
 		}
 
 		[Fact]
-		public void R3_CancelEndsAConnectThatRetriesForEver()
+		public void CancelEndsAConnectThatRetriesForEver()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();
@@ -203,7 +203,7 @@ namespace Ralronix.Tests.Instrument
 		}
 
 		[Fact]
-		public void R13_EnvironmentAndTextLogsAreWritten()
+		public void EnvironmentAndTextLogsAreWritten()
 		{
 			Preferences saved = new Preferences();
 			Preferences prefs = new Preferences();
@@ -247,7 +247,7 @@ namespace Ralronix.Tests.Instrument
 		}
 
 		[Fact]
-		public void R13_FullDiskDownloadsTheInstrumentLogs()
+		public void FullDiskDownloadsTheInstrumentLogs()
 		{
 			using (Ralronix.Tests.FileTransfer.FtpServer ftp = new Ralronix.Tests.FileTransfer.FtpServer())
 			{

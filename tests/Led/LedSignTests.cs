@@ -15,7 +15,7 @@ using Xunit;
 namespace Obratec.Tests.Led
 {
 	/// <summary>
-	/// LED signs (job O1): LedManager leases LedDisplays that write to the sign stand-in.
+	/// LED signs: LedManager leases LedDisplays that write to the sign stand-in.
 	/// </summary>
 	public class LedSignTests : IDisposable
 	{

@@ -220,7 +220,7 @@ namespace Obratec.Tests.Projectors
 		}
 
 		/// <summary>
-		/// M1: the announced projectors are available, an absent serial is not, both are leased
+		/// The announced projectors are available, an absent serial is not, both are leased
 		/// into a context, and the parameter file of one is loaded into it and persisted.
 		/// </summary>
 		public void LeaseAndLoadParameters()
@@ -246,7 +246,7 @@ namespace Obratec.Tests.Projectors
 		}
 
 		/// <summary>
-		/// M3: after calibration from the target files each projector draws, in its own galvo
+		/// After calibration from the target files each projector draws, in its own galvo
 		/// counts, the polygon under it and (the first) the text; remove by id, pause, resume and
 		/// clear change what they draw.
 		/// </summary>
@@ -284,7 +284,7 @@ namespace Obratec.Tests.Projectors
 		}
 
 		/// <summary>
-		/// M3: a line that runs under both projectors is cut at the edge of each one's reach; each
+		/// A line that runs under both projectors is cut at the edge of each one's reach; each
 		/// draws its own part and the middle, out of both reaches, is not drawn.
 		/// </summary>
 		public void SplitAcrossProjectors()
@@ -301,7 +301,7 @@ namespace Obratec.Tests.Projectors
 		}
 
 		/// <summary>
-		/// M3: a square clipped by a plane through its middle (x = 0, keeping x >= 0) is drawn as
+		/// A square clipped by a plane through its middle (x = 0, keeping x >= 0) is drawn as
 		/// its kept half, from the cut on one edge round to the cut on the other.
 		/// </summary>
 		public void ClipSquareThroughItsMiddle()

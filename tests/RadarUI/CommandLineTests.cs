@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Ralronix.Tests.RadarUI
 {
-    /// <summary>R5 from ClrSoftware's command line.</summary>
+    /// <summary>Single measurements from ClrSoftware's command line.</summary>
     [Collection("RadarUI forms")]
     public class CommandLineTests
     {

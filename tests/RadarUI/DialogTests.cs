@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Ralronix.Tests.RadarUI
 {
-    /// <summary>R14: the dialogs of 002 and the main window of ClrSoftware, against the instrument stand-in.</summary>
+    /// <summary>The dialogs of 002 and the main window of ClrSoftware, against the instrument stand-in.</summary>
     [Collection("RadarUI forms")]
     [TestCaseOrderer("Ralronix.Tests.RadarUI.ByNameOrderer", "Ralronix.Tests")]
     public class DialogTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Ralronix.Tests.RadarUI
 {
-    /// <summary>R10: the target catalogue and the plug-in targets, run as ClrSoftware runs them.</summary>
+    /// <summary>The target catalogue and the plug-in targets, run as ClrSoftware runs them.</summary>
     [Collection("RadarUI forms")]
     public class TargetTests
     {

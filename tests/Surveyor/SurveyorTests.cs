@@ -15,7 +15,7 @@ using Xunit;
 namespace Ralronix.Tests.Surveyor
 {
     /// <summary>
-    /// R15: the Surveyor client (part 011) against the Surveyor stand-in, started in its own
+    /// The Surveyor client (part 011) against the Surveyor stand-in, started in its own
     /// AppDomain (so the client gets remote objects, not the server's) on 127.0.0.1 with ports
     /// the system chooses.
     /// </summary>
