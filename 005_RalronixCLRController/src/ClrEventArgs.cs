@@ -16,7 +16,7 @@ namespace Ralronix.CLR.Controller
     	///<summary>The Clr Code</summary>
 		public ClrCode Code = ClrCode.UNDEFINED;
     	///<summary>Transaction error</summary>
-		public TxnError Error = new TxnError((ClrError)(-10000), ClrController.ErrorLookup((ClrError)(-10000)));
+		public TxnError Error = new TxnError(ClrError.NoError, ClrController.ErrorLookup(ClrError.NoError));
 
 		/// <summary>
 		/// Constructor

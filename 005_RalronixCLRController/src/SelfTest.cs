@@ -51,7 +51,7 @@ namespace Ralronix.CLR.Controller
         /// This initial value means no error has been recorded yet. SetPosition compares against it
         /// so an earlier error is not overwritten.
         /// </summary>
-        private ClrError _err = (ClrError)(-10000);
+        private ClrError _err = ClrError.NoError;
         private AsiMedianStat _statMirrorRange = new AsiMedianStat();
         private AsiMedianStat _statMirrorQuality = new AsiMedianStat();
         private ResourceManager _resources = new ResourceManager("Ralronix.CLR.Controller.Properties.Resources", typeof(SelfTest).Assembly);
@@ -190,7 +190,7 @@ namespace Ralronix.CLR.Controller
             _bContinue = true;
             _bTimedOut = false;
             _bUserCancel = false;
-            _err = (ClrError)(-10000);
+            _err = ClrError.NoError;
             _aer = null;
             _rRefArmLength = Double.NaN;
             _rRefArmQuality = Double.NaN;
@@ -472,7 +472,7 @@ namespace Ralronix.CLR.Controller
                 {
                     // Keeps the first error that occurred, so the cause of an earlier failure is
                     // not masked by this one.
-                    if (_err == (ClrError)(-10000))
+                    if (_err == ClrError.NoError)
                         _err = (ClrError)_nIDWaiting;
                     return false;
                 }

@@ -286,7 +286,7 @@ namespace Ralronix.CLR.Controller
                 _controller.OnStop -= new EventHandler<ClrEventArgs>(controller_OnStop);
             }
             _tid = 0;
-            TrihedralActionData data = new TrihedralActionData(this.Label, new AsiABGTransformationMatrix(), 0.0, (ClrError)(-10016), ClrController.ErrorLookup((ClrError)(-10016)));
+            TrihedralActionData data = new TrihedralActionData(this.Label, new AsiABGTransformationMatrix(), 0.0, ClrError.CLR_E_USER_STOP, ClrController.ErrorLookup(ClrError.CLR_E_USER_STOP));
             FireEventDone(data);
         }
 

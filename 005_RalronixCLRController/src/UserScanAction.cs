@@ -107,7 +107,7 @@ namespace Ralronix.CLR.Controller
             // and nothing is sent to the controller.
             if (_scanLines.Count == 0)
             {
-                ClrError err = (ClrError)(-10000);
+                ClrError err = ClrError.NoError;
                 ActionData ad;
                 if (IsMetrology)
                     ad = new MetrologyScanActionData(Label, 0,
@@ -211,10 +211,10 @@ namespace Ralronix.CLR.Controller
             ActionData ad;
             if (IsMetrology)
                 ad = new MetrologyScanActionData(Label, _whichScanLine,
-                    new MList<AzElRangeVectorQuality>(), (ClrError)(-10016), ClrController.ErrorLookup((ClrError)(-10016)));
+                    new MList<AzElRangeVectorQuality>(), ClrError.CLR_E_USER_STOP, ClrController.ErrorLookup(ClrError.CLR_E_USER_STOP));
             else
                 ad = new ScanActionData(Label, _whichScanLine,
-                    new MList<AzElRangeQuality>(), (ClrError)(-10016), ClrController.ErrorLookup((ClrError)(-10016)));
+                    new MList<AzElRangeQuality>(), ClrError.CLR_E_USER_STOP, ClrController.ErrorLookup(ClrError.CLR_E_USER_STOP));
             FireEventDone(ad);
         }
 

@@ -323,7 +323,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
 
                 if (str == null)
                 {
-                    tog.ErrorString = n == 0 ? ClrController.ErrorLookup((ClrError)(-10000)) : ClrController.ErrorLookup((ClrError)n);
+                    tog.ErrorString = n == 0 ? ClrController.ErrorLookup(ClrError.NoError) : ClrController.ErrorLookup((ClrError)n);
                 }
                 else
                 {
