@@ -211,7 +211,7 @@ namespace Ralronix.CLR.Controller
             _bKeepExecuting = false;
             // Clearing the flag makes the worker leave its loops at the next check. The Done event
             // is raised here, from the stop handler's thread.
-            EndMCMError(unchecked((int)ClrError.ERROR_STOP), ClrController.ErrorLookup(ClrError.ERROR_STOP));
+            EndMCMError((int)ClrError.ERROR_STOP, ClrController.ErrorLookup(ClrError.ERROR_STOP));
         }
 
         public override bool SetParameters(string[] substrs)
@@ -304,7 +304,7 @@ namespace Ralronix.CLR.Controller
 
                             //wait to position robot
                             if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
-                                EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                                EndMCMError((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED, null);
 
                             if (_nCurCmd < 0)   //the responce is done to the _nCurCmd id
                                 EndMCMError(_nCurCmd, null);
@@ -325,7 +325,7 @@ namespace Ralronix.CLR.Controller
                                 break;
 
                             if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
-                                EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                                EndMCMError((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED, null);
                             if (!_bKeepExecuting)
                                 break;
                         }
@@ -390,7 +390,7 @@ namespace Ralronix.CLR.Controller
                                     break;
 
                                 if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
-                                    EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                                    EndMCMError((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED, null);
 
                                 if (_nCurCmd < 0)   //the responce is done to the _nCurCmd id
                                     EndMCMError(_nCurCmd, null);
@@ -409,7 +409,7 @@ namespace Ralronix.CLR.Controller
                                     break;
 
                                 if (!_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true))
-                                    EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                                    EndMCMError((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED, null);
                                 if (!_bKeepExecuting)
                                     break;
                             }
@@ -434,7 +434,7 @@ namespace Ralronix.CLR.Controller
                     _eventContinue.WaitOne(TimeSpan.FromSeconds(120), true);
                     if (_cfgCompensationParms == null)
                     {
-                        EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                        EndMCMError((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED, null);
                         return;
                     }
                     //Since data was already stored uncompensated, I must recompute using uncompensated data
@@ -601,7 +601,7 @@ namespace Ralronix.CLR.Controller
                             }
                             else
                             {
-                                returnCode = unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED); 
+                                returnCode = (int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED; 
                                 message = string.Format(GetLocalStr("MCMCalidationFailed"), confidence);
                                 EndMCMError(returnCode, message);
                             }
@@ -614,7 +614,7 @@ namespace Ralronix.CLR.Controller
                             _nCurCmd = _controller.SetConfig( _cfgCompensationParms, false);
                             if (_nCurCmd < 0 || !_eventContinue.WaitOne(TimeSpan.FromSeconds(120), true) || !_configOk)
                             {
-                                EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), null);
+                                EndMCMError((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED, null);
                                 return;
                             }
                             // The calibration time is recorded once the head has accepted the
@@ -632,13 +632,13 @@ namespace Ralronix.CLR.Controller
                         {
                             // We perfomed all measurement attempts, and we have failed to find
                             // all tooling balls.  We are done.  
-                            returnCode = unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED); 
+                            returnCode = (int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED; 
                             message = GetLocalStr("FailedToMeasureTB");                          
                             EndMCMError(returnCode, message);
                         }
                         else
                         {
-                            returnCode = unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED);
+                            returnCode = (int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED;
                             // A confidence of 0.0 is reported because no result was accepted.
                             message = string.Format(GetLocalStr(_validateConfidence ? "MCMCalidationFailed" : "FailedMCM"), 0.0);
                             EndMCMError(returnCode, message);
@@ -651,7 +651,7 @@ namespace Ralronix.CLR.Controller
             {
                 // Any exception in the run ends the action with the calibration-failed code and
                 // the exception text.
-                EndMCMError(unchecked((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED), ex.Message);
+                EndMCMError((int)ClrError.ERROR_CALIBRATION_RELATIVE_MCM_FAILED, ex.Message);
             }
             finally
             {

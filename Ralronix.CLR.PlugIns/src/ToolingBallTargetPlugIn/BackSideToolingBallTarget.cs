@@ -169,7 +169,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
 
                 // If the worker has not sent its own finish event, this call sends the single
                 // user-abort result.
-                EndMeasTbs(unchecked((int)ClrError.E_USERABORT), Localizer.GetLocalStr("UserCancelled"));
+                EndMeasTbs((int)ClrError.E_USERABORT, Localizer.GetLocalStr("UserCancelled"));
             }
             finally
             {
@@ -440,7 +440,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
             {
                 // Any exception ends the job with the user-abort code, and the exception message
                 // is used as the error string.
-                EndMeasTbs(unchecked((int)ClrError.E_USERABORT), e.Message);
+                EndMeasTbs((int)ClrError.E_USERABORT, e.Message);
             }
             finally
             {
@@ -469,7 +469,7 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                 {
                     // A zero code is looked up as E_NOERROR_CLR. Any other code is looked up as
                     // itself.
-                    geom.ErrorString = (n == 0) ? ClrController.ErrorLookup(unchecked((ClrError)ClrError.E_NOERROR_CLR)) : ClrController.ErrorLookup((ClrError)n);
+                    geom.ErrorString = (n == 0) ? ClrController.ErrorLookup(ClrError.E_NOERROR_CLR) : ClrController.ErrorLookup((ClrError)n);
                 }
                 else
                 {
