@@ -141,7 +141,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
             if (csad != null)
             {
                 // A code of -10000 counts as success here and is normalised to ClrError.Success.
-                vod.Error = (int)csad.ErrorCode != -10000 ? csad.ErrorCode : ClrError.Success;
+                vod.Error = csad.ErrorCode != ClrError.NoError ? csad.ErrorCode : ClrError.Success;
                 vod.ErrorString = csad.ErrorString;
 
                 AsiPoint3D pnt = new AsiPoint3D(csad.X, csad.Y, csad.Z);
@@ -174,7 +174,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
 
                 // Raw points are sent only for successful scans, and before the vector output for
                 // the same index.
-                if (_bReturnPoints && (int)csad.ErrorCode == -10000)
+                if (_bReturnPoints && csad.ErrorCode == ClrError.NoError)
                 {
                     PointOutputGeometry pog = new PointOutputGeometry(csad.ScanData);
                     pog.InputIndex = _nAt - 1;
@@ -295,12 +295,12 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
                 }
                 else
                 {
-                    EndMeasHoles(-10002, String.Format(Localizer.GetLocalStr("HoleFailures"), _nbFailures));
+                    EndMeasHoles((int)ClrError.GeneralSWErrorException, String.Format(Localizer.GetLocalStr("HoleFailures"), _nbFailures));
                 }
             }
             catch (Exception e)
             {
-                EndMeasHoles(-10002, e.Message);
+                EndMeasHoles((int)ClrError.GeneralSWErrorException, e.Message);
             }
             finally
             {
@@ -362,7 +362,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
                 _controller.Stop(_nCurCmd);
 
                 _eventStopped.WaitOne(TimeSpan.FromSeconds(120), true);
-                EndMeasHoles(-10002, Localizer.GetLocalStr("UserCancelled"));
+                EndMeasHoles((int)ClrError.GeneralSWErrorException, Localizer.GetLocalStr("UserCancelled"));
             }
             finally
             {

@@ -213,13 +213,13 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 }
                 else
                 {
-                    result = -10002;
+                    result = (int)ClrError.GeneralSWErrorException;
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(string.Format("Video failed to start. Reason: {0}",ex.Message) );
-                result = -10002;
+                result = (int)ClrError.GeneralSWErrorException;
             }
             
             return result;
