@@ -77,12 +77,7 @@ namespace MiraTro
 		/// <param name="dlgOK">Close because OK button was pressed (used to determine dialog result)</param>
 		void ClearAndClose(bool dlgOK)
 		{
-			if (activeMenu != null)
-			{
-				activeMenu.Selected -= EventHandlerShim.Create(new EventHandler(OnMenuSelected));
-				activeMenu.Dispose();
-				activeMenu = null;
-			}
+			ReleaseMenu();
 
 			if (dlgOK)
 				DialogResult = DialogResult.OK;
@@ -93,9 +88,9 @@ namespace MiraTro
 		}
 
 		/// <summary>
-		/// Release the menu however the form was closed.
+		/// Stop the projected menu and release it; a later call does nothing.
 		/// </summary>
-		protected override void OnFormClosed(FormClosedEventArgs e)
+		void ReleaseMenu()
 		{
 			if (activeMenu != null)
 			{
@@ -103,6 +98,14 @@ namespace MiraTro
 				activeMenu.Dispose();
 				activeMenu = null;
 			}
+		}
+
+		/// <summary>
+		/// Release the menu however the form was closed.
+		/// </summary>
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			ReleaseMenu();
 			base.OnFormClosed(e);
 		}
 

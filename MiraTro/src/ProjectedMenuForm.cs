@@ -119,15 +119,8 @@ public class ProjectedMenuForm : System.Windows.Forms.Form
     /// <param name="dlgOK">Close because OK button was pressed (used to determine dialog result)</param>
     void ClearAndClose(bool dlgOK)
     {
-        // The handler is removed and the menu disposed before the result is set. Because the field
-        // is then nulled, a later call skips this block.
-        if (activeMenu != null)
-        {
-            activeMenu.Selected -= EventHandlerShim.Create(new EventHandler(OnMenuSelected));
-
-            activeMenu.Dispose();
-            activeMenu = null;
-        }
+        // The handler is removed and the menu disposed before the result is set.
+        ReleaseMenu();
 
         if (dlgOK)
             DialogResult = DialogResult.OK;
@@ -138,16 +131,26 @@ public class ProjectedMenuForm : System.Windows.Forms.Form
     }
 
     /// <summary>
-    /// Release the menu however the form was closed.
+    /// Stop the projected menu and release it. Because the field is then nulled, a later call
+    /// does nothing.
     /// </summary>
-    protected override void OnFormClosed(FormClosedEventArgs e)
+    void ReleaseMenu()
     {
         if (activeMenu != null)
         {
             activeMenu.Selected -= EventHandlerShim.Create(new EventHandler(OnMenuSelected));
+
             activeMenu.Dispose();
             activeMenu = null;
         }
+    }
+
+    /// <summary>
+    /// Release the menu however the form was closed.
+    /// </summary>
+    protected override void OnFormClosed(FormClosedEventArgs e)
+    {
+        ReleaseMenu();
         base.OnFormClosed(e);
     }
 

@@ -486,7 +486,7 @@ namespace MiraTro
 				double name = 0.0;
 
 				if (ps.name.Length > 0)
-					Double.TryParse(ps.name.TrimStart('[').TrimEnd(']'), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.NumberFormatInfo.CurrentInfo, out name);
+					Double.TryParse(ps.name.TrimStart('[').TrimEnd(']'), out name);
 
 				FireDisplayContextListChangedEvent(name);
 			}

@@ -998,8 +998,8 @@ namespace Ralronix.CLR.MathLibCS
                     !(dBC2 < GUESS_PT_TOLERANCE))
                 {
                     // The angle at vertex A tests for a degenerate triangle in both point sets.
-                    double angle1 = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, ab1.Dot(ac1) / (dAB1 * dAC1))));
-                    double angle2 = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, ab2.Dot(ac2) / (dAB2 * dAC2))));
+                    double angle1 = ab1.AngleBetween(ac1);
+                    double angle2 = ab2.AngleBetween(ac2);
 
                     // For this guess to be used the triangle formed by the points cannot have an angle closer
                     // than the tolerance to 0 or Pi.

@@ -33,7 +33,7 @@ namespace Ralronix.Core.Math
         public Quaternion(double S, Vector3D V)
         {
             m_S = S;
-            m_V = new Vector3D(V.I, V.J, V.K);
+            m_V = new Vector3D(V);
             // The stored value is rescaled to length 1. For example, (2, (0,0,0)) is stored as (1,
             // (0,0,0)).
             Normalize();
@@ -46,7 +46,7 @@ namespace Ralronix.Core.Math
         public Quaternion(Quaternion inQuat)
         {
             m_S = inQuat.m_S;
-            m_V = new Vector3D(inQuat.m_V.I, inQuat.m_V.J, inQuat.m_V.K);
+            m_V = new Vector3D(inQuat.m_V);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Ralronix.Core.Math
         public void Copy(Quaternion inQuat)
         {
             m_S = inQuat.m_S;
-            m_V = new Vector3D(inQuat.m_V.I, inQuat.m_V.J, inQuat.m_V.K);
+            m_V = new Vector3D(inQuat.m_V);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Ralronix.Core.Math
             get { return m_V; }
             // Setting V rescales S as well, so after the assignment S generally differs from the
             // value it had before.
-            set { m_V = new Vector3D(value.I, value.J, value.K); Normalize(); }
+            set { m_V = new Vector3D(value); Normalize(); }
         }
 
         /// <summary>

@@ -179,10 +179,6 @@ namespace Ralronix.Core.Math
             double cosAngle = System.Math.Cos(angle);
             double sinAngle = System.Math.Sin(angle);
 
-            // unit vector along this vector
-            Vector3D guvh = new Vector3D(this);
-            guvh.Normalize();
-
             Vector3D original = new Vector3D(this);
             Scale(cosAngle);
 
