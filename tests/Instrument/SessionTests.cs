@@ -116,6 +116,8 @@ namespace Ralronix.Tests.Instrument
 			Thread.Sleep(200);
 			Assert.True(_session.StopAll() > 0);
 			Assert.True(WaitFor(() => !_session.IsBusy, 3000), "the stopped move is still active");
+			// The reply event may follow the busy state's end on the reader thread.
+			Assert.True(WaitFor(() => { lock (received) return received.Exists(t => t.TransID == id); }, 3000), "no reply to the stopped move");
 			lock (received)
 			{
 				Assert.Equal(0x1112, (int)received.Single(t => t.TransID == id).ClrCode);
