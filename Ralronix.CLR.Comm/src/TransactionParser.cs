@@ -9,7 +9,7 @@ namespace Ralronix.CLR.Comm
 	{
 		public TransactionParser(uint maj, uint min, uint rev)
 		{
-			_txnBuffer = new byte[144];
+			_txnBuffer = new byte[ClrTransaction.HeaderSize];
 
 			_majorVersion = maj;
 			_minorVersion = min;
@@ -69,15 +69,15 @@ namespace Ralronix.CLR.Comm
 			{
 				if (_state == State.ReadingTxn)
 				{
-					int nRead = _stm.Read(_txnBuffer, _nBufferPos, 144 - _nBufferPos);
+					int nRead = _stm.Read(_txnBuffer, _nBufferPos, ClrTransaction.HeaderSize - _nBufferPos);
 					_nBufferPos += nRead;
 
-					if (_nBufferPos == 144)
+					if (_nBufferPos == ClrTransaction.HeaderSize)
 					{
-						BytePeeker i = new BytePeeker(_txnBuffer);
-						_nAuxByteCount = i.PeekInt(8*16+8);
+						BytePeeker peek = new BytePeeker(_txnBuffer);
+						_nAuxByteCount = peek.PeekInt(ClrTransaction.AuxCountOffset);
 
-						if (_nAuxByteCount < 0 || _nAuxByteCount > int.MaxValue - 144)
+						if (_nAuxByteCount < 0 || _nAuxByteCount > int.MaxValue - ClrTransaction.HeaderSize)
 						{
 							int nBadCount = _nAuxByteCount;
 							_nBufferPos = 0;
@@ -94,10 +94,10 @@ namespace Ralronix.CLR.Comm
 						}
 						else
 						{
-							if(_txnBuffer.Length < _nAuxByteCount + 144)
+							if(_txnBuffer.Length < _nAuxByteCount + ClrTransaction.HeaderSize)
 							{
-								byte[] bytes = new Byte[_nAuxByteCount + 144];
-								Array.Copy(_txnBuffer, bytes, 144);
+								byte[] bytes = new Byte[_nAuxByteCount + ClrTransaction.HeaderSize];
+								Array.Copy(_txnBuffer, bytes, ClrTransaction.HeaderSize);
 								_txnBuffer = bytes;
 							}
 
@@ -108,10 +108,10 @@ namespace Ralronix.CLR.Comm
 
 				if (_state == State.ReadingAux)
 				{
-					int nRead = _stm.Read(_txnBuffer, _nBufferPos, _nAuxByteCount + 144 - _nBufferPos);
+					int nRead = _stm.Read(_txnBuffer, _nBufferPos, _nAuxByteCount + ClrTransaction.HeaderSize - _nBufferPos);
 					_nBufferPos += nRead;
 
-					if (_nBufferPos == 144 + _nAuxByteCount)
+					if (_nBufferPos == ClrTransaction.HeaderSize + _nAuxByteCount)
 					{
 						FireTxn();
 
@@ -142,8 +142,8 @@ namespace Ralronix.CLR.Comm
 		private ClrTransaction CreateTxn()
 		{
 			// Get Txn
-			BytePeeker i = new BytePeeker(_txnBuffer);
-			int nHRESULT = i.PeekInt(0);
+			BytePeeker peek = new BytePeeker(_txnBuffer);
+			int nHRESULT = peek.PeekInt(0);
 
 			// Determine Error Status and Txn
 			ClrCode eTxnType = ClrTransaction.ClrCodeFromHresult(nHRESULT);
@@ -169,7 +169,7 @@ namespace Ralronix.CLR.Comm
 					return new ClrTransaction<TxnClrPosition>(_txnBuffer);
 
 				case ClrCode.GetTargetData:
-					switch ((TargetType)i.PeekEnum(16 * 5 + 4))
+					switch ((TargetType)peek.PeekEnum(16 * 5 + 4))
 					{
 						case TargetType.Trihedral:
 							return new ClrTransaction<TxnClrMeasureTrihedral>(_txnBuffer);
@@ -184,7 +184,7 @@ namespace Ralronix.CLR.Comm
 					}	// End: switch (TargetType)
 
 				case ClrCode.Measure:
-					switch ((TargetType)i.PeekEnum(16 * 5 + 4))
+					switch ((TargetType)peek.PeekEnum(16 * 5 + 4))
 					{
 						case TargetType.JobTape:
 							return new ClrTransaction<TxnClrMeasure<MeasureInputParmsTape, MeasureAuxTapeData>>(_txnBuffer);

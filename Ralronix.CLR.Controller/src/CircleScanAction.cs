@@ -609,7 +609,7 @@ namespace Ralronix.CLR.Controller
 					_guess.Radius,
 					_rAllowedDepth, _rChamferEdge, _rAngleCompare, _updateCenter);
 				AzElRangeQuality lastPoint = null;
-				AzElRangeQuality lastQuality = null;
+				AzElRangeQuality middlePoint = null;
 				MList<AzElRangeQuality> coarseList = new MList<AzElRangeQuality>();
 				//By line, drop duplicate points, then sort the points to account for nadir data (causes the scan
 				//lines to appear out of order)
@@ -641,37 +641,37 @@ namespace Ralronix.CLR.Controller
 					double spacing = _rPointSpacing * 1.01;
 					if (ratio > 0) spacing /= ratio;
 					lastPoint = coarseList[0];
-					lastQuality = coarseList[1];
+					middlePoint = coarseList[1];
 					// A point is kept only when both of its neighbours lie within the spacing.
 					// Because of this, the first and last points of the list are never kept.
 					for (int j = 2; j < coarseList.Count; ++j)
 					{
 						AsiPoint3D currPoint = coarseList[j].ToAsiPoint3D();
-						AsiPoint3D lastPoint2 = lastQuality.ToAsiPoint3D();
+						AsiPoint3D lastPoint2 = middlePoint.ToAsiPoint3D();
 						AsiPoint3D lastPoint1 = lastPoint.ToAsiPoint3D();
 						if (lastPoint1.Distance(lastPoint2) < spacing &&
 							lastPoint2.Distance(currPoint) < spacing)
 						{
-							finalList.Add(lastQuality);
-							sw.WriteLine("Q{3},{0},{1},{2}", lastPoint2.X, lastPoint2.Y, lastPoint2.Z, (int)lastQuality.Quality);
+							finalList.Add(middlePoint);
+							sw.WriteLine("Q{3},{0},{1},{2}", lastPoint2.X, lastPoint2.Y, lastPoint2.Z, (int)middlePoint.Quality);
 						}
-						lastPoint = lastQuality;
-						lastQuality = coarseList[j];
+						lastPoint = middlePoint;
+						middlePoint = coarseList[j];
 					}
 				}
 				sw.Close();
 				strFileName = string.Format("HoleFit-{0}-{1:D2}-{2:D2}-{3:D2}-{4:D2}-{5:D2}-{6}.txt", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, now.Millisecond);
-				double temp;
+				double quality;
 				MList<AzElRangeQuality> filteredPts;
 				//5. filter points and determine the circle
 				bool success = CalculateCircleEdge(strFileName, finalList,
-					_guess, _rAllowedDepth, _rChamferEdge, _rAngleCompare, _updateCenter, out result, out temp,out filteredPts);
+					_guess, _rAllowedDepth, _rChamferEdge, _rAngleCompare, _updateCenter, out result, out quality,out filteredPts);
 				if (!success)
 				{
 					e.Error.ErrorCode = ClrError.ERR_ACT_ERROR_CIRCLESCAN_CIRCLEFIT;
 					e.Error.ErrorString = ClrController.ErrorLookup(e.Error.ErrorCode);
 				}
-				CircleScanActionData ae = new CircleScanActionData(Label, result, temp, filteredPts, e.Error.ErrorCode, e.Error.ErrorString);
+				CircleScanActionData ae = new CircleScanActionData(Label, result, quality, filteredPts, e.Error.ErrorCode, e.Error.ErrorString);
 				FireEventDone(ae);
 			}
 		}

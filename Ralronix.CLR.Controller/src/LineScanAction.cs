@@ -353,15 +353,13 @@ namespace Ralronix.CLR.Controller
 			AsiPoint3DCollection PC = new AsiPoint3DCollection(); // Point candidates
 			for (int LineNumber = 0; LineNumber < _nLineCount+1; LineNumber++)
 			{
-				// Despite its name, EvenLine is true for odd indexes: vertex 0 is at +Coverage,
-				// vertex 1 at -Coverage, and so on.
-				bool EvenLine = (LineNumber%2) == 0 ? false :true;
+				bool OddLine = (LineNumber%2) == 0 ? false :true;
 				
 				// x/y/z
 				double x = LineNumber*rLen;
 				// Alternating sides makes each line cross the path diagonally, from +Coverage to
 				// -Coverage and back.
-				double y = EvenLine ? -this._rCoverage : this._rCoverage;
+				double y = OddLine ? -this._rCoverage : this._rCoverage;
 				AsiPoint3D P = new AsiPoint3D(x,y,0.0);
 				
 				// Perform transform

@@ -320,7 +320,7 @@ namespace Ralronix.CLR.Controller
 
             // Angle between the two end-point vectors, not the azimuth difference alone. It is NaN
             // if either range is zero, because m1*m2 is then zero.
-            double azimuth = Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot / Math.Sqrt(m1 * m2))));
+            double angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot / Math.Sqrt(m1 * m2))));
 
             // Rounded up, so a part step still costs a whole point. For example, dist 1.0 with
             // spacing 0.3 gives 4 points.
@@ -330,7 +330,7 @@ namespace Ralronix.CLR.Controller
             double scanTime = numPoints / xscan.DataRate;
 
             // Scan angular rate
-            xscan.ScanRate = azimuth / scanTime;
+            xscan.ScanRate = angle / scanTime;
         }
 
         ////////////////////////////////////////////////////

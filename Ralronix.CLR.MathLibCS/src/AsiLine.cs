@@ -196,16 +196,16 @@ namespace Ralronix.CLR.MathLibCS
             AsiPlane plnY = new AsiPlane(ln.Point, ln.Vector.Cross(normalN));
 
             // intersect
-            AsiPoint3D ptTmpClosestOnLn = Intersect(plnY);
-            AsiPoint3D ptTmpClosestOnThis = ln.Intersect(plnX);
+            AsiPoint3D ptTmpClosestOnThis = Intersect(plnY);
+            AsiPoint3D ptTmpClosestOnLn = ln.Intersect(plnX);
 
             // fill input points
-            if (ptClosestOnThis != null) ptClosestOnThis.XYZ(ptTmpClosestOnLn.X, ptTmpClosestOnLn.Y, ptTmpClosestOnLn.Z);
-            if (ptClosestOnLn != null)  ptClosestOnLn.XYZ(ptTmpClosestOnThis.X, ptTmpClosestOnThis.Y, ptTmpClosestOnThis.Z);
+            if (ptClosestOnThis != null) ptClosestOnThis.XYZ(ptTmpClosestOnThis.X, ptTmpClosestOnThis.Y, ptTmpClosestOnThis.Z);
+            if (ptClosestOnLn != null)  ptClosestOnLn.XYZ(ptTmpClosestOnLn.X, ptTmpClosestOnLn.Y, ptTmpClosestOnLn.Z);
 
             // For intersecting lines both closest points coincide. Otherwise the midpoint of the
             // common perpendicular is returned.
-            return (ptTmpClosestOnLn + ptTmpClosestOnThis) / 2;
+            return (ptTmpClosestOnThis + ptTmpClosestOnLn) / 2;
         }
 
         /// <summary>

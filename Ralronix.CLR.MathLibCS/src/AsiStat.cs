@@ -492,9 +492,9 @@ namespace Ralronix.CLR.MathLibCS
 				{
 	            
 					// subtract the one being replaced
-					double turud = _arrVals[_nIndex];
-					_sum -= turud;
-					_ssq -= turud*turud;
+					double dropped = _arrVals[_nIndex];
+					_sum -= dropped;
+					_ssq -= dropped*dropped;
 					
 					// add the one being added
 					_arrVals[_nIndex] = d;
@@ -503,7 +503,7 @@ namespace Ralronix.CLR.MathLibCS
 					
 					// if the one we are throwing away is my min or max, then recalc
 					// or if the new one is outside the current range, recalc
-					if (turud == _min || turud == _max || d > _max || d < _max)
+					if (dropped == _min || dropped == _max || d > _max || d < _max)
 					{
 						RecalcMinMax();
 					}

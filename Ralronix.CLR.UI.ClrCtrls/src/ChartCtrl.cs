@@ -442,7 +442,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
 			// "F2".
 			int exponent = (int) Math.Floor(Math.Log10(actualDiv));
 			double rRangeAxis = rYAxisMax - rYAxisMin;
-			double dcongY = (double) rectChart.Height / (p-1);
+			double rTickSpacingY = (double) rectChart.Height / (p-1);
 			StringFormat sfRight = new StringFormat();
 			sfRight.Alignment = StringAlignment.Far;
 			sfRight.LineAlignment = StringAlignment.Center;
@@ -450,7 +450,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
 			{
 				double rYVal = rYAxisMin + rRangeAxis * ((double) i/(p-1));
 				string strVal = rYVal.ToString("F" + (exponent<0 ? -exponent : 0));
-				PointF ptY = new PointF(rectChart.Left,rectChart.Bottom-(int) (dcongY*i));
+				PointF ptY = new PointF(rectChart.Left,rectChart.Bottom-(int) (rTickSpacingY*i));
 				g.DrawString(strVal,ftTicks,TextBrush,ptY,sfRight);
 				g.DrawLine(_pnBlackDashed,ptY,new PointF(rectChart.Right,ptY.Y));
 			}

@@ -63,14 +63,11 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 * file) or using an existing one.  We do the latter by copying the
                 * current version to a temp file and reading from that.
                 */
-                bool bNewFile			= false;
+                bool bExistingFile			= false;
 
-                // bNewFile is set true when the log already exists; from here on, true means
-                // "rebuild from the copied file", and false means "write header, entries and
-                // trailer from scratch".
                 if( File.Exists( m_strLogfileName ) == true )
                 {
-                    bNewFile		= true;
+                    bExistingFile		= true;
                     strSourceName	= Path.GetTempFileName();
 
                     // The copy must come first because the writer below opens the log with append
@@ -102,7 +99,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 /*
                 * Create the log file header, but only if we're not using an existing file
                 */
-                if( sw != null && bNewFile == false )
+                if( sw != null && bExistingFile == false )
                 {
                     bUpdate				= WriteHeader( sw, dtNow );
                 }
@@ -114,7 +111,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 {
                     string strLine;
 
-                    if( bNewFile == false )
+                    if( bExistingFile == false )
                     {
                         /*
                         * Update the table of contents, if so specified
@@ -171,7 +168,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 /*
                 * Now finish it all off
                 */
-                if( bUpdate == true && bNewFile == false )
+                if( bUpdate == true && bExistingFile == false )
                 {
                     bUpdate		= WriteTrailer( sw );
                 }

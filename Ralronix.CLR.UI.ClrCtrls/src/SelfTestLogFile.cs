@@ -114,12 +114,12 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 // The delta is measured minus nominal in internal linear units and is converted to
                 // user units before formatting. For example, 100.05 measured against 100 nominal
                 // gives 0.05 internal units before conversion.
-                string fmtSeekbar = _session.Prefs.DisplayFormat.FormatLinearToString(_session.Prefs.DisplayFormat.LinearUnitsToUserUnits(
+                string fmtRefArmDelta = _session.Prefs.DisplayFormat.FormatLinearToString(_session.Prefs.DisplayFormat.LinearUnitsToUserUnits(
                     m_results.RefArmLength - m_results.Constants.RefArmNominal
                     ));
 
                 string s = String.Format("<td width=225 height=1 valign=middle><b><font face=Arial size=1>{0} {1}</font></b></td>\n",
-                     fmtSeekbar,
+                     fmtRefArmDelta,
                      strUnits
                     );
 

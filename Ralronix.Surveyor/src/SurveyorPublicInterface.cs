@@ -47,11 +47,11 @@ namespace Ralronix.Surveyor
                 {
                     try
                     {
-                       Boolean temp = _publicInterface.Connected;
+                       Boolean connected = _publicInterface.Connected;
                        // Reading Running forces a round trip to the remote environment, so a dead
                        // channel throws here even when the cached flag still says connected.
                        Boolean p = _environment.Running;
-                       return temp;
+                       return connected;
                     }
                     catch
                     {

@@ -409,9 +409,9 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
                     foreach (CalDriveFileMeasurement meas in _toolingBallData.Measurements)
                         meas.Calibrate(false, tmapper);
 
-                    List<CalDriveFile> hqc = new List<CalDriveFile>();
-                    hqc.Add(_toolingBallData);
-                    // One identity matrix pairs with the single data file in hqc.
+                    List<CalDriveFile> driveFiles = new List<CalDriveFile>();
+                    driveFiles.Add(_toolingBallData);
+                    // One identity matrix pairs with the single data file in driveFiles.
                     List<AsiTransformationMatrix> iMatrix = new List<AsiTransformationMatrix>();
                     iMatrix.Add(new AsiTransformationMatrix());
 
@@ -421,7 +421,7 @@ namespace Ralronix.CLR.PlugIns.MCMTargetPlugIn
                     
                     
                     bool b = MCMCalibrationAction.EvaluateMCM(_controller.Session, tmapper,
-                        hqc, iMatrix, _cfgCompensationParms, out proposedTB, out proposedCal, out confidence);
+                        driveFiles, iMatrix, _cfgCompensationParms, out proposedTB, out proposedCal, out confidence);
 
                     if (b)
                     {

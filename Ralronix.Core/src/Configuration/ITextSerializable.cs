@@ -2,16 +2,13 @@ using System;
 
 namespace Ralronix.Core.Configuration
 {
-    /// <summary>
-    /// Type here is the generic parameter, not System.Type.
-    /// </summary>
-    public interface ITextSerializable<Type>
+    public interface ITextSerializable<T>
     {
         string Write();
 
         /// <summary>
         /// Returns the object rebuilt from text produced by Write.
         /// </summary>
-        Type Read(string data);
+        T Read(string data);
     }
 }

@@ -262,15 +262,13 @@ namespace Ralronix.Core.Math
         /// <returns></returns>
         public Matrix GetMatrix()
         {
-            // The local names are shifted against the fields: x2 holds S squared, and y2, z2 and
-            // w2 hold the squares of I, J and K.
-            double x2, y2, z2, w2, xy, xz, yz, wx, wy, wz;
+            double w2, x2, y2, z2, xy, xz, yz, wx, wy, wz;
             double[,] elem = new double[4, 4];
 
-            x2 = this.m_S * this.m_S;
-            y2 = this.m_V.I * this.m_V.I;
-            z2 = this.m_V.J * this.m_V.J;
-            w2 = this.m_V.K * this.m_V.K;
+            w2 = this.m_S * this.m_S;
+            x2 = this.m_V.I * this.m_V.I;
+            y2 = this.m_V.J * this.m_V.J;
+            z2 = this.m_V.K * this.m_V.K;
             // The w terms carry a minus sign, so the 3x3 block is the standard rotation matrix for
             // column vectors and matches Transform. For example, elem[0,1] = 2*(I*J - S*K).
             wx = -this.m_S * this.m_V.I;
@@ -281,15 +279,15 @@ namespace Ralronix.Core.Math
             yz = this.m_V.J * this.m_V.K;
             // The diagonal equals 1 - 2*(J^2 + K^2) and similar only when the quaternion has unit
             // length.
-            elem[0, 0] = ((x2 + y2) - z2) - w2;
+            elem[0, 0] = ((w2 + x2) - y2) - z2;
             elem[0, 1] = 2.0 * (xy + wz);
             elem[0, 2] = 2.0 * (xz - wy);
             elem[1, 0] = 2.0 * (xy - wz);
-            elem[1, 1] = ((x2 - y2) + z2) - w2;
+            elem[1, 1] = ((w2 - x2) + y2) - z2;
             elem[1, 2] = 2.0 * (yz + wx);
             elem[2, 0] = 2.0 * (xz + wy);
             elem[2, 1] = 2.0 * (yz - wx);
-            elem[2, 2] = ((x2 - y2) - z2) + w2;
+            elem[2, 2] = ((w2 - x2) - y2) + z2;
             // The fourth row and column are those of the identity, so the matrix has no
             // translation.
             elem[3, 2] = elem[3, 1] = elem[3, 0] = 0.0;

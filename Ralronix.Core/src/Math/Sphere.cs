@@ -109,7 +109,7 @@ namespace Ralronix.Core.Math
 	        if (n < 3)
 		        return -2;	// impossible to compute a valid sphere with less than 3 points
 
-            double insert1, insert2, insert3;
+            double ptX, ptY, ptZ;
 
 	        double[] centroid = new double[4];
 	        double[] center = new double[4];
@@ -128,20 +128,20 @@ namespace Ralronix.Core.Math
                     if (pointSet[i] is Coordinate)
                     {
                         Coordinate coord = pointSet[i] as Coordinate;
-                        insert1 = coord.X;
-                        insert2 = coord.Y;
-                        insert3 = coord.Z;
+                        ptX = coord.X;
+                        ptY = coord.Y;
+                        ptZ = coord.Z;
                     }
                     else
                     {
                         NamedCoord3D coord = pointSet[i] as NamedCoord3D;
-                        insert1 = coord.X;
-                        insert2 = coord.Y;
-                        insert3 = coord.Z;
+                        ptX = coord.X;
+                        ptY = coord.Y;
+                        ptZ = coord.Z;
                     }
-			        centroid[0] += insert1;
-			        centroid[1] += insert2;
-			        centroid[2] += insert3;
+			        centroid[0] += ptX;
+			        centroid[1] += ptY;
+			        centroid[2] += ptZ;
 		        }
 
 		        for(i=0; i<3; i++)
@@ -166,20 +166,20 @@ namespace Ralronix.Core.Math
                         if (pointSet[i] is Coordinate)
                         {
                             Coordinate coord = pointSet[i] as Coordinate;
-                            insert1 = coord.X;
-                            insert2 = coord.Y;
-                            insert3 = coord.Z;
+                            ptX = coord.X;
+                            ptY = coord.Y;
+                            ptZ = coord.Z;
                         }
                         else
                         {
                             NamedCoord3D coord = pointSet[i] as NamedCoord3D;
-                            insert1 = coord.X;
-                            insert2 = coord.Y;
-                            insert3 = coord.Z;
+                            ptX = coord.X;
+                            ptY = coord.Y;
+                            ptZ = coord.Z;
                         }
-				        x = insert1 - center[0];
-				        y = insert2 - center[1];
-				        z = insert3 - center[2];
+				        x = ptX - center[0];
+				        y = ptY - center[1];
+				        z = ptZ - center[2];
 				        dist = System.Math.Sqrt(x*x + y*y + z*z);
 				        // A point sitting on the current centre has no direction and is skipped
 				        // instead of dividing by zero.
@@ -224,22 +224,22 @@ namespace Ralronix.Core.Math
                     if (pointSet[i] is Coordinate)
                     {
                         Coordinate coord = pointSet[i] as Coordinate;
-                        insert1 = coord.X;
-                        insert2 = coord.Y;
-                        insert3 = coord.Z;
+                        ptX = coord.X;
+                        ptY = coord.Y;
+                        ptZ = coord.Z;
                     }
                     else
                     {
                         NamedCoord3D coord = pointSet[i] as NamedCoord3D;
-                        insert1 = coord.X;
-                        insert2 = coord.Y;
-                        insert3 = coord.Z;
+                        ptX = coord.X;
+                        ptY = coord.Y;
+                        ptZ = coord.Z;
                     }
 
                     double t;
-                    x = insert1;
-			        y = insert2;
-			        z = insert3;
+                    x = ptX;
+			        y = ptY;
+			        z = ptZ;
 			        // Least squares on x^2 + y^2 + z^2 + ax + by + cz + d = 0: the matrix holds
 			        // the sums of products of x, y, z and 1, and the right side holds -sum(v t).
 			        t = (x*x + y*y + z*z);

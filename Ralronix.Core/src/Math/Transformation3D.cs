@@ -606,11 +606,9 @@ namespace Ralronix.Core.Math
 			Vector3D newY = newZ ^ inNewXZPlane;
 			Vector3D newX = newZ ^ newY;
 
-			// The names oldZ and oldY hold the X and Z axes here; the steps below rely on those
-			// values, not on the names.
-			Vector3D oldZ = new Vector3D(1.0, 0.0, 0.0);
+			Vector3D xAxis = new Vector3D(1.0, 0.0, 0.0);
 
-			Vector3D oldY = new Vector3D(0.0, 0.0, 1.0);
+			Vector3D zAxis = new Vector3D(0.0, 0.0, 1.0);
 
 			// If any component of newX points against the requested plane vector, the cross
 			// product is reversed so newX is flipped.
@@ -619,7 +617,7 @@ namespace Ralronix.Core.Math
 
 			double rotAng, mag1, mag2;
 
-			rotAng = oldZ.GetAngleBetweenVectors(newX);
+			rotAng = xAxis.GetAngleBetweenVectors(newX);
 			// At 0 or pi the cross product inside RotationFromVectors is zero and has no axis, so
 			// the identity or a half-turn about Y is used instead.
 			if (rotAng == 0.0 || System.Math.Round(rotAng, 12) == System.Math.Round(System.Math.PI, 12))
@@ -633,16 +631,16 @@ namespace Ralronix.Core.Math
 			}
 			else
 			{
-				this.RotationFromVectors(oldZ, newX);
+				this.RotationFromVectors(xAxis, newX);
 			}
 
-			Vector3D y0 = this.Transform(oldY);
+			Vector3D z0 = this.Transform(zAxis);
 
 			Matrix baseRot = this.GetMatrix();
 
 			// Both signs of the angle about X are tried below, and whichever brings the
 			// transformed axis closer to newZ is kept.
-			double rotAng2 = newZ.GetAngleBetweenVectors(y0);
+			double rotAng2 = newZ.GetAngleBetweenVectors(z0);
 
 			double[,] temp = new double[,] {{1.0, 0.0, 0.0, 0.0},
 				{0.0, System.Math.Cos(rotAng2), System.Math.Sin(rotAng2), 0.0},
@@ -660,14 +658,14 @@ namespace Ralronix.Core.Math
 
 			this.FromMatrix(compRot * baseRot);
 
-			Vector3D y2 = this.Transform(oldY);
+			Vector3D z2 = this.Transform(zAxis);
 
 			this.FromMatrix(compRot2 * baseRot);
 
-			Vector3D y3 = this.Transform(oldY);
+			Vector3D z3 = this.Transform(zAxis);
 
-			mag1 = newZ.GetAngleBetweenVectors(y2);
-			mag2 = newZ.GetAngleBetweenVectors(y3);
+			mag1 = newZ.GetAngleBetweenVectors(z2);
+			mag2 = newZ.GetAngleBetweenVectors(z3);
 
 			// When mag1 is not smaller, the compRot2 result loaded above is kept.
 			if (mag1 < mag2)
