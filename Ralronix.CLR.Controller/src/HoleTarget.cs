@@ -94,33 +94,30 @@ namespace Ralronix.CLR.Controller
         /// Each field's starting value matches the default in HoleTargetDescriptor, so a new target
         /// and a Reset target hold the same settings.
         /// </summary>
-        private double _rDiameter = 0.0254;
-        private double _rClearanceZone = 0.005;
-        private int _nScanLines = 9;
-        private int _nStacking = 4;
-        private double _rPointSpacing = 0.0001;
-        private double _rScanQualityThreshold = 30;
+        private double _rDiameter = HoleTargetDescriptor.DEFAULT_DIAMETER;
+        private double _rClearanceZone = HoleTargetDescriptor.DEFAULT_CLEARANCEZONE;
+        private int _nScanLines = HoleTargetDescriptor.DEFAULT_SCANLINES;
+        private int _nStacking = HoleTargetDescriptor.DEFAULT_STACKING;
+        private double _rPointSpacing = HoleTargetDescriptor.DEFAULT_POINTSPACING;
+        private double _rScanQualityThreshold = HoleTargetDescriptor.DEFAULT_QUALITY;
         /// <summary>
         /// Starts at 0, the same as the Chamfer default.
         /// </summary>
         private double _rChamferEdge;
-        private int _sphereIterations = 100;
-        private int _minimumPlaneFitPoints = 100;
-        private double _allowedDeviationFromFitPlane = 0.00025;
-        private double _convergenceThreshold = 1e-8;
-        private double _nbSigmaCircleFitRejection = 3;
-        /// <summary>
-        /// 15 degrees in radians, matching DEFAULT_ANGLETONOMINALREJECTION.
-        /// </summary>
-        private double _angleToNominalRejection = 0.2617993877991494;
-        private int _pointsInThreshold = 10;
-        private double _radiusFactor = 0.5;
+        private int _sphereIterations = HoleTargetDescriptor.DEFAULT_SPHEREITERATIONS;
+        private int _minimumPlaneFitPoints = HoleTargetDescriptor.DEFAULT_MINIMUMPLANEFITPOINTS;
+        private double _allowedDeviationFromFitPlane = HoleTargetDescriptor.DEFAULT_ALLOWEDDEVIATIONFROMFITPLANE;
+        private double _convergenceThreshold = HoleTargetDescriptor.DEFAULT_CONVERGENCETHRESHOLD;
+        private double _nbSigmaCircleFitRejection = HoleTargetDescriptor.DEFAULT_NBSIGMACIRCLEFITREJECTION;
+        private double _angleToNominalRejection = HoleTargetDescriptor.DEFAULT_ANGLETONOMINALREJECTION;
+        private int _pointsInThreshold = HoleTargetDescriptor.DEFAULT_POINTSINTHRESHOLD;
+        private double _radiusFactor = HoleTargetDescriptor.DEFAULT_RADIUSFACTOR;
         /// <summary>
         /// Compared against the fit quality in rha_OnActionComplete; it is a separate value from
         /// _rScanQualityThreshold.
         /// </summary>
-        private double _holeQuality = 77;
-        private bool _circle = true;
+        private double _holeQuality = HoleTargetDescriptor.DEFAULT_HOLEQUALITY;
+        private bool _circle = HoleTargetDescriptor.DEFAULT_CIRCLE;
         private bool _centerPoint;
         private bool _vector;
 
@@ -683,7 +680,7 @@ namespace Ralronix.CLR.Controller
     internal class HoleTargetDescriptor : ITargetDescriptor
     {
         /// <summary>
-        /// Also the starting values of the HoleTarget fields; both copies must change together.
+        /// Also the starting values of the HoleTarget fields.
         /// </summary>
         internal const double DEFAULT_DIAMETER = 0.0254;
         internal const double DEFAULT_CLEARANCEZONE = 0.005;
@@ -722,7 +719,7 @@ namespace Ralronix.CLR.Controller
                                                           new SettingDescriptor("Diameter", Properties.Resources.DIAMETER,  Properties.Resources.DIAMETERDESCRIPTION, Properties.Resources.HOLECATEGORY, false,
                                                                                 typeof(double), SettingDescriptor.SettingUnitType.Length, DEFAULT_DIAMETER),
                                                           new SettingDescriptor("Chamfer", Properties.Resources.CHAMFER, Properties.Resources.CHAMFERDESCRIPTION, Properties.Resources.HOLECATEGORY, false,
-                                                                                typeof(double), SettingDescriptor.SettingUnitType.Length, 0.0),
+                                                                                typeof(double), SettingDescriptor.SettingUnitType.Length, DEFAULT_CHAMFEREDEDGE),
                                                           new SettingDescriptor("ClearanceZone", Properties.Resources.CLEARANCEZONE, Properties.Resources.CLEARANCEZONEDESCRIPTION, Properties.Resources.SCAN, false,
                                                                                 typeof(double), SettingDescriptor.SettingUnitType.Length, DEFAULT_CLEARANCEZONE),
                                                           new SettingDescriptor("ScanLines", Properties.Resources.SCANLINES, Properties.Resources.SCANLINESDESRIPTION, Properties.Resources.SCAN, false,
