@@ -23,13 +23,13 @@ namespace Ralronix.CLR.Comm
         #region Private data members.
         private Connection _connection = new Connection();
         private TransIdFactory _idGen = new TransIdFactory();
-        private TransactionParser _parser = new TransactionParser((uint)5, (uint)1, (uint)5);
+        private TransactionParser _parser = new TransactionParser(5, 1, 5);
         private Preferences _prefs = new Preferences();
         private List<int> _listActiveTransIDs = new List<int>();
         private bool _bInGroup = false;
 
         private bool _bInitialzingStateVariables = false;
-        private TxnVersion _txnVersion = new TxnVersion((uint)0, (uint)0, (uint)0, TxnVersion.VersionType.Release);
+        private TxnVersion _txnVersion = new TxnVersion(0, 0, 0, TxnVersion.VersionType.Release);
         private UserLevel _userLevel;
         
         private double _rMostRecentLinearity = Double.NaN;

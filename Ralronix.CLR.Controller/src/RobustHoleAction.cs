@@ -178,7 +178,7 @@ namespace Ralronix.CLR.Controller
         public double PointSpacing
         {
             get { return _rPointSpacing; }
-            set { _rPointSpacing = (double)value; }
+            set { _rPointSpacing = value; }
         }
 
 

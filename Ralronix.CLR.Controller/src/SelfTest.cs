@@ -208,7 +208,7 @@ namespace Ralronix.CLR.Controller
                 // GeneralTimeout elapses, which counts as a timeout.
                 _bContinue = meths[(int)_state]();
                 if (_bContinue)
-                    _bTimedOut = !_eventProceed.WaitOne((int)_controller.Session.Prefs.GeneralTimeout, true);
+                    _bTimedOut = !_eventProceed.WaitOne(_controller.Session.Prefs.GeneralTimeout, true);
             } while (_bContinue && !_bTimedOut && !_bUserCancel && _state != State.Finished);
 
             //

@@ -167,7 +167,7 @@ namespace Ralronix.CLR.Controller
 		{
 			Vector = new AzElRangeVector();
 			// A zero radius is the default until a caller sets one.
-			Radius = (double) 0.0;
+			Radius = 0.0;
 		}
 
 		public InputGeometryCircle(AzElRangeVector vec,

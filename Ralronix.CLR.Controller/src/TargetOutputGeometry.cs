@@ -154,7 +154,7 @@ namespace Ralronix.CLR.Controller
 		public CircleOutputGeometry()
 		{
 			Vector = new AzElRangeVectorQuality();
-			Radius = (double) 0.0;
+			Radius = 0.0;
 		}
 		public CircleOutputGeometry(AzElRangeVectorQuality vec,
 									double rad)

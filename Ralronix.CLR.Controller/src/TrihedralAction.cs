@@ -167,9 +167,7 @@ namespace Ralronix.CLR.Controller
 		/// <returns>The log file line</returns>
 		public override string LogFileString()
 		{
-			// fmt is never used, and the angles and range are written as raw doubles with no unit
-			// conversion.
-			DisplayFormat fmt = DisplayFormat.TheInstance;
+			// The angles and range are written as raw doubles with no unit conversion.
 			return string.Format(
 					 "{0}, {1}, {2}, {3}, {4}, {5}, {6}",
 					base.ToString(),Azimuth,Elevation,

@@ -181,7 +181,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
             if (OnTargetFinished != null)
             {
                 TargetOutputGeometry tog = new TargetOutputGeometry();
-                tog.Error = (ClrError)(n != 0 ? n : 0);
+                tog.Error = (ClrError)n;
                 if (str == null)
                     tog.ErrorString = n == 0 ? ClrController.ErrorLookup(ClrError.Success) : ClrController.ErrorLookup((ClrError)n);
                 else

@@ -319,7 +319,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
             if (OnTargetFinished != null)
             {
                 TargetOutputGeometry tog = new TargetOutputGeometry();
-                tog.Error = (ClrError)(n == 0 ? 0 : n);
+                tog.Error = (ClrError)n;
 
                 if (str == null)
                 {

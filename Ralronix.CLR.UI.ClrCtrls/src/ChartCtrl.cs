@@ -418,8 +418,8 @@ namespace Ralronix.CLR.UI.ClrCtrls
 				else
 					range = 10;
 				range = range * Math.Pow(10.0,order);
-				rYAxisMax = (double) range * Math.Ceiling(_rYMax/range);
-				rYAxisMin = (double) range * Math.Floor(_rYMin/range);
+				rYAxisMax = range * Math.Ceiling(_rYMax/range);
+				rYAxisMin = range * Math.Floor(_rYMin/range);
 				int divisions = (int) ((rYAxisMax - rYAxisMin)/range + 1);
 
 				if(divisions <= n)
@@ -526,8 +526,8 @@ namespace Ralronix.CLR.UI.ClrCtrls
 				else
 					range = 10;
 				range = range * Math.Pow(10.0,order);
-				rXAxisMax = (double) range * Math.Ceiling(xMax/range);
-				rXAxisMin = (double) range * Math.Floor(xMin/range);
+				rXAxisMax = range * Math.Ceiling(xMax/range);
+				rXAxisMin = range * Math.Floor(xMin/range);
 				divisions = (int) ((rXAxisMax - rXAxisMin)/range + 1);
 				if(divisions <= n)
 				{
@@ -682,9 +682,8 @@ namespace Ralronix.CLR.UI.ClrCtrls
 			rMax = double.NaN;
 			if(vals==null || vals.Length==0) return;
 			rMin = rMax = vals[0];
-			foreach(var rVal in vals)
+			foreach(float val in vals)
 			{
-				float val = rVal;
 				rMin = Math.Min(rMin,val);
 				rMax = Math.Max(rMax,val);
 			}

@@ -266,14 +266,14 @@ namespace Ralronix.CLR.UI.ClrCtrls
 			// Limit2 label is then drawn below its marker.
 			int nTxtSpacing = (sz1.Width + sz2.Width) / 2 + 1;
 
-			gfx.DrawString(strLimit1, Font, BlackBrush, (float)rLimit1Loc, (float)nHalfWay - nHalfnTickH + 1, _sfBottomCenter);
+			gfx.DrawString(strLimit1, Font, BlackBrush, rLimit1Loc, (float)nHalfWay - nHalfnTickH + 1, _sfBottomCenter);
 			
 			if(!_bSingleLimit)
 			{
 				if(Math.Abs(rLimit1Loc - rLimit2Loc) > nTxtSpacing)
-					gfx.DrawString(strLimit2, Font, BlackBrush, (float)rLimit2Loc, (float)nHalfWay - nHalfnTickH + 1, _sfBottomCenter);
+					gfx.DrawString(strLimit2, Font, BlackBrush, rLimit2Loc, (float)nHalfWay - nHalfnTickH + 1, _sfBottomCenter);
 				else
-					gfx.DrawString(strLimit2, Font, BlackBrush, (float)rLimit2Loc, (float)nHalfWay + nHalfnTickH + 8, _sfTopCenter);
+					gfx.DrawString(strLimit2, Font, BlackBrush, rLimit2Loc, (float)nHalfWay + nHalfnTickH + 8, _sfTopCenter);
 			}
 		}
 

@@ -133,8 +133,7 @@ namespace Ralronix.CLR.PlugIns.HoleTargetPlugIn
             // ClrProgFinished is mapped to 0 so that EndMeasEdge treats it as success and looks up
             // the finished text; any other code is passed through as its numeric value.
             int n = (pad.ErrorCode != Core.ClrError.ClrProgFinished ? (int)(pad.ErrorCode) : 0);
-            string str = null;
-            EndMeasEdge(n, str);
+            EndMeasEdge(n, null);
         }
         /// <summary>
         /// n is a ClrError value or 0 for success. When str is null the error text is looked up

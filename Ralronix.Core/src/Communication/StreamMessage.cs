@@ -178,7 +178,7 @@ namespace Ralronix.Core.Communication
                 type = BitConverter.ToUInt16(b, 0);
             }
 
-            return (int) (length + i);
+            return length + i;
         }
 
         public bool Equals(StreamMessage other)

@@ -246,7 +246,7 @@ namespace Ralronix.Core.Math
 			Matrix inMatrix = new Matrix(numCoefs, ATA);
 			// The normal equations are solved by full inversion, which fails on collinear or
 			// duplicated point layouts.
-			if((int)inMatrix.Inverse() < 0)
+			if(inMatrix.Inverse() < 0)
 		/* Error in the Matrix inversion routine */
 				return(-3);
 

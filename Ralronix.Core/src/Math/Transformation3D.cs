@@ -315,7 +315,7 @@ namespace Ralronix.Core.Math
 		public int Inverse()
 		{
 			Matrix imatrix = new Matrix(this);
-			if((int)imatrix.Inverse() < 0)
+			if(imatrix.Inverse() < 0)
 /* Matrix not invertible */
 				return -1;
 			// The inverse has the same 4x4 size, so FromMatrix is expected to accept it.
