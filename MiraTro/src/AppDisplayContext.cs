@@ -83,7 +83,7 @@ namespace MiraTro
 				foreach(ILaser3D current in this)
 				{
 					if(current.Laser2D.SerialNumber == laserSerial)
-						return current as ILaser3D;
+						return current;
 				}
 				return null;
 			}

@@ -36,7 +36,7 @@ namespace MiraTro
                 var currentLaser = pSet[i].Laser2D;
                 ListViewItem	item		= new ListViewItem(new string[]{currentLaser.SerialNumber, "N/A", "N/A"});
                 // Celsius to Fahrenheit to match the column header: 25 gives 77.
-                double temperature = (double)currentLaser.Temperature * 1.8 + 32.0;
+                double temperature = currentLaser.Temperature * 1.8 + 32.0;
                 item.SubItems[1].Text = temperature.ToString();
                 item.SubItems[2].Text = currentLaser.ManufactureDate.Date.ToString(); 
                 if (pSet[i].Model.Valid)
@@ -116,7 +116,7 @@ namespace MiraTro
                         {
                             string locationName		= "";
                             bool locationCancelled	= false;
-                            if (pSet.PopManualTargetLocationForm(serialNum, ref locationName, ref locationCancelled) && ((ITargetsBasedSystem) pSet[serialNum]).Model.Valid)
+                            if (pSet.PopManualTargetLocationForm(serialNum, ref locationName, ref locationCancelled) && pSet[serialNum].Model.Valid)
                                         checkedIt=true;
                         }
                     }

@@ -857,7 +857,7 @@ namespace MiraTro
 				new Obratec.CoreLaser.Targets.ILaserTarget[numTarget];
 			for (int j = 0; j < numTarget; j++)
 			{
-				oldTarget[j] = (Obratec.CoreLaser.Targets.ILaserTarget)laser.Targets[j];
+				oldTarget[j] = laser.Targets[j];
 			}
 
 			//  pbt contains the list of previously cal'd and user input array

@@ -361,7 +361,7 @@ namespace MiraTro
 						}
 						catch (System.Exception eMax)
 						{
-							MessageBox.Show(String.Format("LeaseLasers exception caught. message: " + eMax.Message, new object[0]), "Error Leasing Laser", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+							MessageBox.Show(String.Format("LeaseLasers exception caught. message: " + eMax.Message), "Error Leasing Laser", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 							continue;
 						}
 					}
@@ -391,7 +391,7 @@ namespace MiraTro
 
 				// Create the 3D object
 				Laser3D laserObject = aLaser.CreateLocalObject(typeof(Laser3D), myRealLaser[i]) as Laser3D;
-				leasedLasers.Add(laserObject as Laser3D);
+				leasedLasers.Add(laserObject);
 			}
 			#endregion
 			return true;
@@ -816,7 +816,7 @@ namespace MiraTro
 
 				try
 				{
-					ILaser2D a2DLaser = ((ITargetsBasedSystem) context[projectorsWithFrames[i]]).Laser2D;
+					ILaser2D a2DLaser = context[projectorsWithFrames[i]].Laser2D;
 
 					// Here we simply need to create a frame and add a changed event handler to that frame
 					// for frames, we won't be doing any setting so don't add a set frame method!
@@ -1144,8 +1144,8 @@ namespace MiraTro
 			ProjectorSet ps = this.projSets[index] as ProjectorSet;
 			for (int i = 0; i < ps.Count; i++)
 			{
-				ps.UpdateCalTargetsUsingModel((ps[i] as ITargetsBasedSystem).Laser2D.SerialNumber);
-				ps.UpdateDriftTargetsUsingModel((ps[i] as ITargetsBasedSystem).Laser2D.SerialNumber);
+				ps.UpdateCalTargetsUsingModel(ps[i].Laser2D.SerialNumber);
+				ps.UpdateDriftTargetsUsingModel(ps[i].Laser2D.SerialNumber);
 			}
 		}
 

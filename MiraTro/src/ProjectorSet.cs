@@ -156,12 +156,12 @@ namespace MiraTro
             ILaser2D laser2 = laser3.Laser2D;
             if (laser2.ProjectorFrame == null)
             {
-                laser = (ITargetsBasedSystem)laser3;
+                laser = laser3;
             }
             else
             {
                 ILaserFrame laser4 = laser3.Laser2D.ProjectorFrame;
-                laser = (ITargetsBasedSystem)laser4;
+                laser = laser4;
             }
             try
             {
@@ -2458,7 +2458,7 @@ namespace MiraTro
                 dateOfManufacture = laser.ManufactureDate.Date.ToString();
                 galvoXSerial = laser.GalvoX.SerialNumber;
                 galvoYSerial = laser.GalvoY.SerialNumber;
-                double tempD = ((ILaser2D)(laser3.Laser2D)).Temperature;
+                double tempD = laser3.Laser2D.Temperature;
                 // °F = °C × 1.8 + 32, so 25 °C gives 77 °F.
                 double tempF_ = tempD * 1.8 + 32;
                 tempC = String.Format("{0}", tempD.ToString());
@@ -2674,7 +2674,7 @@ namespace MiraTro
                 outFile.WriteLine(String.Format(""));
                 outFile.WriteLine(String.Format("Projector Serial Number: {0}", laser3d.Laser2D.SerialNumber));
                 outFile.WriteLine(String.Format(""));
-                double tempD = ((ILaser2D)(laser3d.Laser2D)).Temperature;
+                double tempD = laser3d.Laser2D.Temperature;
                 double tempF = tempD * 1.8 + 32;
                 outFile.WriteLine(String.Format("Projector Temperature: {0}C, {1}F", tempD.ToString(), tempF.ToString()));
                 outFile.WriteLine(String.Format(""));
@@ -3373,7 +3373,7 @@ namespace MiraTro
             {
                 // Without a valid model, a galvo-space rectangle inset 200 counts from each galvo
                 // limit is drawn. With one, the 3-D clipping boundary is traced.
-                if (!((ITargetsBasedSystem)laser3).Model.Valid)
+                if (!laser3.Model.Valid)
                 {
                     // Project a square!!
                     ICoord2D[] points =  {
@@ -3964,7 +3964,7 @@ namespace MiraTro
                     Obratec.CoreLaser.Lasers.ILaser2D laser = laser3.Laser2D;
                     if (laser.ProjectorFrame != null)
 					{
-						ILaserFrame frame = ((ITargetsBasedSystem)laser3).Laser2D.ProjectorFrame;
+						ILaserFrame frame = laser3.Laser2D.ProjectorFrame;
 						((Obratec.CoreLaser.Targets.DriftChecker)(frame.DriftChecker)).Interval = frameInterval;
 					}
                 }
@@ -4199,7 +4199,7 @@ namespace MiraTro
                 if (laser.ProjectorFrame != null)
                 {
                     ILaserFrame frame = laser.ProjectorFrame;
-                    ((IBindingSource)frame).PropertyChanged -= new ChangedEventHandler(FrameChangedHandler);
+                    frame.PropertyChanged -= new ChangedEventHandler(FrameChangedHandler);
                     laser3D.Dispose();
                 }
             }
