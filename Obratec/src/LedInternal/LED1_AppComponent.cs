@@ -246,13 +246,13 @@ namespace LedInternal
 
 		/// <summary>
 		/// This overload has no control, so no change notifications arrive. The colour defaults to
-		/// 2, and a size of -1 stands for "not yet sized".
+		/// Amber, and a size of -1 stands for "not yet sized".
 		/// </summary>
 		public IntString(ref LedConnections.ILedConnection connection, string s)
 			: base()
 		{
 			myText = s;
-			myColor = (byte) 2;
+			myColor = (byte)LedColor.Amber;
 			mySize = -1;
 			myConnection = connection;
 			myFileLabel = 0xFF;
@@ -646,7 +646,7 @@ namespace LedInternal
 			if(mySize>0)mySize=0;
 			foreach(IintField intfield in this)
 			{
-				((IintField)intfield).Set();
+				intfield.Set();
 				if(intfield.Size > mySize)mySize = intfield.Size;
 			}
 			int myitemsize = this.myPosition + this.mySize;
@@ -1009,7 +1009,7 @@ namespace LedInternal
 	public partial class AlphaTextFrame:TextFrame
 	{
 		AlphaProtocol myProtocol;
-		public AlphaProtocol Protocol{get{return (AlphaProtocol)myProtocol;}}
+		public AlphaProtocol Protocol{get{return myProtocol;}}
 		public override IntString CreateStringField(LedControls.LedString stringcontrol, ref LedConnections.ILedConnection connection)
 		{
 			return new AlphaString(ref connection, stringcontrol, myProtocol);

@@ -29,8 +29,7 @@ namespace Obratec.SimpleGraphics3D
 		/// </summary>
 		public static string GetCapbilities(int ordnumber, DeviceType type)
 		{
-			string texts = Manager.GetDeviceCaps(ordnumber, type).ToString();
-			return texts;
+			return Manager.GetDeviceCaps(ordnumber, type).ToString();
 		}
 
 		/// <summary>

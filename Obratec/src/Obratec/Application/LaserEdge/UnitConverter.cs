@@ -140,21 +140,21 @@ namespace Obratec.Application.LaserEdge
 		{
 			//handles float/double equality for units scale or unknown?
 			double d = Obratec.LaserEdge.CustomPropertyGrid.GridItemAttributes.UnitsHelper.GetUnitsScale(units);
-			if (IsScale(d, 12.0))
-				return 12.0;
+			if (IsScale(d, InchesPerFoot))
+				return InchesPerFoot;
 			else if (IsScale(d, 1.0 /3.0))
 				return 1.0 / 3.0;
 
 			else if (IsScale(d, 1.0))
 				return 1.0;
-			else if (IsScale(d, 304.8))
-                return 304.8;
+			else if (IsScale(d, MillimetersPerFoot))
+                return MillimetersPerFoot;
 
-			else if (IsScale(d, 30.48))
-				return 30.48;
+			else if (IsScale(d, CentimetersPerFoot))
+				return CentimetersPerFoot;
 
-			else if (IsScale(d, 0.3048))
-				return 0.3048;
+			else if (IsScale(d, MetersPerFoot))
+				return MetersPerFoot;
 
 			else
 				return -1;
@@ -162,17 +162,17 @@ namespace Obratec.Application.LaserEdge
 
 		public static Units GetUnits(double scaleFactor)
 		{
-			if (IsScale(scaleFactor, 12.0))
+			if (IsScale(scaleFactor, InchesPerFoot))
 				return Units.Inches;
 			if (IsScale(scaleFactor, 1.0 / 3.0))
 				return Units.Yards;
 			if (IsScale(scaleFactor, 1.0))
 				return Units.Feet;
-            if (IsScale(scaleFactor, 304.8))
+            if (IsScale(scaleFactor, MillimetersPerFoot))
                 return Units.Millimeters;
-            if (IsScale(scaleFactor, 30.48))
+            if (IsScale(scaleFactor, CentimetersPerFoot))
                 return Units.Centimeters;
-            if (IsScale(scaleFactor, 0.3048))
+            if (IsScale(scaleFactor, MetersPerFoot))
                 return Units.Meters;
             else
 	            throw new ArithmeticException("Scale factor  not recognized");

@@ -74,7 +74,7 @@ namespace Obratec.CoreLaser.Projection
 				foreach(ILaser3D current in this)
 				{
 					if(current.Laser2D.SerialNumber == laserSerial)
-						return current as ILaser3D;
+						return current;
 				}
 				throw new ArgumentException("No laser " + laserSerial + " in this context", "laserSerial");
 			}

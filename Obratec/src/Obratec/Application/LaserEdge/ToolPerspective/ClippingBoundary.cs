@@ -105,7 +105,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
         }
         #endregion
 
-        #region IClonable Members
+        #region ICloneable Members
 
         /// <summary>
         /// Clones this object into another

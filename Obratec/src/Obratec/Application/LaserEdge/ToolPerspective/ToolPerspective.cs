@@ -115,7 +115,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 			{
 				if (Calibrator != null)
 				{
-					Calibrator cal = this.Calibrator as Calibrator;
+					Calibrator cal = this.Calibrator;
 					return cal.MinimumTargetsForAlignment;
 				}
 				return 0;
@@ -124,7 +124,7 @@ namespace Obratec.Application.LaserEdge.ToolPerspective
 			{
 				if (Calibrator != null)
 				{
-					Calibrator cal = this.Calibrator as Calibrator;
+					Calibrator cal = this.Calibrator;
 					cal.MinimumTargetsForAlignment = value;
 				}
 			}

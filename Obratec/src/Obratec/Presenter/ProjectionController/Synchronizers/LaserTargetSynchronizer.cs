@@ -179,7 +179,7 @@ namespace Obratec.Presenter.ProjectionController.Synchronizers
 		{
 			ModelLaserTarget.Locating -= _locatingEventShim;
 			if (_displayList != null)
-				((IDisposable)_displayList).Dispose();
+				_displayList.Dispose();
 			base.Dispose(disposing);
 		}
 		#endregion
