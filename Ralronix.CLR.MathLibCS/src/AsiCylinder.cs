@@ -892,9 +892,9 @@ namespace Ralronix.CLR.MathLibCS
             int nDistances = 0;
             double dMeasuredPointDistances = 0;
             double dControlPointDistances = 0;
-            // The inner loop restarts at each i, so the gap between j and j+1 is counted n-1-j
-            // times. Earlier gaps therefore weigh more. Example: with n=4, gaps 0-1, 1-2 and 2-3
-            // are counted 1, 2 and 3 times... wait, 3, 2 and 1 times, 6 distances in all.
+            // The inner loop restarts at each i, so the gap between j and j+1 is counted j+1
+            // times. Later gaps therefore weigh more. Example: with n=4, gaps 0-1, 1-2 and 2-3
+            // are counted 1, 2 and 3 times, 6 distances in all.
             for (int i = 0, n = _controlPts.Count; i < n-1; ++i)
             {
                 for (int j = i; j < n-1; ++j)

@@ -125,8 +125,6 @@ namespace Ralronix.CLR.UI.ClrCtrls
             // also stores the confidence and writes the parameter comparison file. Requires
             // InnerViews[0] to hold at least two drift-corrected entries and at least one inner
             // view to be in use.
-            int result;
-
             // Copy the raw input values into the InputMapper
             InputMapper.CopyFrom(Mapper);
 
@@ -247,7 +245,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
 
             // ii becomes the first inner view not marked unused; the loop needs at least one such
             // view to stop inside the list.
-            int nIndex = 0;
+            int nStatus = 0;
             int ii = 0;
             while (ParentData.Measurements.InnerViews[ii].UnusedViewInCalibrationCalculation)
             {
@@ -260,7 +258,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
             if (CompOut.m_n1_x0y0 == 0 && CompOut.m_n2_x0y0 == 0)
             {
                 CalDriveFileMeasurement[] dfms = ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray();
-                nIndex = cc.Evaluate_x0y0(ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), (dfms.Length - 1) / 2 + 1, null, CompOut);
+                nStatus = cc.Evaluate_x0y0(ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), (dfms.Length - 1) / 2 + 1, null, CompOut);
             }
 
             AsiPoint3DCollection ptsRes = new AsiPoint3DCollection();
@@ -276,9 +274,9 @@ namespace Ralronix.CLR.UI.ClrCtrls
                     {
                         // Each step runs only if every earlier one returned 0, so the first
                         // failure's status becomes the result.
-                        if (nIndex == 0) nIndex = QuickCalEvaluateAxAy(ParentData.Measurements.InnerViews[ii].Targets, false);
-                        if (nIndex == 0) nIndex = cc.QuickCompInsertion(allListDfm.ToArray(), Mapper, CompOut);
-                        if (nIndex == 0) cc.ResidualPoints(allListDfm, null, null, null, Mapper, ptsRes, ptsFace, ptsRot);
+                        if (nStatus == 0) nStatus = QuickCalEvaluateAxAy(ParentData.Measurements.InnerViews[ii].Targets, false);
+                        if (nStatus == 0) nStatus = cc.QuickCompInsertion(allListDfm.ToArray(), Mapper, CompOut);
+                        if (nStatus == 0) cc.ResidualPoints(allListDfm, null, null, null, Mapper, ptsRes, ptsFace, ptsRot);
 
                         break;
                     }
@@ -288,14 +286,14 @@ namespace Ralronix.CLR.UI.ClrCtrls
                     {
                         // The d2 and cm pairs are selected only if they are not already stored in
                         // CompOut and the x0/y0 step succeeded.
-                        if ((nIndex == 0) && (CompOut.m_n1_d2 == 0) && (CompOut.m_n2_d2 == 0))
-                            nIndex = cc.SelectPair_d2cm(allListDfmOuter.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, false);
-                        if ((nIndex == 0) && (CompOut.m_n1_cm == 0) && (CompOut.m_n2_cm == 0))
-                            nIndex = cc.SelectPair_d2cm(allListDfmFront.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, true);
+                        if ((nStatus == 0) && (CompOut.m_n1_d2 == 0) && (CompOut.m_n2_d2 == 0))
+                            nStatus = cc.SelectPair_d2cm(allListDfmOuter.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, false);
+                        if ((nStatus == 0) && (CompOut.m_n1_cm == 0) && (CompOut.m_n2_cm == 0))
+                            nStatus = cc.SelectPair_d2cm(allListDfmFront.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, true);
 
                         // FullFullComp runs whatever the earlier status was, and its status
-                        // replaces nIndex.
-                        nIndex = cc.FullFullComp(
+                        // replaces nStatus.
+                        nStatus = cc.FullFullComp(
                             allListDfm.ToArray(),
                             allListDfmOuter.ToArray(),
                             allListDfmFront.ToArray(),
@@ -303,22 +301,22 @@ namespace Ralronix.CLR.UI.ClrCtrls
                             0, Mapper, CompOut,
                             2, sizeHarmonicsOnly);
 
-                        if (nIndex == 0) cc.ResidualPoints(allListDfm, allListDfmOuter, allListDfmFront, allListDfmBack, Mapper, ptsRes, ptsFace, ptsRot);
+                        if (nStatus == 0) cc.ResidualPoints(allListDfm, allListDfmOuter, allListDfmFront, allListDfmBack, Mapper, ptsRes, ptsFace, ptsRot);
                         break;
                     }
 
                 // Factory Calibration
                 case CalType.FactoryAngle:
                     {
-                        if ((nIndex == 0) && (CompOut.m_n1_d2 == 0) && (CompOut.m_n2_d2 == 0))
-                            nIndex = cc.SelectPair_d2cm(allListDfmOuter.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, false);
-                        if ((nIndex == 0) && (CompOut.m_n1_cm == 0) && (CompOut.m_n2_cm == 0))
-                            nIndex = cc.SelectPair_d2cm(allListDfmFront.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, true);
+                        if ((nStatus == 0) && (CompOut.m_n1_d2 == 0) && (CompOut.m_n2_d2 == 0))
+                            nStatus = cc.SelectPair_d2cm(allListDfmOuter.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, false);
+                        if ((nStatus == 0) && (CompOut.m_n1_cm == 0) && (CompOut.m_n2_cm == 0))
+                            nStatus = cc.SelectPair_d2cm(allListDfmFront.ToArray(), ParentData.Measurements.InnerViews[ii].Targets.MeasurementsMinusDrift.ToArray(), CompOut, true);
 
                         // The fifth argument is back points per FBB view, halved, using integer
                         // division; for example, 48 back points over 3 views gives 8. This needs
                         // at least one FBB view.
-                        nIndex = cc.FullFullComp(
+                        nStatus = cc.FullFullComp(
                             allListDfm.ToArray(),
                             allListDfmOuter.ToArray(),
                             allListDfmFront.ToArray(),
@@ -326,12 +324,12 @@ namespace Ralronix.CLR.UI.ClrCtrls
                             allListDfmBack.Count / ParentData.Measurements.FBBViews.Count / 2, Mapper, CompOut,
                             1, sizeHarmonicsOnly);
 
-                        if (nIndex == 0) cc.ResidualPoints(allListDfm, allListDfmOuter, allListDfmFront, allListDfmBack, Mapper, ptsRes, ptsFace, ptsRot);
+                        if (nStatus == 0) cc.ResidualPoints(allListDfm, allListDfmOuter, allListDfmFront, allListDfmBack, Mapper, ptsRes, ptsFace, ptsRot);
                         break;
                     }
             }
 
-            if (nIndex == 0)
+            if (nStatus == 0)
             {
                 confidence = CalibrationSolver.ComputeConfidence(ptsRes, ptsFace, ptsRot);
                 // Convert.ToInt32 rounds to the nearest integer, sending halves to the even
@@ -354,9 +352,7 @@ namespace Ralronix.CLR.UI.ClrCtrls
                 }
             }
 
-            result = nIndex;
-
-            return result;
+            return nStatus;
         }
 
         /// <summary>Calculates the B89 results after a successful calibration calculation and writes to file.</summary>

@@ -120,7 +120,7 @@ namespace Ralronix.Tests.Instrument
 			Assert.True(WaitFor(() => { lock (received) return received.Exists(t => t.TransID == id); }, 3000), "no reply to the stopped move");
 			lock (received)
 			{
-				Assert.Equal(0x1112, (int)received.Single(t => t.TransID == id).ClrCode);
+				Assert.Equal((int)SimulatedInstrument.StopCompleted, (int)received.Single(t => t.TransID == id).ClrCode);
 			}
 			pos = (ClrTransaction<TxnClrPosition>)_session.SendTxnBlock(new ClrTransaction<TxnClrPosition>(ClrCode.POSITION), 5000);
 			Assert.InRange(pos.Transaction.Az, 0.1000001, 0.45);

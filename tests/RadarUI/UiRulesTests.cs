@@ -39,7 +39,7 @@ namespace Ralronix.Tests.RadarUI
             UiThread.Run(delegate
             {
                 ClrUI ui = new ClrUI();
-                using (EulaHost form = new EulaHost())
+                using (SizableForm form = new SizableForm())
                 {
                     form.Text = "RadarUI position " + Guid.NewGuid();
                     ui.WindowPositionList.StoreWindowPosition(form.Text, new Rectangle(40, 50, 320, 240), false);
@@ -57,7 +57,7 @@ namespace Ralronix.Tests.RadarUI
         }
 
         /// <summary>A sizable CLRFormBase (the base itself is one).</summary>
-        class EulaHost : CLRFormBase
+        class SizableForm : CLRFormBase
         {
         }
 

@@ -349,14 +349,14 @@ namespace Ralronix.CLR.PlugIns.ToolingBallTargetPlugIn
                     SendStatus(String.Format(Localizer.GetLocalStr("MovingToTb"), i, _inputPoints.Points.Count));
 
                     // Reverse angles from toolingball distance and center
-                    var x = azr.Az;
-                    var z = azr.El;
+                    var sphereAz = azr.Az;
+                    var sphereEl = azr.El;
 
                     // Turns the sphere direction around to approach from its far side. The azimuth
                     // is shifted by pi toward zero, so 0.5 becomes 0.5 - pi and -0.5 becomes -0.5
                     // + pi. The elevation becomes -pi - El, so 0.2 becomes -pi - 0.2.
-                    double az = x < 0 ? x + Math.PI : x - Math.PI;
-                    double el = - Math.PI - z;
+                    double az = sphereAz < 0 ? sphereAz + Math.PI : sphereAz - Math.PI;
+                    double el = - Math.PI - sphereEl;
 
                     // The range is passed through unchanged, so the target point has the same
                     // distance as the sphere centre. A negative return value is an error code, not
