@@ -258,6 +258,43 @@ namespace Ralronix.Tests.Base
             Assert.Equal(-0.5, v.I, 12);
             Assert.Equal(Math.Cos(Math.PI / 6), v.J, 12);
             Assert.Equal(0.0, v.K, 12);
+
+            // the angles are read back, also with no turn about y
+            t.RotationFromEuler(0.3, 0, 0.2);
+            Vector3D euler = t.EulerFromRotation();
+            Assert.Equal(new[] { 0.3, 0.0, 0.2 }, new[] { Math.Round(euler.I, 12), Math.Round(euler.J, 12), Math.Round(euler.K, 12) });
+
+            // the rotation from x to z takes x to z
+            t.RotationFromVectors(new Vector3D(1, 0, 0), new Vector3D(0, 0, 1));
+            v = t.Transform(new Vector3D(1, 0, 0));
+            Assert.Equal(new[] { 0.0, 0.0, 1.0 }, new[] { Math.Round(v.I, 12), Math.Round(v.J, 12), Math.Round(v.K, 12) });
+        }
+
+        [Fact]
+        public void LineFitRunsAlongThePointsAndMovesWithItsTransform()
+        {
+            // four points 2 apart along (0.6, 0, 0.8) from (1, 2, 3), and two points along z
+            ArrayList pts = new ArrayList();
+            for (int i = 0; i < 4; i++)
+                pts.Add(new Coordinate(1 + 1.2 * i, 2, 3 + 1.6 * i));
+            ParametricLine3D line = new ParametricLine3D();
+            ParametricLine3D copy = (ParametricLine3D)line.Clone();
+            Assert.Equal(0, copy.FitToPoints(pts));
+            Assert.Equal(0.8, copy.Vector.K, 12);
+            Assert.True((copy.GetPoint(5.0) - new Coordinate(4, 2, 7)).Magnitude < 1e-9);
+            Assert.Null(copy.GetPoint(6.1));
+
+            ArrayList ends = new ArrayList { new Coordinate(5, 5, 0), new Coordinate(5, 5, 4) };
+            Assert.Equal(0, line.FitToPoints(ends));
+            Assert.True((line.Centre - new Coordinate(5, 5, 2)).Magnitude < 1e-12);
+            Assert.True((line.GetPoint(-2.0) - new Coordinate(5, 5, 0)).Magnitude < 1e-12);
+            Assert.Null(line.GetPoint(2.1));
+            Assert.Equal(0.8, copy.Vector.K, 12);
+
+            // a moved line keeps its direction
+            line.Transform(new Transformation3D(new Matrix(4, new double[,] { { 1, 0, 0, 10 }, { 0, 1, 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } })));
+            Assert.True((line.Centre - new Coordinate(15, 5, 2)).Magnitude < 1e-12);
+            Assert.Equal(new[] { 0.0, 0.0, 1.0 }, new[] { line.Vector.I, line.Vector.J, line.Vector.K });
         }
 
         [Fact]
@@ -274,6 +311,12 @@ namespace Ralronix.Tests.Base
             Quaternion fromMatrix = new Quaternion();
             fromMatrix.FromMatrix(q.GetMatrix());
             Assert.True((fromMatrix.Transform(new Coordinate(1, 0, 0)) - new Coordinate(-1.0 / 9, 8.0 / 9, 4.0 / 9)).Magnitude < 1e-9);
+
+            // part of a quarter turn about z turns (2,0,0) part of the way and keeps its length
+            q.FromAngleVector(Math.PI / 2, new Vector3D(0, 0, 1));
+            Coordinate part = q.LerpRotation(0.5, new Coordinate(2, 0, 0));
+            Assert.Equal(2.0, part.Magnitude, 12);
+            Assert.True(part.X > 0 && part.Y > 0);
 
             // a scaled frame's inverse takes a point back, and a frame composed with itself
             // moves it as applying the frame twice does
@@ -300,14 +343,16 @@ namespace Ralronix.Tests.Base
                 pts.Add(new Coordinate(-400 + 12.7 * Math.Sin(polar) * Math.Cos(azimuth),
                     100 + 12.7 * Math.Sin(polar) * Math.Sin(azimuth), 4000 - 12.7 * Math.Cos(polar)));
             }
+            Sphere nominal = new Sphere();
+            nominal.Radius = 12.7;
             foreach (Sphere.SphereFitMethod method in new[] { Sphere.SphereFitMethod.SPHERE_MATINV_METHOD, Sphere.SphereFitMethod.SPHERE_MATINV_FIXED_METHOD })
             {
-                Sphere sphere = new Sphere();
-                sphere.Radius = 12.7;
+                Sphere sphere = (Sphere)nominal.Clone();
                 Assert.Equal(0, sphere.FitToPointsMethod(pts, method));
                 Assert.True((sphere.Centre - new Coordinate(-400, 100, 4000)).Magnitude < 1e-3);
                 Assert.Equal(12.7, sphere.Radius, 3);
             }
+            Assert.Equal(0.0, nominal.Centre.Magnitude);
         }
 
         [Fact]

@@ -26,16 +26,16 @@ namespace Ralronix.Core.Math
 
         public ParametricLine3D(ParametricLine3D inLine)
         {
-            m_CentrePoint = inLine.m_CentrePoint;
-            m_Vector = inLine.m_Vector;
+            m_CentrePoint = new Coordinate(inLine.m_CentrePoint.X, inLine.m_CentrePoint.Y, inLine.m_CentrePoint.Z);
+            m_Vector = new Vector3D(inLine.m_Vector);
             m_LowRange = inLine.m_LowRange;
             m_HighRange = inLine.m_HighRange;
         }
 
         public void Copy(ParametricLine3D inLine)
         {
-            m_CentrePoint = inLine.m_CentrePoint;
-            m_Vector = inLine.m_Vector;
+            m_CentrePoint = new Coordinate(inLine.m_CentrePoint.X, inLine.m_CentrePoint.Y, inLine.m_CentrePoint.Z);
+            m_Vector = new Vector3D(inLine.m_Vector);
             m_LowRange = inLine.m_LowRange;
             m_HighRange = inLine.m_HighRange;
         }
@@ -152,8 +152,9 @@ namespace Ralronix.Core.Math
 
                 m_Vector.Normalize();
 
-                m_HighRange = System.Math.Abs((points[0, 1] - m_CentrePoint.X)/m_Vector.I);
+                m_HighRange = (points[0, 1] - m_CentrePoint.X)*m_Vector.I + (points[1, 1] - m_CentrePoint.Y)*m_Vector.J + (points[2, 1] - m_CentrePoint.Z)*m_Vector.K;
                 m_LowRange = -m_HighRange;
+                return 0;
             }
 
             if (method == ParametricLine3DFitMethod.PARALINE3D_MATINV_METHOD)
@@ -177,7 +178,7 @@ namespace Ralronix.Core.Math
                         z = p.Z;
                     }
                     
-                    w = avgW;
+                    w = i;
                     sumX += x;
                     sumY += y;
                     sumZ += z;
@@ -209,7 +210,7 @@ namespace Ralronix.Core.Math
                         z = p.Z;
                     }
                     
-                    w = avgW;
+                    w = i - avgW;
                     sumWW += (w*w);
                     dirX += (x - avgX)*w;
                     dirY += (y - avgY)*w;
@@ -223,10 +224,15 @@ namespace Ralronix.Core.Math
                 avgX -= dirX*avgW;
                 avgY -= dirY*avgW;
                 avgZ -= dirZ*avgW;
+
+                // Each coordinate is fitted against the point's index, so the line runs from the
+                // fitted first point (t = 0) to the fitted last point.
+                low = 0.0;
+                high = (n - 1)*System.Math.Sqrt(dirX*dirX + dirY*dirY + dirZ*dirZ);
             }
 
             /*
-             * Centroid of point cloud.
+             * Fitted position of the first point.
              */
             m_CentrePoint.X = avgX;
             m_CentrePoint.Y = avgY;
@@ -246,7 +252,7 @@ namespace Ralronix.Core.Math
 
         public void Transform(Transformation3D inTrans)
         {
-            inTrans.TransformLine(this);
+            Copy(inTrans.TransformLine(this));
         }
     }
 }

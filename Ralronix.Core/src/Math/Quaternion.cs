@@ -416,7 +416,8 @@ namespace Ralronix.Core.Math
         }
 
         /// <summary>
-        /// Rotates inPt the same way Transform does, but with the vector part scaled by fract.
+        /// Rotates inPt the same way Transform does, but with the vector part scaled by fract and
+        /// the result made unit again, so the point is turned part of the way and not shrunk.
         /// fract = 1 gives the same result as Transform.
         /// </summary>
         public Ralronix.Common.Mathematics.Coordinate LerpRotation(double fract, Ralronix.Common.Mathematics.Coordinate inPt)
@@ -427,10 +428,15 @@ namespace Ralronix.Core.Math
 
             s = m_S;
 
-            // Only the vector part is scaled. S and the quaternion itself stay unchanged.
+            // Only the vector part is scaled, then all four parts are divided by their length. The
+            // quaternion itself stays unchanged.
             inVec3[0] = m_V.I * fract;
             inVec3[1] = m_V.J * fract;
             inVec3[2] = m_V.K * fract;
+            double mod = System.Math.Sqrt(s * s + inVec3[0] * inVec3[0] + inVec3[1] * inVec3[1] + inVec3[2] * inVec3[2]);
+            s /= mod;
+            for (int i = 0; i < 3; i++)
+                inVec3[i] /= mod;
 
             x = inPt.X;
             y = inPt.Y;

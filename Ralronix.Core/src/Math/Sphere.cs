@@ -5,8 +5,7 @@ using Ralronix.Common.Mathematics;
 namespace Ralronix.Core.Math
 {
     /// <summary>
-    /// Sphere given by centre and radius; copies share the same Centre Coordinate object rather
-    /// than duplicating it.
+    /// Sphere given by centre and radius; copies get their own Centre Coordinate.
     /// </summary>
     public class Sphere : ICloneable
     {
@@ -37,14 +36,14 @@ namespace Ralronix.Core.Math
         public Sphere(Sphere inSphere)
         {
             m_Radius = inSphere.m_Radius;
-            m_Centre = inSphere.m_Centre;
+            m_Centre = new Coordinate(inSphere.m_Centre.X, inSphere.m_Centre.Y, inSphere.m_Centre.Z);
         }
         #endregion // Constructors
 
         #region Set
         public void Copy(Sphere inSphere)
         {
-            m_Centre = inSphere.m_Centre;
+            m_Centre = new Coordinate(inSphere.m_Centre.X, inSphere.m_Centre.Y, inSphere.m_Centre.Z);
             m_Radius = inSphere.m_Radius;
         }
         #endregion // Set

@@ -299,10 +299,9 @@ namespace Ralronix.Core.Math
 		{
 			ParametricLine3D outLine = new ParametricLine3D();
 
-			// The Vector passes through Transform(Vector3D), which adds the translation column as
-			// well as rotating.
+			// The Vector is only rotated; the translation applies to the Centre.
 			outLine.Centre = this.Transform(inLine.Centre);
-			outLine.Vector = this.Transform(inLine.Vector);
+			outLine.Vector = this.RotationTransform(inLine.Vector);
 			outLine.HighRange = inLine.HighRange;
 			outLine.LowRange = inLine.LowRange;
 			return outLine;
@@ -693,7 +692,7 @@ namespace Ralronix.Core.Math
 			// This is a rotation by angle about the unit axis (x,y,z).
 			double[,] temp = new double[,] {{x*x*(1 - ct) + ct,     x*y*(1-ct) - z*st,         y*st - x*z*ct + x*z,      0},
 											  {x*y*(1-ct) + z*st,     y*y*(1-ct) + ct,           y*z*(1-ct) - x*st,        0},
-												{x*z*(1-ct) + y*st,     y*z*(1-ct) + x*st,         z*z*(1-ct) + ct,          0},
+												{x*z*(1-ct) - y*st,     y*z*(1-ct) + x*st,         z*z*(1-ct) + ct,          0},
 													{0,                   0,                            0,                        1}};
 			Matrix tempMatrix = new Matrix(4, temp);
 			this.FromMatrix(tempMatrix);
@@ -739,7 +738,7 @@ namespace Ralronix.Core.Math
 			Vector3D ret = new Vector3D();
 			ret.J = -System.Math.Asin(m_Matrix[0,2]);
 			cosB = System.Math.Cos(ret.J);
-			if (System.Math.Abs(ret.J) > 0.0001)
+			if (System.Math.Abs(cosB) > 0.0001)
 			{
 				ret.I = System.Math.Atan2(-m_Matrix[1,2] / cosB, m_Matrix[2,2] / cosB);
 				ret.K = System.Math.Atan2(-m_Matrix[0,1] / cosB, m_Matrix[0,0] / cosB);
