@@ -719,8 +719,9 @@ namespace Ralronix.CLR.MathLibCS
             AsiMatrix jT_times_J = jacobianTranspose.Multiply(jacobian);
             AsiMatrix metricMatrix = jT_times_J.Inverse();
 
-            // The output must have room for one entry per solved parameter: 6, or 7 with scale.
-            if (metricData.Dimension < metricMatrix.NbRows)
+            // The variance matrix must exist, and the output must have room for one entry per
+            // solved parameter: 6, or 7 with scale.
+            if (metricMatrix == null || metricData.Dimension < metricMatrix.NbRows)
             {
                 return false;
             }

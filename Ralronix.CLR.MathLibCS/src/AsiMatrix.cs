@@ -233,8 +233,8 @@ namespace Ralronix.CLR.MathLibCS
 
         /// <summary>
         /// Builds the inverse by solving against each identity column and transposing, because each
-        /// column is stored as a row of invMatrix. If a solve fails, the identity row is kept as
-        /// is, so a singular matrix returns a result without signalling an error.
+        /// column is stored as a row of invMatrix. Returns null when a solve fails, as it does for
+        /// a singular or non-square matrix.
         /// </summary>
         public AsiMatrix Inverse()
         {
@@ -261,6 +261,8 @@ namespace Ralronix.CLR.MathLibCS
                 if (this.Solve(rowVector))
                     for (int k = 0; k < n; k++)
                         invMatrix._dubs[j, k] = rowVector[k];
+                else
+                    return null;
             }
             return invMatrix.Transpose();
         }

@@ -240,6 +240,7 @@ namespace Ralronix.Tests.Base
             for (int i = 0; i < 3; i++)
                 for (int j = 0; j < 3; j++)
                     Near(i == j ? 1 : 0, id[i, j], 1e-12);
+            Assert.Null(new AsiMatrix(2, 2).Inverse());
 
             // LU solve in place
             AsiVectorN b = new AsiVectorN(3);
