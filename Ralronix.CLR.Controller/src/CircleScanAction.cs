@@ -704,13 +704,17 @@ namespace Ralronix.CLR.Controller
 		}
 		private void SortSingleScan(MList<AzElRangeQuality> thePoints, int index)
 		{
-			if (_nbScansPerLine > 1)
+			// A pass that kept no point above the quality limit has no ends to give a direction.
+			int first = index;
+			while (first < index + _nbScansPerLine - 1 && _actionPoints[first].Count == 0)
+				first++;
+			if (_nbScansPerLine > 1 && _actionPoints[first].Count > 0)
 			{
 				// The points are ordered by their projection onto the direction from the first to
-				// the last point of the group's first scan. This restores the along-line order
-				// across the merged passes.
-				AsiPoint3D p1 = _actionPoints[index][0].ToAsiPoint3D();
-				AsiPoint3D p2 = _actionPoints[index][_actionPoints[index].Count - 1].ToAsiPoint3D();
+				// the last point of the group's first scan that has points. This restores the
+				// along-line order across the merged passes.
+				AsiPoint3D p1 = _actionPoints[first][0].ToAsiPoint3D();
+				AsiPoint3D p2 = _actionPoints[first][_actionPoints[first].Count - 1].ToAsiPoint3D();
 				AsiVector3D v2 = new AsiVector3D(p1, p2);
 				//Set the origin of the system to the first point
 				v2.UnitizeThis();
@@ -792,9 +796,8 @@ namespace Ralronix.CLR.Controller
 					_rJ = normal.J;
 					_rK = normal.K;
 					_rR = DisplayFormat.TheInstance.UserUnitsToLinearUnits(r);
-					// AngleCompare is a cosine, and it is passed through the linear unit
-					// conversion.
-					_rAngleCompare = DisplayFormat.TheInstance.UserUnitsToLinearUnits(a);
+					// AngleCompare is a cosine, so it has no unit to convert.
+					_rAngleCompare = a;
 					_rOuterCoverage = DisplayFormat.TheInstance.UserUnitsToLinearUnits(o);
 					_rPointSpacing = DisplayFormat.TheInstance.UserUnitsToAngularUnits(s);
 					_nLineCount = d;

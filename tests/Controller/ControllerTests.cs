@@ -118,13 +118,20 @@ namespace Ralronix.Tests.Controller
 			{
 				// Centre and normal (mm), radius 15, 10 lines, cosine 0.5, 5 mm around, spacing 0.03
 				// degrees, stacking 1, decimation 96, doppler, quality 30, no hole search.
-				CircleScanActionData d = (CircleScanActionData)ins.Run(new CircleScanAction(), "CircleScan", "c1",
+				CircleScanAction action = new CircleScanAction();
+				CircleScanActionData d = (CircleScanActionData)ins.Run(action, "CircleScan", "c1",
 					"1500", "-100", "5000", "0", "0", "-1", "15", "10", "0.5", "5", "0.03", "1", "96", "true", "30", "false");
 				Assert.Equal(ClrError.NoError, d.ErrorCode);
 				Assert.Equal(1.5, d.X, 4);
 				Assert.Equal(-0.1, d.Y, 4);
 				Assert.Equal(5.0, d.Z, 4);
 				Assert.Equal(0.015, d.Radius, 4);
+				Assert.Equal(0.5, action.AngleCompare);
+
+				// At 0.01 degrees each line takes three passes; with quality 100 none keeps a point.
+				d = (CircleScanActionData)ins.Run(new CircleScanAction(), "CircleScan", "c2",
+					"1500", "-100", "5000", "0", "0", "-1", "15", "10", "0.5", "5", "0.01", "1", "96", "true", "100", "false");
+				Assert.Equal(ClrError.ERR_ACT_ERROR_CIRCLESCAN_CIRCLEFIT, d.ErrorCode);
 			}
 			// The action writes its points to Hole-<time>.txt and HoleFit-<time>.txt here.
 			foreach (string file in Directory.GetFiles(".", "Hole*-*.txt"))
