@@ -243,6 +243,14 @@ namespace Ralronix.CLR.UI.ClrCtrls
 			// if autoscale, calculate from data
 			if(data.AutoScale) Range(data.Y,out yMin,out yMax);
 
+			// a flat series gets half its value (or 1 at zero) either side, so the ticks have a step
+			if(yMin == yMax)
+			{
+				double rPad = yMin != 0 ? Math.Abs(yMin) * 0.5 : 1;
+				yMin -= rPad;
+				yMax += rPad;
+			}
+
 			// if ymin/ymax changed, reset _rYMax and _rYMin
 			if((primary && _rYMin != yMin) || _rYMin > yMin)
 			{

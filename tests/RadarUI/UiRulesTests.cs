@@ -97,6 +97,26 @@ namespace Ralronix.Tests.RadarUI
                                 nDark++;
                     Assert.True(nDark > 50);
                 }
+
+                // a flat series, whose values give the axis no range, is a solid line across the
+                // plot (75..375 by 50..250 here), between the dashed grid lines
+                using (ChartCtrl chart = new ChartCtrl())
+                using (Bitmap bmp = new Bitmap(400, 300))
+                {
+                    chart.Size = bmp.Size;
+                    chart.SetXYData(new float[] { 0, 1, 2, 3 }, new float[] { 3, 3, 3, 3 }, true);
+                    chart.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                    int nSolidRows = 0;
+                    for (int y = 52; y < 249; y++)
+                    {
+                        int x = 77;
+                        while (x < 374 && bmp.GetPixel(x, y).GetBrightness() < 0.5f)
+                            x++;
+                        if (x == 374)
+                            nSolidRows++;
+                    }
+                    Assert.True(nSolidRows > 0);
+                }
             });
         }
 
