@@ -225,6 +225,46 @@ namespace Obratec.Tests.Led
 		}
 
 		[Fact]
+		public void LineFrame_QueueRunsEachCommandOnceInOrderAndTextFramesCanBeRemoved()
+		{
+			// commands added while others run wait their turn
+			ArrayList ran = ArrayList.Synchronized(new ArrayList());
+			MessageQueue queue = new MessageQueue(delegate(LedCommand command)
+			{
+				Thread.Sleep(command.Command == "last" ? 200 : 2);
+				ran.Add(command.Command);
+			});
+			string[] sent = new string[40];
+			for (int i = 0; i < sent.Length; i++)
+			{
+				sent[i] = i.ToString();
+				queue.Add(new LedCommand(sent[i], null, null));
+				Thread.Sleep(i % 3);
+			}
+			Stopwatch watch = Stopwatch.StartNew();
+			while (ran.Count < sent.Length && watch.ElapsedMilliseconds < 3000)
+				Thread.Sleep(20);
+			Assert.Equal(sent, ran.ToArray(typeof(string)));
+			Assert.False(queue.Stopped);
+
+			// disposed while a command runs, the queue's worker ends after it
+			queue.Add(new LedCommand("last", null, null));
+			Thread.Sleep(50);
+			queue.Dispose();
+			Thread.Sleep(300);
+			Assert.Equal("last", ran[ran.Count - 1]);
+			Assert.Equal(0, queue.Count);
+
+			// a line frame's text frames can be taken out
+			LedDisplay display = Lease("Hall", 1);
+			LineFrame frames = LedSinksFactory.CreateLineFrame(display);
+			LedLine line = display.GetLine(0);
+			frames.ConnectLine(ref line);
+			frames.RemoveAt(0);
+			Assert.Equal(0, frames.Count);
+		}
+
+		[Fact]
 		public void AlphaProtocol_FramesAnswersAndLabelPool()
 		{
 			AlphaProtocol protocol = new AlphaProtocol(0x1F);

@@ -126,30 +126,33 @@ namespace LedInternal
 			GC.SuppressFinalize(this);
 		}
 		/// <summary>
-		/// Only the list is released, so Count, Add and Clear throw once Dispose has run. A running
-		/// Execute loop also fails on its next Count check.
+		/// Only the queued commands are dropped; a running Execute loop finishes its command and
+		/// then finds the list empty.
 		/// </summary>
 		protected void Dispose(bool disposing)
 		{
 			if(disposing)
 			{
 				_messages.Clear();
-				_messages = null;
 			}
 		}
 		public bool Stopped{get{return _stopped;} set{_stopped = value;}}
 		/// <summary>
 		/// The lock is taken once per command, not around the whole loop. Add and AddFirst can
 		/// therefore enqueue between commands, and an AddFirst lands ahead of the next pending
-		/// command.
+		/// command. The worker ends, clearing _executing, under the lock it finds the list empty in.
 		/// </summary>
 		protected void Execute()
 		{
-			_executing = true;
-			while (_messages.Count > 0)
+			while (true)
 			{
 				lock(_messages)
 				{
+					if (_messages.Count == 0)
+					{
+						_executing = false;
+						return;
+					}
 					try
 					{
 						// The command at the head is removed in finally, whether or not it ran, so
@@ -168,21 +171,21 @@ namespace LedInternal
 					}
 				}
 			}
-			_executing = false;
 		}
 		public void Add(LedCommand command)
 		{
 			lock(_messages)
 			{
 				_messages.Add(command);
-			}
-			// A thread that has finished cannot be restarted, so a fresh one is made whenever the
-			// last one is not running. The state check and the start are not atomic, so a second
-			// worker can start if Execute is just finishing.
-			if(_executionThread.ThreadState != System.Threading.ThreadState.Running)
-			{
-				_executionThread = new Thread(new ThreadStart(Execute));
-				_executionThread.Start();
+				// A thread that has finished cannot be restarted, so a fresh one is made whenever
+				// no worker is executing. The check and the start share the lock with the worker's
+				// end, so one worker runs at a time, also while it waits on the sign.
+				if(!_executing)
+				{
+					_executing = true;
+					_executionThread = new Thread(new ThreadStart(Execute));
+					_executionThread.Start();
+				}
 			}
 		}
 		/// <summary>
@@ -194,11 +197,12 @@ namespace LedInternal
 			lock(_messages)
 			{
 				this._messages.Insert(0,command);
-			}
-			if(_executionThread.ThreadState != System.Threading.ThreadState.Running)
-			{
-				_executionThread = new Thread(new ThreadStart(Execute));
-				_executionThread.Start();
+				if(!_executing)
+				{
+					_executing = true;
+					_executionThread = new Thread(new ThreadStart(Execute));
+					_executionThread.Start();
+				}
 			}
 		}
 		public int Count { get { return this._messages.Count; } }
@@ -501,19 +505,14 @@ namespace LedInternal
 		}
 		public void Clear()
 		{
-			// Frames are expected to be monitor-locked by the calling thread. Exit throws
-			// SynchronizationLockException for any frame that is not.
-			foreach(object item in this.myTextFrames)Monitor.Exit(item);
 			myTextFrames.Clear();
 		}
 		public void Remove(object item)
 		{
-			Monitor.Exit(item);
 			myTextFrames.Remove(item);
 		}
 		public void RemoveAt(int index)
 		{
-			Monitor.Exit(myTextFrames[index]);
 			myTextFrames.RemoveAt(index);
 		}
 		public object this[int index]
@@ -525,12 +524,8 @@ namespace LedInternal
 		{
 			return myTextFrames.IndexOf(item);
 		}
-		/// <summary>
-		/// Releases the frame currently at that index before the new one is inserted there.
-		/// </summary>
 		public void Insert(int index, object item)
 		{
-			Monitor.Exit(myTextFrames[index]);
 			myTextFrames.Insert(index,item);
 		}
 		public bool Contains(object item)
