@@ -426,8 +426,8 @@ internal partial class Module1
 		*(double*)((byte*)b + 56) = *(double*)((byte*)source + 56);
 		*(double*)((byte*)b + 64) = *(double*)((byte*)source + 64);
 		*(double*)((byte*)b + 72) = *(double*)((byte*)source + 72);
+		*(double*)((byte*)b + 80) = *(double*)((byte*)source + 80);
 		*(double*)((byte*)b + 88) = *(double*)((byte*)source + 88);
-		// Offset 80 is skipped in the double run, so that field keeps the destination's value.
 		AssignString((ATL.w*)((byte*)b + 96), (ATL.w*)((byte*)source + 96));
 		AssignString((ATL.w*)((byte*)b + 100), (ATL.w*)((byte*)source + 100));
 	}
