@@ -84,12 +84,8 @@ namespace Ralronix.Tests.RadarUI
         {
             UiThread.Run(delegate
             {
-                using (ChartCtrl chart = new ChartCtrl())
-                using (Bitmap bmp = new Bitmap(400, 300))
+                using (Bitmap bmp = DrawChart(new float[] { 0, 1, 4, 9 }))
                 {
-                    chart.Size = bmp.Size;
-                    chart.SetXYData(new float[] { 0, 1, 2, 3 }, new float[] { 0, 1, 4, 9 }, true);
-                    chart.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                     int nDark = 0;
                     for (int x = 0; x < bmp.Width; x += 2)
                         for (int y = 0; y < bmp.Height; y += 2)
@@ -100,12 +96,8 @@ namespace Ralronix.Tests.RadarUI
 
                 // a flat series, whose values give the axis no range, is a solid line across the
                 // plot (75..375 by 50..250 here), between the dashed grid lines
-                using (ChartCtrl chart = new ChartCtrl())
-                using (Bitmap bmp = new Bitmap(400, 300))
+                using (Bitmap bmp = DrawChart(new float[] { 3, 3, 3, 3 }))
                 {
-                    chart.Size = bmp.Size;
-                    chart.SetXYData(new float[] { 0, 1, 2, 3 }, new float[] { 3, 3, 3, 3 }, true);
-                    chart.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                     int nSolidRows = 0;
                     for (int y = 52; y < 249; y++)
                     {
@@ -118,6 +110,19 @@ namespace Ralronix.Tests.RadarUI
                     Assert.True(nSolidRows > 0);
                 }
             });
+        }
+
+        /// <summary>A 400 by 300 chart of four values against x = 0, 1, 2, 3.</summary>
+        private static Bitmap DrawChart(float[] ys)
+        {
+            using (ChartCtrl chart = new ChartCtrl())
+            {
+                Bitmap bmp = new Bitmap(400, 300);
+                chart.Size = bmp.Size;
+                chart.SetXYData(new float[] { 0, 1, 2, 3 }, ys, true);
+                chart.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                return bmp;
+            }
         }
 
         [Fact]
